@@ -1,0 +1,20 @@
+using UnityEngine;
+
+/// <summary>
+/// No behaviour in this script.
+/// </summary>
+public class HammerBellIdle : MonoBehaviour
+{
+
+    // Use this for initialization
+    void Start()
+    {
+
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+
+    }
+}

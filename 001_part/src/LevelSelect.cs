@@ -1,0 +1,9 @@
+using UnityEngine;
+using SaveLoad;
+
+/// <summary>
+/// Holds no behaviour.
+/// </summary>
+public class LevelSelect : MonoBehaviour
+{
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// Has no members, so adding it to an object changes nothing.
+/// </summary>
+[System.Serializable]
+public class UVScaler : MonoBehaviour
+{
+	
+}

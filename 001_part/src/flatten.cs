@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// This component has no behaviour of its own.
+/// </summary>
+public class flatten : MonoBehaviour
+{
+	
+}
