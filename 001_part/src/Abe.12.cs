@@ -1,5 +1,4 @@
 using UnityEngine;
-using RMINTernal;
 
 #region CLASS: Abe
 public partial class Abe :

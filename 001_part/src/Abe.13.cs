@@ -206,11 +206,6 @@ public partial class Abe : ControllableCharacter, AIMessageDamage
         NumItems //119
     }
 
-    private enum ExitState
-    {
-        MountElum = 0
-    }
-
     /// <summary>
     /// Values are distinct powers of two so several interactables can be combined into one bit
     /// mask.

@@ -97,7 +97,7 @@ public partial class Abe : ControllableCharacter, AIMessageDamage
 								CameraShake cameraShake = App.camera.GetComponent<CameraShake>();
 								if (cameraShake)
 								{
-									cameraShake.Shake(this.m_fFloorTolerance, this.m_fFloorTolerance, this.m_fFloorTolerance);
+									cameraShake.Shake(m_fFloorTolerance, m_fFloorTolerance, m_fFloorTolerance);
 								}
 								// Being hurt restarts every pending possession timer from its full
 								// time, so taking damage interrupts possession progress.
@@ -212,7 +212,7 @@ public partial class Abe : ControllableCharacter, AIMessageDamage
 
 	public void PortalOpened(Portal portal)
 	{
-		if (portal.type == Portal.PortalType.ABE)
+		if (portal.type == Portal.Type.Slave)
 		{
 			if (!this.m_bIsShrykull)
 			{
@@ -231,7 +231,7 @@ public partial class Abe : ControllableCharacter, AIMessageDamage
 
 	public void PortalClosed(Portal portal)
 	{
-		if (portal.type == Portal.PortalType.ABE)
+		if (portal.type == Portal.Type.Slave)
 		{
 			if (this.m_eState == Character.States.GamespeakChantWaiting)
 			{

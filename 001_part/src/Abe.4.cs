@@ -29,7 +29,7 @@ public partial class Abe : ControllableCharacter, AIMessageDamage						// <<< Sc
 
 		// Death message built once here and reused. The type list names the creatures Slig, Scrab
 		// and Bees that it concerns; adding a creature type means extending this list.
-		m_cDeathMessage = new AbeMessage(AbeMessage.Types.eAbeDeath, transform, false, new List<Type>() { typeof(Slig), typeof(Scrab), typeof(Bees) } );
+		m_cDeathMessage = new AbeMessage(AbeMessage.Types.Death, transform, false, new List<Type>() { typeof(Slig), typeof(Scrab), typeof(Bees) } );
 		
         // Maps animator state hashes to behaviour states, so the current animator state can be
         // resolved to the logical state it belongs to. Many hashes share one target: left and

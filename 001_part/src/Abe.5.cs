@@ -2,42 +2,6 @@ using UnityEngine;
 
 public partial class Abe : ControllableCharacter, AIMessageDamage
 {
-	public enum AnimatorFlag
-	{
-		None,
-		
-		EntryPoint,
-		AbeBored,
-		Jump01,
-		Jump02,
-		Push,
-		Fall,
-		Poke,
-		PushStop,
-		Throw,
-		SlingShotAim01,
-		SlingShotAim02,
-		SlingShotFire,
-		SpeakBlurt00,
-		SpeakBlurt01,
-		SpeakBlurt02,
-		SpeakBlurtLong,
-		SpeakButt,
-		SpeakHereBoy,
-		SpeakHi,
-		SpeakHiLow,
-		SpeakHowNow,
-		SpeakHullo,
-		SpeakLaugh,
-		SpeakAllYa,
-		SpeakAngry,
-		SpeakAnnoyed,
-		Speak01,
-		Speak02,
-
-		NumItems
-	}
-
 	public enum Tool
 	{
 		PickUp,
@@ -47,43 +11,6 @@ public partial class Abe : ControllableCharacter, AIMessageDamage
 		NumItems
 	}
 
-	public enum ExitState
-	{
-		Elum,
-		Fall,
-		
-		NumItems
-	}
-	
-	[System.Serializable]
-	public class ScarMaterials
-	{		
-		public Material GetBothScarMat()
-		{
-			return cBothScarMat;
-		}
-		
-		public Material GetParaScarMat()
-		{
-			return cParaScarMat;
-		}		
-		
-		public Material GetScrabScarMat()
-		{
-			return cScrabScarMat;
-		}
-
-		public Material GetNoScarMat()
-		{
-			return cNoScarMat;
-		}
-
-		public Material cBothScarMat;
-		public Material cParaScarMat;
-		public Material cScrabScarMat;
-		public Material cNoScarMat;
-	}
-	
 	public override void Awake()
 	{		
 		// Update skips its first five frames so that objects created in the same scene load can
@@ -91,10 +18,10 @@ public partial class Abe : ControllableCharacter, AIMessageDamage
 		delayFrames = 5;
 		
 		int i1 = 0;
-		foreach (string astrName in System.Enum.GetNames(typeof(AnimatorFlag)))
+		foreach (string astrName in System.Enum.GetNames(typeof(AnimatorFlags)))
 		{
-			// None and NumItems are sentinels, so m_astrAnimatorFlags gets one entry per real
-			// flag, in declaration order. Adding a flag means the array must hold one more name.
+			// AnimatorFlags names the animator bools of m_astrAnimatorFlags in the same order, so
+			// each name goes back to its own slot; the triggers of AnimatorFlag are not reset here.
 			if (astrName != AnimatorFlag.None.ToString() && astrName != AnimatorFlag.NumItems.ToString())
 			{
 				m_astrAnimatorFlags[i1] = astrName;
@@ -278,7 +205,7 @@ public partial class Abe : ControllableCharacter, AIMessageDamage
 	public override void RagdollZapped(Transform cZapPosition)
 	{
 		hidden = false;
-		ReInitStateMachine(AlvaRia.SMStates.AbeDeathZap);
+		ReInitStateMachine(JAWStateMachine.SMStates.AbeDeathZap);
 		m_bRagdollZapped = true;
 		base.RagdollZapped(cZapPosition);
 	}
@@ -292,7 +219,7 @@ public partial class Abe : ControllableCharacter, AIMessageDamage
 			base.SpawnRagdoll();
 			
 			if (m_instantiatedRagdoll != null)
-				ReInitStateMachine(AlvaRia.SMStates.AbeDeathRagdoll);
+				ReInitStateMachine(JAWStateMachine.SMStates.AbeDeathRagdoll);
 		}
 		
 		App.getInstance().GarbageCollect();
@@ -304,7 +231,7 @@ public partial class Abe : ControllableCharacter, AIMessageDamage
 		
 		Animator.CrossFade(m_nIdleState, 0.0f, 0);
 		
-		ReInitStateMachine(AlvaRia.SMStates.AbeIdle);
+		ReInitStateMachine(JAWStateMachine.SMStates.AbeIdle);
 		
 		Ground();
 	}
@@ -361,16 +288,16 @@ public partial class Abe : ControllableCharacter, AIMessageDamage
 					App.getInstance().CheckWhyDoBirdsSuddenlyAppearTrophy(App.AbeDeathTypes.Grenade);
 					break;
 			}
-			ReInitStateMachine(AlvaRia.SMStates.AbeDeathExplosion);
+			ReInitStateMachine(JAWStateMachine.SMStates.AbeDeathExplosion);
 			
 			break;
 			
 		case TakeDamageMessage.Types.Shot:
 			App.getInstance().CheckWhyDoBirdsSuddenlyAppearTrophy(App.AbeDeathTypes.Shot);
 			if (IsFacing(cTakeDamageMessage.Sender))
-				ReInitStateMachine(AlvaRia.SMStates.AbeDeathShotFront);
+				ReInitStateMachine(JAWStateMachine.SMStates.AbeDeathShotFront);
 			else
-				ReInitStateMachine(AlvaRia.SMStates.AbeDeathShotBack);
+				ReInitStateMachine(JAWStateMachine.SMStates.AbeDeathShotBack);
 			
 			break;
 			
@@ -378,39 +305,39 @@ public partial class Abe : ControllableCharacter, AIMessageDamage
 			App.getInstance().CheckWhyDoBirdsSuddenlyAppearTrophy(App.AbeDeathTypes.Slog);
 			AkSoundEngine.PostEvent("Play_slog_attack_impact", gameObject);
 			if (IsFacing(cTakeDamageMessage.Sender))
-				ReInitStateMachine(AlvaRia.SMStates.AbeDeathShotFront);
+				ReInitStateMachine(JAWStateMachine.SMStates.AbeDeathShotFront);
 			else
-				ReInitStateMachine(AlvaRia.SMStates.AbeDeathShotBack);
+				ReInitStateMachine(JAWStateMachine.SMStates.AbeDeathShotBack);
 
 			break;
 			
 		case TakeDamageMessage.Types.Grinder:
 			App.getInstance().CheckWhyDoBirdsSuddenlyAppearTrophy(App.AbeDeathTypes.Grinder);
-			ReInitStateMachine(AlvaRia.SMStates.AbeDeathGrinder);
+			ReInitStateMachine(JAWStateMachine.SMStates.AbeDeathGrinder);
 			
 			break;
 		case TakeDamageMessage.Types.UnderfloorMeatGrinder:
 			App.getInstance().CheckWhyDoBirdsSuddenlyAppearTrophy(App.AbeDeathTypes.UnderfloorMeatGrinder);
-			ReInitStateMachine(AlvaRia.SMStates.AbeDeathGrinder);
+			ReInitStateMachine(JAWStateMachine.SMStates.AbeDeathGrinder);
 			
 			break;
 			
 		case TakeDamageMessage.Types.Zap:
 			App.getInstance().CheckWhyDoBirdsSuddenlyAppearTrophy(App.AbeDeathTypes.ElectricGate);
 			SetDeathZapPosition(cTakeDamageMessage.Sender, false);
-			ReInitStateMachine(AlvaRia.SMStates.AbeDeathZap);
+			ReInitStateMachine(JAWStateMachine.SMStates.AbeDeathZap);
 			
 			break;
 			
 		case TakeDamageMessage.Types.Bees:
 			App.getInstance().CheckWhyDoBirdsSuddenlyAppearTrophy(App.AbeDeathTypes.Bees);
-			ReInitStateMachine(AlvaRia.SMStates.AbeDeathBees);
+			ReInitStateMachine(JAWStateMachine.SMStates.AbeDeathBees);
 			
 			break;
 		
 		case TakeDamageMessage.Types.Bat:
 			App.getInstance().CheckWhyDoBirdsSuddenlyAppearTrophy(App.AbeDeathTypes.Bat);
-			ReInitStateMachine(AlvaRia.SMStates.AbeDeathBees);
+			ReInitStateMachine(JAWStateMachine.SMStates.AbeDeathBees);
 			
 			break;
 
@@ -421,18 +348,18 @@ public partial class Abe : ControllableCharacter, AIMessageDamage
 				AkSoundEngine.PostEvent("Play_swing_ball_character_impact", gameObject);
 			
 			if (IsFacing(cTakeDamageMessage.Sender))
-				ReInitStateMachine(AlvaRia.SMStates.AbeDeathScrabFront);
+				ReInitStateMachine(JAWStateMachine.SMStates.AbeDeathScrabFront);
 			else
-				ReInitStateMachine(AlvaRia.SMStates.AbeDeathScrabBack);
+				ReInitStateMachine(JAWStateMachine.SMStates.AbeDeathScrabBack);
 
 			break;
 			
 		case TakeDamageMessage.Types.Scrab:
 			App.getInstance().CheckWhyDoBirdsSuddenlyAppearTrophy(App.AbeDeathTypes.Scrab);
 			if (IsFacing(cTakeDamageMessage.Sender))
-				ReInitStateMachine(AlvaRia.SMStates.AbeDeathScrabFront);
+				ReInitStateMachine(JAWStateMachine.SMStates.AbeDeathScrabFront);
 			else
-				ReInitStateMachine(AlvaRia.SMStates.AbeDeathScrabBack);
+				ReInitStateMachine(JAWStateMachine.SMStates.AbeDeathScrabBack);
 
 			break;
 			
@@ -440,9 +367,9 @@ public partial class Abe : ControllableCharacter, AIMessageDamage
 			App.getInstance().CheckWhyDoBirdsSuddenlyAppearTrophy(App.AbeDeathTypes.Paramite);
 			AkSoundEngine.PostEvent("Play_paramite_attack_impact", gameObject);
 			if (IsFacing(cTakeDamageMessage.Sender))
-				ReInitStateMachine(AlvaRia.SMStates.AbeDeathScrabFront);
+				ReInitStateMachine(JAWStateMachine.SMStates.AbeDeathScrabFront);
 			else
-				ReInitStateMachine(AlvaRia.SMStates.AbeDeathScrabBack);
+				ReInitStateMachine(JAWStateMachine.SMStates.AbeDeathScrabBack);
 
 			break;
 			
@@ -461,7 +388,7 @@ public partial class Abe : ControllableCharacter, AIMessageDamage
 			
 		case TakeDamageMessage.Types.Gas:
 			App.getInstance().CheckWhyDoBirdsSuddenlyAppearTrophy(App.AbeDeathTypes.Gas);
-			ReInitStateMachine(AlvaRia.SMStates.AbeDeathGas);
+			ReInitStateMachine(JAWStateMachine.SMStates.AbeDeathGas);
 			
 			break;
 			
@@ -479,7 +406,7 @@ public partial class Abe : ControllableCharacter, AIMessageDamage
 			
 			AkSoundEngine.PostEvent("Play_vox_abe_pain_grunt", gameObject);
 			
-			if (cMeatFall.m_type == MeatFall.eType.eMeat)
+			if (cMeatFall.m_type == MeatFall.type.meat)
 				App.getInstance().CheckWhyDoBirdsSuddenlyAppearTrophy(App.AbeDeathTypes.FallingMeat);
 			else
 				App.getInstance().CheckWhyDoBirdsSuddenlyAppearTrophy(App.AbeDeathTypes.FallingRock);
@@ -490,12 +417,12 @@ public partial class Abe : ControllableCharacter, AIMessageDamage
 			
 		case TakeDamageMessage.Types.SlingShot:
 			App.getInstance().CheckWhyDoBirdsSuddenlyAppearTrophy(App.AbeDeathTypes.NativeSlingshot);
-			ReInitStateMachine(AlvaRia.SMStates.AbeSlingShotDeath);
+			ReInitStateMachine(JAWStateMachine.SMStates.AbeSlingShotDeath);
 			
 			break;
 			
 		case TakeDamageMessage.Types.Fall:
-			ReInitStateMachine(AlvaRia.SMStates.AbeDeathFallFloor);
+			ReInitStateMachine(JAWStateMachine.SMStates.AbeDeathFallFloor);
 			
 			break;
 		}
@@ -904,12 +831,12 @@ public partial class Abe : ControllableCharacter, AIMessageDamage
 					{
 						ClearStateQueue();
 						GoToTurn();
-						EnqueueState(AlvaRia.SMStates.AbeClimbDown);
+						EnqueueState(JAWStateMachine.SMStates.AbeClimbDown);
 						return true;
 					}
 					else
 					{
-						SetState(AlvaRia.SMStates.AbeClimbDown);						
+						SetState(JAWStateMachine.SMStates.AbeClimbDown);						
 						return true;
 					}
 				}
@@ -922,12 +849,12 @@ public partial class Abe : ControllableCharacter, AIMessageDamage
 					{
 						ClearStateQueue();
 						GoToTurn();
-						EnqueueState(AlvaRia.SMStates.AbeClimbDown);
+						EnqueueState(JAWStateMachine.SMStates.AbeClimbDown);
 						return true;
 					}
 					else
 					{
-						SetState(AlvaRia.SMStates.AbeClimbDown);						
+						SetState(JAWStateMachine.SMStates.AbeClimbDown);						
 						return true;
 					}
 				}
@@ -952,11 +879,11 @@ public partial class Abe : ControllableCharacter, AIMessageDamage
 				if (IsFacing(JumpPad.m_vecLeftHoistTriggerDoubleEdge))
 				{
 					GoToTurn();
-					EnqueueState(AlvaRia.SMStates.AbeJumpHang);
+					EnqueueState(JAWStateMachine.SMStates.AbeJumpHang);
 				}
 				else
 				{
-					SetState(AlvaRia.SMStates.AbeJumpHang);
+					SetState(JAWStateMachine.SMStates.AbeJumpHang);
 				}
 			}
 			else
@@ -965,18 +892,18 @@ public partial class Abe : ControllableCharacter, AIMessageDamage
 				if (IsFacing(JumpPad.m_vecRightHoistTriggerDoubleEdge))
 				{
 					GoToTurn();
-					EnqueueState(AlvaRia.SMStates.AbeJumpHang);
+					EnqueueState(JAWStateMachine.SMStates.AbeJumpHang);
 				}
 				else
 				{
-					SetState(AlvaRia.SMStates.AbeJumpHang);
+					SetState(JAWStateMachine.SMStates.AbeJumpHang);
 				}
 			}
 		}
 		else
 		{
 			m_bJumpUninterruptable = bJumpUninterruptable;
-			SetState(AlvaRia.SMStates.AbeJump);
+			SetState(JAWStateMachine.SMStates.AbeJump);
 		}
 	}
 }

@@ -1,10 +1,8 @@
 using System;
 using UnityEngine;
-using gosSettings;
+using static Savable;
 
-[AddComponentMenu("Scripts/Characters/Abe")]
-[Serializable]
-public class Abe : ControllableCharacter, AIMessageDamage
+public partial class Abe : ControllableCharacter, AIMessageDamage
 {
     private bool CheckUpperFloorHang ()
     {
@@ -78,7 +76,7 @@ public class Abe : ControllableCharacter, AIMessageDamage
 		                m_fAnimatorSpeed = Mathf.Lerp(m_fLeapHangUpperSpeedMax, m_fLeapHangUpperSpeedMin, jumpPadDistance/4.0f);
 		                m_eJumpPadEdge = JumpPadEdge.Left;
 		                m_vecMatchTargetHandPosition = JumpPad.LeftEdge.position;
-		                SetState(JALVINOStateMachine.SMStates.AbeLeapHangUpper);
+		                SetState(JAWStateMachine.SMStates.AbeLeapHangUpper);
 		                return true;
 		            }
 		            else if (FacingRight == false && JumpPad.CanHangHoistRight)
@@ -88,7 +86,7 @@ public class Abe : ControllableCharacter, AIMessageDamage
 		                m_fAnimatorSpeed = Mathf.Lerp(m_fLeapHangUpperSpeedMax, m_fLeapHangUpperSpeedMin, jumpPadDistance/4.0f);
 		                m_eJumpPadEdge = JumpPadEdge.Right;
 		                m_vecMatchTargetHandPosition = JumpPad.RightEdge.position;
-		                SetState(JALVINOStateMachine.SMStates.AbeLeapHangUpper);
+		                SetState(JAWStateMachine.SMStates.AbeLeapHangUpper);
 		                return true;
 		            }
 					}
@@ -126,7 +124,7 @@ public class Abe : ControllableCharacter, AIMessageDamage
 		return false;
 	}
 	
-	private bool CheckLowerFloorHang(float fJumpDistance, JALVINOStateMachine.SMStates state)
+	private bool CheckLowerFloorHang(float fJumpDistance, JAWStateMachine.SMStates state)
 	{
         // The second probe is 1 unit past the jump distance. Both distances are mirrored when
         // facing left before they are turned into spline positions.
@@ -178,16 +176,16 @@ public class Abe : ControllableCharacter, AIMessageDamage
 
         if (JumpWallCheck() == true)
         {
-            SetState(JALVINOStateMachine.SMStates.AbeLeap);
+            SetState(JAWStateMachine.SMStates.AbeLeap);
             return true;
         }
 
-        if (CheckSameFloorLevel(JALVINOStateMachine.SMStates.AbeLeap, JALVINOStateMachine.SMStates.AbeLeapFall, JALVINOStateMachine.SMStates.AbeLeapHang))
+        if (CheckSameFloorLevel(JAWStateMachine.SMStates.AbeLeap, JAWStateMachine.SMStates.AbeLeapFall, JAWStateMachine.SMStates.AbeLeapHang))
         {
             return true;
         }
 
-        if (CheckLowerFloorHang(5.0f, JALVINOStateMachine.SMStates.AbeLeapHangLower) == true)
+        if (CheckLowerFloorHang(5.0f, JAWStateMachine.SMStates.AbeLeapHangLower) == true)
         {
             return true;
         }
@@ -198,7 +196,7 @@ public class Abe : ControllableCharacter, AIMessageDamage
 		Vector3 vecEnd = m_cSmartSplineController.BezierSplineGO.CalculatePoint(fDistance);
 	    vecEnd.y = transform.position.y;
 		m_vecMatchTargetRootPosition = vecEnd;
-		SetState(JALVINOStateMachine.SMStates.AbeLeapFall);
+		SetState(JAWStateMachine.SMStates.AbeLeapFall);
 		
 		return false;
 	}
@@ -211,16 +209,16 @@ public class Abe : ControllableCharacter, AIMessageDamage
 		
 		if (JumpWallCheck() == true)
 		{
-            SetState(JALVINOStateMachine.SMStates.AbeHop);
+            SetState(JAWStateMachine.SMStates.AbeHop);
 			return;
 		}
 
-		if (CheckSameFloorLevel(JALVINOStateMachine.SMStates.AbeHop, JALVINOStateMachine.SMStates.AbeHopFall, JALVINOStateMachine.SMStates.AbeHopHang))
+		if (CheckSameFloorLevel(JAWStateMachine.SMStates.AbeHop, JAWStateMachine.SMStates.AbeHopFall, JAWStateMachine.SMStates.AbeHopHang))
 		{
 			return;
 		}
 		
-		if (CheckLowerFloorHang(4.0f, JALVINOStateMachine.SMStates.AbeHopHangLower))
+		if (CheckLowerFloorHang(4.0f, JAWStateMachine.SMStates.AbeHopHangLower))
 		{
 		    return;
 		}
@@ -229,7 +227,7 @@ public class Abe : ControllableCharacter, AIMessageDamage
 		Vector3 vecEnd = m_cSmartSplineController.BezierSplineGO.CalculatePoint(fDistance);
         vecEnd.y = transform.position.y;
 		m_vecMatchTargetRootPosition = vecEnd;
-		SetState(JALVINOStateMachine.SMStates.AbeHopFall);
+		SetState(JAWStateMachine.SMStates.AbeHopFall);
 	}
 	
 	/// <summary>
@@ -492,7 +490,7 @@ public class Abe : ControllableCharacter, AIMessageDamage
 	{
 		if (InputManager.Interact())
         {
-            if ((nMask & (int)Mask.Mine) == (int)Mask.Mine && m_cMine != null)
+            if ((nMask & (int)InteractMask.Mine) == (int)InteractMask.Mine && m_cMine != null)
             {              
                 // queue up any necessary actions
                 ClearStateQueue();
@@ -503,9 +501,9 @@ public class Abe : ControllableCharacter, AIMessageDamage
                     if(!IsFacing(m_cMine.transform.position)) 
                     {
                         if(IsCrouching)
-                            EnqueueState(JALVINOStateMachine.SMStates.AbeCrouchedTurnToAction);
+                            EnqueueState(JAWStateMachine.SMStates.AbeCrouchedTurnToAction);
                         else
-                            EnqueueState(JALVINOStateMachine.SMStates.AbeTurnToAction);
+                            EnqueueState(JAWStateMachine.SMStates.AbeTurnToAction);
                     }
                 }
                 else
@@ -524,91 +522,91 @@ public class Abe : ControllableCharacter, AIMessageDamage
                         // Too close while crouched means the character hops back before acting. An
                         // enabled ToggleMine then only gets AbeCrouched, so it is not operated
                         // again.
-                        EnqueueState(JALVINOStateMachine.SMStates.AbeCrouchHopReverse);
+                        EnqueueState(JAWStateMachine.SMStates.AbeCrouchHopReverse);
                         ToggleMine toggleMine = m_cMine.GetComponent<ToggleMine>();
                         if(toggleMine == null)
                         {
-                            EnqueueState(JALVINOStateMachine.SMStates.AbeMineInteraction);
+                            EnqueueState(JAWStateMachine.SMStates.AbeMineInteraction);
                         }
                         else
                         {
                             if(toggleMine.IsEnabled)
-                                EnqueueState(JALVINOStateMachine.SMStates.AbeCrouched);
+                                EnqueueState(JAWStateMachine.SMStates.AbeCrouched);
                             else
-                                EnqueueState(JALVINOStateMachine.SMStates.AbeMineInteraction);
+                                EnqueueState(JAWStateMachine.SMStates.AbeMineInteraction);
                         }
                     }
                     else
                     {
-                        EnqueueState(JALVINOStateMachine.SMStates.AbeMineInteraction);
+                        EnqueueState(JAWStateMachine.SMStates.AbeMineInteraction);
                     }
                 }
                 else
                 {
                     // Standing, the character crouches first. An enabled ToggleMine then gets no
                     // interaction state at all.
-                    EnqueueState(JALVINOStateMachine.SMStates.AbeToCrouched);
+                    EnqueueState(JAWStateMachine.SMStates.AbeToCrouched);
                     if(IsTooCloseToMine())
                     {
-                        EnqueueState(JALVINOStateMachine.SMStates.AbeCrouchHopReverse);
+                        EnqueueState(JAWStateMachine.SMStates.AbeCrouchHopReverse);
                     }   
                     ToggleMine toggleMine = m_cMine.GetComponent<ToggleMine>(); 
                     if(toggleMine == null)
                     {
-                        EnqueueState(JALVINOStateMachine.SMStates.AbeMineInteraction);
+                        EnqueueState(JAWStateMachine.SMStates.AbeMineInteraction);
                     }
                     else
                     {
                         if(!toggleMine.IsEnabled)
-                            EnqueueState(JALVINOStateMachine.SMStates.AbeMineInteraction);
+                            EnqueueState(JAWStateMachine.SMStates.AbeMineInteraction);
                     }
                 }
                 
                 NextState();
 				return true;
 			}
-            else if ((nMask & (int)Mask.Hatch) == (int)Mask.Hatch && m_cHatch != null)
+            else if ((nMask & (int)InteractMask.Hatch) == (int)InteractMask.Hatch && m_cHatch != null)
             {
                 if(IsFacing(m_cHatch.m_cHatchTarget))
                 {
 					if (FacingRight)
 					{
-                    	SetState(JALVINOStateMachine.SMStates.AbeHatchRight);
+                    	SetState(JAWStateMachine.SMStates.AbeHatchRight);
 					}
 					else
 					{
-                    	SetState(JALVINOStateMachine.SMStates.AbeHatchLeft);
+                    	SetState(JAWStateMachine.SMStates.AbeHatchLeft);
 					}
                 }
                 else
                 {
 					// When the character is not facing the hatch, it turns first and the opposite
 					// hatch side is queued. After the turn, the facing matches that side.
-					SetState(JALVINOStateMachine.SMStates.AbeTurn);
+					SetState(JAWStateMachine.SMStates.AbeTurn);
 					if (FacingRight == true)
 					{
-						EnqueueState(JALVINOStateMachine.SMStates.AbeHatchLeft);
+						EnqueueState(JAWStateMachine.SMStates.AbeHatchLeft);
 					}
 					else
 					{
-						EnqueueState(JALVINOStateMachine.SMStates.AbeHatchRight);
+						EnqueueState(JAWStateMachine.SMStates.AbeHatchRight);
 					}
                 }
                 return true;
             }
-			else if ((nMask & (int)Mask.CargoElevator) == (int)Mask.CargoElevator && m_cCargoElevator != null && m_cCargoElevator.m_bUsable)
+			else if ((nMask & (int)InteractMask.CargoElevator) == (int)InteractMask.CargoElevator && m_cCargoElevator != null && m_cCargoElevator.m_bUsable)
 			{
 				if(m_cSmartSplineController.FacingRight == true)
 				{
-					SetState(JALVINOStateMachine.SMStates.AbeToCargoElevatorRight);
+					SetState(JAWStateMachine.SMStates.AbeToCargoElevatorRight);
 				}
 				else
 				{
-					SetState(JALVINOStateMachine.SMStates.AbeToCargoElevatorLeft);
+					SetState(JAWStateMachine.SMStates.AbeToCargoElevatorLeft);
 				}
 				return true;
 			}
-            else if ((nMask & (int)Mask.Lever) == (int)Mask.Lever && m_cLever != null && m_cLever.CanBePulled)
+            else if ((nMask & (int)InteractMask.Lever) == (int)InteractMask.Lever && m_cLever != null && m_cLever.CanBePulled)
             {
             	// m_bUsingLever is set before either branch, so it is set even when a turn comes
             	// first.
@@ -617,87 +615,87 @@ public class Abe : ControllableCharacter, AIMessageDamage
                 {
 			       if (FacingRight)
 			       {
-                    	SetState(JALVINOStateMachine.SMStates.AbeLeverRight);
+                    	SetState(JAWStateMachine.SMStates.AbeLeverRight);
 				   }
 				   else
 				   {
-                    	SetState(JALVINOStateMachine.SMStates.AbeLeverLeft);
+                    	SetState(JAWStateMachine.SMStates.AbeLeverLeft);
 				   }
                 }
                 else
                 {
-				   SetState(JALVINOStateMachine.SMStates.AbeTurnToAction);
+				   SetState(JAWStateMachine.SMStates.AbeTurnToAction);
 			       if (FacingRight)
 			       {
-				       EnqueueState(JALVINOStateMachine.SMStates.AbeLeverLeft);
+				       EnqueueState(JAWStateMachine.SMStates.AbeLeverLeft);
 				   }
 				   else
 				   {
-				       EnqueueState(JALVINOStateMachine.SMStates.AbeLeverRight);
+				       EnqueueState(JAWStateMachine.SMStates.AbeLeverRight);
 				   }
                 }
                 return true;
             }	
-            else if ((nMask & (int)Mask.Dispenser) == (int)Mask.Dispenser && m_cDispenser != null)
+            else if ((nMask & (int)InteractMask.Dispenser) == (int)InteractMask.Dispenser && m_cDispenser != null)
             {
 				Dispenser dispenser = m_cDispenser.GetComponent<Dispenser>();
 				if (dispenser != null)
 				{
-                	SetState(JALVINOStateMachine.SMStates.AbeButtonTo);
+                	SetState(JAWStateMachine.SMStates.AbeButtonTo);
 					dispenser.Activated = true;
 				}
                 // This returns true even when the transform has no Dispenser, so the no-ammo
                 // reaction below is skipped.
                 return true;
             }
-			else if ((nMask & (int)Mask.Door) == (int)Mask.Door && m_cDoor != null)
+			else if ((nMask & (int)InteractMask.Door) == (int)InteractMask.Door && m_cDoor != null)
 			{
 				Door door = m_cDoor.GetComponent<Door>();
 				// A closed door falls through to the checks that follow. Those start with a plain
 				// if, not else if, so a ring pull or later interactable can still be used.
 				if (door.Open)
 				{
-                    SetState(JALVINOStateMachine.SMStates.AbeToDoor);
+                    SetState(JAWStateMachine.SMStates.AbeToDoor);
                     return true;
 				}
 			}
-			if ((nMask & (int)Mask.RingPull) == (int)Mask.RingPull && m_cRingPull != null)
+			if ((nMask & (int)InteractMask.RingPull) == (int)InteractMask.RingPull && m_cRingPull != null)
 			{
-                SetState(JALVINOStateMachine.SMStates.AbeRingPull);
+                SetState(JAWStateMachine.SMStates.AbeRingPull);
                 return true;
 			}
-			else if ((nMask & (int)Mask.Elevator) == (int)Mask.Elevator && m_cElevator != null)
+			else if ((nMask & (int)InteractMask.Elevator) == (int)InteractMask.Elevator && m_cElevator != null)
 			{
                 GoToElevator(false);
                 return true;
 			}
-            else if ((nMask & (int)Mask.Elum) == (int)Mask.Elum && m_cElum != null && m_cElum.IsActiveInGameplay() && m_cElum.m_bMountable && WithinRangeOfElum())
+            else if ((nMask & (int)InteractMask.Elum) == (int)InteractMask.Elum && m_cElum != null && m_cElum.IsActiveInGameplay() && m_cElum.m_bMountable && WithinRangeOfElum())
             {
                 GoToElum();
                 return true;
             }
-            else if ((nMask & (int)Mask.Well) == (int)Mask.Well && m_wellFocus != null)
+            else if ((nMask & (int)InteractMask.Well) == (int)InteractMask.Well && m_wellFocus != null)
             {
                 m_wellInteract = m_wellFocus;
 
-                SetState(JALVINOStateMachine.SMStates.AbeEnterWell);
+                SetState(JAWStateMachine.SMStates.AbeEnterWell);
                 m_wellFocus = null;
 
                 return true;
             }
-			else if ((nMask & (int)Mask.DirectoryStoryStone) == (int)Mask.DirectoryStoryStone && m_cDirectoryStoryStone != null)
+			else if ((nMask & (int)InteractMask.Directory) == (int)InteractMask.Directory && m_cDirectoryStoryStone != null)
 			{
-			    SetState(JALVINOStateMachine.SMStates.AbeToStoryStone);
+			    SetState(JAWStateMachine.SMStates.AbeToStoryStone);
 				return true;
 			}
-            else if ((nMask & (int)Mask.PickUps) == (int)Mask.PickUps)
+            else if ((nMask & (int)InteractMask.Pickup) == (int)InteractMask.Pickup)
             {
                 if (m_bCrouching == true)
                 {
                     PickUpThis = CheckForPickUps();
                     if (PickUpThis != null && NumPickUps < m_cMaxNumPickups.GetDifficultyValue())
                     {
-                        SetState(JALVINOStateMachine.SMStates.AbePickUp);
+                        SetState(JAWStateMachine.SMStates.AbePickUp);
                         return true;
                     }
                 }
@@ -706,7 +704,7 @@ public class Abe : ControllableCharacter, AIMessageDamage
                     PickUp pickup = CheckForAutomaticPickUps();
                     if (pickup != null)
                     {
-                        SetState(JALVINOStateMachine.SMStates.AbeToCrouched);
+                        SetState(JAWStateMachine.SMStates.AbeToCrouched);
                         return true;
                     }
                 }
@@ -725,19 +723,19 @@ public class Abe : ControllableCharacter, AIMessageDamage
                 // only play WTF if you are not getting anything... 
                 if (IsCrouching == true)
                 {
-                    SetState(JALVINOStateMachine.SMStates.AbeCrouchNoAmmo);
+                    SetState(JAWStateMachine.SMStates.AbeCrouchNoAmmo);
                 }
                 else
                 {
-                    SetState(JALVINOStateMachine.SMStates.AbeStoodNoAmmo);
+                    SetState(JAWStateMachine.SMStates.AbeStoodNoAmmo);
                 }
             }
         }
 
         // Pushing up on the stick uses a ring pull without the interact button.
-        if (InputManager.AnalogUp() && (nMask & (int)Mask.RingPull) == (int)Mask.RingPull && m_cRingPull != null)
+        if (InputManager.AnalogUp() && (nMask & (int)InteractMask.RingPull) == (int)InteractMask.RingPull && m_cRingPull != null)
         {
-            SetState(JALVINOStateMachine.SMStates.AbeRingPull);
+            SetState(JAWStateMachine.SMStates.AbeRingPull);
             return true;
         }
 

@@ -1,6 +1,4 @@
 using UnityEngine;
-using AMS.Profile;
-using RegressionTests;
 
 public partial class Abe : ControllableCharacter, AIMessageDamage
 {

@@ -50,7 +50,7 @@ public partial class Abe : ControllableCharacter, AIMessageDamage
         // starts in the middle of a fall.
         if (m_cCurrentStateInfo.nameHash == m_nFallFloorIdleState && !m_cAnimator.IsInTransition(0))
         {
-            SetState(JALVINOStateMachine.SMStates.AbeDeathIdle);
+            SetState(JAWStateMachine.SMStates.AbeDeathIdle);
         }
     }
 
@@ -81,7 +81,7 @@ public partial class Abe : ControllableCharacter, AIMessageDamage
         {
             if (m_cCurrentStateInfo.nameHash == m_nChokeIdleState && !m_cAnimator.IsInTransition(0))
             {
-                SetState(JALVINOStateMachine.SMStates.AbeDeathIdle);
+                SetState(JAWStateMachine.SMStates.AbeDeathIdle);
             }
         }
     }
@@ -126,7 +126,7 @@ public partial class Abe : ControllableCharacter, AIMessageDamage
     {
         if (m_cCurrentStateInfo.nameHash == m_nScrabBackIdleState && !m_cAnimator.IsInTransition(0))
         {
-            SetState(JALVINOStateMachine.SMStates.AbeDeathIdle);
+            SetState(JAWStateMachine.SMStates.AbeDeathIdle);
         }
     }
 
@@ -150,7 +150,7 @@ public partial class Abe : ControllableCharacter, AIMessageDamage
     {
         if (m_cCurrentStateInfo.nameHash == m_nScrabFrontIdleState && !m_cAnimator.IsInTransition(0))
         {
-            SetState(JALVINOStateMachine.SMStates.AbeDeathIdle);
+            SetState(JAWStateMachine.SMStates.AbeDeathIdle);
         }
     }
 
@@ -173,7 +173,7 @@ public partial class Abe : ControllableCharacter, AIMessageDamage
     {
         if (m_cCurrentStateInfo.nameHash == m_nShotBackIdleState && !m_cAnimator.IsInTransition(0))
         {
-            SetState(JALVINOStateMachine.SMStates.AbeDeathIdle);
+            SetState(JAWStateMachine.SMStates.AbeDeathIdle);
         }
     }
 
@@ -196,7 +196,7 @@ public partial class Abe : ControllableCharacter, AIMessageDamage
     {
         if (m_cCurrentStateInfo.nameHash == m_nShotFrontIdleState && !m_cAnimator.IsInTransition(0))
         {
-            SetState(JALVINOStateMachine.SMStates.AbeDeathIdle);
+            SetState(JAWStateMachine.SMStates.AbeDeathIdle);
         }
     }
 
@@ -236,7 +236,7 @@ public partial class Abe : ControllableCharacter, AIMessageDamage
             // last frames are never seen.
             if ( ( m_cCurrentStateInfo.nameHash == m_nDeathZapState ) && ( m_cCurrentStateInfo.normalizedTime > 0.9f ) )
             {
-                SetState( JALVINOStateMachine.SMStates.AbeDeathZapGib );
+                SetState( JAWStateMachine.SMStates.AbeDeathZapGib );
             }
         }
     }
@@ -301,7 +301,7 @@ public partial class Abe : ControllableCharacter, AIMessageDamage
     {
         if (m_cCurrentStateInfo.nameHash == m_nIdleState && !m_cAnimator.IsInTransition(0))
         {
-            SetState(JALVINOStateMachine.SMStates.AbeIdle);
+            SetState(JAWStateMachine.SMStates.AbeIdle);
         }
         else if (m_cCurrentStateInfo.nameHash == m_nFromButtonLeftState && !m_cAnimator.IsInTransition(0))
         {
@@ -361,7 +361,7 @@ public partial class Abe : ControllableCharacter, AIMessageDamage
     {
         if (m_cCurrentStateInfo.nameHash == m_nIdleState && !m_cAnimator.IsInTransition(0))
         {
-            SetState(JALVINOStateMachine.SMStates.AbeIdle);
+            SetState(JAWStateMachine.SMStates.AbeIdle);
         }
         else if (m_cCurrentStateInfo.nameHash == m_nFromButtonRightState && !m_cAnimator.IsInTransition(0))
         {
@@ -420,11 +420,11 @@ public partial class Abe : ControllableCharacter, AIMessageDamage
                 App.camera.EndZoom(false);
                 if (m_startedRight)
                 {
-                    SetState(JALVINOStateMachine.SMStates.AbeFromStoryStoneRight);
+                    SetState(JAWStateMachine.SMStates.AbeFromStoryStoneRight);
                 }
                 else
                 {
-                    SetState(JALVINOStateMachine.SMStates.AbeFromStoryStoneLeft);
+                    SetState(JAWStateMachine.SMStates.AbeFromStoryStoneLeft);
                 }
             }
         }
@@ -433,11 +433,11 @@ public partial class Abe : ControllableCharacter, AIMessageDamage
             App.camera.EndZoom(false);
             if (m_startedRight)
             {
-                SetState(JALVINOStateMachine.SMStates.AbeFromStoryStoneRight);
+                SetState(JAWStateMachine.SMStates.AbeFromStoryStoneRight);
             }
             else
             {
-                SetState(JALVINOStateMachine.SMStates.AbeFromStoryStoneLeft);
+                SetState(JAWStateMachine.SMStates.AbeFromStoryStoneLeft);
             }
         }
     }
@@ -461,12 +461,12 @@ public partial class Abe : ControllableCharacter, AIMessageDamage
         {
             if (m_cSmartSplineController.FacingRight)
             {
-                SetState(JALVINOStateMachine.SMStates.AbeToStoryStoneRight);
+                SetState(JAWStateMachine.SMStates.AbeToStoryStoneRight);
                 m_startedRight = true;
             }
             else
             {
-                SetState(JALVINOStateMachine.SMStates.AbeToStoryStoneLeft);
+                SetState(JAWStateMachine.SMStates.AbeToStoryStoneLeft);
                 m_startedRight = false;
             }
         }
@@ -519,7 +519,7 @@ public partial class Abe : ControllableCharacter, AIMessageDamage
     {
         if (m_cCurrentStateInfo.nameHash == m_nButtonIdleState && !m_cAnimator.IsInTransition(0))
         {
-            SetState(JALVINOStateMachine.SMStates.AbeStoryStoneIdle);
+            SetState(JAWStateMachine.SMStates.AbeStoryStoneIdle);
         }
         else if (m_cCurrentStateInfo.nameHash == m_nToButtonLeftState && !m_cAnimator.IsInTransition(0))
         {
@@ -557,7 +557,7 @@ public partial class Abe : ControllableCharacter, AIMessageDamage
     {
         if (m_cCurrentStateInfo.nameHash == m_nButtonIdleState && !m_cAnimator.IsInTransition(0))
         {
-            SetState(JALVINOStateMachine.SMStates.AbeStoryStoneIdle);
+            SetState(JAWStateMachine.SMStates.AbeStoryStoneIdle);
         }
         else if (m_cCurrentStateInfo.nameHash == m_nToButtonRightState && !m_cAnimator.IsInTransition(0))
         {
@@ -581,11 +581,11 @@ public partial class Abe : ControllableCharacter, AIMessageDamage
 
         if (!bReinit)
         {
-            SetState(JALVINOStateMachine.SMStates.AbeFromDoor);
+            SetState(JAWStateMachine.SMStates.AbeFromDoor);
         }
         else
         {
-            ReInitStateMachine(JALVINOStateMachine.SMStates.AbeFromDoor);
+            ReInitStateMachine(JAWStateMachine.SMStates.AbeFromDoor);
         }
 
         // Teleports only when asked and a target exists. Either way, _FromDoorEnter also teleports
@@ -638,11 +638,11 @@ public partial class Abe : ControllableCharacter, AIMessageDamage
 
         if (CurDoor.ExitRight)
         {
-            SetState(JALVINOStateMachine.SMStates.AbeFromDoorRight);
+            SetState(JAWStateMachine.SMStates.AbeFromDoorRight);
         }
         else
         {
-            SetState(JALVINOStateMachine.SMStates.AbeFromDoorLeft);
+            SetState(JAWStateMachine.SMStates.AbeFromDoorLeft);
         }
 
         // Root motion is switched back on only here, after the teleport, so animation deltas don't
@@ -696,7 +696,7 @@ public partial class Abe : ControllableCharacter, AIMessageDamage
         }
         else if (m_cCurrentStateInfo.nameHash == m_nIdleState && !m_cAnimator.IsInTransition(0))
         {
-            SetState(JALVINOStateMachine.SMStates.AbeIdle);
+            SetState(JAWStateMachine.SMStates.AbeIdle);
             CurDoor.DoorExit();
         }
     }
@@ -738,7 +738,7 @@ public partial class Abe : ControllableCharacter, AIMessageDamage
         }
         else if (m_cCurrentStateInfo.nameHash == m_nIdleState && !m_cAnimator.IsInTransition(0))
         {
-            SetState(JALVINOStateMachine.SMStates.AbeIdle);
+            SetState(JAWStateMachine.SMStates.AbeIdle);
             CurDoor.DoorExit();
         }
     }
@@ -762,7 +762,7 @@ public partial class Abe : ControllableCharacter, AIMessageDamage
         m_sidewaysDoor = door;
         m_entrySidewaysDoor = entry;
 
-        SetState(JALVINOStateMachine.SMStates.AbeFromSidewaysDoor);
+        SetState(JAWStateMachine.SMStates.AbeFromSidewaysDoor);
 
         InputManager.IgnorePlayerInput = true;
     }
@@ -790,7 +790,7 @@ public partial class Abe : ControllableCharacter, AIMessageDamage
         if (m_cElum != null && m_cElum.IsActiveInGameplay())
         {
             m_cElum.Teleport(m_sidewaysDoor.ExitDoor.ToDoorPosition, true, true, true);
-            m_cElum.ReInitStateMachine(JALVINOStateMachine.SMStates.ElumUnmountedFollowWalkClose);
+            m_cElum.ReInitStateMachine(JAWStateMachine.SMStates.ElumUnmountedFollowWalkClose);
         }
 
         Ground();
@@ -828,7 +828,7 @@ public partial class Abe : ControllableCharacter, AIMessageDamage
 
         if (m_cCurrentStateInfo.nameHash == m_nIdleState && !m_cAnimator.IsInTransition(0))
         {
-            SetState(JALVINOStateMachine.SMStates.AbeIdle);
+            SetState(JAWStateMachine.SMStates.AbeIdle);
         }
     }
 
@@ -858,11 +858,11 @@ public partial class Abe : ControllableCharacter, AIMessageDamage
 
         if (m_cSmartSplineController.FacingRight)
         {
-            SetState(JALVINOStateMachine.SMStates.AbeToDoorRight);
+            SetState(JAWStateMachine.SMStates.AbeToDoorRight);
         }
         else
         {
-            SetState(JALVINOStateMachine.SMStates.AbeToDoorLeft);
+            SetState(JAWStateMachine.SMStates.AbeToDoorLeft);
         }
 
         if (ConnectingDoor != null)
@@ -1034,9 +1034,9 @@ public partial class Abe : ControllableCharacter, AIMessageDamage
             return;
         }
 
-        // The lift must reach OnTop before the hero steps off. A null lift keeps the hero in this
+        // The lift must be Open again before the hero steps off. A null lift keeps the hero in this
         // state.
-        if (m_cCargoElevator.m_eState == CargoElevator.eElevatorState.OnTop)
+        if (m_cCargoElevator.m_eState == CargoElevator.States.Open)
         {
             ExitCargoElevator();
         }
@@ -1052,11 +1052,11 @@ public partial class Abe : ControllableCharacter, AIMessageDamage
     {
         if (m_cCargoElevator.m_bExitRight)
         {
-            SetState(JALVINOStateMachine.SMStates.AbeFromCargoElevatorRight);
+            SetState(JAWStateMachine.SMStates.AbeFromCargoElevatorRight);
         }
         else
         {
-            SetState(JALVINOStateMachine.SMStates.AbeFromCargoElevatorLeft);
+            SetState(JAWStateMachine.SMStates.AbeFromCargoElevatorLeft);
         }
     }
 

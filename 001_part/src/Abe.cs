@@ -11,6 +11,7 @@ public partial class Abe : ControllableCharacter, AIMessageDamage
 
 	const int START_DELAY = 5;
 	private int delayFrames = 0;
+	private Dictionary<JAWStateMachine.SMStates, JAWState> m_dictStateMachine;
 
 	public InitialStates InitialState
 	{
@@ -269,7 +270,7 @@ public partial class Abe : ControllableCharacter, AIMessageDamage
 	public Transform m_cDoor = null;				// Door::m_cDoor
 	private Door newDoor;
 	private SidewaysDoor m_sidewaysDoor = null;					// SidewaysDoor::m_SidewaysDoor
-	private EntryPoint.IdName m_entrySidewaysDoor = null;
+	private EntryPoint.IdName m_entrySidewaysDoor = EntryPoint.IdName.Invalid;
 	private bool m_bAnimSidewaysDoor = false;
 
 	// poles
@@ -365,7 +366,12 @@ public partial class Abe : ControllableCharacter, AIMessageDamage
 	{
 		None,
 		Governor,
-		Portal
+		Portal,
+		Elum,
+		Fall,
+		MountElum,
+
+		NumItems
 	}
 	private ExitState m_eExitState = ExitState.None;
 

@@ -1,7 +1,5 @@
 using System;
 using UnityEngine;
-using Gameplay;
-using SaveInstances;
 
 public partial class Abe : ControllableCharacter, AIMessageDamage
 {
@@ -647,7 +645,7 @@ public partial class Abe : ControllableCharacter, AIMessageDamage
 			// the layer is blending.
 			if (!m_cAnimator.IsInTransition(0))
 				m_cAnimator.MatchTarget(MatchTargetHandPosition, MatchTargetHandRotation
-				, AvatarTarget.LeftHand, new MatchTargetWeightMask(new Vector3(1, 0, 1), 0));
+				, AvatarTarget.LeftHand, new MatchTargetWeightMask(new Vector3(1, 0, 1), 0), 0.0f);
 		}
 	}
 
@@ -907,7 +905,7 @@ public partial class Abe : ControllableCharacter, AIMessageDamage
 			}
 			else if (!m_cAnimator.IsInTransition(0))
 				m_cAnimator.MatchTarget(MatchTargetHandPosition, MatchTargetHandRotation
-				, AvatarTarget.LeftHand, new MatchTargetWeightMask(new Vector3(1, 0, 1), 1.0f));
+				, AvatarTarget.LeftHand, new MatchTargetWeightMask(new Vector3(1, 0, 1), 1.0f), 0.0f);
 		}
 		else
 		{

@@ -4,6 +4,8 @@ using System;
 
 public class AbeElum : ControllableCharacter, AIMessageDamage
 {
+	private const int COMMON_ANIMATOR_LAYER = 0;
+
 	// =============================================================================
 	// ENUMS
 	// =============================================================================

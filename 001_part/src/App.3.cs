@@ -166,7 +166,7 @@ public partial class App : ScriptedObject
 					SidewaysDoor component2 = entryPoint.gameObject.GetComponent<SidewaysDoor>();
 					if (component2 != null)
 					{
-						m_Abe.FromSidewaysDoorSetState(component2, entryPointId, flip_collider: false);
+						m_Abe.FromSidewaysDoorSetState(component2, entryPointId, immediate: false);
 					}
 					else
 					{
@@ -187,7 +187,7 @@ public partial class App : ScriptedObject
 							}
 							else
 							{
-								m_Abe.Teleport(entryPoint.transform, flip_collider: true, set_pos_to_nearest_ground: true, calc_inertia: true);
+								m_Abe.Teleport(entryPoint.transform, true, true, true);
 								if (entryPoint.m_bGroundOnEntry)
 								{
 									m_Abe.GroundAfterEntryPoint();
@@ -220,18 +220,18 @@ public partial class App : ScriptedObject
 			{
 				int nTrialSuccess = m_nTrialSuccess;
 				// Hub music intensity rises 20 per trial success, e.g. 3 successes give 60.
-				musicsystem.SetHubState(state: true, (float)nTrialSuccess * 20f);
+				musicsystem.SetHubState(on: true, (float)nTrialSuccess * 20f);
 			}
 			else
 			{
-				musicsystem.SetHubState(state: false, 0f);
+				musicsystem.SetHubState(on: false, 0f);
 				if (Application.loadedLevelName.Contains("Nest_Chase"))
 				{
-					musicsystem.SetNestChaseState(state: true);
+					musicsystem.SetNestChaseState(on: true);
 				}
 				else
 				{
-					musicsystem.SetNestChaseState(state: false);
+					musicsystem.SetNestChaseState(on: false);
 				}
 			}
 		}
@@ -311,7 +311,7 @@ public partial class App : ScriptedObject
 				m_wantPauseMenu = true;
 				m_ConfirmationMessage = eConfirmationMessage;
 				Time.timeScale = m_fPausedTimeScale;
-				mState = new State(eState.Paused, first_step: false);
+				mState = new State(eState.Paused, reentrant: false);
 				AkSoundEngine.PostEvent("play_pause_game", base.gameObject);
 				PauseGamePlay(PauseType.Player);
 			}
@@ -328,7 +328,7 @@ public partial class App : ScriptedObject
 	{
 		m_wantPauseMenu = false;
 		Time.timeScale = 1f;
-		mState = new State(eState.Playing, first_step: false);
+		mState = new State(eState.Playing, reentrant: false);
 		m_pauseMenuManager = null;
 		if (m_pauseMenu != null)
 		{
@@ -381,7 +381,7 @@ public partial class App : ScriptedObject
 			{
 				TransitionFade();
 			}
-			QueueState(new State(eState.FrontEnd, first_step: false));
+			QueueState(new State(eState.FrontEnd, reentrant: false));
 			MyGarbageCollect();
 		}
 	}
@@ -599,7 +599,7 @@ public partial class App : ScriptedObject
 			// The per-run table only records the first outcome; a mudokon already killed or
 			// rescued in this run stays as it is, and the screens, trophies and percentage update
 			// only on that first change.
-			if (m_lstMudokonStates[ID - 1] == MudokonState.Unknown)
+			if (m_lstMudokonStates[ID - 1] == MudokonState.Present)
 			{
 				m_lstMudokonStates[ID - 1] = MudokonState.Rescued;
 				UpdateStatusScreens();
@@ -619,7 +619,7 @@ public partial class App : ScriptedObject
 
 	/// <summary>
 	/// Same 1-based ID rule as rescueMudokon. Unlike a rescue, a kill never overwrites a global
-	/// Rescued state; it is only written when the slot is still Unknown.
+	/// Rescued state; it is only written when the slot is still Present.
 	/// </summary>
 	public void killMudokon(int ID, bool bCountsTowardsMudokonsKilledForAchievement = true)
 	{
@@ -627,11 +627,11 @@ public partial class App : ScriptedObject
 		{
 			return;
 		}
-		if (m_lstGlobalMudokonStates[ID - 1] == MudokonState.Unknown)
+		if (m_lstGlobalMudokonStates[ID - 1] == MudokonState.Present)
 		{
 			m_lstGlobalMudokonStates[ID - 1] = MudokonState.Killed;
 		}
-		if (m_lstMudokonStates[ID - 1] == MudokonState.Unknown)
+		if (m_lstMudokonStates[ID - 1] == MudokonState.Present)
 		{
 			m_lstMudokonStates[ID - 1] = MudokonState.Killed;
 			// Only a first kill in this run, and only when the caller allows it, adds to the kill
@@ -658,8 +658,8 @@ public partial class App : ScriptedObject
 	public void ParaTempleComplete()
 	{
 		m_bParaTempleComplete = true;
-		m_Abe.ChangeScarTexture(null, initialSetup: true);
-		if (m_eScarObtainedFirst == ScarObtainedFirst.Invalid)
+		m_Abe.ChangeScarTexture(null, bSetShadowLuminance: true);
+		if (m_eScarObtainedFirst == ScarObtainedFirst.None)
 		{
 			m_eScarObtainedFirst = ScarObtainedFirst.Paramonia;
 		}
@@ -668,8 +668,8 @@ public partial class App : ScriptedObject
 	public void ScrabTempleComplete()
 	{
 		m_bScrabTempleComplete = true;
-		m_Abe.ChangeScarTexture(null, initialSetup: true);
-		if (m_eScarObtainedFirst == ScarObtainedFirst.Invalid)
+		m_Abe.ChangeScarTexture(null, bSetShadowLuminance: true);
+		if (m_eScarObtainedFirst == ScarObtainedFirst.None)
 		{
 			m_eScarObtainedFirst = ScarObtainedFirst.Scrabania;
 		}
@@ -716,7 +716,7 @@ public partial class App : ScriptedObject
 		{
 			m_endOfGame = true;
 			CompletedChapter();
-			PlayMovie(Movie.eMovies.WhatADrag, bSkippable: false, bDisableInput: false);
+			PlayMovie(Movie.eMovies.WhatADrag, false, false);
 		}
 	}
 
@@ -743,7 +743,7 @@ public partial class App : ScriptedObject
 
 	private void AlfDLCCompleted()
 	{
-		mState = new State(eState.FadeOut, first_step: false);
+		mState = new State(eState.FadeOut, reentrant: false);
 		m_bAlfDLCCompleted = true;
 	}
 }

@@ -1,7 +1,6 @@
 using UnityEngine;
-using madcommons;
 using System.Collections.Generic;
-using LevelList;
+using static LevelList;
 
 public partial class App : ScriptedObject {
 
@@ -146,7 +145,7 @@ public partial class App : ScriptedObject {
 					
 					if( !isInFrontEnd() )
 					{
-						curLevel = newLevel = ScriptedEventLevels.FrontEnd;
+						curLevel = newLevel = ScriptedEventLevels.Front_End;
 						ScriptedEvent.ClearEvents();
 						LoadLevel("Front_End", ThreadPriority.Normal);
 					}

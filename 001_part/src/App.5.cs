@@ -2,13 +2,6 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-using Common;
-using Common.DLLBridge;
-using Common.UnityUtils;
-using MadCommons.Audio;
-using Language;
-using SonyVita;
-using Region = Language.Language.Region;
 
 public partial class App : ScriptedObject
 {
@@ -318,11 +311,11 @@ public partial class App : ScriptedObject
 
 
 	/// <summary>
-	/// Unused does nothing. Otherwise it loads the chapter's first scene.
+	/// None does nothing. Otherwise it loads the chapter's first scene.
 	/// </summary>
 	void LoadChapter ( LevelList.Chapters cChapter )
 	{
-		if (cChapter != LevelList.Chapters.Unused) 
+		if (cChapter != LevelList.Chapters.None) 
 		{
 			MainMenuChapterSelectList.sceneData stData = m_cLevelList.getSceneData ( LevelList.m_dictScenesPerChapter [ cChapter ][ 0 ] );
 			
@@ -358,7 +351,7 @@ public partial class App : ScriptedObject
 		LevelList.Chapters 	eOldChapter		=	LevelList.GetLevelChapter( eOldLevel );
 		LevelList.Chapters 	eNewChapter		=	LevelList.GetLevelChapter( eNewLevel );
 		
-		if( eNewChapter == LevelList.Chapters.Unused ||
+		if( eNewChapter == LevelList.Chapters.None ||
 			eOldChapter == eNewChapter )
 		{
 			return false;

@@ -2,8 +2,6 @@ using UnityEngine;
 using System.Security.Cryptography;
 
 #if UNITY_PSP2
-using SonyVitaSavedGames;
-using MadCommons_MMC;
 #endif
 
 public partial class App : ScriptedObject

@@ -31,16 +31,16 @@ public partial class App : ScriptedObject
 		objectState.m_bSavedScrabTempleComplete				= m_bScrabTempleComplete;
 		objectState.m_eSavedScarObtainedFirst				= m_eScarObtainedFirst;
 		objectState.m_lstSavedWatchedMovieThisGame			= m_lstWatchedMovieThisGame;
-		// This will allow the player to watch the Para, ScrabSerious, SP, and Attract Movie again after beating the game
+		// This will allow the player to watch the Paramonia scar, Scrabania scar, Shrykull and Attract movies again after beating the game
 		if (m_saveload.SaveGameType == SaveLoad.eSaveGameType.eEndGame)
 		{
 			// The watched-movie list was assigned by reference above, so these four flags are also
 			// cleared in the live m_lstWatchedMovieThisGame, not only in the saved copy. Any other
 			// index of the list keeps its value in an end-game save.
-			objectState.m_lstSavedWatchedMovieThisGame[(int)Movie.eMovies.kPara_Xmas] = false;
-			objectState.m_lstSavedWatchedMovieThisGame[(int)Movie.eMovies.kScrab_End] = false;
-			objectState.m_lstSavedWatchedMovieThisGame[(int)Movie.eMovies.kSP_Movie] = false;
-			objectState.m_lstSavedWatchedMovieThisGame[(int)Movie.eMovies.kAttract] = false;
+			objectState.m_lstSavedWatchedMovieThisGame[(int)Movie.eMovies.ParamoniaScar] = false;
+			objectState.m_lstSavedWatchedMovieThisGame[(int)Movie.eMovies.ScrabaniaScar] = false;
+			objectState.m_lstSavedWatchedMovieThisGame[(int)Movie.eMovies.ShrkullTransform] = false;
+			objectState.m_lstSavedWatchedMovieThisGame[(int)Movie.eMovies.Attract] = false;
 		}
 		objectState.m_lstSavedChapterSceneStates			= m_lstChapterSceneStates;
 		objectState.m_nSavedAbeHealthAcrossScenes			= m_nAbeHealthAcrossScenes;

@@ -1,7 +1,4 @@
 using UnityEngine;
-using SaveLoad;
-using Vectrosity;
-using MadCommons;
 
 
 public partial class App : ScriptedObject

@@ -1,4 +1,3 @@
-using MCA;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -16,6 +15,7 @@ public partial class App : ScriptedObject
 	private const int m_nNumScrabTrialsConst = 8;
 	private const int m_nNumZulagTrialsConst = 3;
 	public const int m_nNumAlfDLCTrials = 3;
+	public const int NUM_SAVE_SLOTS = 3;
 	private const int m_nNumMudokonsConst = 299;
 	public float m_fPreviewBuildImageXOffset = 5.0f;
 	public float m_fPreviewBuildImageYOffset = 5.0f;
@@ -249,7 +249,7 @@ public partial class App : ScriptedObject
 	private int m_nMudokonsKilledForActOfOddTrophy;
     //Chapter Stuff
     [HideInInspector]
-	public LevelList.Chapters m_eCurrentChapter = LevelList.Chapters.UNKNOWN;
+	public LevelList.Chapters m_eCurrentChapter = LevelList.Chapters.None;
 	private Timer m_cCurrentChapterTimer = null;
 
 	//---------END TROPHY SYSTEM--------//
@@ -390,6 +390,7 @@ public partial class App : ScriptedObject
 	/// </summary>
 	public static bool ShouldUpdateMotion { get { return getInstance().m_bMotionUpdate; } }
 	public static Text2Texture text2texture { get { return getInstance().cText2Texture; } }
+	public static ActiveBehavioursArea activeBehavioursArea = new ActiveBehavioursArea();
 	public static DynamicCamera camera { get { return getInstance().m_AbeCam; } }
 	public static Abe abe { get { return getInstance().m_Abe; } }
 	public static Character Player { get { return getInstance().m_player; } }
@@ -782,12 +783,12 @@ public partial class App : ScriptedObject
 			LoadingTextTransitionCount.Add(0);
 		}
 
-		// Copies every ComingSoonStrings name except Max into a three-entry array. More than three
-		// non-Max names would index past the end and throw.
+		// Copies every ComingSoonStrings name except NumItems into a three-entry array. More than three
+		// other names would index past the end and throw.
 		int index = 0;
 		foreach (string name in Enum.GetNames(typeof(ComingSoonStrings)))
 		{
-			if ((ComingSoonStrings)Enum.Parse(typeof(ComingSoonStrings), name) != ComingSoonStrings.Max)
+			if ((ComingSoonStrings)Enum.Parse(typeof(ComingSoonStrings), name) != ComingSoonStrings.NumItems)
 			{
 				m_acComingSoonStrings[index] = name;
 				index++;

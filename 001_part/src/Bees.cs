@@ -423,7 +423,7 @@ public class Bees : JAWStateMachine, AIMessageAbe, AIMessageElum, AIMessageSlig
 			{
 				IOStream.IO(ref m_bSavedTrailsEnabled);
 			}
-			else if(IOStream.m_eIOMethod == IOStream.IOMethod.Text)
+			else if(IOStream.m_eIOMethod == IOStream.IOMethod.Read)
 			{
 				m_bSavedTrailsEnabled = false;
 			}

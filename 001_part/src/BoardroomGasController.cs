@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-using SaveLoad;
+using static SaveLoad;
 
 public class BoardroomGasController : ScriptedObject
 {
@@ -99,7 +99,7 @@ public class BoardroomGasController : ScriptedObject
 	void Start()
 	{
 		// This message is never sent; SendDamageMessage builds a fresh one each time.
-		m_cDamageMessage = new TakeDamageMessage(TakeDamageMessage.Types.kLethalAttack, 100, 0.0f, transform, new List<System.Type>() { typeof(Abe), typeof(MudokonSlave) });
+		m_cDamageMessage = new TakeDamageMessage(TakeDamageMessage.Types.Gas, 100, 0.0f, transform, new List<System.Type>() { typeof(Abe), typeof(MudokonSlave) });
 		
 		m_gasTimers = GetComponentsInChildren<BoardroomGas>();
 		m_gas = GetComponentInChildren<VaporVolume>();
@@ -258,7 +258,7 @@ public class BoardroomGasController : ScriptedObject
 	
 	private void SendDamageMessage ()
 	{
-		Messenger.SendMessage(new TakeDamageMessage(TakeDamageMessage.Types.kLethalAttack, 100, 0.0f, transform, new List<System.Type>() { typeof(Abe), typeof(MudokonSlave) }));
+		Messenger.SendMessage(new TakeDamageMessage(TakeDamageMessage.Types.Gas, 100, 0.0f, transform, new List<System.Type>() { typeof(Abe), typeof(MudokonSlave) }));
 	}
 
 	private void RestoreGasTimers()

@@ -223,7 +223,7 @@ public class ChantSuppressor : Explosive, AIMessageDamage
         {
             m_lightningArc.Reset();
             Messenger.SendMessage( m_cZapDamageMessage, m_alertTarget );
-            App.camera.TriggerExposureEffect( (int)CameraController.CameraRole.Abe, "Exposure Layer 1.ChantSuppressor_exposure", true );
+            App.camera.TriggerExposureEffect( (int)DynamicCamera.eAnimationLayer.ExposureLayer1, "Exposure Layer 1.ChantSuppressor_exposure", true );
             CameraShake cameraShakeBase = App.camera.GetComponent<CameraShake>();
             if (cameraShakeBase != null)
             {

@@ -9,7 +9,7 @@ public class ChapterSelectPanel : ScrollViewPanel
 {
 	public MainMenuChapterSelectList m_cLevelList;
 
-	public JAWMenuLocalisation m_cChapterRescueStatus;
+	public JALVINOMenuLocalisation m_cChapterRescueStatus;
 	public UILabel	m_cChapterMudPercentage;
 	public UILabel	m_cChapterTime;
 	public ChapterSelectButton m_cDLCButton;

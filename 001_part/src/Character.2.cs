@@ -531,7 +531,7 @@ public partial class Character : JAWStateDriven
 	/// Lowers the selected blend value at m_fMovementBlend per second, clamped so it never drops
 	/// below fMovementMin. Call this every frame.
 	/// </summary>
-	protected void BlendFromRun( float fMovementMin, bool bAnimatorSpeedParameter = false)
+	protected void BlendFromRun( float fMovementMin = 0.0f, bool bAnimatorSpeedParameter = false)
 	{
 		float fMovementAnimator = GetAnimatorParameter(bAnimatorSpeedParameter);
 		
@@ -548,7 +548,7 @@ public partial class Character : JAWStateDriven
 	/// <summary>
 	/// Raises the selected blend value at m_fMovementBlend per second, clamped at fMovementMax.
 	/// </summary>
-	protected void BlendToRun( float fMovementMax, bool bAnimatorSpeedParameter = false)
+	protected void BlendToRun( float fMovementMax = 1.0f, bool bAnimatorSpeedParameter = false)
 	{
 		
 		float fMovementAnimator = GetAnimatorParameter(bAnimatorSpeedParameter);
@@ -599,7 +599,7 @@ public partial class Character : JAWStateDriven
 	}
 	
 	// - blend the sneak modifier ..		
-	protected void BlendFromSneak( float fSneakModifierMax )
+	protected void BlendFromSneak( float fSneakModifierMax = 1.0f )
 	{
 		float fMovementAnimator = this.fSneakModifierAnimator;
 				
@@ -617,7 +617,7 @@ public partial class Character : JAWStateDriven
 	/// Entering sneak lowers the sneak modifier towards fSneakModifierMin, at the same rate as the
 	/// walk and run blends.
 	/// </summary>
-	protected void BlendToSneak( float fSneakModifierMin )
+	protected void BlendToSneak( float fSneakModifierMin = 0.0f )
 	{
 		float fMovementAnimator = this.m_fSneakModifierAnimator;
 		
@@ -635,7 +635,7 @@ public partial class Character : JAWStateDriven
 	/// Run speed is reached at the fraction m_fRunThreshold of fMovementMax. For example, a
 	/// threshold of 0.9 with a maximum of 2 gives run speed at 1.8.
 	/// </summary>
-	protected bool AtRunSpeed( float fMovementMax )
+	protected bool AtRunSpeed( float fMovementMax = 1.0f )
 	{
 		// .. approaching maximum ground speed ..
 		if ( fMovementAnimator >= (fMovementMax * m_fRunThreshold) )
@@ -836,7 +836,7 @@ public partial class Character : JAWStateDriven
         /// Same as above, but builds the state machine from a state dictionary. The component
         /// references are cached here first.
         /// </summary>
-        protected void Init(Dictionary<SMStates, JAWState> dictStates, SMStates eInitialState, Types eType, float fHeightOffset, bool bLockRotationToSpline = true)
+        protected void Init(Dictionary<SMStates, JAWState> dictStates, SMStates eInitialState, Types eType, float fHeightOffset = 0.0f, bool bLockRotationToSpline = true)
         {
             // store ..
             m_fHeightOffset = fHeightOffset;

@@ -1,4 +1,3 @@
-using Half2;
 using UnityEngine;
 
 public partial class Character : JAWStateDriven
@@ -174,12 +173,12 @@ public partial class Character : JAWStateDriven
         m_cIKGoalRightFoot = null;
     }
 
-    public void Teleport(Transform cTeleportTo, bool bSetPosition, bool bSetRotation, bool bAttach)
+    public void Teleport(Transform cTeleportTo, bool bSetPosition = true, bool bSetRotation = true, bool bAttach = true)
     {
         Teleport(cTeleportTo.position, cTeleportTo.rotation, bSetPosition, bSetRotation, bAttach);
     }
 
-    public void Teleport(Vector3 position, Quaternion rotation, bool bSetPosition, bool bSetRotation, bool bAttach)
+    public void Teleport(Vector3 position, Quaternion rotation, bool bSetPosition = true, bool bSetRotation = true, bool bAttach = true)
     {
         if (bSetPosition)
         {
@@ -718,7 +717,7 @@ public partial class Character : JAWStateDriven
         return false;
     }
 
-    protected bool CheckForWall(float fRange, float fNormalisedHeightOnCapsule, bool bBehind)
+    protected bool CheckForWall(float fRange, float fNormalisedHeightOnCapsule = 1.0f, bool bBehind = false)
     {
         if (m_cSmartSplineController != null)
         {
@@ -780,7 +779,7 @@ public partial class Character : JAWStateDriven
         return false;
     }
 
-    protected bool CheckForWall(Transform cTarget, float fNormalisedHeightOnCapsule)
+    protected bool CheckForWall(Transform cTarget, float fNormalisedHeightOnCapsule = 1.0f)
     {
         if (m_cSmartSplineController != null)
         {
@@ -903,7 +902,7 @@ public partial class Character : JAWStateDriven
     }
 
     // Use this for when you expect a fDistance of zero when using the SmartSplineController
-    protected bool CheckForEdge(float fRange, bool bBehind)
+    protected bool CheckForEdge(float fRange, bool bBehind = false)
     {
         if ((!FacingRight && !bBehind) || (FacingRight && bBehind))
         {

@@ -15,8 +15,6 @@ public partial class Character : JAWStateDriven
 
     #region Protected member properties
 
-    private List<Transform> m_lstFollowers;
-
     #endregion
     #endregion
 
@@ -70,7 +68,7 @@ public partial class Character : JAWStateDriven
     /// </summary>
     /// <parameter name="cPlayerController">player controller to check edges against</parameter>
     /// <parameter name="fStep">the step in the player controllers displacement</parameter>
-    protected bool CheckForEdgeBetweenPlayerControllers(SmartSplineController cPlayerController, float fStep)
+    protected bool CheckForEdgeBetweenPlayerControllers(SmartSplineController cPlayerController, float fStep = 0.5f)
     {
         // The edge is checked only when both controllers share a spline. A target on another
         // spline always reports no edge.
@@ -460,7 +458,7 @@ public partial class Character : JAWStateDriven
                 //was at the start of the list
                 if (kp.Value[0].m_cFollower == transform)
                 {
-                    m_ePositionInFollowerList = PositionInFollowerList.Left;
+                    m_ePositionInFollowerList = PositionInFollowerList.Leader;
                     // Stops at i > 0 because index 0 is this character, who follows no one.
                     for (int i = kp.Value.Count - 1; i > 0; i--)
                     {
@@ -471,7 +469,7 @@ public partial class Character : JAWStateDriven
                 //was at the end of the list
                 else if (kp.Value[kp.Value.Count - 1].m_cFollower == transform)
                 {
-                    m_ePositionInFollowerList = PositionInFollowerList.Right;
+                    m_ePositionInFollowerList = PositionInFollowerList.End;
                     for (int i = 0; i < kp.Value.Count - 1; i++)
                     {
                         Character cCharCompo = kp.Value[i].m_cFollower.GetComponent<Character>();
@@ -480,7 +478,7 @@ public partial class Character : JAWStateDriven
                 }
                 else
                 {
-                    m_ePositionInFollowerList = PositionInFollowerList.Centre;
+                    m_ePositionInFollowerList = PositionInFollowerList.Middle;
                     bool isInList = false;
                     int nIndex = -1;
                     // Finds this character's index so followers on both sides can point inwards

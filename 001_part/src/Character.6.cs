@@ -254,8 +254,8 @@ public partial class Character : JAWStateDriven
 		for (int i=0; i<Grinder.m_lstGrinders.Count; i++)
 		{
 			Grinder cGrinder = Grinder.m_lstGrinders[i];
-			// A shut-down grinder still counts as a hazard while it is slowing down.
-			if (cGrinder.State != Grinder.States.ShutDown || cGrinder.SlowSpeed > 0.0f)
+			// A slow grinder counts as a hazard only while its slow speed is above zero.
+			if (cGrinder.State != Grinder.GrinderState.Slow || cGrinder.SlowSpeed > 0.0f)
 			{
 				if (cGrinder.m_cObstacleCheckController != null && SmartSplineController.BezierSplineGO == cGrinder.m_cObstacleCheckController.BezierSplineGO)
 				{

@@ -191,14 +191,14 @@ public int m_nTimeSliceAnimationPauseCount                               = 0;
 	private int m_nIKTargetState;
 	
 	/*     Left    CH     Right         */
-	protected enum Foot
+	public enum Foot
 	{
 		Left = -1,
 		Both =  0,
 		Right =  1,
 	};
 	
-	protected enum Hand
+	public enum Hand
 	{
 		Left = -1,
 		Right =  1,
@@ -250,7 +250,8 @@ public int m_nTimeSliceAnimationPauseCount                               = 0;
 	public enum JumpPadEdge
 	{
 		Left,
-		Right
+		Right,
+		None
 	}
 	
 	public JumpPadEdge m_eJumpPadEdge;
@@ -293,6 +294,9 @@ public int m_nTimeSliceAnimationPauseCount                               = 0;
 		public Vector3 position2;	
 		public bool positionMoved;
 		public Vector3 position;
+
+		public BezierSplineGO cBezierSplineGO;
+		public BezierSplineGO.Position sPosition;
 		
 		/// <summary>
 		/// With bSync true, or by default, every Moved flag starts true; with false they all start
@@ -348,7 +352,20 @@ public int m_nTimeSliceAnimationPauseCount                               = 0;
 		MinigunType,
 		TurretPodType,
 		FootSwitchType,
-		BombType
+		BombType,
+
+		// Each of these is one bit, as the masks of these types (Bees, PortalDeactivator,
+		// SoundTrigger, SmartSplineController) test them with &.
+		Abe = 1 << 4,
+		AbeElum = 1 << 5,
+		Elum = 1 << 6,
+		MudokonNative = 1 << 7,
+		MudokonSlave = 1 << 8,
+		Paramite = 1 << 9,
+		Scrab = 1 << 10,
+		Shrykull = 1 << 11,
+		Slig = 1 << 12,
+		Slog = 1 << 13
 	}
 
 	
@@ -473,7 +490,13 @@ public int m_nTimeSliceAnimationPauseCount                               = 0;
 		Down,
 		Side60,
 		Side40,
-		None
+		None,
+		LeftHand,
+		RightHand,
+		InterpolatedHands,
+		LeftFoot,
+		RightFoot,
+		InterpolatedFeet
 	}
 	private JAWMatchTarget m_eJAWMatchTarget;
 	#endregion

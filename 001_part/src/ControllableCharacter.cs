@@ -76,7 +76,8 @@ public class ControllableCharacter : Character
     public enum PossessionTargetType
     {
         Slig = 0,
-        ChimeBell = 1
+        ChimeBell = 1,
+        SecurityOrb = 2
     }
 
     /// <summary>

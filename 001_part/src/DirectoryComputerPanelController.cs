@@ -788,7 +788,7 @@ public class DirectoryComputerPanelController : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Counts Inactive workers from IDs into m_nLocalMudCount and hides the icon for location once
+	/// Counts Present workers from IDs into m_nLocalMudCount and hides the icon for location once
 	/// none are left. An empty IDs list counts as none left.
 	/// </summary>
 	void CheckMudokons( List<int> IDs, string location)
@@ -799,7 +799,7 @@ public class DirectoryComputerPanelController : MonoBehaviour {
 			
 			for(int i=0;i<IDs.Count;i++)
 			{
-				if( App.getInstance().GetMudokonState( IDs[i] ) == GameProgress.MudokonState.Inactive )
+				if( App.getInstance().GetMudokonState( IDs[i] ) == App.MudokonState.Present )
 				{
 					noneLeft = false;
 					m_nLocalMudCount++;

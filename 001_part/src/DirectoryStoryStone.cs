@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 
 [AddComponentMenu ("Scripts/Mechanical/DirectoryStoryStone/DirectoryStoryStone")]
-public class DirectoryStoryStone : JALVINOStateMachine
+public class DirectoryStoryStone : JAWStateMachine
 {
 	public class DirectoryObjectState : StateMachineObjectState
 	{
@@ -50,6 +50,7 @@ public class DirectoryStoryStone : JALVINOStateMachine
 		InfoComputer,
 		PowerDown,
 		NativeMap,
+		LastMudokon,
 	}
 	
 	#region private variables
@@ -168,14 +169,14 @@ public class DirectoryStoryStone : JALVINOStateMachine
 	/// </summary>
 	public static List< DirectoryStoryStone > m_lstDirectoryStoryStone = new List< DirectoryStoryStone >( 8 );
 	
-	public void Awake()
+	public override void Awake()
 	{
 		m_lstDirectoryStoryStone.Add( this );
 		
 		base.Awake();
 	}
 	
-	void OnDestroy()
+	public override void OnDestroy()
 	{
 		m_lstDirectoryStoryStone.Remove( this );
 		
@@ -190,17 +191,17 @@ public class DirectoryStoryStone : JALVINOStateMachine
 	public override void Start()
 	{
 		// declare state machine
-		Dictionary<SMStates, JALVINOState> smStates = new Dictionary<SMStates, JALVINOState>(MyStateMachineComparer.Instance);
-			smStates.Add (SMStates.DirectoryIdle, new JALVINOState(IdleEnter, IdleExecute, IdleExit));
-		   	smStates.Add (SMStates.DirectoryActivate, new JALVINOState(ActivateEnter, ActivateExecute, ActivateExit));
-		   	smStates.Add (SMStates.DirectoryInfoBlendIn, new JALVINOState(infoBlendInEnter, infoBlendInExecute, infoBlendInExit));
-		   	smStates.Add (SMStates.DirectoryTextBlendIn, new JALVINOState(infoTextBlendInEnter, infoTextBlendInExecute, infoTextBlendInExit));
-		   	smStates.Add (SMStates.DirectoryInUse, new JALVINOState(InUseEnter, InUseExecute, InUseExit));
-		   	smStates.Add (SMStates.DirectoryChimeBellsPlay, new JALVINOState(PasswordChimeBellsPlayEnter, PasswordChimeBellsPlayExecute, PasswordChimeBellsPlayExit));
-		   	smStates.Add (SMStates.DirectoryNativePasswordPlay, new JALVINOState(PasswordNativePlayEnter, PasswordNativePlayExecute, PasswordNativePlayExit));
-		   	smStates.Add (SMStates.DirectoryTextBlendOut, new JALVINOState(infoTextBlendOutEnter, infoTextBlendOutExecute, infoTextBlendOutExit));
-		   	smStates.Add (SMStates.DirectoryInfoBlendOut, new JALVINOState(infoBlendOutEnter, infoBlendOutExecute, infoBlendOutExit));
-			smStates.Add (SMStates.DirectoryDeactivate, new JALVINOState(DeactivateEnter, DeactivateExecute, DeactivateExit));
+		Dictionary<SMStates, JAWState> smStates = new Dictionary<SMStates, JAWState>(MyStateMachineComparer.Instance);
+			smStates.Add (SMStates.DirectoryIdle, new JAWState(IdleEnter, IdleExecute, IdleExit));
+		   	smStates.Add (SMStates.DirectoryActivate, new JAWState(ActivateEnter, ActivateExecute, ActivateExit));
+		   	smStates.Add (SMStates.DirectoryInfoBlendIn, new JAWState(infoBlendInEnter, infoBlendInExecute, infoBlendInExit));
+		   	smStates.Add (SMStates.DirectoryTextBlendIn, new JAWState(infoTextBlendInEnter, infoTextBlendInExecute, infoTextBlendInExit));
+		   	smStates.Add (SMStates.DirectoryInUse, new JAWState(InUseEnter, InUseExecute, InUseExit));
+		   	smStates.Add (SMStates.DirectoryChimeBellsPlay, new JAWState(PasswordChimeBellsPlayEnter, PasswordChimeBellsPlayExecute, PasswordChimeBellsPlayExit));
+		   	smStates.Add (SMStates.DirectoryNativePasswordPlay, new JAWState(PasswordNativePlayEnter, PasswordNativePlayExecute, PasswordNativePlayExit));
+		   	smStates.Add (SMStates.DirectoryTextBlendOut, new JAWState(infoTextBlendOutEnter, infoTextBlendOutExecute, infoTextBlendOutExit));
+		   	smStates.Add (SMStates.DirectoryInfoBlendOut, new JAWState(infoBlendOutEnter, infoBlendOutExecute, infoBlendOutExit));
+			smStates.Add (SMStates.DirectoryDeactivate, new JAWState(DeactivateEnter, DeactivateExecute, DeactivateExit));
 		Init(smStates, SMStates.DirectoryIdle);
 	
 		m_abeCam = App.getInstance().m_AbeCam.cCamera;

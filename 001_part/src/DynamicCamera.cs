@@ -154,7 +154,7 @@ public class DynamicCamera : ScriptedObject
         {
             // Fields added in later versions get defaults before reading, so older saves that lack
             // them load with these values.
-            if (IOStream.m_eIOMethod == IOStream.eIOMethod.eRead)
+            if (IOStream.m_eIOMethod == IOStream.IOMethod.Read)
             {
 				m_zoomHeight = 1.5f;
 				m_zoomOffset = 1f;

@@ -107,7 +107,7 @@ public class Elevator : JAWStateDriven
             m_savedAnimatorOpen = state.m_savedAnimatorOpen;
         }
 
-        public override ScriptedObject.ScriptedObjectState Clone() { return new LiftObjectState(this); }
+        public override ScriptedObjectState Clone() { return new LiftObjectState(this); }
 
         //IIO Methods
         public override void IO()

@@ -1,8 +1,6 @@
 using System;
 using UnityEngine;
-using ItemReferences;
-using Exposure;
-using SaveLoad;
+using static SaveLoad;
 
 public class FlashingAlarm : ScriptedObject
 {
@@ -100,7 +98,7 @@ public class FlashingAlarm : ScriptedObject
 			// An empty event name skips the sound; a null name would throw here.
 			if (m_AlarmSoundStart.Length > 0)
 			{
-				AKRESULT akRes = AkSoundEngine.PostEvent(m_AlarmSoundStart, gameObject);				
+				uint akRes = AkSoundEngine.PostEvent(m_AlarmSoundStart, gameObject);				
 			}
 		}
 	}
@@ -116,7 +114,7 @@ public class FlashingAlarm : ScriptedObject
 
 			if (m_AlarmSoundStop.Length > 0)
 			{
-				AKRESULT akRes = AkSoundEngine.PostEvent(m_AlarmSoundStop, gameObject);
+				uint akRes = AkSoundEngine.PostEvent(m_AlarmSoundStop, gameObject);
 			}
 		}
 	}
@@ -157,7 +155,7 @@ public class FlashingAlarm : ScriptedObject
 		// left as it is.
 		if (m_on && !state.m_savedOn && m_AlarmSoundStop.Length > 0)
 		{
-			AKRESULT akRes = AkSoundEngine.PostEvent(m_AlarmSoundStop, gameObject);
+			uint akRes = AkSoundEngine.PostEvent(m_AlarmSoundStop, gameObject);
 		}
 
 		m_on = state.m_savedOn;

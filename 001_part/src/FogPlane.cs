@@ -504,7 +504,7 @@ public class FogPlane : ScriptedObject
                 IOStream.IO(ref m_fSavedHeightFadeOffReturn);
                 m_bRestoreSaveVersion1Values = true;
             }
-            else if (IOStream.m_eIOMethod == IOStream.eIOMethod.Write)
+            else if (IOStream.m_eIOMethod == IOStream.IOMethod.Write)
             {//we need to make sure we skip trying to read these values as they will generate an io error
                 m_bRestoreSaveVersion1Values = false;
             }

@@ -1,6 +1,4 @@
 using UnityEngine;
-using Vectrosity;
-using SaveLoad;
 
 public class GlobalSettings : MonoBehaviour
 {

@@ -16,7 +16,7 @@ public class LeaderBoardPanel : MainMenuPanel
 
 	// Text Labels for leader board display
 	public UILabel		m_cAreaLabel;
-	public JAWMenuLocalisation		m_cDifficultyLabel;
+	public JALVINOMenuLocalisation		m_cDifficultyLabel;
 	public UILabel		m_cCategoryLabel;
 	public UILabel		m_cResultsLabel;
 	

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using MadLevelManager;
 
 /* The chapters and the scenes that belong to each of them.
  */

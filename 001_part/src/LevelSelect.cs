@@ -1,5 +1,4 @@
 using UnityEngine;
-using SaveLoad;
 
 /// <summary>
 /// Holds no behaviour.

@@ -216,7 +216,7 @@ public class LiftController : BezierSplineGOController
 			m_oldPositionSpeed = 0.0f;
 			m_moving = true;
 
-			if(m_elevator.Type == Elevator.eElevatorType.normal)
+			if(m_elevator.Type == Elevator.Types.Electric)
 			{
 				// Trigger elevator start sound 
 				AkSoundEngine.PostEvent( "Play_Elevator_Start", gameObject );
@@ -242,7 +242,7 @@ public class LiftController : BezierSplineGOController
 			m_moving	= false;
 			
 			// Trigger elevator end moving sound
-			if(m_elevator.Type == Elevator.eElevatorType.normal)
+			if(m_elevator.Type == Elevator.Types.Electric)
 			{
 				// Trigger elevator stop sound 
 				AkSoundEngine.PostEvent( "Play_Elevator_Stop", gameObject );

@@ -940,8 +940,8 @@ public class MainMenuController : MenuController
 
 	public void LoadChapter()
 	{
-		// NONE means no chapter was picked, so nothing is loaded.
-		if ((m_levelSelect as ChapterSelectPanel).m_eChapterToLoad != Chapters.eChapters.NONE)
+		// None means no chapter was picked, so nothing is loaded.
+		if ((m_levelSelect as ChapterSelectPanel).m_eChapterToLoad != LevelList.Chapters.None)
 		{
 			App.getInstance().StartChapterLoadFromMenu((m_levelSelect as ChapterSelectPanel).m_eChapterToLoad);
 		}

@@ -68,7 +68,7 @@ public class MenuController : MonoBehaviour
     public bool m_bIsInConfirmation;
     protected bool m_bIsInControllerLayout;
     protected bool m_isInSubSettings = false;
-    public JAWMenuLocalisation m_subSettingsLable;
+    public JALVINOMenuLocalisation m_subSettingsLable;
     #endregion
     #region animation variables
     protected bool m_bPanelAnimation = false;

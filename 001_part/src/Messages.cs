@@ -161,7 +161,8 @@ public class AbeMessage : Message
 		DismountRight,
 		ElevatorEnter,
 		ElevatorExit,
-		CargoElevatorEvacuate
+		CargoElevatorEvacuate,
+		ClawsOut
 	};
 
 	private AbeMessage.Types m_eType;

@@ -8,8 +8,8 @@ public class ModeSelectPanel : MainMenuPanel
 	public UIWidget m_cDifficultyWidget;
 	public UIWidget m_cTitleWidget;
 	
-	public JAWMenuLocalisation m_cTitleText;
-	public JAWMenuLocalisation m_cDifficultyText;
+	public JALVINOMenuLocalisation m_cTitleText;
+	public JALVINOMenuLocalisation m_cDifficultyText;
 	
 	public UIWidget m_cMediumDifficultyWidget;
 	public UIWidget m_cSinglePlayerWidget;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using static Savable;
 
 [AddComponentMenu("Scripts/Characters/Mudokon Slave")]
 
@@ -259,6 +260,7 @@ public class MudokonSlave : Character, AIMessageDamage
     ElevatorEvacuate,
     Death,
     AbeDead,
+    Depressed,
   }
 
   public enum InitialStates

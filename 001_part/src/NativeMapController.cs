@@ -1,6 +1,4 @@
 using UnityEngine;
-using UnityEngine.UI;
-using UnityEngine.SceneManagement;
 
 /// <summary>
 /// Drives the temple map camera and marble selection, swapping between the free stick-tilted view

@@ -443,7 +443,7 @@ public class Portal : JAWStateDriven
 
         // These two messages are created after base.Start and before the settings are first
         // applied.
-        m_closedMessage = new PortalMessage(PortalMessage.Types.Waiting, transform, true, new List<System.Type>() { typeof(MudokonSlave), typeof(Abe) });
+        m_closedMessage = new PortalMessage(PortalMessage.Types.PortalWaiting, transform, true, new List<System.Type>() { typeof(MudokonSlave), typeof(Abe) });
         m_waitingMessage = new PortalMessage(PortalMessage.Types.Escaping, transform, true, new List<System.Type>() { typeof(Abe) });
 
         UpdateSettings();
@@ -1993,7 +1993,7 @@ public class Portal : JAWStateDriven
             }
             else
             {
-                if (IOStream.m_eIOMethod == IOStreamMethod.Read)
+                if (IOStream.m_eIOMethod == IOStream.IOMethod.Read)
                 {
                     m_bSavedAlfEnteredPortal = false;
                 }

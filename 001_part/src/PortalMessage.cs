@@ -13,7 +13,8 @@ public class PortalMessage : Message
         PortalClosing,
         PortalClosed,
         PortalBirds,
-        PortalWaiting
+        PortalWaiting,
+        Escaping
     }
 
     PortalMessage.Types m_eType;

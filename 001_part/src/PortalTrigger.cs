@@ -24,7 +24,7 @@ public class PortalTrigger : ScriptedObject
 			{
 				// Abe entrances respond only to Abe, slave portals only to Mudokon slaves.
 				if (( m_portal.type == Portal.Type.AbeEntrance && cChar.Type == Character.Types.Abe ) ||
-					( m_portal.type == Portal.Type.MudokonSlave && cChar.Type == Character.Types.MudokonSlave ) )
+					( m_portal.type == Portal.Type.Slave && cChar.Type == Character.Types.MudokonSlave ) )
 				{
 					// Other states such as walking produce no sound.
 					switch( cChar.State )

@@ -1,4 +1,3 @@
-using MadLevelManager;
 using System;
 using UnityEngine;
 

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using SaveLoad;
+using static SaveLoad;
 
 /// <summary>
 /// Throwable rock that counts bounces after a throw and is destroyed either after more than

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using SaveLoad;
 
 /// <summary>
 /// Hanging sack that swings when the hero walks into it and, after Delay seconds, drops one spawned

@@ -1008,7 +1008,7 @@ public class Savable : MonoBehaviour
   }
   // Constraints are applied last, after position, rotation and velocity, so the restored motion is
   // not filtered by freezes from the previous state.
-  rigidBody.constraints = restorer.m_eSavedConstraints;
+  rigidBody.constraints = (RigidbodyConstraints)restorer.m_eSavedConstraints;
  }
  
  /// <summary>

@@ -2566,7 +2566,7 @@ public class SaveLoad : MonoBehaviour
 		if( cWorkingSnapshot != null )
 		{
 	        foreach (ScriptedObjectState data in cWorkingSnapshot.m_lstStates)
-	            if (data.ID == (int)Savable.ID.App)
+	            if (data.ID == 100001) // the ID that App.Start gives App
 	            {
 	                App.getInstance().ObjectState = data.Clone();
 	                App.getInstance().RestoreState();
@@ -2600,7 +2600,7 @@ public class SaveLoad : MonoBehaviour
         {
             foreach (ScriptedObjectState data in cWorkingSnapshot.m_lstStates)
             {
-                if (data.ID == (int)Savable.ID.App)
+                if (data.ID == 100001) // the ID that App.Start gives App
                 {
                     if (((App.AppObjectState)data).m_eSavedLevel == LevelList.ScriptedEventLevels.Alf_Bar ||
                         ((App.AppObjectState)data).m_eSavedLevel == LevelList.ScriptedEventLevels.Alf_Hub ||
@@ -2662,7 +2662,7 @@ public class SaveLoad : MonoBehaviour
         {
             foreach (ScriptedObjectState data in cSnapshot.m_lstStates)
             {
-                if ((int)Savable.ID.SplitLevel == data.ID)
+                if (100002 == data.ID) // the ID that SplitLevel.Start gives it
                 {
                     Debug.Log("found SplitLevel.SplitLevelObjectState, setting " + ((SplitLevel.SplitLevelObjectState)data).mSavedThisLevel);
                     App.getInstance().SetOverrideLevelToLoad(((SplitLevel.SplitLevelObjectState)data).mSavedThisLevel);
@@ -2672,7 +2672,7 @@ public class SaveLoad : MonoBehaviour
 
             foreach (ScriptedObjectState data in cSnapshot.m_lstStates)
             {
-                if ((int)Savable.ID.App == data.ID)
+                if (100001 == data.ID) // the ID that App.Start gives App
                 {
                     if (App.GetLevelNameWithoutReturn(Application.loadedLevelName) != ((App.AppObjectState)data).m_eSavedLevel.ToString())
                     {
@@ -3238,7 +3238,7 @@ public class SaveLoad : MonoBehaviour
     /// slot save files. Each call moves on to the next slot, and recursion stops past the last one.
     /// Passing 1 keeps the shared file.
     /// </summary>
-    public void EraseAllSlots(int startSlot)
+    public void EraseAllSlots(int startSlot = 0)
     {
 		if( startSlot == 0 )
 		{
@@ -3335,7 +3335,7 @@ public class SaveLoad : MonoBehaviour
                 // Need to retrieve the App state...
                 foreach (ScriptedObjectState data in sceneState.m_lstStates)
                 {
-                    if (data.ID == (int)Savable.ID.App)
+                    if (data.ID == 100001) // the ID that App.Start gives App
                     {
 						m_crossSave = new gameSnapshot();
 						m_crossSave.m_lstStates.Add(data.Clone());

@@ -9,11 +9,11 @@ public class SaveSlotSelectionButton : MainMenuButton
     #region Inspector settings
     public int m_nSlot;
     public SaveSlotSelectionPanel m_SaveSlotPanel;
-    public JAWMenuLocalisation m_cDifficultyText;
+    public JALVINOMenuLocalisation m_cDifficultyText;
     public UILabel m_cMudsRescuedText;
     public UILabel m_cTimeDateText;
     public UILabel m_cPlayTimeText;
-    public JAWMenuLocalisation m_cRescueStatusText;
+    public JALVINOMenuLocalisation m_cRescueStatusText;
     public UITexture m_cImage;
 
     public Material m_matSlotMaterial;

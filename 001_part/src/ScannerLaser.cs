@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using SaveLoad;
+using static SaveLoad;
 
 [RequireComponent(typeof(MeshFilter))]
 [RequireComponent(typeof(MeshRenderer))]

@@ -28,6 +28,7 @@ public class ScriptedEvent : MonoBehaviour
         Impender        = (1 << 8),
         AbeElum         = (1 << 9),
         AkSoundEvent    = (1 << 10),
+        All             = ~0,
     }
 
     /// <summary>

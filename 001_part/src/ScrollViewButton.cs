@@ -11,7 +11,7 @@ public class ScrollViewButton : MainMenuButton
     public Material m_matLocked;
     public Material m_matScreen;
     private string m_strInitialLocalisationKey;
-    public JAWMenuLocalisation m_cJAWMenuLocalisation;
+    public JALVINOMenuLocalisation m_cJAWMenuLocalisation;
 
     /// <summary>
     /// Keeps the starting label key so unlocking can put it back after "fend_locked" was shown.

@@ -158,7 +158,7 @@ public class ShyrkullController : ControllableCharacter
             }
             else
             {
-                if (IOStream.m_eIOMethod == IOStream.IOMethod.Loading)
+                if (IOStream.m_eIOMethod == IOStream.IOMethod.Read)
                     m_cSavedShrykullState = null;
             }
 

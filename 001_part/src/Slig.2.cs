@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using JAWStateMachine;
 
 public partial class Slig : ControllableCharacter, AIMessageDamage
 {

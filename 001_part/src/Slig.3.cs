@@ -632,7 +632,7 @@ public partial class Slig : ControllableCharacter, AIMessageDamage
                 break;
             case TakeDamageMessage.Types.FallingMeat:
                 MeatFall cMeatFall = cTakeDamageMessage.Sender.GetComponent<MeatFall>();
-                if ( cMeatFall.m_type == MeatFall.Type.Meat )
+                if ( cMeatFall.m_type == MeatFall.type.meat )
                 {
                     App.getInstance().CheckRuptureFarmsNowHiringTrophy( App.SligDeathTypes.FallingMeat );
                 }

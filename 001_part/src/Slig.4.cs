@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using JAWEvents;
 using UnityEngine;
 
 public partial class Slig : ControllableCharacter, AIMessageDamage

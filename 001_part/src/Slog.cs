@@ -3490,7 +3490,7 @@ public class Slog : Character
 		{
 			if (m_bTimeSliceDebugLogEnable)
 			{
-				Debug.Log("Slog playing sleep Zs, on/off screen = " + m_bOnScreenFlag + ", active/inactive = " + m_bActive + ", Abe: active/inactive = " + App.abe.m_bActive +
+				Debug.Log("Slog playing sleep Zs, on/off screen = " + m_bOnScreenFlag + ", active/inactive = " + m_bActive + ", Abe: active/inactive = " + App.abe.Active +
 				", Is in bounds: " + App.activeBehavioursArea.m_activeBehaviourBounds.Contains(App.abe.transform.position) + ", distance from start: " + SmartSplineController.m_position.DistanceFromStart);
 			}
 			m_sleepZs.Play();
@@ -3507,7 +3507,7 @@ public class Slog : Character
 				{
 					if (m_bTimeSliceDebugLogEnable)
 					{
-						Debug.Log("Slog playing sleep Zs again, on screen = " + m_bOnScreenFlag + ", active = " + m_bActive + ", Abe: active/inactive = " + App.abe.m_bActive +
+						Debug.Log("Slog playing sleep Zs again, on screen = " + m_bOnScreenFlag + ", active = " + m_bActive + ", Abe: active/inactive = " + App.abe.Active +
 						", Is in bounds: " + App.activeBehavioursArea.m_activeBehaviourBounds.Contains(App.abe.transform.position) + ", distance from start: " + SmartSplineController.m_position.DistanceFromStart);
 					}
 					m_sleepZs.Play();
@@ -3520,7 +3520,7 @@ public class Slog : Character
 					m_sleepZs.Stop();
 					if (m_bTimeSliceDebugLogEnable)
 					{
-						Debug.Log("Slog stopping sleep Zs, off screen = " + m_bOnScreenFlag + ", active = " + m_bActive + ", Abe: active/inactive = " + App.abe.m_bActive +
+						Debug.Log("Slog stopping sleep Zs, off screen = " + m_bOnScreenFlag + ", active = " + m_bActive + ", Abe: active/inactive = " + App.abe.Active +
 						", Is in bounds: " + App.activeBehavioursArea.m_activeBehaviourBounds.Contains(App.abe.transform.position) + ", distance from start: " + SmartSplineController.m_position.DistanceFromStart);
 					}
 				}

@@ -288,7 +288,7 @@ public class SmartSplineController : BezierSplineGOController
         m_cAABB.SetMinMax(cBound.min, cBound.max);
     }
 
-    public Vector3 Move(Vector3 vecMoveDelta, bool bLockRotationToSpline)
+    public Vector3 Move(Vector3 vecMoveDelta, bool bLockRotationToSpline = true)
     {
         Vector3 curveTangent = BezierSplineGO.CalculateTangent(m_position.T).normalized;
         // Only the move component along the tangent advances the spline; the sideways part is
@@ -361,7 +361,7 @@ public class SmartSplineController : BezierSplineGOController
         return false;
     }
 
-    public bool Search(bool searchBelow, bool bSetTransformPosition, bool bSetTransformRotation, bool bIgnoreCurrentBezierSpline)
+    public bool Search(bool searchBelow, bool bSetTransformPosition, bool bSetTransformRotation, bool bIgnoreCurrentBezierSpline = false)
     {
         if (base.Search(searchBelow, bSetTransformPosition, bIgnoreCurrentBezierSpline, AABB))
         {

@@ -26,7 +26,8 @@ public class TakeDamageMessage : Message
         Depossession,
         Shrykull,
         FallingMeat,
-        UnderfloorMeatGrinder
+        UnderfloorMeatGrinder,
+        Other
     }
 
     TakeDamageMessage.Types m_eType;

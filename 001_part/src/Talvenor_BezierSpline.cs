@@ -562,7 +562,7 @@ public class BezierSplineGOController : MonoBehaviour
     // End AABB Search Functions
     //
 
-    public void Attach(BezierSplineGO cBezierSplineGO, bool bAttachToStart, bool bAttachTransform = true)
+    public void Attach(BezierSplineGO cBezierSplineGO, bool bAttachToStart = false, bool bAttachTransform = true)
     {
         if (!bAttachToStart)
         {

@@ -1,4 +1,5 @@
 using UnityEngine;
+using static Savable;
 using System.Collections.Generic;
 
 /*

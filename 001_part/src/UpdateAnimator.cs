@@ -37,7 +37,7 @@ public class UpdateAnimator : MonoBehaviour
 			{
 				// While the chant is not idle the animation always runs, even when off screen, and
 				// the visibility check below is skipped.
-				if (cChantSuppressor.m_eState != ChantSuppressor.State.eIdle)
+				if (cChantSuppressor.m_eState != ChantSuppressor.State.Idle)
 				{
 					cAnimator.Update(Time.deltaTime);
 					return;

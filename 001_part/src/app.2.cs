@@ -17,7 +17,7 @@ public partial class App : ScriptedObject
             bool bLensDirt = cGraphics.m_bLensDirt;
             bool bGlows = cGraphics.m_bGlows;
 
-            if( string.Equals(App.GetCurrentLevelName(), "Zulag1_p1_s1") == true )
+            if( string.Equals(GetCurrentLevelName(), "Zulag1_p1_s1") == true )
             {
                 bLensDirt = false;
                 bGlows = false;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using ScriptUtils;
 
 public partial class App : ScriptedObject
 {

@@ -1,0 +1,7 @@
+/// <summary>
+/// Implemented by objects that react to messages sent by Abe.
+/// </summary>
+public interface AIMessageAbe
+{
+	void AbeInterface(AbeMessage cAbeMessage);
+}

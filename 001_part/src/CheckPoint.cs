@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// A plain checkpoint marker.
+/// </summary>
+public class CheckPoint : CheckPointBase
+{
+}

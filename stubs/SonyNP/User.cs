@@ -1,0 +1,66 @@
+// Stand-in for the NP toolkit's Sony.NP.User (console maker's online toolkit): the player is signed out and sign-in fails, unless a test calls StandInSetSignedIn.
+namespace Sony.NP
+{
+	public static class User
+	{
+		internal const string m_strOnlineId = "StandInPlayer";
+
+		public static event Messages.EventHandler OnSignedIn;
+		public static event Messages.EventHandler OnSignedOut;
+		public static event Messages.EventHandler OnSignInError;
+
+		static bool s_bSignedIn;
+		static ResultCode s_cLastSignInError;
+
+		public static bool IsSignedIn
+		{
+			get { return s_bSignedIn; }
+		}
+
+		/// <summary>
+		/// Stand-in only: signs the player in or out; OnSignedIn or OnSignedOut follows on the next Main.Update.
+		/// </summary>
+		public static void StandInSetSignedIn(bool bSignedIn)
+		{
+			if (s_bSignedIn == bSignedIn)
+			{
+				return;
+			}
+			s_bSignedIn = bSignedIn;
+			if (bSignedIn)
+			{
+				Main.Post(delegate { Main.Raise(OnSignedIn, "SignedIn"); });
+			}
+			else
+			{
+				Main.Post(delegate { Main.Raise(OnSignedOut, "SignedOut"); });
+			}
+		}
+
+		/// <summary>
+		/// The sign-in service can't be reached: OnSignInError follows, unless already signed in.
+		/// </summary>
+		public static ErrorCode SignIn()
+		{
+			if (s_bSignedIn)
+			{
+				Main.Post(delegate { Main.Raise(OnSignedIn, "SignedIn"); });
+			}
+			else
+			{
+				Main.Post(delegate
+				{
+					s_cLastSignInError = new ResultCode("User", ErrorCode.NP_ERR_NOT_SIGNED_IN);
+					Main.Raise(OnSignInError, "SignInError");
+				});
+			}
+			return ErrorCode.NP_OK;
+		}
+
+		public static ErrorCode GetLastSignInError(out ResultCode cResult)
+		{
+			cResult = s_cLastSignInError;
+			return cResult.lastError;
+		}
+	}
+}

@@ -1,0 +1,81 @@
+// Stand-in for UnityEngine.Application (Unity 4): level loading through FrameLoop's scene registry, platform facts the host sets.
+using System.IO;
+
+namespace UnityEngine
+{
+	public static class Application
+	{
+		static readonly string m_strDefaultDataPath = Path.Combine(Path.GetTempPath(), "UnityStandIn");
+
+		static string m_strLoadedLevelName = "";
+		static string m_strPersistentDataPath = m_strDefaultDataPath;
+
+		// A folder of this machine that exists, as in Unity.
+		public static string persistentDataPath
+		{
+			get
+			{
+				Directory.CreateDirectory(m_strPersistentDataPath);
+				return m_strPersistentDataPath;
+			}
+			set { m_strPersistentDataPath = value; }
+		}
+
+		public static RuntimePlatform platform { get; set; } = RuntimePlatform.WindowsPlayer;
+		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
+		public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.BelowNormal;
+		public static int targetFrameRate { get; set; } = -1;
+
+		public static bool isEditor { get { return false; } }
+		public static bool isPlaying { get { return true; } }
+		public static bool isLoadingLevel { get { return FrameLoop.IsLoadingLevel; } }
+		public static string loadedLevelName { get { return m_strLoadedLevelName; } }
+
+		// Queued: done at the end of the frame.
+		public static void LoadLevel(string name)
+		{
+			FrameLoop.QueueLoad(name, false, false);
+		}
+
+		public static void LoadLevelAdditive(string name)
+		{
+			FrameLoop.QueueLoad(name, true, false);
+		}
+
+		// Done at the end of the next frame.
+		public static AsyncOperation LoadLevelAsync(string levelName)
+		{
+			return FrameLoop.QueueLoad(levelName, false, true);
+		}
+
+		public static AsyncOperation LoadLevelAdditiveAsync(string levelName)
+		{
+			return FrameLoop.QueueLoad(levelName, true, true);
+		}
+
+		// Nothing is rendered, so no picture is written.
+		public static void CaptureScreenshot(string filename, int superSize)
+		{
+		}
+
+		public static void Quit()
+		{
+			Debug.Log("Application.Quit");
+		}
+
+		internal static void SetLoadedLevel(string strName)
+		{
+			m_strLoadedLevelName = strName;
+		}
+
+		internal static void Reset()
+		{
+			m_strLoadedLevelName = "";
+			m_strPersistentDataPath = m_strDefaultDataPath;
+			platform = RuntimePlatform.WindowsPlayer;
+			systemLanguage = SystemLanguage.English;
+			backgroundLoadingPriority = ThreadPriority.BelowNormal;
+			targetFrameRate = -1;
+		}
+	}
+}
