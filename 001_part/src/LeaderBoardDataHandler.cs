@@ -404,8 +404,12 @@ public static class LeaderBoardDataHandler
 
     #region SCORE DOWNLOADING
 
+    /// <summary>
+    /// No ranking service is reached from this build, so the download ends at once with no lines.
+    /// </summary>
     public static void StartDownloadLeaderboardData(App.DifficultyLevel eDifficulty, Category eBoard, int startRank, int rankCount, bool bFriends, OnDownloadedDelegate callback)
     {
+        callback();
     }
 
     public static List<IndividualLeaderBoardDataLine> GetLastLeaderboardData()
@@ -415,6 +419,7 @@ public static class LeaderBoardDataHandler
 
     public static void StartDownloadUserRankData(App.DifficultyLevel eDifficulty, Category eBoard, OnDownloadedDelegate callback)
     {
+        callback();
     }
 
     public static int GetLastUserRankData()

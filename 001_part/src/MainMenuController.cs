@@ -1060,6 +1060,8 @@ public class MainMenuController : MenuController
 	}
 	public void FinishLeaderBoardTransition()
 	{
+		m_cLeaderBoard.FadeOverlayOut();
+		m_cLeaderBoard.InitLeaderboardData();
 	}
 	public void FinishAchievementsTransition()
 	{

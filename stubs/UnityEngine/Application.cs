@@ -53,14 +53,24 @@ namespace UnityEngine
 			return FrameLoop.QueueLoad(levelName, true, true);
 		}
 
-		// Nothing is rendered, so no picture is written.
+		// Stand-in only: the last screenshot asked for (file name, size factor).
+		public static string StandInScreenshotName { get; private set; }
+		public static int StandInScreenshotSuperSize { get; private set; }
+
+		// Nothing is rendered, so no picture is written; the request is kept.
 		public static void CaptureScreenshot(string filename, int superSize)
 		{
+			StandInScreenshotName = filename;
+			StandInScreenshotSuperSize = superSize;
 		}
+
+		// Stand-in only: there is no process to end, so the request is kept.
+		public static bool StandInQuitRequested { get; private set; }
 
 		public static void Quit()
 		{
 			Debug.Log("Application.Quit");
+			StandInQuitRequested = true;
 		}
 
 		internal static void SetLoadedLevel(string strName)
@@ -71,6 +81,8 @@ namespace UnityEngine
 		internal static void Reset()
 		{
 			m_strLoadedLevelName = "";
+			StandInScreenshotName = null;
+			StandInQuitRequested = false;
 			m_strPersistentDataPath = m_strDefaultDataPath;
 			platform = RuntimePlatform.WindowsPlayer;
 			systemLanguage = SystemLanguage.English;

@@ -130,6 +130,7 @@ namespace UnityEngine
 			PlayerPrefs.Reset();
 			Application.Reset();
 			Physics.Reset();
+			Screen.Reset();
 			Debug.isDebugBuild = false;
 		}
 
@@ -167,6 +168,8 @@ namespace UnityEngine
 						cBehaviour.m_bStarted = true;
 						bStarted = true;
 						ScriptMessages.Call(cBehaviour, "Start");
+						// a UnityScript behaviour's Main (its top-level code) runs too, as a coroutine where it yields
+						ScriptMessages.Call(cBehaviour, "Main");
 					}
 				}
 			}

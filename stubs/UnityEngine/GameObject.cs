@@ -106,6 +106,7 @@ namespace UnityEngine
 			MonoBehaviour cBehaviour = cComponent as MonoBehaviour;
 			if ((object)cBehaviour != null)
 			{
+				ObjectCloner.FillSerializedFields(cBehaviour, componentType, 0);
 				FrameLoop.Added(cBehaviour);
 			}
 			return cComponent;

@@ -139,5 +139,17 @@ namespace UnityEngine
 
 		public static void SetGlobalFloat(string propertyName, float value) { s_dicGlobalFloats[propertyName] = value; }
 		public static void SetGlobalColor(string propertyName, Color color) { s_dicGlobalColors[propertyName] = color; }
+
+		public static float GetGlobalFloat(string propertyName)
+		{
+			float f;
+			return s_dicGlobalFloats.TryGetValue(propertyName, out f) ? f : 0f;
+		}
+
+		public static Color GetGlobalColor(string propertyName)
+		{
+			Color c;
+			return s_dicGlobalColors.TryGetValue(propertyName, out c) ? c : new Color(0f, 0f, 0f, 0f);
+		}
 	}
 }

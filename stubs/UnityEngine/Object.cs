@@ -200,7 +200,14 @@ namespace UnityEngine
 					}
 				}
 			}
-			return lstFound.ToArray();
+			if (!typeof(Object).IsAssignableFrom(type))
+			{
+				return lstFound.ToArray();
+			}
+			// As in Unity, the array holds the type asked for, so "FindObjectsOfType(typeof(Camera)) as Camera[]" works.
+			Object[] acFound = (Object[])Array.CreateInstance(type, lstFound.Count);
+			lstFound.CopyTo(acFound);
+			return acFound;
 		}
 
 		public static T[] FindObjectsOfType<T>() where T : Object

@@ -112,6 +112,41 @@ namespace UnityEngine
 				&& (type.Namespace == null || !type.Namespace.StartsWith("System"));
 		}
 
+		// A scene object's script never holds null in a serialized field of a class, array or list type: Unity's
+		// serializer makes an empty one (classes filled the same way, to the same depth as copies).
+		internal static void FillSerializedFields(object target, Type type, int nDepth)
+		{
+			for (Type t = type; t != null && t != typeof(object) && t != typeof(MonoBehaviour); t = t.BaseType)
+			{
+				foreach (FieldInfo cField in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					Type tField = cField.FieldType;
+					if (cField.IsInitOnly || cField.IsNotSerialized || !IsSerializable(tField) || tField.IsValueType || tField == typeof(string)
+						|| typeof(Object).IsAssignableFrom(tField) || (!cField.IsPublic && !cField.IsDefined(typeof(SerializeField), true))
+						|| cField.GetValue(target) != null || nDepth >= m_nMaxDepth)
+					{
+						continue;
+					}
+					object value;
+					if (tField.IsArray)
+					{
+						value = Array.CreateInstance(tField.GetElementType(), 0);
+					}
+					else if (tField.IsGenericType)
+					{
+						value = Activator.CreateInstance(tField);
+					}
+					else
+					{
+						value = tField.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+							? Activator.CreateInstance(tField, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(tField);
+						FillSerializedFields(value, tField, nDepth + 1);
+					}
+					cField.SetValue(target, value);
+				}
+			}
+		}
+
 		static object CloneValue(object value, bool bSerializedOnly, int nDepth, Dictionary<Object, Object> dicMap)
 		{
 			if (value == null)

@@ -1,4 +1,4 @@
-// Stand-in for Unity 4's platform services: SystemInfo (a plain desktop machine), AndroidJNI (no Java VM here: calls do nothing and give null handles) and the legacy Network API (never connected).
+// Stand-in for Unity 4's platform services: SystemInfo (a plain desktop machine), AndroidJNI's jvalue (AndroidJNI.cs has the calls) and the legacy Network API (never connected).
 using System;
 
 namespace UnityEngine
@@ -16,14 +16,6 @@ namespace UnityEngine
 		public IntPtr l;
 	}
 
-	public class AndroidJNI
-	{
-		public static IntPtr FindClass(string name) { return IntPtr.Zero; }
-		public static IntPtr GetStaticMethodID(IntPtr clazz, string name, string sig) { return IntPtr.Zero; }
-		public static IntPtr NewStringUTF(string bytes) { return IntPtr.Zero; }
-		public static void DeleteLocalRef(IntPtr obj) { }
-		public static void CallStaticVoidMethod(IntPtr clazz, IntPtr methodID, jvalue[] args) { }
-	}
 
 	public enum NetworkPeerType
 	{

@@ -12,5 +12,12 @@ namespace UnityEngine
 			Screen.width = width;
 			Screen.height = height;
 		}
+
+		internal static void Reset()
+		{
+			width = 1280;
+			height = 720;
+			showCursor = true;
+		}
 	}
 }

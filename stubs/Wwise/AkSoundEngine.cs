@@ -1,4 +1,4 @@
-// Stand-in for Wwise's AkSoundEngine (Audiokinetic Wwise Unity integration): plays nothing; calls succeed, posted events get playing ids, and the switches and RTPC values set are kept in StandIn* tables that tests can read.
+// Stand-in for Wwise's AkSoundEngine (Audiokinetic Wwise Unity integration): plays nothing; calls succeed, posted events get playing ids, and the events posted, switches, RTPC values and attenuation factors set are kept in StandIn* tables that tests can read.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -16,6 +16,16 @@ public static class AkSoundEngine
 	public static readonly Dictionary<string, float> StandInRTPCValues = new Dictionary<string, float>();
 
 	/// <summary>
+	/// Stand-in only: every event posted, in order, with the object it was posted on.
+	/// </summary>
+	public static readonly List<KeyValuePair<string, GameObject>> StandInPostedEvents = new List<KeyValuePair<string, GameObject>>();
+
+	/// <summary>
+	/// Stand-in only: attenuation scaling factor, per game object.
+	/// </summary>
+	public static readonly Dictionary<GameObject, float> StandInAttenuationScalingFactors = new Dictionary<GameObject, float>();
+
+	/// <summary>
 	/// Loaded banks by name, with their ids.
 	/// </summary>
 	static readonly Dictionary<string, uint> s_dicLoadedBanks = new Dictionary<string, uint>();
@@ -25,6 +35,7 @@ public static class AkSoundEngine
 
 	public static uint PostEvent(string in_pszEventName, GameObject in_gameObjectID)
 	{
+		StandInPostedEvents.Add(new KeyValuePair<string, GameObject>(in_pszEventName, in_gameObjectID));
 		return ++s_nLastPlayingID;
 	}
 
@@ -34,6 +45,7 @@ public static class AkSoundEngine
 	/// </summary>
 	public static uint PostEvent(string in_pszEventName, GameObject in_gameObjectID, uint in_uFlags, AkCallbackManager.EventCallback in_pfnCallback, object in_pCookie)
 	{
+		StandInPostedEvents.Add(new KeyValuePair<string, GameObject>(in_pszEventName, in_gameObjectID));
 		uint nPlayingID = ++s_nLastPlayingID;
 		if ((in_uFlags & (uint)AkCallbackType.AK_EndOfEvent) != 0 && in_pfnCallback != null)
 		{
@@ -70,6 +82,7 @@ public static class AkSoundEngine
 
 	public static AKRESULT SetAttenuationScalingFactor(GameObject in_GameObjectID, float in_fAttenuationScalingFactor)
 	{
+		StandInAttenuationScalingFactors[in_GameObjectID] = in_fAttenuationScalingFactor;
 		return AKRESULT.AK_Success;
 	}
 

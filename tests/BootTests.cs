@@ -1,0 +1,24 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// J01: the start's boot, with no save file, plays the legal and logo movies and reaches the front end.
+public class BootTests
+{
+	[Fact]
+	public void BootReachesTheFrontEnd()
+	{
+		FrameLoop.Reset();
+		Input.SetJoystickNames(new string[0]);
+		Application.persistentDataPath = Directory.CreateTempSubdirectory("BootTests").FullName;
+		Scenes.BuildBoot();
+		Assert.True(Scenes.RunUntil(() => Scenes.AppState == App.eState.Movie, 10));
+
+		Assert.True(Scenes.RunUntil(Scenes.FrontEndShows, 600));
+		Assert.Equal("Front_End", Application.loadedLevelName);
+		MainMenuController menu = App.getInstance().m_cMainMenuController;
+		Assert.Same(menu.m_frontEnd, menu.m_currentPanel);
+		Assert.Equal("Begin", UICamera.selectedObject.name);
+		Assert.False(App.getInstance().IsMoviePlaying());
+	}
+}

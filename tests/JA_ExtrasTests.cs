@@ -1,0 +1,112 @@
+using Sony.NP;
+using UnityEngine;
+using Xunit;
+
+// J08 and J09: the extras: movie player, credits, leaderboards and the console's online services.
+public class JA_ExtrasTests : JA_FrontEnd
+{
+	static bool Shows(MainMenuPanel panel)
+	{
+		return Scenes.AppState == App.eState.FrontEnd && Menu.m_currentPanel == panel && !Menu.AreControlsDisabled();
+	}
+
+	[Fact]
+	public void AWatchedMoviePlaysAndReturnsAnUnwatchedOneIsLockedAndCreditsPlay()
+	{
+		GlobalSettings.getSettingsData().m_lstPlayerWatchedMovie[(int)Movie.eMovies.AbeMoon] = true;
+		Input.SetJoystickNames(new string[] { "pad" });
+		ToFrontEnd(false);
+		Click(Menu.m_frontEnd.m_buttons[3]);
+		Wait(1.2f);
+		Click(Menu.m_cExtras.m_buttons[1]);
+		Assert.True(Scenes.RunUntil(() => Shows(Menu.m_cMoviePlayer), 300));
+
+		// RFIntro has not been watched: pressing it plays nothing.
+		MainMenuButton[] movies = Menu.m_cMoviePlayer.m_buttons;
+		Assert.False(movies[0].m_bElementActive);
+		Assert.True(movies[3].m_bElementActive);
+		Click(movies[0]);
+		Wait(2f);
+		Assert.True(Shows(Menu.m_cMoviePlayer));
+
+		Click(movies[3]);
+		Assert.True(Scenes.RunUntil(() => Scenes.AppState == App.eState.Movie, 300));
+		Assert.True(Scenes.RunUntil(() => Shows(Menu.m_cMoviePlayer), 900));
+
+		Press(KeyCode.Escape);
+		Assert.True(Scenes.RunUntil(() => Shows(Menu.m_cExtras), 300));
+		Click(Menu.m_cExtras.m_buttons[4]);
+		Assert.True(Scenes.RunUntil(() => Scenes.AppState == App.eState.Movie, 300));
+		Assert.True(Scenes.RunUntil(() => Shows(Menu.m_cExtras), 900));
+		Assert.Same(Menu.m_cExtras.m_buttons[4].gameObject, UICamera.selectedObject);
+	}
+
+	[Fact]
+	public void SignedOutTheLeaderBoardUploadsTheBestScoreAndShowsTheLoginErrorThatCannotBeCancelled()
+	{
+		// Only the upload service is signed in (the test's own call); the boards' own check says signed out.
+		MELNOVELSocial.StandInSetSignedIn(true);
+		Scenes.BuildBoot();
+		App.getInstance().m_bLoadFrontEndAtLeaderBoard = true;
+		LeaderBoardDataHandler.UpdateLeaderBoardHandler(LeaderBoardDataHandler.Category.ChapterTime1RuptureFarms, App.getInstance().m_eDifficultyLevel, 300f, 5, 250f, 4);
+		Assert.True(Scenes.RunUntil(() => Menu != null && Menu.m_bIsInConfirmation && !Menu.AreControlsDisabled(), 600));
+		MELNOVELSocial.StandInSetSignedIn(false);
+		Assert.Equal(250.0, MELNOVELSocial.StandInLeaderboardScores[(int)LeaderBoardDataHandler.Category.ChapterTime1RuptureFarms], 3);
+
+		ConfirmationPanel confirm = Menu.m_cConfimationPanel;
+		Assert.Same(confirm, Menu.m_currentPanel);
+		Assert.False(confirm.m_cCancelButton.transform.parent.gameObject.activeSelf);
+		// Paging keys are the board's, not the dialog's.
+		string strCategory = Menu.m_cLeaderBoard.m_cCategoryLabel.text;
+		Press(KeyCode.X);
+		Assert.Equal(strCategory, Menu.m_cLeaderBoard.m_cCategoryLabel.text);
+
+		Click(confirm.m_cContinueButton);
+		Assert.True(Scenes.RunUntil(() => Shows(Menu.m_frontEnd), 300));
+		Assert.False(Menu.m_cLeaderBoard.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void ConsoleOnlineClassesRefuseSignedOutAndAnswerThroughTheToolkitOnceSignedIn()
+	{
+		User.StandInSetSignedIn(false);
+		GameObject ps3 = new GameObject("PS3");
+		PS3NP np = ps3.AddComponent<PS3NP>();
+		PS3Leaderboards boards = ps3.AddComponent<PS3Leaderboards>();
+		PS3Tus tus = ps3.AddComponent<PS3Tus>();
+		GameObject psp2 = new GameObject("PSP2");
+		psp2.AddComponent<PSP2NP>();
+		PSP2Leaderboards boards2 = psp2.AddComponent<PSP2Leaderboards>();
+		int nAwarded = 0;
+		Trophies.OnAwardedTrophy += delegate { nAwarded++; };
+		FrameLoop.Step();
+
+		Assert.False(boards.RegisterScore(7, 4200, null));
+		Assert.False(tus.TusGetData(null));
+		boards.SignIn();
+		FrameLoop.Step();
+		Assert.False(boards.IsSignedIn());
+
+		User.StandInSetSignedIn(true);
+		FrameLoop.Step();
+		bool bRegistered = false;
+		Assert.True(boards.RegisterScore(7, 4200, delegate { bRegistered = true; }));
+		FrameLoop.Step();
+		Assert.True(bRegistered);
+		Ranking.Rank[] aRanks = null;
+		Assert.True(boards2.GetGlobalRanking(7, 1, 8, delegate(ref Ranking.Rank[] ranks) { aRanks = ranks; }));
+		FrameLoop.Step();
+		Assert.Equal(4200UL, aRanks[0].score);
+		Assert.True(tus.TusSetData(new byte[] { 7, 8 }));
+		FrameLoop.Step();
+		byte[] abLoaded = null;
+		Assert.True(tus.TusGetData(delegate(ref byte[] bytes) { abLoaded = bytes; }));
+		FrameLoop.Step();
+		Assert.Equal(new byte[] { 7, 8 }, abLoaded);
+		np.trophies.AwardTrophy(3);
+		FrameLoop.Step();
+		Assert.Equal(1, nAwarded);
+		User.StandInSetSignedIn(false);
+		FrameLoop.Step();
+	}
+}

@@ -1,0 +1,134 @@
+using UnityEngine;
+using Xunit;
+
+// J40: in the first level the dynamic camera follows Abe, then the Slig he possesses; camera
+// volumes and hot spots reframe it; a scripted shake shakes it and settles.
+public class JF_CameraTests
+{
+	public JF_CameraTests()
+	{
+		FrameLoop.Reset();
+		Application.persistentDataPath = System.IO.Directory.CreateTempSubdirectory("jf").FullName;
+		Scenes.BuildBoot();
+		Assert.True(Scenes.StartNewGameFromMenu(() => true, 900));
+		Assert.True(Scenes.RunUntil(() => Scenes.AppState == App.eState.Playing, 900));
+	}
+
+	static void Run(int frames)
+	{
+		for (int i = 0; i < frames; i++)
+		{
+			FrameLoop.Step();
+		}
+	}
+
+	// A patrolling Slig as the level holds one: its visor scanner, sleep Zs, shadow and possession
+	// particles.
+	static Slig MakeSlig(Vector3 position)
+	{
+		GameObject go = new GameObject("Slig");
+		go.SetActive(false);
+		go.transform.position = position;
+		go.transform.rotation = Quaternion.LookRotation(-Vector3.right);
+		Animator animator = go.AddComponent<Animator>();
+		animator.SetFloat("fHeight", 1.8f);
+		animator.SetFloat("fRadius", 0.3f);
+		go.AddComponent<CharacterController>();
+		go.AddComponent<SmartSplineController>();
+		go.AddComponent<Savable>();
+		go.AddComponent<UpperBodyControl>();
+		Slig slig = go.AddComponent<Slig>();
+		slig.m_cPossessionParticles = go.AddComponent<ParticleSystem>();
+		new GameObject("Blob Shadow").transform.parent = go.transform;
+		GameObject part = new GameObject("Scanner");
+		part.transform.parent = go.transform;
+		slig.m_cVisorScanner = part.AddComponent<ScannerLaser>();
+		slig.m_cVisorScanTarget = new GameObject("ScanTarget");
+		slig.m_cVisorScanStart = new GameObject("ScanStart");
+		slig.m_cVisorScanReturn = new GameObject("ScanReturn");
+		part = new GameObject("SleepZs");
+		part.transform.parent = go.transform;
+		slig.m_sleepZs = part.AddComponent<SleepController>();
+		slig.m_sleepZs.m_Zs = part.AddComponent<ParticleSystem>();
+		go.SetActive(true);
+		return slig;
+	}
+
+	[Fact]
+	public void TheCameraFollowsAbeThenThePossessedSlig()
+	{
+		Transform cam = App.camera.transform;
+		Assert.Same(App.abe.transform, App.camera.Target);
+		// Abe is put 6 m along the floor; the camera eases after him.
+		App.abe.Teleport(new Vector3(6f, 0f, 0f), App.abe.transform.rotation);
+		FrameLoop.Step();
+		float abeX = App.abe.transform.position.x;
+		Assert.True(cam.position.x < abeX - 1f, "camera at " + cam.position.x);
+		Run(60);
+		Assert.InRange(cam.position.x, abeX - 2.5f, abeX);
+
+		// Abe's chant possesses the Slig: it becomes the player and the camera goes to it.
+		Slig slig = MakeSlig(new Vector3(abeX + 10f, 0f, 0f));
+		Run(5);
+		App.abe.m_cPossessionEffectGameObject = new GameObject("PossessionEffect");
+		slig.Possessed(App.abe);
+		Run(90);
+		Assert.Same(slig, App.Player);
+		Assert.Same(slig.transform, App.camera.Target);
+		Assert.InRange(cam.position.x, slig.transform.position.x - 2f, slig.transform.position.x + 2f);
+	}
+
+	[Fact]
+	public void ShakesSettleAndVolumesAndHotSpotsReframeTheCamera()
+	{
+		Transform cam = App.camera.transform;
+		if (cam.GetComponent<CameraShake>() == null)
+		{
+			cam.gameObject.AddComponent<CameraShake>();
+		}
+		Run(30);
+		Quaternion still = cam.rotation;
+
+		// Abe stands in a scripted trigger that shakes the camera (magnitude 2, 4 Hz, 1 s).
+		GameObject trigger = new GameObject("ShakeTrigger");
+		trigger.transform.position = App.abe.transform.position;
+		trigger.AddComponent<BoxCollider>().isTrigger = true;
+		ScriptedEvent shake = trigger.AddComponent<ScriptedEvent>();
+		shake.ScriptedInputs[0].InputEvent = ScriptedEvent.ScriptedEventMethod.TriggerEnter;
+		ScriptedEvent.ScriptedInput.ScriptedOutput output = shake.ScriptedInputs[0].ScriptedOutputs[0];
+		output.OutputEvent = ScriptedEvent.ScriptedEventMethod.ShakeCamera;
+		output.OutputTransform = cam;
+		output.Bytes.AddRange(new byte[] { 32, 64, 16 });
+		float most = 0f;
+		for (int i = 0; i < 15; i++)
+		{
+			FrameLoop.Step();
+			most = Mathf.Max(most, Quaternion.Angle(still, cam.rotation));
+		}
+		Assert.True(most > 0.5f, "shook " + most);
+		Run(30);
+		Assert.True(Quaternion.Angle(still, cam.rotation) < 0.01f);
+
+		// A volume around Abe: 6 units away, pitched down 20 degrees.
+		GameObject volume = new GameObject("CameraVolume");
+		volume.transform.position = App.abe.transform.position;
+		volume.transform.localScale = new Vector3(30f, 10f, 10f);
+		CameraVolume cVolume = volume.AddComponent<CameraVolume>();
+		cVolume.cameraDistance = 6f;
+		cVolume.cameraPitch = 20f;
+		Run(200);
+		Assert.Equal(20f, cam.eulerAngles.x, 0);
+		Assert.Equal(-6f * Mathf.Cos(20f * Mathf.Deg2Rad), cam.position.z, 1);
+
+		// A hot spot above Abe pulls the framing half way up to it.
+		float y = cam.position.y;
+		GameObject spot = new GameObject("HotSpot");
+		spot.transform.position = App.abe.transform.position + new Vector3(0f, 4f, 0f);
+		spot.transform.localScale = new Vector3(5f, 5f, 5f);
+		CameraHotSpot hotSpot = spot.AddComponent<CameraHotSpot>();
+		hotSpot.InnerRadius = 5f;
+		hotSpot.heat = 1f;
+		Run(200);
+		Assert.InRange(cam.position.y - y, 1.5f, 2.5f);
+	}
+}

@@ -1,0 +1,55 @@
+using UnityEngine;
+using Xunit;
+
+// J42: the language picked from the system language at boot, and the labels, subtitles and
+// Text2Texture that show its text.
+public class JF_TextTests
+{
+	public JF_TextTests()
+	{
+		FrameLoop.Reset();
+		Application.persistentDataPath = System.IO.Directory.CreateTempSubdirectory("jf").FullName;
+	}
+
+	static T Quad<T>(string name) where T : Component
+	{
+		GameObject go = new GameObject(name);
+		go.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Unlit/Transparent"));
+		return go.AddComponent<T>();
+	}
+
+	[Fact]
+	public void TheSystemLanguageSetsTheFontsAndItsTextReachesSubtitlesThroughText2Texture()
+	{
+		Application.systemLanguage = SystemLanguage.Japanese;
+		Scenes.BuildBoot();
+		Assert.Equal(Language.Japanese, LanguageManager.CurrentLanguage);
+		Assert.True(GlobalSettings.getSettingsData().m_bSubtitles);
+
+		// A menu label in Japanese takes the App's Japanese font.
+		App.getInstance().m_cJapaneseFont = new Font();
+		GameObject label = new GameObject("label");
+		label.SetActive(false);
+		UILabel cLabel = label.AddComponent<UILabel>();
+		label.AddComponent<JALVINOMenuLocalisation>().m_strLocalisationKey = "fend_easy";
+		label.SetActive(true);
+		Assert.Same(App.getInstance().m_cJapaneseFont, cLabel.trueTypeFont);
+		Assert.True(cLabel.multiLine);
+
+		// A subtitle goes through Text2Texture onto the last line quad.
+		Subtitles subtitles = new GameObject("subtitles").AddComponent<Subtitles>();
+		subtitles.lineQuads = new Transform[] { Quad<TextPrint>("line1").transform, Quad<TextPrint>("line2").transform };
+		FrameLoop.Step();
+		subtitles.Display("fend_normal");
+		string text = LanguageManager.GetText("fend_normal");
+		Assert.False(subtitles.lineQuads[0].renderer.enabled);
+		Assert.True(subtitles.lineQuads[1].renderer.enabled);
+		Texture texture = subtitles.lineQuads[1].renderer.material.mainTexture;
+		Assert.Equal(App.getInstance().GetComponentInChildren<GUIText>().text, text);
+		Assert.Equal(text.Length * 16 + 10, texture.width);
+
+		// A key the language lacks leaves the subtitle showing.
+		subtitles.Display("no_such_key");
+		Assert.Same(texture, subtitles.lineQuads[1].renderer.material.mainTexture);
+	}
+}
