@@ -73,6 +73,7 @@ public abstract class JA_FrontEnd
 		Click(new MainMenuButton[] { mode.m_cEasyButton, mode.m_cMediumButton, mode.m_cHardButton }[nDifficulty]);
 		Click(mode.m_c1PlayerButton);
 		PassLoadScreen();
+		Assert.Equal((App.DifficultyLevel)nDifficulty, App.getInstance().m_eDifficultyLevel);
 	}
 
 	// The load screen's help pages are tapped through; the last one asks the system's slowdown
@@ -91,10 +92,10 @@ public abstract class JA_FrontEnd
 
 	// A new game saved at a checkpoint of the first level (the level's checkpoint event), then the
 	// game is started again on the same save folder: the save slot picker opens.
-	protected static void PlaySaveAndRestart()
+	protected static void PlaySaveAndRestart(int nDifficulty)
 	{
 		ToFrontEnd();
-		NewGame(1);
+		NewGame(nDifficulty);
 		App.getInstance().gameObject.SendMessage("CheckPoint");
 		Assert.True(Scenes.RunUntil(() => File.Exists(Path.Combine(Application.persistentDataPath, "SaveSlot1.NnT")), 300));
 		string strPath = Application.persistentDataPath;

@@ -37,7 +37,7 @@ public class JA_NewGameTests : JA_FrontEnd
 	[Fact]
 	public void AStartedChapterLoadsItsFirstSceneALockedOneDoesNot()
 	{
-		PlaySaveAndRestart();
+		PlaySaveAndRestart(1);
 		Input.SetJoystickNames(new string[] { "pad" });
 		Boot(false);
 		Click(Menu.m_cSaveSlotSelection.m_cSaveSlotButton1);

@@ -13,7 +13,7 @@ public class JA_SaveSlotTests : JA_FrontEnd
 	[Fact]
 	public void ASavedSlotContinuesAnErasedSlotLosesItsFileAndAnEmptySlotStartsANewGame()
 	{
-		PlaySaveAndRestart();
+		PlaySaveAndRestart(0);
 		Boot();
 		SaveSlotSelectionPanel slots = Menu.m_cSaveSlotSelection;
 		Assert.Same(slots, Menu.m_currentPanel);
@@ -63,7 +63,7 @@ public class JA_SaveSlotTests : JA_FrontEnd
 	[Fact]
 	public void ASaveThatFailsItsCheckIsErasedWithAnErrorThatCannotBeCancelled()
 	{
-		PlaySaveAndRestart();
+		PlaySaveAndRestart(0);
 		byte[] abSave = File.ReadAllBytes(SlotFile);
 		abSave[abSave.Length - 1] ^= 0xFF;
 		File.WriteAllBytes(SlotFile, abSave);

@@ -22,38 +22,6 @@ public class JF_CameraTests
 		}
 	}
 
-	// A patrolling Slig as the level holds one: its visor scanner, sleep Zs, shadow and possession
-	// particles.
-	static Slig MakeSlig(Vector3 position)
-	{
-		GameObject go = new GameObject("Slig");
-		go.SetActive(false);
-		go.transform.position = position;
-		go.transform.rotation = Quaternion.LookRotation(-Vector3.right);
-		Animator animator = go.AddComponent<Animator>();
-		animator.SetFloat("fHeight", 1.8f);
-		animator.SetFloat("fRadius", 0.3f);
-		go.AddComponent<CharacterController>();
-		go.AddComponent<SmartSplineController>();
-		go.AddComponent<Savable>();
-		go.AddComponent<UpperBodyControl>();
-		Slig slig = go.AddComponent<Slig>();
-		slig.m_cPossessionParticles = go.AddComponent<ParticleSystem>();
-		new GameObject("Blob Shadow").transform.parent = go.transform;
-		GameObject part = new GameObject("Scanner");
-		part.transform.parent = go.transform;
-		slig.m_cVisorScanner = part.AddComponent<ScannerLaser>();
-		slig.m_cVisorScanTarget = new GameObject("ScanTarget");
-		slig.m_cVisorScanStart = new GameObject("ScanStart");
-		slig.m_cVisorScanReturn = new GameObject("ScanReturn");
-		part = new GameObject("SleepZs");
-		part.transform.parent = go.transform;
-		slig.m_sleepZs = part.AddComponent<SleepController>();
-		slig.m_sleepZs.m_Zs = part.AddComponent<ParticleSystem>();
-		go.SetActive(true);
-		return slig;
-	}
-
 	[Fact]
 	public void TheCameraFollowsAbeThenThePossessedSlig()
 	{
@@ -68,7 +36,8 @@ public class JF_CameraTests
 		Assert.InRange(cam.position.x, abeX - 2.5f, abeX);
 
 		// Abe's chant possesses the Slig: it becomes the player and the camera goes to it.
-		Slig slig = MakeSlig(new Vector3(abeX + 10f, 0f, 0f));
+		Slig slig = JD_World.Slig(abeX + 10f, -90f, Slig.InitialStates.Patrol);
+		slig.gameObject.SetActive(true);
 		Run(5);
 		App.abe.m_cPossessionEffectGameObject = new GameObject("PossessionEffect");
 		slig.Possessed(App.abe);

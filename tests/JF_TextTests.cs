@@ -51,5 +51,6 @@ public class JF_TextTests
 		// A key the language lacks leaves the subtitle showing.
 		subtitles.Display("no_such_key");
 		Assert.Same(texture, subtitles.lineQuads[1].renderer.material.mainTexture);
+		GlobalSettings.getSettingsData().m_bSubtitles = false;
 	}
 }

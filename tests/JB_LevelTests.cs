@@ -1,0 +1,108 @@
+using UnityEngine;
+using Xunit;
+
+// J12: level switching through Close, Loading, FinaliseLoading and FadeIn to the asked entry point, a level
+// found again as it was left, and the sub-scenes StreamManager and SubLevelManager load.
+public class JB_LevelTests
+{
+	public JB_LevelTests()
+	{
+		FrameLoop.Reset();
+		JB_Level.NewDataPath();
+	}
+
+	static void SecondLevel(string strLevel, EntryPoint.IdName eEntry, float x, System.Action extras = null)
+	{
+		JB_Level.Register(strLevel, () =>
+		{
+			GameObject entry = new GameObject("EntryPoint " + eEntry);
+			entry.AddComponent<EntryPoint>().Id = eEntry;
+			entry.transform.position = new Vector3(x, 0f, 0f);
+			entry.transform.rotation = Quaternion.LookRotation(-Vector3.right);
+			if (extras != null)
+			{
+				extras();
+			}
+		});
+	}
+
+	[Fact]
+	public void AVolumeSwitchesToTheAskedEntryAndTheLevelLeftIsFoundAsItWasLeft()
+	{
+		Abe abe = JB_Level.StartNewGame(() =>
+		{
+			ScriptedObject crate = JB_Level.Prop("Crate", 50, 4f);
+			ScriptedEvent exit = JB_Level.Volume("Exit", 1.5f, ScriptedEvent.ScriptedEventMask.Abe);
+			JB_Level.Output(exit, ScriptedEvent.ScriptedEventMethod.Deactivate, crate);
+			JB_Level.Output(exit, ScriptedEvent.ScriptedEventMethod.TransitionFade);
+			JB_Level.Output(exit, ScriptedEvent.ScriptedEventMethod.SwitchLevel, null, (byte)LevelList.ScriptedEventLevels.Zulag1_p2_1, (byte)EntryPoint.IdName.B);
+		});
+		SecondLevel("Zulag1_p2_1", EntryPoint.IdName.B, 5f);
+		System.Collections.Generic.List<App.eState> lstStates = new System.Collections.Generic.List<App.eState>();
+		Assert.True(JB_Level.PlaceAbeUntil(1.5f, () => Scenes.AppState != App.eState.Playing, 30));
+		Assert.True(Scenes.RunUntil(() =>
+		{
+			if (lstStates.Count == 0 || lstStates[lstStates.Count - 1] != Scenes.AppState)
+			{
+				lstStates.Add(Scenes.AppState);
+			}
+			return Application.loadedLevelName == "Zulag1_p2_1" && Scenes.AppState == App.eState.Playing;
+		}, 600));
+		Assert.Equal(new App.eState[] { App.eState.Close, App.eState.LoadingFadeOut, App.eState.Loading, App.eState.FinaliseLoading, App.eState.FadeIn, App.eState.Playing }, lstStates.ToArray());
+		Assert.Equal("Zulag1_p2_1", App.getInstance().GetCurrentLevelName());
+		Assert.Equal(5f, App.abe.transform.position.x, 1);
+		Assert.Null(JB_Level.Find("Crate"));
+
+		// Back by the menu's way (no scene save of this one): the first level comes back with the crate
+		// as the volume left it, and Abe at entry A.
+		App.getInstance().SwitchLevel(LevelList.ScriptedEventLevels.Zulag1_p1, EntryPoint.IdName.A, false);
+		App.getInstance().TransitionFade();
+		Assert.True(JB_Level.PlayingIn(Scenes.FirstLevel, 600));
+		FrameLoop.Step();
+		Assert.False(JB_Level.Find("Crate").activeSelf);
+		Assert.Equal(0f, App.abe.transform.position.x, 1);
+	}
+
+	[Fact]
+	public void StreamManagerLoadsASubSceneInsideItsVolumeAndDropsItInAnother()
+	{
+		FrameLoop.RegisterScene("JB_Stream", () => new GameObject("JB_Stream").AddComponent<MeshRenderer>());
+		JB_Level.StartNewGame(() =>
+		{
+			StreamManager manager = new GameObject("Streaming").AddComponent<StreamManager>();
+			manager.m_sceneNames = new System.Collections.Generic.List<string> { "JB_Stream" };
+			StreamVolume near = new GameObject("Near").AddComponent<StreamVolume>();
+			near.m_sceneIndices = new System.Collections.Generic.List<int> { 0 };
+			near.transform.position = new Vector3(0f, 1f, 0f);
+			near.transform.localScale = new Vector3(2f, 4f, 4f);
+			StreamVolume far = new GameObject("Far").AddComponent<StreamVolume>();
+			far.m_sceneIndices = new System.Collections.Generic.List<int>();
+			far.transform.position = new Vector3(2.5f, 1f, 0f);
+			far.transform.localScale = new Vector3(2f, 4f, 4f);
+		});
+		Assert.True(Scenes.RunUntil(() => GameObject.Find("JB_Stream") != null, 30));
+		Assert.True(JB_Level.PlaceAbeUntil(2.5f, () => GameObject.Find("JB_Stream") == null, 30));
+		Assert.True(App.abe.transform.position.x > 1.5f);
+	}
+
+	[Fact]
+	public void SubLevelManagerLoadsTheSectionsOfTheEntryPoint()
+	{
+		JB_Level.StartNewGame();
+		foreach (string strPart in new string[] { "_p1", "_p1_2", "_p2", "_p2_3", "_p3", "_p3_4", "_p4" })
+		{
+			string strName = "Paramonia" + strPart;
+			FrameLoop.RegisterScene(strName, () => new GameObject(strName));
+		}
+		SecondLevel("Paramonia", EntryPoint.IdName.B, 3f, () => new GameObject("SubLevels").AddComponent<SubLevelManager>());
+		App.getInstance().SwitchLevel(LevelList.ScriptedEventLevels.Paramonia, EntryPoint.IdName.B);
+		App.getInstance().TransitionFade();
+		Assert.True(JB_Level.PlayingIn("Paramonia", 600));
+		// Entry B is the third section: its part and the shared parts on either side.
+		Assert.NotNull(GameObject.Find("Paramonia_p2_3"));
+		Assert.NotNull(GameObject.Find("Paramonia_p3"));
+		Assert.NotNull(GameObject.Find("Paramonia_p3_4"));
+		Assert.Null(GameObject.Find("Paramonia_p1"));
+		Assert.Null(GameObject.Find("Paramonia_p4"));
+	}
+}

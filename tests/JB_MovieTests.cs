@@ -1,0 +1,56 @@
+using UnityEngine;
+using Xunit;
+
+// J14: a movie started by a ScriptedEvent plays, can be skipped, sends MovieFinished to the level's events
+// and is marked watched.
+public class JB_MovieTests : System.IDisposable
+{
+	readonly float m_fClipLength = MediaPlayerCtrl.StandInClipLength;
+
+	public JB_MovieTests()
+	{
+		FrameLoop.Reset();
+		JB_Level.NewDataPath();
+		GlobalSettings.setSettingsData(new GlobalSettings.Data());
+	}
+
+	public void Dispose()
+	{
+		MediaPlayerCtrl.StandInClipLength = m_fClipLength;
+	}
+
+	[Fact]
+	public void AMovieFromAVolumePlaysIsSkippedAndTellsTheLevel()
+	{
+		JB_Level.StartNewGame(() =>
+		{
+			ScriptedEvent cinema = JB_Level.Volume("Cinema", 2f, ScriptedEvent.ScriptedEventMask.Abe);
+			JB_Level.Output(cinema, ScriptedEvent.ScriptedEventMethod.PlayMovie, null, (byte)Movie.eMovies.ScrabScare);
+			ScriptedObject sign = JB_Level.Prop("Sign", 60, 6f);
+			ScriptedEvent after = JB_Level.Volume("AfterMovie", 8f, ScriptedEvent.ScriptedEventMask.Abe);
+			after.ScriptedInputs[0].InputEvent = ScriptedEvent.ScriptedEventMethod.MovieFinished;
+			JB_Level.Output(after, ScriptedEvent.ScriptedEventMethod.Deactivate, sign);
+		});
+		App app = App.getInstance();
+		MediaPlayerCtrl.StandInClipLength = 10f;
+		Assert.True(JB_Level.PlaceAbeUntil(2f, () => app.IsMoviePlaying(), 30));
+		Assert.Equal(App.eState.Movie, Scenes.AppState);
+		Assert.False(App.abe.enabled);
+
+		// After its first second any button pauses it and shows the popup; back then skips it.
+		Scenes.RunUntil(() => false, 40);
+		Scenes.Press(KeyCode.Space);
+		Assert.True(app.IsMoviePaused());
+		Scenes.Press(KeyCode.Escape);
+		Assert.False(app.IsMoviePlaying());
+		Assert.True(Scenes.RunUntil(() => Scenes.AppState == App.eState.Playing, 30));
+		Assert.False(JB_Level.Find("Sign").activeSelf);
+		Assert.True(app.GetMovieWatched(Movie.eMovies.ScrabScare));
+		Assert.True(App.abe.enabled);
+
+		// The same movie is not played twice in one game.
+		JB_Level.PlaceAbeUntil(-2f, () => true, 2);
+		JB_Level.PlaceAbeUntil(2f, () => false, 10);
+		Assert.Equal(App.eState.Playing, Scenes.AppState);
+	}
+}

@@ -1,0 +1,532 @@
+using UnityEngine;
+using Xunit;
+using SM = JAWStateMachine.SMStates;
+
+// Jobs J20-J24: Abe in Zulag1_p1 as the start builds him, driven by keys through InputManager. The
+// stand-in Animator moves only where the code cross-fades (Abe starts in "Base Layer.Idle"); triggers
+// move nothing, so each job goes as far as the code gets without the art's state graph. Extra
+// objects are built here the way a scene holds them: inspector fields set before Awake.
+public class JC_AbeTests
+{
+	public JC_AbeTests()
+	{
+		FrameLoop.Reset();
+		Application.persistentDataPath = System.IO.Directory.CreateTempSubdirectory("jc").FullName;
+	}
+
+	static Abe Playing()
+	{
+		Scenes.BuildBoot();
+		Assert.True(Scenes.StartNewGameFromMenu(() => true, 600));
+		Assert.True(Scenes.RunUntil(() => Scenes.AppState == App.eState.Playing, 600));
+		Step(10);
+		return App.abe;
+	}
+
+	static void Step(int frames)
+	{
+		Scenes.RunUntil(() => false, frames);
+	}
+
+	static bool Until(System.Func<bool> goal, int frames = 90)
+	{
+		return Scenes.RunUntil(goal, frames);
+	}
+
+	// Down for the given frames (it reads as pressed in the first), then up.
+	static void Hold(KeyCode key, int frames = 1)
+	{
+		Input.SetKey(key, true);
+		Step(frames);
+		Input.SetKey(key, false);
+	}
+
+	static T Child<T>(GameObject parent, string name) where T : Component
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		go.transform.localPosition = Vector3.zero;
+		return typeof(T) == typeof(Transform) ? go.transform as T : go.AddComponent<T>();
+	}
+
+	// Built inactive, so the caller sets the inspector fields before Awake.
+	static GameObject Creature(string name, float x)
+	{
+		GameObject go = new GameObject(name);
+		go.SetActive(false);
+		go.layer = PhysicsMasks.CharacterLayer;
+		go.transform.position = new Vector3(x, 0f, 0f);
+		go.transform.rotation = Quaternion.LookRotation(-Vector3.right);
+		Animator animator = go.AddComponent<Animator>();
+		animator.SetFloat("fHeight", 1.6f);
+		animator.SetFloat("fRadius", 0.4f);
+		go.AddComponent<CharacterController>();
+		go.AddComponent<SmartSplineController>();
+		go.AddComponent<Savable>();
+		go.AddComponent<UpperBodyControl>();
+		Child<Transform>(go, "Blob Shadow");
+		return go;
+	}
+
+	static Slig SleepingSlig(float x)
+	{
+		GameObject go = Creature("Slig", x);
+		Slig slig = go.AddComponent<Slig>();
+		slig.InitialState = Slig.InitialStates.Sleep;
+		slig.m_fPossessionTimerDuration = 0.5f;
+		slig.m_Chest = Child<Transform>(go, "Chest");
+		slig.m_cVisorScanner = Child<ScannerLaser>(go, "Visor");
+		slig.m_cVisorScanTarget = Child<Transform>(go, "ScanTarget").gameObject;
+		slig.m_cVisorScanStart = Child<Transform>(go, "ScanStart").gameObject;
+		slig.m_cVisorScanReturn = Child<Transform>(go, "ScanReturn").gameObject;
+		slig.m_cPossessionParticles = Child<ParticleSystem>(go, "PossessionParticles");
+		slig.m_sleepZs = Child<SleepController>(go, "SleepZs");
+		slig.m_sleepZs.m_Zs = Child<ParticleSystem>(go, "Zs");
+		go.SetActive(true);
+		return slig;
+	}
+
+	static Elum Elum(float x)
+	{
+		GameObject go = Creature("Elum", x);
+		Elum elum = go.AddComponent<Elum>();
+		elum.m_cMountPoint = Child<BezierSplineGOController>(go, "MountPoint").transform;
+		elum.m_bMountable = true;
+		go.SetActive(true);
+		return elum;
+	}
+
+	// Abe's possession range and the effect a possession sends (inspector fields of his prefab).
+	static void Possessing(Abe abe)
+	{
+		OOBB range = Child<OOBB>(abe.gameObject, "PossessionRange");
+		range.transform.localScale = new Vector3(20f, 6f, 6f);
+		abe.m_cPossessionRange = range;
+		GameObject effect = FrameLoop.NewPrefab("PossessionEffect");
+		ParticleSystem particles = effect.AddComponent<ParticleSystem>();
+		particles.loop = false;
+		particles.startLifetime = 0.2f;
+		effect.AddComponent<PossessionEffect>();
+		abe.m_cPossessionEffectPrefab = effect;
+	}
+
+	// Abe's ammo counters as his prefab holds them: a FloatingNumber with its Animator and a TextMesh.
+	static void Counters(Abe abe)
+	{
+		abe.m_cPickupAmmoCounter = Counter(abe, "PickupAmmoCounter");
+		abe.m_cShrykullAmmoCounter = Counter(abe, "ShrykullAmmoCounter");
+	}
+
+	static FloatingNumber Counter(Abe abe, string name)
+	{
+		GameObject go = new GameObject(name);
+		go.SetActive(false);
+		go.transform.parent = abe.transform;
+		go.AddComponent<Animator>();
+		Child<TextMesh>(go, "Text");
+		FloatingNumber counter = go.AddComponent<FloatingNumber>();
+		go.SetActive(true);
+		return counter;
+	}
+
+	// A throwable as GameSettings holds it: body, trail, throw particles and its pick-up ranges.
+	static Transform Item<T>(string name) where T : PickUp
+	{
+		GameObject go = FrameLoop.NewPrefab(name);
+		go.AddComponent<Rigidbody>();
+		go.AddComponent<BoxCollider>().size = new Vector3(0.2f, 0.2f, 0.2f);
+		go.AddComponent<SphereCollider>().radius = 0.1f;
+		go.AddComponent<SmartSplineController>();
+		go.AddComponent<Savable>();
+		go.AddComponent<TrailRenderer>();
+		T item = go.AddComponent<T>();
+		item.m_cThrowParticle = Child<ParticleSystem>(go, "ThrowParticle");
+		item.m_cPickupRange = Child<Sphere>(go, "PickupRange");
+		item.m_cAutomaticPickupRange = Child<Sphere>(go, "AutomaticPickupRange");
+		item.m_cAutomaticPickupRange.transform.localScale = new Vector3(2f, 2f, 2f);
+		return go.transform;
+	}
+
+	static DifficultyValuesFloat Metres(float f)
+	{
+		return new DifficultyValuesFloat(new DifficultyValuesFloat.DifficultyDataFloat(App.getInstance().m_eDifficultyLevel, f));
+	}
+
+	[Fact]
+	public void J20_KeysMoveAbeIntoTheStatesHisCodeNames()
+	{
+		Abe abe = Playing();
+		Assert.Equal(SM.AbeIdle, abe.m_eCurrentState);
+
+		// Sneak is held with Alt and ends when it is let go.
+		Input.SetKey(KeyCode.LeftAlt, true);
+		Step(2);
+		Assert.True(abe.IsSneaking);
+		Input.SetKey(KeyCode.LeftAlt, false);
+		Step(2);
+		Assert.False(abe.IsSneaking);
+
+		// Crouch starts, and as the animator stays in Idle the crouch's own check sends him back.
+		Hold(KeyCode.C);
+		Assert.Equal(SM.AbeToCrouched, abe.m_eCurrentState);
+		Step(1);
+		Assert.Equal(SM.AbeIdle, abe.m_eCurrentState);
+
+		// Back against his facing he turns; the turn waits for its clip, and nothing moves him.
+		Hold(KeyCode.LeftArrow, 10);
+		Assert.Equal(SM.AbeTurn, abe.m_eCurrentState);
+		Assert.True(abe.FacingRight);
+		Assert.Equal(0f, abe.transform.position.x, 2);
+	}
+
+	[Theory]
+	[InlineData(KeyCode.RightArrow, SM.AbeMovement)]
+	[InlineData(KeyCode.UpArrow, SM.AbeJump)]
+	[InlineData(KeyCode.Space, SM.AbeHop)]
+	public void J20_MovesThatWaitForTheirClipHoldTheirState(KeyCode key, SM eState)
+	{
+		Abe abe = Playing();
+		Hold(key, 30);
+		Assert.Equal(eState, abe.m_eCurrentState);
+		Assert.Equal(0f, abe.transform.position.x, 2);
+	}
+
+	[Fact]
+	public void J20_JumpUnderALedgeHangsFromIt()
+	{
+		Abe abe = Playing();
+		GameObject ledge = new GameObject("Ledge");
+		ledge.SetActive(false);
+		ledge.layer = PhysicsMasks.FloorLayer;
+		ledge.transform.position = new Vector3(1.5f, 2.5f, 0f);
+		ledge.AddComponent<BoxCollider>().size = new Vector3(4f, 1f, 4f);
+		JumpPad pad = ledge.AddComponent<JumpPad>();
+		BoxCollider hoist = Child<BoxCollider>(ledge, "LeftHoist");
+		hoist.gameObject.layer = PhysicsMasks.ClimbLayer;
+		hoist.isTrigger = true;
+		hoist.transform.position = new Vector3(0f, 3f, 0f);
+		pad.LeftHoistTrigger = hoist.transform;
+		pad.LeftEdge = Child<Transform>(ledge, "LeftEdge");
+		pad.LeftHoistTarget = Child<Transform>(ledge, "LeftHoistTarget");
+		pad.CanHangHoistRight = false;
+		pad.Width = 4;
+		ledge.SetActive(true);
+		Hold(KeyCode.UpArrow);
+		Assert.Equal(SM.AbeJumpHang, abe.m_eCurrentState);
+		Assert.Same(pad, abe.JumpPad);
+	}
+
+	// Gravity is the code's own motion: he falls, and the fall's length decides landing or death.
+	[Theory]
+	[InlineData(1.5f, SM.AbeLandStart)]
+	[InlineData(8f, SM.AbeDeathFallFloor)]
+	public void J20_AFallLandsOrKillsByItsHeight(float fHeight, SM eState)
+	{
+		Abe abe = Playing();
+		abe.m_cFallDamageStartRange = Metres(3f);
+		abe.m_cFallDamageDeathRange = Metres(6f);
+		abe.transform.position = new Vector3(0f, fHeight, 0f);
+		Step(2);
+		Assert.Equal(SM.AbeFall, abe.m_eCurrentState);
+		Assert.True(Until(() => abe.m_eCurrentState != SM.AbeFall));
+		Assert.Equal(eState, abe.m_eCurrentState);
+		Assert.Equal(-0.09f, abe.transform.position.y, 1);
+	}
+
+	[Fact]
+	public void J21_ChantPossessesASligAndItsDeathHandsBackToAbe()
+	{
+		Abe abe = Playing();
+		Possessing(abe);
+		Slig slig = SleepingSlig(3f);
+		Step(5);
+		Assert.Equal(SM.SligSleepIdle, slig.m_eCurrentState);
+
+		// Let go before the possession timer runs out: the chant stops and nothing is possessed.
+		Hold(KeyCode.Q, 5);
+		Step(1);
+		Assert.Equal(SM.AbeChantStop, abe.m_eCurrentState);
+		Assert.True(Until(() => abe.m_eCurrentState == SM.AbeIdle));
+		Assert.Same(abe, App.Player);
+
+		// Held, the chant wakes the Slig, and once its timer runs out Abe possesses it.
+		Input.SetKey(KeyCode.Q, true);
+		Assert.True(Until(() => abe.m_eCurrentState == SM.AbePossession));
+		Input.SetKey(KeyCode.Q, false);
+		Assert.Same(slig, App.Player);
+		Assert.Equal(Slig.SligBrain.Player, slig.Brain);
+
+		// The possessed Slig's death sends control back to Abe after its wait.
+		slig.TakeDamageInterface(new TakeDamageMessage(TakeDamageMessage.Types.Bees, 100, 0f, abe.transform));
+		Step(1);
+		Assert.Equal(SM.AbePostPossession, abe.m_eCurrentState);
+		Assert.True(Until(() => App.Player == abe));
+		Assert.Equal(SM.SligDeathBees, slig.m_eCurrentState);
+	}
+
+	[Fact]
+	public void J21_AChantSuppressorInRangeTurnsOnTheChantingAbe()
+	{
+		Abe abe = Playing();
+		GameObject go = new GameObject("ChantSuppressor");
+		go.SetActive(false);
+		go.transform.position = new Vector3(3f, 0f, 0f);
+		go.AddComponent<Animator>();
+		go.AddComponent<Savable>();
+		ChantSuppressor suppressor = go.AddComponent<ChantSuppressor>();
+		suppressor.m_cEffectRange = Child<OOBB>(go, "EffectRange");
+		suppressor.m_cEffectRange.transform.localScale = new Vector3(4f, 4f, 4f);
+		go.SetActive(true);
+		Step(2);
+		Hold(KeyCode.Q, 3);
+		Assert.Equal(SM.ChantSuppressorIdle, suppressor.m_eCurrentState);
+
+		suppressor.transform.position = new Vector3(1f, 0f, 0f);
+		Hold(KeyCode.Q, 3);
+		Assert.Equal(SM.ChantSuppressorAlterted, suppressor.m_eCurrentState);
+		Assert.Equal(ChantSuppressor.State.Zap, suppressor.m_eState);
+	}
+
+	[Fact]
+	public void J21_TheShrykullIsGainedUsedAndSpent()
+	{
+		Abe abe = Playing();
+		GameSettings settings = GameSettings.getInstance();
+		GameObject pulse = FrameLoop.NewPrefab("ShrykullPulse");
+		pulse.AddComponent<Pulse>();
+		settings.m_shrykullPulsePrefab = pulse.transform;
+		GameObject shrykull = FrameLoop.NewPrefab("Shrykull");
+		shrykull.AddComponent<Animator>();
+		shrykull.AddComponent<CharacterController>();
+		shrykull.AddComponent<SmartSplineController>();
+		shrykull.AddComponent<Savable>();
+		shrykull.AddComponent<UpperBodyControl>();
+		Child<Transform>(shrykull, "Blob Shadow");
+		Child<Shrykull>(shrykull, "Lightning");
+		ShyrkullController controller = shrykull.AddComponent<ShyrkullController>();
+		controller.m_cFireParticle = Child<Transform>(shrykull, "Fire").gameObject;
+		controller.m_cLight = Child<Transform>(shrykull, "Light").gameObject;
+		controller.m_cFireParticleCooldown = FrameLoop.NewPrefab("FireCooldown");
+		settings.m_shrykullPrefab = shrykull.transform;
+		Counters(abe);
+
+		abe.AddShrykullCharges(1);
+		Step(2);
+		Assert.True(abe.hasShrykull);
+		Input.SetKey(KeyCode.Q, true);
+		Assert.True(Until(() => App.Player is ShyrkullController));
+		Assert.Equal(SM.AbeShrykull, abe.m_eCurrentState);
+		Assert.True(abe.hidden);
+
+		// Letting go of the chant ends the attack; the Shrykull goes and the charge is spent.
+		Input.SetKey(KeyCode.Q, false);
+		Assert.True(Until(() => App.Player == abe));
+		Step(2);
+		Assert.False(abe.hasShrykull);
+		Assert.False(abe.hidden);
+	}
+
+	[Fact]
+	public void J22_AbesWordsAreHeardAndElumAnswers()
+	{
+		Abe abe = Playing();
+		Elum elum = Elum(0.8f);
+		Assert.True(Until(() => elum.m_eCurrentState == SM.ElumUnmountedFollowIdle));
+
+		Hold(KeyCode.Alpha3);
+		Assert.Equal(SM.AbeGamespeakWait, abe.m_eCurrentState);
+		Step(1);
+		Assert.Equal(SM.AbeIdle, abe.m_eCurrentState);
+		Assert.True(Ear2.GetInstance().CheckWordFromTarget(Ear2.Word.AbeWait, abe.transform));
+		Assert.True(EventEar.GetInstance().CheckEvent(EventEar.Event.AbeWait));
+		Assert.True(Until(() => elum.m_eCurrentState == SM.ElumBrainlessSpeak, 5));
+
+		Hold(KeyCode.Alpha1);
+		Assert.Equal(SM.AbeGamespeakHello, abe.m_eCurrentState);
+		Step(1);
+		Assert.True(Ear2.GetInstance().CheckWordFromTarget(Ear2.Word.AbeHello, abe.transform));
+
+		// A word pressed while he turns isn't spoken: speech starts only from the idle clip.
+		Hold(KeyCode.LeftArrow);
+		Hold(KeyCode.Alpha2);
+		Step(1);
+		Assert.Equal(SM.AbeTurn, abe.m_eCurrentState);
+		Assert.False(Ear2.GetInstance().CheckWordFromTarget(Ear2.Word.AbeFollowMe, abe.transform));
+	}
+
+	[Fact]
+	public void J23_AbeAimsAndThrowsWhatHeHolds()
+	{
+		Abe abe = Playing();
+		Counters(abe);
+		abe.m_LeftHand = Child<Transform>(abe.gameObject, "LeftHand");
+		abe.m_RightHand = Child<Transform>(abe.gameObject, "RightHand");
+		Transform rock = Item<Rock>("Rock");
+		rock.GetComponent<Rock>().m_dissolveEffect = FrameLoop.NewPrefab("RockDissolve");
+		GameSettings.getInstance().m_RockPrefab = rock;
+		GameSettings.getInstance().m_CoinPrefab = Item<Coin>("Coin");
+		Assert.Equal(ePickUpType.Rock, LevelSettings.getInstance().PickUpType);
+
+		// Interact with nothing in reach: the no-ammo shrug.
+		Hold(KeyCode.E);
+		Assert.Equal(SM.AbeStoodNoAmmo, abe.m_eCurrentState);
+		Step(1);
+		Assert.Equal(SM.AbeIdle, abe.m_eCurrentState);
+
+		// With no ammo the aim puts a coin in his hand, and the throw lets it go.
+		Input.SetKey(KeyCode.R, true);
+		Step(2);
+		Assert.Equal(SM.AbeStoodAim, abe.m_eCurrentState);
+		PickUp coin = abe.m_RightHand.GetComponentInChildren<Coin>();
+		Assert.NotNull(coin);
+		Hold(KeyCode.F);
+		Assert.True(Until(() => coin.transform.parent == null, 30));
+		Assert.Equal(0, abe.NumPickUps);
+		Input.SetKey(KeyCode.R, false);
+		Assert.True(Until(() => abe.m_eCurrentState == SM.AbeIdle));
+
+		// Two rocks (as a checkpoint gives them back): one is aimed and thrown.
+		abe.NumPickUps = 2;
+		Input.SetKey(KeyCode.R, true);
+		Step(2);
+		PickUp held = abe.m_RightHand.GetComponentInChildren<Rock>();
+		Assert.NotNull(held);
+		Hold(KeyCode.F);
+		Assert.True(Until(() => held.transform.parent == null, 30));
+		Assert.Equal(1, abe.NumPickUps);
+		Input.SetKey(KeyCode.R, false);
+	}
+
+	// The dispenser's trigger tells Abe it is in reach; interact presses its button and starts it.
+	[Fact]
+	public void J23_InteractAtADispenserPressesItsButton()
+	{
+		Abe abe = Playing();
+		GameObject go = new GameObject("GrenadeDispenser");
+		go.SetActive(false);
+		go.transform.position = new Vector3(1f, 0f, 0f);
+		go.AddComponent<Animator>();
+		go.AddComponent<Savable>();
+		go.AddComponent<Spawner>();
+		GrenadeDispenser dispenser = go.AddComponent<GrenadeDispenser>();
+		dispenser.m_cButtonTargetMatch = Child<Transform>(go, "ButtonTarget");
+		BoxCollider reach = Child<BoxCollider>(go, "Reach");
+		reach.gameObject.layer = PhysicsMasks.TriggerLayer;
+		reach.isTrigger = true;
+		reach.size = new Vector3(3f, 2f, 2f);
+		reach.transform.position = new Vector3(0f, 1f, 0f);
+		reach.gameObject.AddComponent<GrenadeDispenserTrigger>();
+		go.SetActive(true);
+		Step(2);
+
+		Hold(KeyCode.E);
+		Assert.Equal(SM.AbeButtonTo, abe.m_eCurrentState);
+		Step(1);
+		Assert.Equal(SM.GrenadeDispenserDispense, dispenser.m_eCurrentState);
+	}
+
+	[Fact]
+	public void J23_InteractNearARockCrouchesToPickItUp()
+	{
+		Abe abe = Playing();
+		Transform rock = (Transform)Object.Instantiate(Item<Rock>("Rock"), new Vector3(0.5f, 0.1f, 0f), Quaternion.identity);
+		Step(2);
+		Hold(KeyCode.E);
+		Assert.Equal(SM.AbeToCrouched, abe.m_eCurrentState);
+		Assert.NotNull(abe.CheckForAutomaticPickUps());
+	}
+
+	[Fact]
+	public void J24_AbeMountsElumAndRidesAsAbeElum()
+	{
+		Abe abe = Playing();
+		GameObject rider = FrameLoop.NewPrefab("AbeElum");
+		rider.AddComponent<Animator>();
+		rider.AddComponent<CharacterController>();
+		rider.AddComponent<SmartSplineController>();
+		rider.AddComponent<Savable>();
+		rider.AddComponent<UpperBodyControl>();
+		Child<Transform>(rider, "Blob Shadow");
+		AbeElum abeElum = rider.AddComponent<AbeElum>();
+		abeElum.m_cAbeRoot = Child<Transform>(rider, "AbeRoot");
+		abeElum.m_cAbeRenderer = Child<SkinnedMeshRenderer>(rider, "AbeMesh");
+		abeElum.m_cElumRenderer = Child<SkinnedMeshRenderer>(rider, "ElumMesh");
+		abeElum.m_cAbeRenderer.sharedMaterial = new Material(Shader.Find("Diffuse"));
+		abeElum.m_cElumRenderer.sharedMaterial = new Material(Shader.Find("Diffuse"));
+		abeElum.m_cPossessionRange = Child<OOBB>(rider, "PossessionRange");
+		GameSettings.getInstance().m_cAbeElumPrefab = rider;
+		Elum elum = Elum(0.8f);
+		Assert.True(Until(() => elum.m_eCurrentState == SM.ElumUnmountedFollowIdle));
+		Assert.Same(elum, abe.m_cElum);
+
+		// Elum won't take a rider now: interact finds nothing and Abe shrugs.
+		elum.m_bMountable = false;
+		Hold(KeyCode.E);
+		Assert.Equal(SM.AbeStoodNoAmmo, abe.m_eCurrentState);
+		Assert.True(Until(() => abe.m_eCurrentState == SM.AbeIdle));
+
+		elum.m_bMountable = true;
+		Hold(KeyCode.E);
+		Assert.Equal(SM.AbeMount, abe.m_eCurrentState);
+		Assert.Equal(SM.ElumMounted, elum.m_eCurrentState);
+		Assert.True(Until(() => App.Player is AbeElum));
+		Assert.Same(App.Player, abe.m_cAbeElum);
+		Assert.Equal(SM.AbeEmpty, abe.m_eCurrentState);
+		Assert.True(abe.hidden);
+		Step(2);
+		Assert.Equal(SM.ElumEmpty, elum.m_eCurrentState);
+	}
+
+	[Fact]
+	public void J24_HoneyOnElumsSplineDrawsHimAway()
+	{
+		Playing();
+		Elum elum = Elum(0.8f);
+		Assert.True(Until(() => elum.m_eCurrentState == SM.ElumUnmountedFollowIdle));
+		GameObject go = new GameObject("Honey");
+		go.SetActive(false);
+		go.transform.position = new Vector3(-6f, 0f, 0f);
+		Honey honey = go.AddComponent<Honey>();
+		honey.m_cFrontSpline = GameObject.Find("Floor Spline").GetComponent<BezierSplineGO>();
+		honey.m_bEnabled = false;
+		go.SetActive(true);
+
+		// Honey that is switched off draws him not; switched on, he walks to it.
+		Step(10);
+		Assert.Equal(SM.ElumUnmountedFollowIdle, elum.m_eCurrentState);
+		honey.m_bEnabled = true;
+		Assert.True(Until(() => elum.m_eCurrentState == SM.ElumUnmountedHoneyWalk, 10));
+	}
+
+	// Elum walking into a manual bell rings it; the level's scripted event answers by striking the Elum bell.
+	[Fact]
+	public void J24_ElumRingsAManualBellThatStrikesTheElumBell()
+	{
+		Playing();
+		GameObject bellGO = new GameObject("ElumBell");
+		bellGO.SetActive(false);
+		bellGO.AddComponent<Animator>();
+		bellGO.AddComponent<Savable>();
+		ElumBell bell = bellGO.AddComponent<ElumBell>();
+		bell.m_cShockwave = bellGO.AddComponent<Shockwave>();
+		bellGO.SetActive(true);
+		GameObject manual = new GameObject("ManualElumBell");
+		manual.layer = PhysicsMasks.TriggerLayer;
+		manual.transform.position = new Vector3(3f, 1.5f, 0f);
+		BoxCollider box = manual.AddComponent<BoxCollider>();
+		box.isTrigger = true;
+		box.size = new Vector3(1f, 2f, 4f);
+		manual.AddComponent<Savable>();
+		manual.AddComponent<ManualElumBell>();
+		ScriptedEvent scripted = manual.AddComponent<ScriptedEvent>();
+		scripted.ScriptedInputs[0].InputEvent = ScriptedEvent.ScriptedEventMethod.RingBell;
+		scripted.ScriptedInputs[0].InputMask = ScriptedEvent.ScriptedEventMask.Elum;
+		scripted.ScriptedInputs[0].ScriptedOutputs[0].OutputEvent = ScriptedEvent.ScriptedEventMethod.ElumBellActivate;
+		scripted.ScriptedInputs[0].ScriptedOutputs[0].OutputTransform = bellGO.transform;
+		Step(2);
+		Assert.Equal(SM.ElumBellIdle, bell.m_eCurrentState);
+
+		Elum(3f);
+		Assert.True(Until(() => bell.m_eCurrentState == SM.ElumBellStrike, 10));
+	}
+}

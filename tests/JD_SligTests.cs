@@ -1,0 +1,89 @@
+using UnityEngine;
+using Xunit;
+
+// J25: Sligs beside Abe in the first level, run by the frame loop.
+public class JD_SligTests
+{
+	public JD_SligTests()
+	{
+		FrameLoop.Reset();
+	}
+
+	[Fact]
+	public void SligsSeeAbeAndWakeAtHisHelloWhenInHearing()
+	{
+		JD_World.Level();
+		Slig guard = JD_World.Slig(5f, -90f, Slig.InitialStates.Patrol);
+		Slig near = JD_World.Slig(-3f, 90f, Slig.InitialStates.Sleep);
+		Slig far = JD_World.Slig(-20f, 90f, Slig.InitialStates.Sleep);
+		guard.gameObject.SetActive(true);
+		near.gameObject.SetActive(true);
+		far.gameObject.SetActive(true);
+		JD_World.Step(5);
+		// The guard sees Abe and takes aim; the sleepers sleep.
+		Assert.Equal(JAWStateMachine.SMStates.SligShootAim, guard.m_eCurrentState);
+		Assert.True(guard.Animator.GetBool("tAim"));
+		Assert.Equal(JAWStateMachine.SMStates.SligSleepIdle, near.m_eCurrentState);
+
+		// While input is ignored Abe says nothing and nobody wakes.
+		InputManager.IgnorePlayerInput = true;
+		JD_World.Press(KeyCode.Alpha1);
+		JD_World.Step(3);
+		InputManager.IgnorePlayerInput = false;
+		Assert.Equal(JAWStateMachine.SMStates.SligSleepIdle, near.m_eCurrentState);
+
+		// Hello (gamespeak slot 1): the Slig within hearing wakes; the far one sleeps on.
+		JD_World.Press(KeyCode.Alpha1);
+		JD_World.Step(3);
+		Assert.Equal(JAWStateMachine.SMStates.SligBrainlessWakeUp, near.m_eCurrentState);
+		Assert.Equal(JAWStateMachine.SMStates.SligSleepIdle, far.m_eCurrentState);
+	}
+
+	[Fact]
+	public void ChantingPossessesASligThatBecomesThePlayer()
+	{
+		Abe abe = JD_World.Level();
+		GameObject range = JD_World.Kid("PossessionRange", abe.gameObject);
+		range.transform.localScale = new Vector3(30f, 10f, 10f);
+		abe.m_cPossessionRange = range.AddComponent<OOBB>();
+		GameObject effect = FrameLoop.NewPrefab("PossessionEffect");
+		effect.AddComponent<ParticleSystem>().loop = false;
+		effect.AddComponent<PossessionEffect>();
+		abe.m_cPossessionEffectPrefab = effect;
+		Slig slig = JD_World.Slig(-5f, -90f, Slig.InitialStates.Patrol);
+		slig.gameObject.SetActive(true);
+		JD_World.Step(5);
+
+		Input.SetKey(KeyCode.Q, true);
+		Assert.True(Scenes.RunUntil(() => slig.m_eCurrentState == JAWStateMachine.SMStates.SligPlayerPossessed, 60));
+		Input.SetKey(KeyCode.Q, false);
+		Assert.Equal(JAWStateMachine.SMStates.AbePossession, abe.m_eCurrentState);
+		Assert.Same(slig, App.Player);
+		Assert.Equal(global::Slig.SligBrain.Player, slig.Brain);
+
+		// Once the possession effect has played out the Slig greets in its own voice; that one-shot waits for the
+		// animator controller (art, not here) to bring it back to idle.
+		Assert.True(Scenes.RunUntil(() => slig.m_eCurrentState != JAWStateMachine.SMStates.SligPlayerPossessed, 400));
+		Assert.Contains(slig.m_eCurrentState, new[] { JAWStateMachine.SMStates.SligBrainlessGamespeakHi, JAWStateMachine.SMStates.SligBrainlessGamespeakLaugh });
+		Assert.Same(slig, App.Player);
+	}
+
+	[Fact]
+	public void AnEventIsHeardInItsFrameAndTheNextFromLiveSendersOnly()
+	{
+		GameObject abe = new GameObject("Abe");
+		GameObject slig = new GameObject("Slig");
+		FrameLoop.Step();
+		EventEar.GetInstance().PostEvent(EventEar.Event.Noise, abe.transform);
+		EventEar.GetInstance().PostEvent(EventEar.Event.Noise, slig.transform);
+		EventEar.GetInstance().PostEvent(EventEar.Event.Noise, abe.transform);
+		Assert.Equal(2, EventEar.GetInstance().GetEventSenders(EventEar.Event.Noise).Count);
+		Assert.False(EventEar.GetInstance().CheckEvent(EventEar.Event.Gunshot));
+		Object.Destroy(slig);
+		FrameLoop.Step();
+		Assert.Equal(new[] { abe.transform }, EventEar.GetInstance().GetEventSenders(EventEar.Event.Noise));
+		FrameLoop.Step();
+		Assert.False(EventEar.GetInstance().CheckEvent(EventEar.Event.Noise));
+		Assert.Empty(EventEar.GetInstance().GetEventSenders(EventEar.Event.None));
+	}
+}
