@@ -201,12 +201,51 @@ public static class Scenes
 		MakePrefab("MoviePlayer", screen.transform).AddComponent<MediaPlayerCtrl>();
 		cMovie.MovieScreen = screen.transform;
 		GameObject subtitle = MakePrefab("MovieSubtitle");
-		subtitle.AddComponent<Subtitles>().lineQuads = new Transform[0];
+		// Two lines of text, each a quad whose material TextPrint gives the line's texture.
+		Transform[] lines = new Transform[2];
+		for (int i = 0; i < lines.Length; i++)
+		{
+			lines[i] = Make("Line" + (i + 1), subtitle.transform).transform;
+			lines[i].gameObject.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Unlit/Transparent"));
+			lines[i].gameObject.AddComponent<TextPrint>();
+		}
+		subtitle.AddComponent<Subtitles>().lineQuads = lines;
 		cMovie.MovieSubtitle = subtitle.transform;
 
+		cApp.m_pauseMenuPrefab = BuildPauseMenu();
+	}
+
+	// The pause menu that App's Paused state puts up at the main camera: its own panels (resume, quick
+	// save, load, settings, quit; quick load, restart checkpoint, restart chapter), the menu panels every
+	// MenuController holds, the help pages and NGUI's camera.
+	static GameObject BuildPauseMenu()
+	{
 		GameObject pause = MakePrefab("PauseMenu");
-		pause.AddComponent<pauseMenuController>();
-		cApp.m_pauseMenuPrefab = pause;
+		pauseMenuController menu = pause.AddComponent<pauseMenuController>();
+		menu.m_cCamera = pause.AddComponent<Camera>();
+		pause.AddComponent<UICamera>();
+		foreach (string help in new string[] { "HelpWalkRun", "HelpJump", "HelpUse", "HelpCrouch", "HelpSneak", "HelpChant", "HelpThrow", "HelpGamespeak1", "HelpGamespeak2" })
+		{
+			Make(help, pause.transform);
+		}
+		menu.m_cBackgroundAnimator = Child<Animator>(pause.transform, "Background");
+		menu.m_cColourTween = Child<TweenColor>(pause.transform, "Tint");
+		menu.m_subSettingsLable = Text(pause.transform, "SubSettingsLabel");
+		menu.m_cButtonLayout = Make("ButtonLayout", pause.transform).transform;
+		Transform panel = PanelObject(menu, "Main");
+		Button<MainMenuButton>(panel, "Resume", menu, "AnimateMenuBackToGame");
+		Button<MainMenuButton>(panel, "QuickSave", menu, "DoQuickSave");
+		Button<MainMenuButton>(panel, "Load", menu, "ActivateLoadGameMenu");
+		Button<MainMenuButton>(panel, "Settings", menu, "ActivateSettings");
+		Button<MainMenuButton>(panel, "Quit", menu, "QuitConfirmation");
+		menu.m_cMainPausePanel = AddPanel<MainMenuPanel>(panel, menu);
+		panel = PanelObject(menu, "LoadGame");
+		menu.m_cLoadQuickSaveButton = Button<MainMenuButton>(panel, "QuickLoad", menu, "QuickLoadConfirmation");
+		Button<MainMenuButton>(panel, "RestartCheckpoint", menu, "RestartCheckpointConfirmation");
+		Button<MainMenuButton>(panel, "RestartChapter", menu, "RestartChapterConfirmation");
+		menu.m_cLoadGamePanel = AddPanel<MainMenuPanel>(panel, menu);
+		MenuPanels(menu);
+		return pause;
 	}
 
 	static T Child<T>(Transform parent, string name) where T : Component
@@ -229,14 +268,14 @@ public static class Scenes
 
 	// A panel's object; its panel component is added last (AddPanel), so that the labels and
 	// buttons it reads in Awake and OnEnable are awake before it.
-	static Transform PanelObject(MainMenuController menu, string name)
+	static Transform PanelObject(MenuController menu, string name)
 	{
 		GameObject go = Make(name, menu.transform);
 		go.AddComponent<Animator>();
 		return go.transform;
 	}
 
-	static T AddPanel<T>(Transform go, MainMenuController menu) where T : MainMenuPanel
+	static T AddPanel<T>(Transform go, MenuController menu) where T : MainMenuPanel
 	{
 		T panel = go.gameObject.AddComponent<T>();
 		panel.m_cMenuController = menu;
@@ -244,7 +283,7 @@ public static class Scenes
 		return panel;
 	}
 
-	static T AddScrollPanel<T>(Transform go, MainMenuController menu) where T : ScrollViewPanel
+	static T AddScrollPanel<T>(Transform go, MenuController menu) where T : ScrollViewPanel
 	{
 		Animator background = Child<Animator>(go, "Background");
 		UIScrollView view = Child<UIScrollView>(go, "ScrollView");
@@ -562,7 +601,14 @@ public static class Scenes
 		board.m_cLine8 = lines[7];
 		menu.m_cLeaderBoard = board;
 
-		panel = PanelObject(menu, "Settings");
+		MenuPanels(menu);
+	}
+
+	// The settings, controller-layout and confirmation panels that MenuController.Start sets up; the front
+	// end and the pause menu both hold them.
+	static void MenuPanels(MenuController menu)
+	{
+		Transform panel = PanelObject(menu, "Settings");
 		foreach (string page in new string[] { "SettingsToControls", "SettingsToGraphics", "SettingsToAudio" })
 		{
 			Button<MainMenuButton>(panel, page, menu, page);
@@ -653,9 +699,69 @@ public static class Scenes
 		target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
 	}
 
-	// Zulag1_p1 as far as a new game needs it: level and game settings, Abe's camera, a straight
-	// walkable spline over a floor, entry point A and Abe.
-	static void BuildFirstLevel()
+	// The same distance at every difficulty.
+	static DifficultyValuesFloat Metres(float f)
+	{
+		return new DifficultyValuesFloat(new DifficultyValuesFloat.DifficultyDataFloat(App.DifficultyLevel.Easy, f), new DifficultyValuesFloat.DifficultyDataFloat(App.DifficultyLevel.Normal, f), new DifficultyValuesFloat.DifficultyDataFloat(App.DifficultyLevel.Hard, f));
+	}
+
+	// An ammo counter: FloatingNumber.Awake takes its Animator and the TextMesh below it.
+	static FloatingNumber Counter(Transform parent, string name)
+	{
+		GameObject go = Make(name, parent);
+		go.AddComponent<Animator>();
+		Child<TextMesh>(go.transform, "Text");
+		return go.AddComponent<FloatingNumber>();
+	}
+
+	// A character's body as Character.Awake takes it.
+	static GameObject Body(GameObject go)
+	{
+		go.AddComponent<Animator>();
+		go.AddComponent<CharacterController>();
+		go.AddComponent<SmartSplineController>();
+		go.AddComponent<Savable>();
+		go.AddComponent<UpperBodyControl>();
+		Make("Blob Shadow", go.transform);
+		return go;
+	}
+
+	// A chant bird under its own root (the code destroys a bird's parent); its sphere is a trigger, as
+	// ChantBird.OnTriggerEnter meets Abe and the return points with it.
+	static GameObject ChantBirdPrefab(string name)
+	{
+		GameObject root = MakePrefab(name);
+		GameObject bird = Make("ChantBird", root.transform);
+		bird.AddComponent<Animator>();
+		bird.AddComponent<SphereCollider>().isTrigger = true;
+		ChantBird chantBird = bird.AddComponent<ChantBird>();
+		chantBird.m_cRenderer = bird.AddComponent<MeshRenderer>();
+		chantBird.m_cLandingCollider = Child<SphereCollider>(bird.transform, "Landing");
+		chantBird.m_cRespawnHitParticle = MakePrefab("RespawnHit");
+		return root;
+	}
+
+	// A throwable as GameSettings holds it: body, trail, throw particles and its pick-up ranges.
+	static Transform Item<T>(string name) where T : PickUp
+	{
+		GameObject go = MakePrefab(name);
+		go.AddComponent<Rigidbody>();
+		go.AddComponent<BoxCollider>().size = new Vector3(0.2f, 0.2f, 0.2f);
+		go.AddComponent<SphereCollider>().radius = 0.1f;
+		go.AddComponent<SmartSplineController>();
+		go.AddComponent<Savable>();
+		go.AddComponent<TrailRenderer>();
+		T item = go.AddComponent<T>();
+		item.m_cThrowParticle = Child<ParticleSystem>(go.transform, "ThrowParticle");
+		item.m_cPickupRange = Child<Sphere>(go.transform, "PickupRange");
+		item.m_cAutomaticPickupRange = Child<Sphere>(go.transform, "AutomaticPickupRange");
+		item.m_cAutomaticPickupRange.transform.localScale = new Vector3(2f, 2f, 2f);
+		return go.transform;
+	}
+
+	// Zulag1_p1 as far as a new game needs it: level and game settings with the prefabs the code
+	// spawns, Abe's camera, a straight walkable spline over a floor, entry point A and Abe.
+	public static void BuildFirstLevel()
 	{
 		GameObject level = Make("LevelSettings");
 		level.AddComponent<LevelSettings>();
@@ -663,21 +769,41 @@ public static class Scenes
 		GameSettings game = Make("GameSettings").AddComponent<GameSettings>();
 		game.m_Gravity = -9.81f;
 		game.m_CharacterGravity = -9.81f;
-		// The birds Abe's chant sends circling.
-		GameObject birdRoot = MakePrefab("SavableChantBird");
-		GameObject bird = MakePrefab("ChantBird", birdRoot.transform);
-		bird.AddComponent<Animator>();
-		bird.AddComponent<SphereCollider>();
-		bird.AddComponent<Savable>();
-		ChantBird chantBird = bird.AddComponent<ChantBird>();
-		chantBird.m_cRenderer = bird.AddComponent<MeshRenderer>();
-		chantBird.m_cLandingCollider = MakePrefab("Landing", bird.transform).AddComponent<SphereCollider>();
-		game.m_savableChantBirdPrefab = birdRoot;
+		// The birds of Abe's chant, his death orbs and his respawn; the level's own perched birds are saved.
+		game.m_chantBirdPrefab = ChantBirdPrefab("ChantBird");
+		game.m_savableChantBirdPrefab = ChantBirdPrefab("SavableChantBird");
+		game.m_savableChantBirdPrefab.GetComponentInChildren<ChantBird>().gameObject.AddComponent<Savable>();
+		Transform rock = Item<Rock>("Rock");
+		rock.GetComponent<Rock>().m_dissolveEffect = MakePrefab("RockDissolve");
+		game.m_RockPrefab = rock;
+		game.m_CoinPrefab = Item<Coin>("Coin");
+		game.m_shrykullPulsePrefab = MakePrefab("ShrykullPulse").AddComponent<Pulse>().transform;
+		GameObject shrykull = Body(MakePrefab("Shrykull"));
+		Child<Shrykull>(shrykull.transform, "Lightning");
+		ShyrkullController controller = shrykull.AddComponent<ShyrkullController>();
+		controller.m_cFireParticle = Make("Fire", shrykull.transform);
+		controller.m_cLight = Make("Light", shrykull.transform);
+		controller.m_cFireParticleCooldown = MakePrefab("FireCooldown");
+		game.m_shrykullPrefab = shrykull.transform;
+		GameObject rider = Body(MakePrefab("AbeElum"));
+		AbeElum abeElum = rider.AddComponent<AbeElum>();
+		abeElum.m_cAbeRoot = Make("AbeRoot", rider.transform).transform;
+		abeElum.m_cAbeRenderer = Child<SkinnedMeshRenderer>(rider.transform, "AbeMesh");
+		abeElum.m_cElumRenderer = Child<SkinnedMeshRenderer>(rider.transform, "ElumMesh");
+		abeElum.m_cAbeRenderer.sharedMaterial = new Material(Shader.Find("Diffuse"));
+		abeElum.m_cElumRenderer.sharedMaterial = new Material(Shader.Find("Diffuse"));
+		abeElum.m_cPossessionRange = Child<OOBB>(rider.transform, "PossessionRange");
+		game.m_cAbeElumPrefab = rider;
 
 		GameObject camera = Make("AbeCam");
 		camera.tag = "MainCamera";
 		camera.AddComponent<Camera>();
+		// DynamicCamera gets its Animator (required) and the shake in Awake, and pausing switches both
+		// off; the shake comes after it, so it adds to the rotation DynamicCamera sets in LateUpdate.
+		camera.SetActive(false);
 		camera.AddComponent<DynamicCamera>();
+		camera.AddComponent<CameraShake>();
+		camera.SetActive(true);
 		camera.transform.position = new Vector3(0f, 2f, -10f);
 
 		GameObject spline = Make("Floor Spline");
@@ -715,20 +841,44 @@ public static class Scenes
 		abe.AddComponent<SmartSplineController>();
 		Savable abeSavable = abe.AddComponent<Savable>();
 		abe.AddComponent<LineRenderer>();
-		abe.AddComponent<DeathPlaneEvent>();
+		// A fall into a death plane ends in a respawn at the checkpoint.
+		abe.AddComponent<DeathPlaneEvent>().m_bResetGame = true;
 		abe.AddComponent<UpperBodyControl>();
-		FloatingNumber pickups = Child<FloatingNumber>(abe.transform, "PickupCounter");
-		FloatingNumber shrykull = Child<FloatingNumber>(abe.transform, "ShrykullCounter");
+		FloatingNumber pickups = Counter(abe.transform, "PickupCounter");
+		FloatingNumber shrykullCounter = Counter(abe.transform, "ShrykullCounter");
 		Make("Blob Shadow", abe.transform);
 		Transform chest = Make("Chest", abe.transform).transform;
 		chest.localPosition = new Vector3(0f, 1.2f, 0f);
+		// 20 m along his facing (his z, the spline), 6 m high and deep.
+		OOBB range = Child<OOBB>(abe.transform, "PossessionRange");
+		range.transform.localScale = new Vector3(6f, 6f, 20f);
 		ChantBirdRingContoller ring = Child<ChantBirdRingContoller>(abe.transform, "ChantBirdRing");
 		Abe cAbe = abe.AddComponent<Abe>();
 		abeSavable.ObjectToSave = cAbe;
 		cAbe.m_cPickupAmmoCounter = pickups;
-		cAbe.m_cShrykullAmmoCounter = shrykull;
+		cAbe.m_cShrykullAmmoCounter = shrykullCounter;
 		cAbe.m_Chest = chest;
+		cAbe.m_LeftHand = Make("LeftHand", abe.transform).transform;
+		cAbe.m_RightHand = Make("RightHand", abe.transform).transform;
+		cAbe.m_cPossessionRange = range;
 		cAbe.m_cChantParticlePrefab = MakePrefab("ChantParticles");
+		// The possession's particles run once and the possession waits for them to die out.
+		GameObject effect = MakePrefab("PossessionEffect");
+		effect.AddComponent<ParticleSystem>().loop = false;
+		effect.AddComponent<PossessionEffect>();
+		cAbe.m_cPossessionEffectPrefab = effect;
+		// The comment on Character.GetFallDamage: damage from 4 m, a 4 m zone, so death beyond 8 m.
+		cAbe.m_cFallDamageStartRange = Metres(4f);
+		cAbe.m_cFallDamageDeathRange = Metres(8f);
+		cAbe.m_cGibs = MakePrefab("AbeGibs").transform;
+		// Death: orbs that turn into birds; respawn: birds fly in to the gathering light, then the glow.
+		GameObject orbs = MakePrefab("DeathOrbs");
+		orbs.AddComponent<ParticleSystem>();
+		orbs.AddComponent<DeathOrbsToBirds>();
+		cAbe.m_cDeathOrbsPrefab = orbs;
+		cAbe.m_cRespawnAccumulatePrefab = MakePrefab("RespawnAccumulate");
+		cAbe.m_cRespawnAccumulatePrefab.AddComponent<ParticleSystem>();
+		cAbe.m_cRespawnGlowPrefab = MakePrefab("RespawnGlow");
 		ring.m_cCharacter = cAbe;
 	}
 }

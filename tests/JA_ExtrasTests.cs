@@ -41,12 +41,45 @@ public class JA_ExtrasTests : JA_FrontEnd
 		Assert.Same(Menu.m_cExtras.m_buttons[4].gameObject, UICamera.selectedObject);
 	}
 
+	// The best records are statics that stay until the game's load reads over them, so a chapter
+	// finished by an earlier test keeps its time. The game's own load (LeaderBoardDataHandler.IO)
+	// reads here what a settings file from before any finished chapter holds: nothing queued, and
+	// every board at the no-time-yet value with no mudokons.
+	static void LoadNoLeaderBoardRecords()
+	{
+		int nNone = 0;
+		float fNoTime = 3.599999e+06f;
+		int nBoards = 3 * (int)LeaderBoardDataHandler.Category.Last;
+		IOStream.Open(IOStream.IOMethod.Write, 0);
+		IOStream.IOFileHeader(0u, 1);
+		IOStream.IO(ref nNone);
+		for (int i = 0; i < nBoards; i++)
+		{
+			IOStream.IO(ref fNoTime);
+			IOStream.IO(ref nNone);
+			IOStream.IO(ref fNoTime);
+			IOStream.IO(ref nNone);
+		}
+		for (int i = 0; i < nBoards; i++)
+		{
+			IOStream.IO(ref nNone);
+		}
+		byte[] abRecords = IOStream.GetIOStreamBuffer();
+		IOStream.Close();
+		IOStream.Open(IOStream.IOMethod.Read, 0, abRecords);
+		IOStream.IOFileHeader(0u, 1);
+		LeaderBoardDataHandler.IO();
+		IOStream.Close();
+	}
+
 	[Fact]
 	public void SignedOutTheLeaderBoardUploadsTheBestScoreAndShowsTheLoginErrorThatCannotBeCancelled()
 	{
 		// Only the upload service is signed in (the test's own call); the boards' own check says signed out.
 		MELNOVELSocial.StandInSetSignedIn(true);
+		MELNOVELSocial.StandInLeaderboardScores.Clear();
 		Scenes.BuildBoot();
+		LoadNoLeaderBoardRecords();
 		App.getInstance().m_bLoadFrontEndAtLeaderBoard = true;
 		LeaderBoardDataHandler.UpdateLeaderBoardHandler(LeaderBoardDataHandler.Category.ChapterTime1RuptureFarms, App.getInstance().m_eDifficultyLevel, 300f, 5, 250f, 4);
 		Assert.True(Scenes.RunUntil(() => Menu != null && Menu.m_bIsInConfirmation && !Menu.AreControlsDisabled(), 600));

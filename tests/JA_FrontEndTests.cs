@@ -2,8 +2,9 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// The JA_ tests start the game from the host's scenes, in a save folder of their own, and work the
-// front end with keys and NGUI clicks as a player does.
+// The JA_ tests start the game from the host's scenes, each in a new save folder of its own (other
+// runs of the suite may work at the same time), and work the front end with keys and NGUI clicks
+// as a player does.
 public abstract class JA_FrontEnd
 {
 	protected JA_FrontEnd()
@@ -16,12 +17,7 @@ public abstract class JA_FrontEnd
 		InputManager.SetDefaultTouchLayout();
 		Input.SetJoystickNames(new string[0]);
 		MELNOVELSocial.StandInSetSignedIn(false);
-		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "JA_" + GetType().Name);
-		if (Directory.Exists(Application.persistentDataPath))
-		{
-			Directory.Delete(Application.persistentDataPath, true);
-		}
-		Directory.CreateDirectory(Application.persistentDataPath);
+		Application.persistentDataPath = Directory.CreateTempSubdirectory("JA_").FullName;
 	}
 
 	protected static MainMenuController Menu

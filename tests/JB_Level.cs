@@ -16,22 +16,12 @@ static class JB_Level
 		return strPath;
 	}
 
-	// The host's Zulag1_p1 builder (private in host/Scenes.cs).
-	static void HostLevel()
-	{
-		typeof(Scenes).GetMethod("BuildFirstLevel", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, null);
-	}
-
 	// The host's level with Abe, and the job's objects beside him.
 	public static void Register(string strLevel, Action extras)
 	{
 		FrameLoop.RegisterScene(strLevel, () =>
 		{
-			HostLevel();
-			// The level camera's Animator and CameraShake, which DynamicCamera gets in Awake and pausing uses.
-			GameObject cam = GameObject.Find("AbeCam");
-			cam.AddComponent<Animator>();
-			cam.AddComponent<CameraShake>();
+			Scenes.BuildFirstLevel();
 			if (extras != null)
 			{
 				extras();

@@ -96,62 +96,6 @@ public class JC_AbeTests
 		return elum;
 	}
 
-	// Abe's possession range and the effect a possession sends (inspector fields of his prefab).
-	static void Possessing(Abe abe)
-	{
-		OOBB range = Child<OOBB>(abe.gameObject, "PossessionRange");
-		range.transform.localScale = new Vector3(20f, 6f, 6f);
-		abe.m_cPossessionRange = range;
-		GameObject effect = FrameLoop.NewPrefab("PossessionEffect");
-		ParticleSystem particles = effect.AddComponent<ParticleSystem>();
-		particles.loop = false;
-		particles.startLifetime = 0.2f;
-		effect.AddComponent<PossessionEffect>();
-		abe.m_cPossessionEffectPrefab = effect;
-	}
-
-	// Abe's ammo counters as his prefab holds them: a FloatingNumber with its Animator and a TextMesh.
-	static void Counters(Abe abe)
-	{
-		abe.m_cPickupAmmoCounter = Counter(abe, "PickupAmmoCounter");
-		abe.m_cShrykullAmmoCounter = Counter(abe, "ShrykullAmmoCounter");
-	}
-
-	static FloatingNumber Counter(Abe abe, string name)
-	{
-		GameObject go = new GameObject(name);
-		go.SetActive(false);
-		go.transform.parent = abe.transform;
-		go.AddComponent<Animator>();
-		Child<TextMesh>(go, "Text");
-		FloatingNumber counter = go.AddComponent<FloatingNumber>();
-		go.SetActive(true);
-		return counter;
-	}
-
-	// A throwable as GameSettings holds it: body, trail, throw particles and its pick-up ranges.
-	static Transform Item<T>(string name) where T : PickUp
-	{
-		GameObject go = FrameLoop.NewPrefab(name);
-		go.AddComponent<Rigidbody>();
-		go.AddComponent<BoxCollider>().size = new Vector3(0.2f, 0.2f, 0.2f);
-		go.AddComponent<SphereCollider>().radius = 0.1f;
-		go.AddComponent<SmartSplineController>();
-		go.AddComponent<Savable>();
-		go.AddComponent<TrailRenderer>();
-		T item = go.AddComponent<T>();
-		item.m_cThrowParticle = Child<ParticleSystem>(go, "ThrowParticle");
-		item.m_cPickupRange = Child<Sphere>(go, "PickupRange");
-		item.m_cAutomaticPickupRange = Child<Sphere>(go, "AutomaticPickupRange");
-		item.m_cAutomaticPickupRange.transform.localScale = new Vector3(2f, 2f, 2f);
-		return go.transform;
-	}
-
-	static DifficultyValuesFloat Metres(float f)
-	{
-		return new DifficultyValuesFloat(new DifficultyValuesFloat.DifficultyDataFloat(App.getInstance().m_eDifficultyLevel, f));
-	}
-
 	[Fact]
 	public void J20_KeysMoveAbeIntoTheStatesHisCodeNames()
 	{
@@ -219,12 +163,10 @@ public class JC_AbeTests
 	// Gravity is the code's own motion: he falls, and the fall's length decides landing or death.
 	[Theory]
 	[InlineData(1.5f, SM.AbeLandStart)]
-	[InlineData(8f, SM.AbeDeathFallFloor)]
+	[InlineData(10f, SM.AbeDeathFallFloor)]
 	public void J20_AFallLandsOrKillsByItsHeight(float fHeight, SM eState)
 	{
 		Abe abe = Playing();
-		abe.m_cFallDamageStartRange = Metres(3f);
-		abe.m_cFallDamageDeathRange = Metres(6f);
 		abe.transform.position = new Vector3(0f, fHeight, 0f);
 		Step(2);
 		Assert.Equal(SM.AbeFall, abe.m_eCurrentState);
@@ -237,7 +179,6 @@ public class JC_AbeTests
 	public void J21_ChantPossessesASligAndItsDeathHandsBackToAbe()
 	{
 		Abe abe = Playing();
-		Possessing(abe);
 		Slig slig = SleepingSlig(3f);
 		Step(5);
 		Assert.Equal(SM.SligSleepIdle, slig.m_eCurrentState);
@@ -291,24 +232,6 @@ public class JC_AbeTests
 	public void J21_TheShrykullIsGainedUsedAndSpent()
 	{
 		Abe abe = Playing();
-		GameSettings settings = GameSettings.getInstance();
-		GameObject pulse = FrameLoop.NewPrefab("ShrykullPulse");
-		pulse.AddComponent<Pulse>();
-		settings.m_shrykullPulsePrefab = pulse.transform;
-		GameObject shrykull = FrameLoop.NewPrefab("Shrykull");
-		shrykull.AddComponent<Animator>();
-		shrykull.AddComponent<CharacterController>();
-		shrykull.AddComponent<SmartSplineController>();
-		shrykull.AddComponent<Savable>();
-		shrykull.AddComponent<UpperBodyControl>();
-		Child<Transform>(shrykull, "Blob Shadow");
-		Child<Shrykull>(shrykull, "Lightning");
-		ShyrkullController controller = shrykull.AddComponent<ShyrkullController>();
-		controller.m_cFireParticle = Child<Transform>(shrykull, "Fire").gameObject;
-		controller.m_cLight = Child<Transform>(shrykull, "Light").gameObject;
-		controller.m_cFireParticleCooldown = FrameLoop.NewPrefab("FireCooldown");
-		settings.m_shrykullPrefab = shrykull.transform;
-		Counters(abe);
 
 		abe.AddShrykullCharges(1);
 		Step(2);
@@ -358,13 +281,6 @@ public class JC_AbeTests
 	public void J23_AbeAimsAndThrowsWhatHeHolds()
 	{
 		Abe abe = Playing();
-		Counters(abe);
-		abe.m_LeftHand = Child<Transform>(abe.gameObject, "LeftHand");
-		abe.m_RightHand = Child<Transform>(abe.gameObject, "RightHand");
-		Transform rock = Item<Rock>("Rock");
-		rock.GetComponent<Rock>().m_dissolveEffect = FrameLoop.NewPrefab("RockDissolve");
-		GameSettings.getInstance().m_RockPrefab = rock;
-		GameSettings.getInstance().m_CoinPrefab = Item<Coin>("Coin");
 		Assert.Equal(ePickUpType.Rock, LevelSettings.getInstance().PickUpType);
 
 		// Interact with nothing in reach: the no-ammo shrug.
@@ -429,7 +345,7 @@ public class JC_AbeTests
 	public void J23_InteractNearARockCrouchesToPickItUp()
 	{
 		Abe abe = Playing();
-		Transform rock = (Transform)Object.Instantiate(Item<Rock>("Rock"), new Vector3(0.5f, 0.1f, 0f), Quaternion.identity);
+		Transform rock = (Transform)Object.Instantiate(GameSettings.rockPrefab, new Vector3(0.5f, 0.1f, 0f), Quaternion.identity);
 		Step(2);
 		Hold(KeyCode.E);
 		Assert.Equal(SM.AbeToCrouched, abe.m_eCurrentState);
@@ -440,21 +356,6 @@ public class JC_AbeTests
 	public void J24_AbeMountsElumAndRidesAsAbeElum()
 	{
 		Abe abe = Playing();
-		GameObject rider = FrameLoop.NewPrefab("AbeElum");
-		rider.AddComponent<Animator>();
-		rider.AddComponent<CharacterController>();
-		rider.AddComponent<SmartSplineController>();
-		rider.AddComponent<Savable>();
-		rider.AddComponent<UpperBodyControl>();
-		Child<Transform>(rider, "Blob Shadow");
-		AbeElum abeElum = rider.AddComponent<AbeElum>();
-		abeElum.m_cAbeRoot = Child<Transform>(rider, "AbeRoot");
-		abeElum.m_cAbeRenderer = Child<SkinnedMeshRenderer>(rider, "AbeMesh");
-		abeElum.m_cElumRenderer = Child<SkinnedMeshRenderer>(rider, "ElumMesh");
-		abeElum.m_cAbeRenderer.sharedMaterial = new Material(Shader.Find("Diffuse"));
-		abeElum.m_cElumRenderer.sharedMaterial = new Material(Shader.Find("Diffuse"));
-		abeElum.m_cPossessionRange = Child<OOBB>(rider, "PossessionRange");
-		GameSettings.getInstance().m_cAbeElumPrefab = rider;
 		Elum elum = Elum(0.8f);
 		Assert.True(Until(() => elum.m_eCurrentState == SM.ElumUnmountedFollowIdle));
 		Assert.Same(elum, abe.m_cElum);

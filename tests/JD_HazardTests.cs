@@ -141,9 +141,6 @@ public class JD_HazardTests
 	public void ChantFliesFormWordsWhileAbeChantsNearThem()
 	{
 		Abe abe = JD_World.Level();
-		GameObject range = JD_World.Kid("PossessionRange", abe.gameObject);
-		range.transform.localScale = new Vector3(30f, 10f, 10f);
-		abe.m_cPossessionRange = range.AddComponent<OOBB>();
 		Texture2D font = new Texture2D(256, 256);
 		for (int x = 0; x < 256; x++)
 		{

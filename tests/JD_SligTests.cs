@@ -43,13 +43,6 @@ public class JD_SligTests
 	public void ChantingPossessesASligThatBecomesThePlayer()
 	{
 		Abe abe = JD_World.Level();
-		GameObject range = JD_World.Kid("PossessionRange", abe.gameObject);
-		range.transform.localScale = new Vector3(30f, 10f, 10f);
-		abe.m_cPossessionRange = range.AddComponent<OOBB>();
-		GameObject effect = FrameLoop.NewPrefab("PossessionEffect");
-		effect.AddComponent<ParticleSystem>().loop = false;
-		effect.AddComponent<PossessionEffect>();
-		abe.m_cPossessionEffectPrefab = effect;
 		Slig slig = JD_World.Slig(-5f, -90f, Slig.InitialStates.Patrol);
 		slig.gameObject.SetActive(true);
 		JD_World.Step(5);

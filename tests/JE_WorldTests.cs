@@ -128,18 +128,12 @@ public class JE_WorldTests
 		return door;
 	}
 
-	// The host's first level, for a second scene that adds its own objects.
-	static void BuildLevel()
-	{
-		typeof(Scenes).GetMethod("BuildFirstLevel", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, null);
-	}
-
 	[Fact]
 	public void AbeGoesThroughAnOpenDoorIntoTheNextLevelAndOutOfItsEntryDoor()
 	{
 		FrameLoop.RegisterScene("Zulag1_p2_1", () =>
 		{
-			BuildLevel();
+			Scenes.BuildFirstLevel();
 			Door entry = MakeDoor("Door B", new Vector3(6f, 0f, 0f));
 			entry.gameObject.AddComponent<EntryPoint>().Id = EntryPoint.IdName.B;
 		});

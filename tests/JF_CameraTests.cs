@@ -39,7 +39,6 @@ public class JF_CameraTests
 		Slig slig = JD_World.Slig(abeX + 10f, -90f, Slig.InitialStates.Patrol);
 		slig.gameObject.SetActive(true);
 		Run(5);
-		App.abe.m_cPossessionEffectGameObject = new GameObject("PossessionEffect");
 		slig.Possessed(App.abe);
 		Run(90);
 		Assert.Same(slig, App.Player);
@@ -51,10 +50,6 @@ public class JF_CameraTests
 	public void ShakesSettleAndVolumesAndHotSpotsReframeTheCamera()
 	{
 		Transform cam = App.camera.transform;
-		if (cam.GetComponent<CameraShake>() == null)
-		{
-			cam.gameObject.AddComponent<CameraShake>();
-		}
 		Run(30);
 		Quaternion still = cam.rotation;
 

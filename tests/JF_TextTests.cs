@@ -11,13 +11,6 @@ public class JF_TextTests
 		Application.persistentDataPath = System.IO.Directory.CreateTempSubdirectory("jf").FullName;
 	}
 
-	static T Quad<T>(string name) where T : Component
-	{
-		GameObject go = new GameObject(name);
-		go.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Unlit/Transparent"));
-		return go.AddComponent<T>();
-	}
-
 	[Fact]
 	public void TheSystemLanguageSetsTheFontsAndItsTextReachesSubtitlesThroughText2Texture()
 	{
@@ -36,9 +29,8 @@ public class JF_TextTests
 		Assert.Same(App.getInstance().m_cJapaneseFont, cLabel.trueTypeFont);
 		Assert.True(cLabel.multiLine);
 
-		// A subtitle goes through Text2Texture onto the last line quad.
-		Subtitles subtitles = new GameObject("subtitles").AddComponent<Subtitles>();
-		subtitles.lineQuads = new Transform[] { Quad<TextPrint>("line1").transform, Quad<TextPrint>("line2").transform };
+		// A subtitle goes through Text2Texture onto the last line quad of the movie's subtitles.
+		Subtitles subtitles = ((Transform)Object.Instantiate(App.getInstance().GetComponent<Movie>().MovieSubtitle)).GetComponent<Subtitles>();
 		FrameLoop.Step();
 		subtitles.Display("fend_normal");
 		string text = LanguageManager.GetText("fend_normal");

@@ -121,7 +121,8 @@ public class DeviceVibration : MonoBehaviour
 	{
 		StopVibrationEvent(eEvent);
 		m_lstEvents.Add(eEvent);
-		m_lstTimeLeft.Add(GetLength(eEvent));
+		float fStrength;
+		m_lstTimeLeft.Add(GetLength(eEvent, out fStrength));
 		UpdateRumble();
 	}
 
@@ -189,25 +190,36 @@ public class DeviceVibration : MonoBehaviour
 		{
 			for (int i = 0; i < m_lstEvents.Count; i++)
 			{
-				m_fCurrentStrength = Mathf.Max(m_fCurrentStrength, GetStrength(m_lstEvents[i]));
+				float fStrength;
+				GetLength(m_lstEvents[i], out fStrength);
+				m_fCurrentStrength = Mathf.Max(m_fCurrentStrength, fStrength);
 			}
 		}
 	}
 
-	private static float GetLength(VibrationEvents eEvent)
+	/// <summary>
+	/// The event's length; its strength in fStrength.
+	/// </summary>
+	private static float GetLength(VibrationEvents eEvent, out float fStrength)
 	{
+		fStrength = 0.6f;
 		switch (eEvent)
 		{
 		case VibrationEvents.AbeChant:
 		case VibrationEvents.AbeTrain:
 		case VibrationEvents.RollingRockMoving:
+			fStrength = 0.25f;
 			return NO_END;
+		case VibrationEvents.CargoLiftInMotion:
+			fStrength = 0.25f;
+			return 1.0f;
+		case VibrationEvents.AbeUsesShrykull:
+			fStrength = 1.0f;
+			return 1.0f;
 		case VibrationEvents.StartNewGame:
 		case VibrationEvents.AbeGainsShrykullPower:
-		case VibrationEvents.AbeUsesShrykull:
 		case VibrationEvents.AbeUsesPortal:
 		case VibrationEvents.BigFaceDoorOpen:
-		case VibrationEvents.CargoLiftInMotion:
 			return 1.0f;
 		case VibrationEvents.PlayerFallsToDeath:
 		case VibrationEvents.PlayerKilledByCreature:
@@ -216,43 +228,23 @@ public class DeviceVibration : MonoBehaviour
 		case VibrationEvents.PlayerKilledByGrinder:
 		case VibrationEvents.AbeKnockedOverByExplosion:
 		case VibrationEvents.OnScreenExplosion:
+			fStrength = 1.0f;
+			return 0.6f;
 		case VibrationEvents.AbeZappedByChantSuppressor:
 		case VibrationEvents.MotionSensorAlarmTirggered:
 			return 0.6f;
 		case VibrationEvents.FrontEndScreenChange:
 		case VibrationEvents.StoryStonePageTurn:
-		case VibrationEvents.PlayerFart:
 		case VibrationEvents.ElumRun:
+			fStrength = 0.25f;
 			return 0.1f;
+		case VibrationEvents.PlayerFart:
+			return 0.1f;
+		case VibrationEvents.ShryukllZapsTarget:
+			fStrength = 1.0f;
+			return 0.3f;
 		default:
 			return 0.3f;
-		}
-	}
-
-	private static float GetStrength(VibrationEvents eEvent)
-	{
-		switch (eEvent)
-		{
-		case VibrationEvents.PlayerFallsToDeath:
-		case VibrationEvents.PlayerKilledByCreature:
-		case VibrationEvents.PlayerKilledByElectricGate:
-		case VibrationEvents.PlayerKilledByExplosion:
-		case VibrationEvents.PlayerKilledByGrinder:
-		case VibrationEvents.AbeKnockedOverByExplosion:
-		case VibrationEvents.OnScreenExplosion:
-		case VibrationEvents.AbeUsesShrykull:
-		case VibrationEvents.ShryukllZapsTarget:
-			return 1.0f;
-		case VibrationEvents.AbeChant:
-		case VibrationEvents.AbeTrain:
-		case VibrationEvents.RollingRockMoving:
-		case VibrationEvents.CargoLiftInMotion:
-		case VibrationEvents.FrontEndScreenChange:
-		case VibrationEvents.StoryStonePageTurn:
-		case VibrationEvents.ElumRun:
-			return 0.25f;
-		default:
-			return 0.6f;
 		}
 	}
 }

@@ -33,6 +33,14 @@ public class LoadingScreen : MonoBehaviour
 	// Update is called once per frame
 	void Update()
 	{
+		Fade(ref alpha, ref fadeDelta, ref fadeDelay);
+	}
+
+	/// <summary>
+	/// One frame of a fade; LoadingText's fade uses it too.
+	/// </summary>
+	public static void Fade(ref float alpha, ref float fadeDelta, ref float fadeDelay)
+	{
 		// The delay counts down first, and only then does alpha start moving. It is clamped to
 		// 0..1 and the fade stops at either end.
 		if (fadeDelay > 0)

@@ -20,27 +20,7 @@ public class LoadingText : MonoBehaviour
 
 	void Update()
 	{
-		// The delay counts down first, then alpha moves, clamped to 0..1; the fade stops at
-		// either end.
-		if (fadeDelay > 0)
-		{
-			fadeDelay -= JAWTime.deltaTime;
-		}
-		else
-		{
-			alpha += fadeDelta * JAWTime.deltaTime;
-
-			if (alpha > 1)
-			{
-				alpha = 1f;
-				fadeDelta = 0;
-			}
-			else if (alpha < 0)
-			{
-				alpha = 0;
-				fadeDelta = 0;
-			}
-		}
+		LoadingScreen.Fade(ref alpha, ref fadeDelta, ref fadeDelay);
 	}
 
 	/// <summary>

@@ -178,18 +178,9 @@ namespace Sony.NP
 			return cEntry;
 		}
 
-		/// <summary>
-		/// A player who signed out before the reply gets OnRankingError instead.
-		/// </summary>
 		static bool Answer()
 		{
-			if (User.IsSignedIn)
-			{
-				return true;
-			}
-			s_cLastError = new ResultCode("Ranking", ErrorCode.NP_ERR_NOT_SIGNED_IN);
-			Main.Raise(OnRankingError, "RankingError");
-			return false;
+			return Main.Answer("Ranking", OnRankingError, ref s_cLastError);
 		}
 	}
 }

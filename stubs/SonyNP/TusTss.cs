@@ -76,18 +76,9 @@ namespace Sony.NP
 			return cResult.lastError;
 		}
 
-		/// <summary>
-		/// A player who signed out before the reply gets OnTusTssError instead.
-		/// </summary>
 		static bool Answer()
 		{
-			if (User.IsSignedIn)
-			{
-				return true;
-			}
-			s_cLastError = new ResultCode("TusTss", ErrorCode.NP_ERR_NOT_SIGNED_IN);
-			Main.Raise(OnTusTssError, "TusTssError");
-			return false;
+			return Main.Answer("TusTss", OnTusTssError, ref s_cLastError);
 		}
 	}
 }
