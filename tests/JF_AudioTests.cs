@@ -8,20 +8,8 @@ public class JF_AudioTests
 {
 	public JF_AudioTests()
 	{
-		FrameLoop.Reset();
 		AkSoundEngine.StandInPostedEvents.Clear();
-		Application.persistentDataPath = System.IO.Directory.CreateTempSubdirectory("jf").FullName;
-		Scenes.BuildBoot();
-		Assert.True(Scenes.StartNewGameFromMenu(() => true, 900));
-		Assert.True(Scenes.RunUntil(() => Scenes.AppState == App.eState.Playing, 900));
-	}
-
-	static void Run(int frames)
-	{
-		for (int i = 0; i < frames; i++)
-		{
-			FrameLoop.Step();
-		}
+		JD_World.Level();
 	}
 
 	static List<string> Posted(GameObject on)
@@ -73,10 +61,10 @@ public class JF_AudioTests
 		input.ScriptedOutputs.Clear();
 		input.ScriptedOutputs.Add(Output(ScriptedEvent.ScriptedEventMethod.ChangeLevelMusic, music.transform, "Set_state_calm", "Set_state_tense", "Set_state_action"));
 		input.ScriptedOutputs.Add(Output(ScriptedEvent.ScriptedEventMethod.TriggerSoundEventOneShot, music.transform, "Play_alarm"));
-		Run(3);
+		JD_World.Step(3);
 		Assert.Equal(new string[] { null, "Play_music_zulag1", "Set_state_calm", "Play_alarm" }, Posted(on));
 		scripted.Input(ScriptedEvent.ScriptedEventMethod.TriggerEnter, (ScriptedEvent.ScriptedEventMask)int.MaxValue);
-		Run(1);
+		JD_World.Step(1);
 		Assert.DoesNotContain("Play_alarm", Posted(on));
 
 		// A Slig patrolling beyond its distance is not heard; one near Abe takes over the music,
@@ -88,7 +76,7 @@ public class JF_AudioTests
 		slig.position = App.abe.transform.position + new Vector3(8f, 0f, 0f);
 		music.PostMusicEvent(MusicSystem.eMusicEvent.SligPatrol, slig);
 		Assert.Equal(new string[] { "Set_state_slig" }, Posted(on));
-		Run((int)(music.mMinimumEventTime / FrameLoop.DeltaTime) + 2);
+		JD_World.Step((int)(music.mMinimumEventTime / FrameLoop.DeltaTime) + 2);
 		Assert.Equal(new string[] { "Set_state_action" }, Posted(on));
 	}
 
@@ -107,16 +95,16 @@ public class JF_AudioTests
 		trigger.rightSoundEvent = "Play_wind_right";
 		go.AddComponent<SoundVolumeModifier>().m_fVolumeModifer = 0.5f;
 		go.SetActive(true);
-		Run(2);
+		JD_World.Step(2);
 		Assert.Equal(0.5f, AkSoundEngine.StandInAttenuationScalingFactors[go]);
 
 		// Abe leaves it facing right, comes back and leaves again: the right sound plays once.
 		for (int i = 0; i < 2; i++)
 		{
 			App.abe.Teleport(abe.position + new Vector3(5f, 0f, 0f), abe.rotation);
-			Run(2);
+			JD_World.Step(2);
 			App.abe.Teleport(go.transform.position, abe.rotation);
-			Run(2);
+			JD_World.Step(2);
 		}
 		Assert.Equal(new string[] { "Play_wind_right" }, Posted(go));
 	}

@@ -7,19 +7,7 @@ public class JF_CameraTests
 {
 	public JF_CameraTests()
 	{
-		FrameLoop.Reset();
-		Application.persistentDataPath = System.IO.Directory.CreateTempSubdirectory("jf").FullName;
-		Scenes.BuildBoot();
-		Assert.True(Scenes.StartNewGameFromMenu(() => true, 900));
-		Assert.True(Scenes.RunUntil(() => Scenes.AppState == App.eState.Playing, 900));
-	}
-
-	static void Run(int frames)
-	{
-		for (int i = 0; i < frames; i++)
-		{
-			FrameLoop.Step();
-		}
+		JD_World.Level();
 	}
 
 	[Fact]
@@ -32,15 +20,15 @@ public class JF_CameraTests
 		FrameLoop.Step();
 		float abeX = App.abe.transform.position.x;
 		Assert.True(cam.position.x < abeX - 1f, "camera at " + cam.position.x);
-		Run(60);
+		JD_World.Step(60);
 		Assert.InRange(cam.position.x, abeX - 2.5f, abeX);
 
 		// Abe's chant possesses the Slig: it becomes the player and the camera goes to it.
 		Slig slig = JD_World.Slig(abeX + 10f, -90f, Slig.InitialStates.Patrol);
 		slig.gameObject.SetActive(true);
-		Run(5);
+		JD_World.Step(5);
 		slig.Possessed(App.abe);
-		Run(90);
+		JD_World.Step(90);
 		Assert.Same(slig, App.Player);
 		Assert.Same(slig.transform, App.camera.Target);
 		Assert.InRange(cam.position.x, slig.transform.position.x - 2f, slig.transform.position.x + 2f);
@@ -50,7 +38,7 @@ public class JF_CameraTests
 	public void ShakesSettleAndVolumesAndHotSpotsReframeTheCamera()
 	{
 		Transform cam = App.camera.transform;
-		Run(30);
+		JD_World.Step(30);
 		Quaternion still = cam.rotation;
 
 		// Abe stands in a scripted trigger that shakes the camera (magnitude 2, 4 Hz, 1 s).
@@ -70,7 +58,7 @@ public class JF_CameraTests
 			most = Mathf.Max(most, Quaternion.Angle(still, cam.rotation));
 		}
 		Assert.True(most > 0.5f, "shook " + most);
-		Run(30);
+		JD_World.Step(30);
 		Assert.True(Quaternion.Angle(still, cam.rotation) < 0.01f);
 
 		// A volume around Abe: 6 units away, pitched down 20 degrees.
@@ -80,7 +68,7 @@ public class JF_CameraTests
 		CameraVolume cVolume = volume.AddComponent<CameraVolume>();
 		cVolume.cameraDistance = 6f;
 		cVolume.cameraPitch = 20f;
-		Run(200);
+		JD_World.Step(200);
 		Assert.Equal(20f, cam.eulerAngles.x, 0);
 		Assert.Equal(-6f * Mathf.Cos(20f * Mathf.Deg2Rad), cam.position.z, 1);
 
@@ -92,7 +80,7 @@ public class JF_CameraTests
 		CameraHotSpot hotSpot = spot.AddComponent<CameraHotSpot>();
 		hotSpot.InnerRadius = 5f;
 		hotSpot.heat = 1f;
-		Run(200);
+		JD_World.Step(200);
 		Assert.InRange(cam.position.y - y, 1.5f, 2.5f);
 	}
 }
