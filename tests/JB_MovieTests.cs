@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// J14: a movie started by a ScriptedEvent plays, can be skipped, sends MovieFinished to the level's events
+// J14: a movie started by a ScriptedEvent plays, shows its subtitles, can be skipped, sends MovieFinished to the level's events
 // and is marked watched.
 public class JB_MovieTests : System.IDisposable
 {
@@ -12,6 +12,7 @@ public class JB_MovieTests : System.IDisposable
 		FrameLoop.Reset();
 		JB_Level.NewDataPath();
 		GlobalSettings.setSettingsData(new GlobalSettings.Data());
+		GlobalSettings.getSettingsData().m_bSubtitles = true;
 	}
 
 	public void Dispose()
@@ -36,6 +37,9 @@ public class JB_MovieTests : System.IDisposable
 		Assert.True(JB_Level.PlaceAbeUntil(2f, () => app.IsMoviePlaying(), 30));
 		Assert.Equal(App.eState.Movie, Scenes.AppState);
 		Assert.False(App.abe.enabled);
+		// Its first second's subtitle line is rendered through Text2Texture.
+		GUIText cText = app.GetComponentInChildren<GUIText>();
+		Assert.True(Scenes.RunUntil(() => cText.text == LanguageManager.GetText("ScrabScare_00"), 10));
 
 		// After its first second any button pauses it and shows the popup; back then skips it.
 		Scenes.RunUntil(() => false, 40);
