@@ -2,6 +2,8 @@ using UnityEngine;
 using System.Security.Cryptography;
 
 #if UNITY_PSP2
+using SonyVitaSavedGames;
+using MadCommons_MMC;
 #endif
 
 public partial class App : ScriptedObject

@@ -11,14 +11,6 @@ using UnityEngine;
 [RequireComponent(typeof(Camera))]
 public class CameraController : BezierSplineGOController
 {
-	/// <summary>
-	/// A camera's role, valued as the exposure animator layer it drives (Abe: layer 1).
-	/// </summary>
-	public enum CameraRole
-	{
-		Abe = 1,
-	}
-
 	public float LeadDistance
 	{
 		get { return m_leadDistance; }
