@@ -462,7 +462,7 @@ public class JE_WorldTests
 		Assert.True(App.abe.m_bFellThroughTrapdoor);
 	}
 
-	static Portal MakePortal(Vector3 position)
+	static Portal MakePortal(Vector3 position, bool birds = false)
 	{
 		GameObject go = Make("Portal", position);
 		go.SetActive(false);
@@ -477,6 +477,13 @@ public class JE_WorldTests
 		portal.m_cShockwaveParticleSystem = go.transform.FindChild("Portal Burst Left").particleSystem;
 		portal.m_cPortalOpenParticlePrefab = FrameLoop.NewPrefab("Portal Open");
 		portal.m_cPortalOpenParticleSpawnPoint = go.transform;
+		if (birds)
+		{
+			GameObject flock = Make("Birds", position, go.transform);
+			flock.AddComponent<PortalBirds>();
+			Make("Bird1", position, flock.transform).AddComponent<Animator>().gameObject.AddComponent<PortalBird>();
+			Make("Bird2", position, flock.transform).AddComponent<Animator>().gameObject.AddComponent<PortalBird>();
+		}
 		go.SetActive(true);
 		return portal;
 	}
@@ -571,5 +578,412 @@ public class JE_WorldTests
 		Input.SetJoystickNames(new string[0]);
 		Send(ScriptedEvent.ScriptedEventMethod.TriggerTutorialPopup, popup);
 		Assert.True(popup.wasTriggered);
+	}
+
+	// Pressing the button of a cargo elevator lifts its flaps, shuts it and carries it to its target.
+	[Fact]
+	public void ACargoElevatorAbeSetsOffCarriesItselfToItsTargetAndReportsIt()
+	{
+		Animator pad = MakePad();
+		GameObject go = Make("Cargo Elevator", new Vector3(1f, 0f, 0f));
+		go.SetActive(false);
+		Animator animator = go.AddComponent<Animator>();
+		go.AddComponent<Rigidbody>().isKinematic = true;
+		CargoElevator cargo = go.AddComponent<CargoElevator>();
+		cargo.MatchTargetPositionLeft = cargo.MatchTargetPositionRight = go.transform;
+		cargo.m_cMovePosition = cargo.m_cMoveButtonOffsetPosition = cargo.m_floorCollision = go.transform;
+		cargo.m_targetLocation = Make("Target", new Vector3(1f, -6f, 0f)).transform;
+		cargo.m_travelTime = 1f;
+		cargo.m_slaveCheck = Zone("Slaves", go.transform.position, 3f, go.transform);
+		cargo.m_cButtonTrigger = Zone("Button", go.transform.position, 3f, go.transform).gameObject.AddComponent<CargoElevatorButtonTrigger>();
+		Wire(go, ScriptedEvent.ScriptedEventMethod.CargoElevatorReachedTarget, ScriptedEvent.ScriptedEventMethod.StartEvent, pad);
+		go.SetActive(true);
+		FrameLoop.Step();
+		Assert.Equal(CargoElevator.States.Open, cargo.m_eState);
+		// One not usable is no interaction.
+		cargo.m_bUsable = false;
+		Press(KeyCode.E);
+		Assert.Equal("AbeStoodNoAmmo", AbeState());
+		cargo.m_bUsable = true;
+		Assert.True(Scenes.RunUntil(() => AbeState() == "AbeIdle", 30));
+		Press(KeyCode.E);
+		Assert.Equal("AbeToCargoElevatorRight", AbeState());
+		// Abe's clip reaches the button idle: he presses it; the elevator's flaps go up (its clip ends in "Idle Up").
+		App.abe.Animator.CrossFade("Button.Button Idle", 0f, 0, 0f);
+		Steps(3);
+		Assert.Equal("AbeCargoElevatorExit", AbeState());
+		Assert.Equal(CargoElevator.States.LiftFlaps, cargo.m_eState);
+		animator.CrossFade("Idle Up", 0f);
+		Steps(3);
+		Assert.Equal(CargoElevator.States.MoveOut, cargo.m_eState);
+		Assert.False(pad.GetBool("PadDown"));
+		Assert.True(Scenes.RunUntil(() => pad.GetBool("PadDown"), 60));
+		Assert.Equal(-6f, go.transform.position.y, 1);
+	}
+
+	static DifficultyValuesFloat Value(float f)
+	{
+		return new DifficultyValuesFloat(new DifficultyValuesFloat.DifficultyDataFloat(App.DifficultyLevel.Easy, f), new DifficultyValuesFloat.DifficultyDataFloat(App.DifficultyLevel.Normal, f), new DifficultyValuesFloat.DifficultyDataFloat(App.DifficultyLevel.Hard, f));
+	}
+
+	static GameObject ExplosionPrefab()
+	{
+		GameObject explosion = FrameLoop.NewPrefab("Explosion");
+		explosion.AddComponent<Explosion>();
+		return explosion;
+	}
+
+	static void Arm(Explosive explosive, float blast)
+	{
+		explosive.m_cBlastZone = Zone("Blast", explosive.transform.position, blast, explosive.transform).transform;
+		explosive.m_cKnockOverZone = Zone("KnockOver", explosive.transform.position, blast, explosive.transform);
+		explosive.m_cExplosionEffect = ExplosionPrefab();
+		explosive.m_damage = 100;
+	}
+
+	// A toggle mine blinks red and green: pressed on green it disarms, pressed on red it goes off.
+	[Fact]
+	public void AToggleMineDisarmsOnGreenAndGoesOffOnRed()
+	{
+		GameObject go = Make("Toggle Mine", new Vector3(1.2f, 0f, 0f));
+		go.SetActive(false);
+		Box(go, new Vector3(0.3f, 0.3f, 0.3f));
+		Animator animator = go.AddComponent<Animator>();
+		Make("togglemine_button", go.transform.position, Make("polySurface22", go.transform.position, go.transform).transform).AddComponent<SkinnedMeshRenderer>();
+		ToggleMine mine = go.AddComponent<ToggleMine>();
+		mine.IsEnabled = true;
+		List<float> pattern = new List<float> { 0.5f, 2f };
+		mine.m_cPattern = new DifficultyValuesListFloat(new DifficultyValuesListFloat.DifficultyDataListFloat(App.DifficultyLevel.Easy, pattern), new DifficultyValuesListFloat.DifficultyDataListFloat(App.DifficultyLevel.Normal, pattern), new DifficultyValuesListFloat.DifficultyDataListFloat(App.DifficultyLevel.Hard, pattern));
+		Arm(mine, 4f);
+		Box(Make("Trigger", Vector3.zero, go.transform), new Vector3(2f, 2f, 2f)).gameObject.AddComponent<MineTrigger>();
+		go.SetActive(true);
+		FrameLoop.Step();
+		Assert.Equal(JAWStateMachine.SMStates.ToggleMineActivated, mine.m_eCurrentState);
+		Material button = go.GetComponentInChildren<SkinnedMeshRenderer>().sharedMaterial;
+		Assert.Equal(Color.red, button.color);
+		Assert.True(Scenes.RunUntil(() => button.color == Color.green, 30));
+		// The mine is in its armed clip; Abe's clip presses the button while it is green.
+		animator.CrossFade("Armed", 0f);
+		Press(KeyCode.E);
+		Assert.Same(go.transform, App.abe.m_cMine);
+		App.abe.SendMessage("MinePressed");
+		Steps(2);
+		Assert.Equal(JAWStateMachine.SMStates.ToggleMineDeactivated, mine.m_eCurrentState);
+		Assert.False(mine.IsEnabled);
+		Assert.False(animator.GetBool("bArmed"));
+		Assert.False(App.abe.Dead);
+		// Pressed again once disarmed, it arms (the clip ends in "Armed") and starts on red: pressed at once, it goes off.
+		animator.CrossFade("Disarmed", 0f);
+		App.abe.SendMessage("MinePressed");
+		Steps(2);
+		Assert.Equal(JAWStateMachine.SMStates.ToggleMineActivating, mine.m_eCurrentState);
+		Assert.True(animator.GetBool("bArmed"));
+		animator.CrossFade("Armed", 0f);
+		Steps(2);
+		Assert.Equal(Color.red, button.color);
+		App.abe.SendMessage("MinePressed");
+		Steps(2);
+		Assert.False(mine.Active);
+		Assert.True(App.abe.Dead);
+	}
+
+	static BezierSplineGO Line(string name, Vector3 from, Vector3 to)
+	{
+		GameObject go = Make(name, from);
+		go.SetActive(false);
+		BezierSplineGO spline = go.AddComponent<BezierSplineGO>();
+		BezierSplineGO.BezierCurveGO curve = new BezierSplineGO.BezierCurveGO();
+		for (int i = 0; i < 4; i++)
+		{
+			curve.OldControlPoints.Add(Make("Point" + i, Vector3.Lerp(from, to, i / 3f), go.transform));
+		}
+		Set(spline, "m_lstBezierCurveGOs", new List<BezierSplineGO.BezierCurveGO> { curve });
+		go.AddComponent<SplineMarkerSet>();
+		go.SetActive(true);
+		return spline;
+	}
+
+	// A coin lying there, as a throw leaves it.
+	static Coin MakeCoin(Vector3 position)
+	{
+		GameObject go = Make("Coin", position);
+		go.SetActive(false);
+		go.AddComponent<Rigidbody>();
+		SphereCollider sphere = go.AddComponent<SphereCollider>();
+		sphere.radius = 0.1f;
+		go.AddComponent<SmartSplineController>();
+		go.AddComponent<TrailRenderer>();
+		Coin coin = go.AddComponent<Coin>();
+		coin.m_cPickupRange = Make("PickupRange", position, go.transform).AddComponent<Sphere>();
+		coin.m_cThrowParticle = Make("ThrowParticle", position, go.transform).AddComponent<ParticleSystem>();
+		coin.m_cCoinSphereCollider = sphere;
+		coin.m_cCoinBoxCollider = go.AddComponent<BoxCollider>();
+		go.SetActive(true);
+		return coin;
+	}
+
+	// A flying mine waits on its spline until its event sends it; it goes off on who it flies into, not on a coin.
+	[Fact]
+	public void AFlyingMineSentAlongItsSplineBlowsUpAbe()
+	{
+		BezierSplineGO spline = Line("Mine Path", new Vector3(6f, 0.5f, 0f), new Vector3(-2f, 0.5f, 0f));
+		GameObject go = Make("Flying Mine", new Vector3(6f, 0.5f, 0f));
+		go.SetActive(false);
+		Box(go, new Vector3(0.5f, 0.5f, 0.5f));
+		go.AddComponent<Animator>();
+		RepeatController repeat = go.AddComponent<RepeatController>();
+		repeat.BezierSplineGO = spline;
+		Set(repeat, "m_eMode", RepeatController.RepeatMode.LoopTriggered);
+		Set(repeat, "m_AttachToStart", true);
+		FlyingMine mine = go.AddComponent<FlyingMine>();
+		mine.m_cSpeed = Value(4f);
+		Arm(mine, 2f);
+		go.SetActive(true);
+		Steps(10);
+		Assert.Equal(6f, go.transform.position.x, 1);
+		Coin coin = MakeCoin(go.transform.position);
+		Steps(2);
+		Assert.True(mine.Active);
+		Object.Destroy(coin.gameObject);
+		Send(ScriptedEvent.ScriptedEventMethod.FlyingMineActivate, mine);
+		Assert.True(repeat.LoopTriggered);
+		Assert.True(Scenes.RunUntil(() => !mine.Active, 60));
+		Assert.True(App.abe.Dead);
+		Assert.InRange(go.transform.position.x, -0.5f, 1f);
+	}
+
+	// A grenade cooks in Abe's hand while he aims: let go in time it stops; held past its fuse it blows up in his
+	// hand, and the blast scatters the birds of a portal on screen.
+	[Fact]
+	public void AGrenadeHeldPastItsFuseBlowsUpAbeAndScattersPortalBirds()
+	{
+		Portal portal = MakePortal(new Vector3(3f, 1f, 0f), true);
+		PortalBirds birds = portal.GetComponentInChildren<PortalBirds>();
+		GameObject prefab = FrameLoop.NewPrefab("Grenade");
+		prefab.AddComponent<Rigidbody>();
+		prefab.AddComponent<SphereCollider>().radius = 0.1f;
+		prefab.AddComponent<SmartSplineController>();
+		prefab.AddComponent<Savable>();
+		prefab.AddComponent<TrailRenderer>();
+		prefab.AddComponent<Animator>();
+		Explosive explosive = prefab.AddComponent<Explosive>();
+		Arm(explosive, 3f);
+		Grenade grenade = prefab.AddComponent<Grenade>();
+		grenade.m_cFuseTime = Value(1f);
+		grenade.m_cThrowParticle = Make("ThrowParticle", Vector3.zero, prefab.transform).AddComponent<ParticleSystem>();
+		grenade.m_cPickupRange = Make("PickupRange", Vector3.zero, prefab.transform).AddComponent<Sphere>();
+		grenade.m_cAutomaticPickupRange = Make("AutomaticPickupRange", Vector3.zero, prefab.transform).AddComponent<Sphere>();
+		GameSettings.getInstance().m_GrenadePrefab = prefab.transform;
+		LevelSettings.getInstance().PickUpType = ePickUpType.Grenade;
+		App.abe.NumPickUps = 2;
+		Steps(2);
+		Assert.False(birds.flownAway);
+
+		Input.SetKey(KeyCode.R, true);
+		Steps(10);
+		Grenade held = App.abe.m_RightHand.GetComponentInChildren<Grenade>();
+		Assert.Equal(JAWStateMachine.SMStates.GrenadeLive, held.m_eCurrentState);
+		Input.SetKey(KeyCode.R, false);
+		Steps(30);
+		Assert.False(App.abe.Dead);
+		Assert.Empty(Object.FindObjectsOfType<Explosion>());
+
+		Input.SetKey(KeyCode.R, true);
+		Assert.True(Scenes.RunUntil(() => App.abe.Dead, 60));
+		Input.SetKey(KeyCode.R, false);
+		Assert.Single(Object.FindObjectsOfType<Explosion>());
+		Steps(2);
+		Assert.True(birds.flownAway);
+		Assert.Contains(AkSoundEngine.StandInPostedEvents, e => e.Key == "Play_Birds_Fly_Off");
+	}
+
+	static Grinder MakeGrinder(Grinder.GrinderState state)
+	{
+		GameObject go = Make("Grinder " + state, new Vector3(8f, 0f, 0f));
+		go.SetActive(false);
+		Grinder grinder = go.AddComponent<Grinder>();
+		Make("grinder_arm", go.transform.position, go.transform).AddComponent<Animator>();
+		grinder.State = state;
+		grinder.m_cSlowSpeed = Value(1f);
+		grinder.m_cFastSpeed = Value(3f);
+		grinder.m_cSlowWait = grinder.m_cFastWait = Value(0.5f);
+		go.SetActive(true);
+		return grinder;
+	}
+
+	// Grinders switch by their events: a pulse grinder sweeps once per GrinderActivate, a looping one changes speed.
+	[Fact]
+	public void GrindersSweepAndChangeSpeedByTheirEvents()
+	{
+		Grinder pulse = MakeGrinder(Grinder.GrinderState.Pulse);
+		Grinder loop = MakeGrinder(Grinder.GrinderState.Slow);
+		Animator pulseArm = pulse.GetComponentInChildren<Animator>();
+		Animator loopArm = loop.GetComponentInChildren<Animator>();
+		FrameLoop.Step();
+		Assert.Equal(JAWStateMachine.SMStates.GrinderPulseSlow, pulse.m_eCurrentState);
+		// A pulse grinder ignores a speed toggle.
+		Send(ScriptedEvent.ScriptedEventMethod.GrinderToggleSpeed, pulse);
+		Assert.Equal(JAWStateMachine.SMStates.GrinderPulseSlow, pulse.m_eCurrentState);
+		Send(ScriptedEvent.ScriptedEventMethod.GrinderActivate, pulse);
+		FrameLoop.Step();
+		Assert.Equal(JAWStateMachine.SMStates.GrinderPulseFast, pulse.m_eCurrentState);
+		Assert.Equal(1f, pulseArm.GetFloat("fGrinding"));
+		Assert.Equal(3f, pulseArm.GetFloat("fSpeed"));
+		// Its sweep clip ends back in Idle: it stops until the next activation.
+		pulseArm.CrossFade("Base Layer.Idle", 0f);
+		Steps(2);
+		Assert.Equal(JAWStateMachine.SMStates.GrinderPulseSlow, pulse.m_eCurrentState);
+		Assert.Equal(0f, pulseArm.GetFloat("fGrinding"));
+
+		// The looping grinder, at rest in Idle, waits its pause, sweeps slow; toggled, it sweeps fast.
+		loopArm.CrossFade("Base Layer.Idle", 0f);
+		Assert.True(Scenes.RunUntil(() => loopArm.GetFloat("fGrinding") == 1f, 30));
+		Assert.Equal(1f, loopArm.GetFloat("fSpeed"));
+		Send(ScriptedEvent.ScriptedEventMethod.GrinderToggleSpeed, loop);
+		Assert.Equal(Grinder.GrinderState.Fast, loop.State);
+		Assert.Equal(0f, loopArm.GetFloat("fGrinding"));
+		Assert.True(Scenes.RunUntil(() => loopArm.GetFloat("fGrinding") == 1f, 30));
+		Assert.Equal(3f, loopArm.GetFloat("fSpeed"));
+	}
+
+	// The poles of an impender slope come down on its event and set the impender rolling; it crushes who it meets.
+	[Fact]
+	public void AnImpenderSlopesEventSetsItsBoulderRollingAndItCrushesAbe()
+	{
+		GameObject boulder = Make("Impender", new Vector3(10f, 1f, 0f));
+		boulder.SetActive(false);
+		boulder.AddComponent<SphereCollider>().radius = 1f;
+		Rigidbody body = boulder.AddComponent<Rigidbody>();
+		body.isKinematic = true;
+		Impender impender = boulder.AddComponent<Impender>();
+		boulder.SetActive(true);
+		GameObject slopeGo = Make("Impender Slope", new Vector3(10f, 0f, 0f));
+		Animator poles = slopeGo.AddComponent<Animator>();
+		ImpenderSlope slope = slopeGo.AddComponent<ImpenderSlope>();
+		slope.mImpender = impender;
+		FrameLoop.Step();
+		Send(ScriptedEvent.ScriptedEventMethod.StartEvent, slope);
+		Assert.True(poles.GetBool("bDescend"));
+		Assert.Equal(JAWStateMachine.SMStates.ImpenderIdle, impender.m_eCurrentState);
+		// The poles' clip ends down.
+		poles.CrossFade("Base Layer.Poles_Down", 0f);
+		Steps(3);
+		Assert.Equal(JAWStateMachine.SMStates.ImpenderRolling, impender.m_eCurrentState);
+		Assert.False(body.isKinematic);
+		// A second event once the puzzle is done does nothing.
+		Send(ScriptedEvent.ScriptedEventMethod.StartEvent, slope);
+		Assert.Equal(JAWStateMachine.SMStates.ImpenderSlopePolesDown, slope.m_eCurrentState);
+		Assert.False(App.abe.Dead);
+		boulder.transform.position = new Vector3(0f, 1f, 0f);
+		Steps(2);
+		Assert.True(App.abe.Dead);
+	}
+
+	static MeatFall Meat(Vector3 position, GameObject gibs)
+	{
+		GameObject go = Make("Meat", position);
+		go.SetActive(false);
+		SphereCollider sphere = go.AddComponent<SphereCollider>();
+		sphere.radius = 0.3f;
+		sphere.isTrigger = true;
+		go.AddComponent<Rigidbody>().useGravity = false;
+		MeatFall meat = go.AddComponent<MeatFall>();
+		meat.m_cMeatExplosion = gibs;
+		go.SetActive(true);
+		return meat;
+	}
+
+	// Falling meat bursts on the floor it hits, and kills a character it falls on.
+	[Fact]
+	public void FallingMeatBurstsOnTheFloorAndKillsAbeWhenItLandsOnHim()
+	{
+		GameObject gibs = FrameLoop.NewPrefab("Meat Gibs");
+		MeatFall onFloor = Meat(new Vector3(4f, 0.1f, 0f), gibs);
+		MeatFall onAbe = Meat(new Vector3(0f, 3f, 0f), gibs);
+		Steps(2);
+		Assert.True(onFloor == null);
+		Assert.Contains(AkSoundEngine.StandInPostedEvents, e => e.Key == "Play_falling_object_impact_meat");
+		Assert.False(App.abe.Dead);
+		onAbe.transform.position = new Vector3(0f, 1f, 0f);
+		Steps(2);
+		Assert.True(onAbe == null);
+		Assert.True(App.abe.Dead);
+		Assert.Contains(AkSoundEngine.StandInPostedEvents, e => e.Key == "Play_Impact_Meat_1");
+	}
+
+	// A scanner laser sweeping over a standing Abe sends its ScannerDetection; a coin through it doesn't.
+	[Fact]
+	public void AScannerLaserSweepingOverAbeSetsOffItsEvent()
+	{
+		Animator pad = MakePad();
+		GameObject go = Make("Scanner", new Vector3(6f, 0f, 0f));
+		go.SetActive(false);
+		go.AddComponent<MeshFilter>();
+		go.AddComponent<MeshRenderer>();
+		Box(go, new Vector3(0.2f, 3f, 2f));
+		ScannerLaser laser = go.AddComponent<ScannerLaser>();
+		laser.bDontDraw = true;
+		Set(laser, "m_sweepStart", Make("Start", new Vector3(6f, 0f, 0f)).transform);
+		Set(laser, "m_sweepReturn", Make("Return", new Vector3(-2f, 0f, 0f)).transform);
+		Set(laser, "m_sweepDuration", 2f);
+		Wire(go, ScriptedEvent.ScriptedEventMethod.ScannerDetection, ScriptedEvent.ScriptedEventMethod.StartEvent, pad);
+		go.SetActive(true);
+		MakeCoin(new Vector3(4f, 0.5f, 0f));
+		Steps(25);
+		Assert.True(go.transform.position.x < 4f);
+		Assert.False(pad.GetBool("PadDown"));
+		Assert.True(Scenes.RunUntil(() => pad.GetBool("PadDown"), 40));
+		Assert.InRange(go.transform.position.x, -1f, 1f);
+		Assert.Contains(AkSoundEngine.StandInPostedEvents, e => e.Key == "Play_security_laser_contact");
+	}
+
+	// An LED screen renders its localised text and beeps as the characters scroll by; without a gamepad it looks
+	// for a touch version of its text and, finding none, keeps the text.
+	[Fact]
+	public void AnLEDScreenShowsItsTextAndScrollsIt()
+	{
+		GameObject go = Make("LED", new Vector3(3f, 2f, 0f));
+		go.SetActive(false);
+		Make("Quad", go.transform.position, go.transform).AddComponent<MeshRenderer>();
+		LEDScreen screen = go.AddComponent<LEDScreen>();
+		screen.m_lstStringIDs = new List<string> { "fend_quit" };
+		screen.font = new Font();
+		screen.fontsize = 16;
+		screen.Speed = 1f;
+		Input.SetJoystickNames(new string[0]);
+		go.SetActive(true);
+		FrameLoop.Step();
+		Texture texture = go.transform.FindChild("Quad").renderer.material.mainTexture;
+		string text = LanguageManager.GetText("fend_quit");
+		Assert.Equal(text, App.getInstance().GetComponentInChildren<GUIText>().text);
+		Assert.NotNull(texture);
+		Assert.True(Scenes.RunUntil(() => AkSoundEngine.StandInPostedEvents.Exists(e => e.Key == "Play_Tutorial_Sign_Beep"), 120));
+	}
+
+	static Transform Hoist(string name, Vector3 position, Transform parent)
+	{
+		GameObject go = Make(name, position, parent);
+		go.layer = PhysicsMasks.ClimbLayer;
+		Box(go, new Vector3(1f, 0.5f, 1f));
+		return go.transform;
+	}
+
+	// A jump pad is the ledge Abe's jump looks for: jumping under its hoist edge is a jump to hang from it.
+	[Fact]
+	public void JumpingUnderAJumpPadsEdgeJumpsToHangFromIt()
+	{
+		GameObject go = Make("Jump Pad", new Vector3(0.5f, 3f, 0f));
+		go.SetActive(false);
+		go.AddComponent<BoxCollider>().size = new Vector3(2f, 0.5f, 2f);
+		JumpPad pad = go.AddComponent<JumpPad>();
+		pad.LeftHoistTrigger = Hoist("Left Hoist", new Vector3(0f, 2.5f, 0f), go.transform);
+		pad.RightHoistTrigger = Hoist("Right Hoist", new Vector3(3f, 2.5f, 0f), go.transform);
+		pad.LeftEdge = pad.RightEdge = go.transform;
+		go.SetActive(true);
+		Assert.Equal(new Vector3(-1f, 2.5f, 0f), pad.m_vecLeftHoistTriggerDoubleEdge);
+		FrameLoop.Step();
+		Press(KeyCode.UpArrow);
+		Assert.Same(pad, App.abe.JumpPad);
+		Assert.Equal("AbeJumpHang", AbeState());
 	}
 }
