@@ -81,6 +81,29 @@ public class JF_AudioTests
 	}
 
 	[Fact]
+	public void InTheNestChaseOnlyCreatureAttacksAndIdlesMoveTheMusic()
+	{
+		FrameLoop.RegisterScene("ParaNest_Chase", Scenes.BuildFirstLevel);
+		App.getInstance().SwitchLevel(LevelList.ScriptedEventLevels.ParaNest_Chase, EntryPoint.IdName.A);
+		App.getInstance().TransitionFade();
+		Assert.True(Scenes.RunUntil(() => Application.loadedLevelName == "ParaNest_Chase" && Scenes.AppState == App.eState.Playing, 600));
+		MusicSystem music = App.musicsystem;
+		GameObject on = music.gameObject;
+		SetEvent(music, MusicSystem.eMusicEvent.SligPatrol, "Set_state_slig", 20f, 50f);
+		SetEvent(music, MusicSystem.eMusicEvent.CreatureAttack, "Set_state_attack", 20f, 60f);
+		Posted(on);
+		// The gameplay levels neither run down with time nor rise when asked; a Slig near Abe is not heard.
+		JD_World.Step(5);
+		music.GamePlayLevelUp();
+		Transform creature = new GameObject("Paramite").transform;
+		creature.position = App.abe.transform.position + new Vector3(3f, 0f, 0f);
+		music.PostMusicEvent(MusicSystem.eMusicEvent.SligPatrol, creature);
+		Assert.Empty(Posted(on));
+		music.PostMusicEvent(MusicSystem.eMusicEvent.CreatureAttack, creature);
+		Assert.Equal(new string[] { "Set_state_attack" }, Posted(on));
+	}
+
+	[Fact]
 	public void SoundTriggersAndVolumeModifiersReachTheSoundEngine()
 	{
 		Transform abe = App.abe.transform;

@@ -17,6 +17,35 @@ public class JF_DebugTests
 	public void DebugKeysScaleTimeToggleModesAndTakeScreenshots()
 	{
 		App app = App.getInstance();
+		app.StartNewGame();
+		Assert.True(Scenes.RunUntil(() => Scenes.AppState == App.eState.Playing, 600));
+		Abe abe = App.abe;
+		// F6 puts the level's Elum back behind Abe (placed from one camera-forward step ahead of him) and idle.
+		Elum elum = JD_World.Creature<Elum>(4f, -90f, 1.6f);
+		GameObject go = elum.gameObject;
+		elum.m_cMountPoint = JD_World.Kid("MountPoint", go).AddComponent<BezierSplineGOController>().transform;
+		go.SetActive(true);
+		Assert.True(Scenes.RunUntil(() => abe.m_cElum == elum, 30));
+		Scenes.Press(KeyCode.F6);
+		Assert.Equal(-1.5f, elum.transform.position.x, 2);
+		Assert.Equal(2f, elum.transform.position.z, 2);
+		Assert.Equal(0f, abe.transform.position.x, 2);
+		Assert.Equal(JAWStateMachine.SMStates.ElumUnmountedFollowIdle, elum.m_eCurrentState);
+		go.SetActive(false);
+
+		// F4 drops a checkpoint not yet committed and respawns Abe at the committed one.
+		app.CheckPoint();
+		JD_World.Step((int)(app.m_fComittCheckpointTime / FrameLoop.DeltaTime) + 5);
+		abe.Teleport(new Vector3(3f, 0f, 0f), abe.transform.rotation);
+		app.CheckPoint();
+		JD_World.Step(3);
+		abe.Teleport(new Vector3(5f, 0f, 0f), abe.transform.rotation);
+		AkSoundEngine.StandInPostedEvents.Clear();
+		Scenes.Press(KeyCode.F4);
+		Assert.Equal(0f, abe.transform.position.x, 2);
+		Assert.Equal(JAWStateMachine.SMStates.AbeRespawnStart, abe.m_eCurrentState);
+		Assert.Contains(new System.Collections.Generic.KeyValuePair<string, GameObject>("Stop_Abe_Chant_Loop", abe.gameObject), AkSoundEngine.StandInPostedEvents);
+
 		GameMode.Mode mode = app.m_gameMode;
 		Scenes.Press(KeyCode.PageUp);
 		Assert.Equal(1.05f, Time.timeScale, 4);
