@@ -83,11 +83,7 @@ public static class Program
 		Boot();
 		if (!Scenes.StartNewGameFromMenu(Report, 600))
 		{
-			return "the menu's new game didn't reach the load screen";
-		}
-		if (!Scenes.RunUntil(() => Report() && Scenes.AppState == App.eState.Playing, 600))
-		{
-			return "the new game didn't reach Playing";
+			return "the menu's new game didn't reach Playing";
 		}
 		Console.WriteLine("frame " + FrameLoop.FrameCount + ": playing " + Application.loadedLevelName + ", Abe " + Scenes.AbeState());
 		Scenes.RunUntil(() => !Report(), 10);

@@ -114,7 +114,8 @@ public static class Scenes
 	}
 
 	// From the front end, as a player with a gamepad: Begin (New Game when a save exists), Medium,
-	// 1 Player, then accept on the load screen. False when a step isn't reached within maxFrames.
+	// 1 Player, then accept on the load screen, until App plays the level. False when a step isn't
+	// reached within maxFrames.
 	public static bool StartNewGameFromMenu(Func<bool> each, int maxFrames)
 	{
 		Input.SetJoystickNames(new string[] { "Gamepad" });
@@ -147,7 +148,7 @@ public static class Scenes
 			return false;
 		}
 		Press(accept);
-		return true;
+		return RunUntil(() => each() && AppState == App.eState.Playing, maxFrames);
 	}
 
 	static GameObject Make(string name, Transform parent = null)

@@ -18,7 +18,6 @@ public class JC_AbeTests
 	{
 		Scenes.BuildBoot();
 		Assert.True(Scenes.StartNewGameFromMenu(() => true, 600));
-		Assert.True(Scenes.RunUntil(() => Scenes.AppState == App.eState.Playing, 600));
 		Step(10);
 		return App.abe;
 	}

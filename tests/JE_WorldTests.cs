@@ -15,7 +15,6 @@ public class JE_WorldTests
 		Application.persistentDataPath = System.IO.Directory.CreateTempSubdirectory("JE_").FullName;
 		Scenes.BuildBoot();
 		Assert.True(Scenes.StartNewGameFromMenu(() => true, 600));
-		Assert.True(Scenes.RunUntil(() => Scenes.AppState == App.eState.Playing, 600));
 	}
 
 	static GameObject Make(string name, Vector3 position, Transform parent = null)

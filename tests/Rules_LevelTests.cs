@@ -13,7 +13,6 @@ public class Rules_LevelTests
 		Application.persistentDataPath = System.IO.Directory.CreateTempSubdirectory("rules").FullName;
 		Scenes.BuildBoot();
 		Assert.True(Scenes.StartNewGameFromMenu(() => true, 600));
-		Assert.True(Scenes.RunUntil(Playing, 600));
 	}
 
 	static bool Playing()
