@@ -31,7 +31,7 @@ public partial class App : ScriptedObject
 		objectState.m_bSavedScrabTempleComplete				= m_bScrabTempleComplete;
 		objectState.m_eSavedScarObtainedFirst				= m_eScarObtainedFirst;
 		objectState.m_lstSavedWatchedMovieThisGame			= m_lstWatchedMovieThisGame;
-		// This will allow the player to watch the Paramonia scar, Scrabania scar, Shrykull and Attract movies again after beating the game
+		// This will allow the player to watch the Para, ScrabSerious, SP, and Attract Movie again after beating the game
 		if (m_saveload.SaveGameType == SaveLoad.eSaveGameType.eEndGame)
 		{
 			// The watched-movie list was assigned by reference above, so these four flags are also

@@ -169,14 +169,14 @@ public class DirectoryStoryStone : JAWStateMachine
 	/// </summary>
 	public static List< DirectoryStoryStone > m_lstDirectoryStoryStone = new List< DirectoryStoryStone >( 8 );
 	
-	public override void Awake()
+	public void Awake()
 	{
 		m_lstDirectoryStoryStone.Add( this );
 		
 		base.Awake();
 	}
 	
-	public override void OnDestroy()
+	void OnDestroy()
 	{
 		m_lstDirectoryStoryStone.Remove( this );
 		

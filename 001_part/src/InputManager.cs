@@ -106,7 +106,6 @@ public static class InputManager
 	private const float MAX_TOUCH_LAYOUT_SCALE = 1.5f;
 	private const float TOUCH_BUTTON_SIZE = 0.5f;
 	private const float SLIDE_DISTANCE = 0.3f;
-	private const float QUICK_SAVE_TEXT_TIME = 2f;
 
 	private const KeyCode PAD_SQUARE = KeyCode.Joystick1Button0;
 	private const KeyCode PAD_CROSS = KeyCode.Joystick1Button1;
@@ -160,9 +159,6 @@ public static class InputManager
 	private static bool m_bHudEnabled = true;
 	private static bool m_bMenuBackRequested = false;
 	private static bool m_bMoviePopup = false;
-	private static RenderTexture[] m_acTutorialPopupLines;
-	private static Timer m_cQuickSaveTextTimer = TimerManager.GetTimer(true);
-	private static Timer m_cQuickLoadTextTimer = TimerManager.GetTimer(true);
 
 	private static bool m_bEditingTouchLayout = false;
 	private static float m_fTouchLayoutScale = 1f;
@@ -597,12 +593,10 @@ public static class InputManager
 
 	public static void SetQuickSaveTextTimer()
 	{
-		m_cQuickSaveTextTimer.Start(QUICK_SAVE_TEXT_TIME);
 	}
 
 	public static void SetQuickLoadTextTimer()
 	{
-		m_cQuickLoadTextTimer.Start(QUICK_SAVE_TEXT_TIME);
 	}
 
 	/// <summary>
@@ -810,12 +804,8 @@ public static class InputManager
 		return m_bMoviePopup && (MenuAccept() || TouchedIn(m_rectResumeMovieButton));
 	}
 
-	/// <summary>
-	/// Keeps the tutorial's text lines for the touch HUD to show.
-	/// </summary>
 	public static void TriggerTutorialPopup(RenderTexture[] acLines)
 	{
-		m_acTutorialPopupLines = acLines;
 	}
 	#endregion
 

@@ -164,12 +164,12 @@ public partial class App : ScriptedObject
             if(abe.m_cElum != null)
             {
                 abe.m_cElum.Activate();
-            }
             // The respawn is run one camera-forward step ahead of the player, and the player is
             // moved back afterwards, so only the respawn position is offset.
             abe.transform.position = abe.transform.position + camera.transform.forward;
             abe.m_cElum.Respawn();
             abe.transform.position = abe.transform.position - camera.transform.forward;
+            }
         }
 
         if (Input.GetKeyDown(KeyCode.F3))

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Input (Unity 4): keys, buttons, axes and the mouse position are set by the host or a test.
+// Stand-in for UnityEngine.Input (Unity 4): keys, axes and the mouse position are set by the host or a test.
 using System;
 using System.Collections.Generic;
 
@@ -27,19 +27,6 @@ namespace UnityEngine
 			else
 			{
 				m_setKeysHeld.Remove(key);
-			}
-		}
-
-		// Stand-in only: holds or releases a virtual button.
-		public static void SetButton(string name, bool down)
-		{
-			if (down)
-			{
-				m_setButtonsHeld.Add(name);
-			}
-			else
-			{
-				m_setButtonsHeld.Remove(name);
 			}
 		}
 
@@ -84,11 +71,6 @@ namespace UnityEngine
 		public static bool GetButton(string buttonName)
 		{
 			return m_setButtonsThisFrame.Contains(buttonName);
-		}
-
-		public static bool GetButtonDown(string buttonName)
-		{
-			return m_setButtonsThisFrame.Contains(buttonName) && !m_setButtonsLastFrame.Contains(buttonName);
 		}
 
 		public static float GetAxis(string axisName)

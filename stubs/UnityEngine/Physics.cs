@@ -303,17 +303,5 @@ namespace UnityEngine
 			}
 			return -1;
 		}
-
-		/// <summary>
-		/// Stand-in only: names a user layer (the project's layer setup is not part of the scripts).
-		/// </summary>
-		public static void SetLayerName(int layer, string layerName)
-		{
-			if (layer >= m_astrLayerNames.Length)
-			{
-				System.Array.Resize(ref m_astrLayerNames, 32);
-			}
-			m_astrLayerNames[layer] = layerName;
-		}
 	}
 }
