@@ -10,11 +10,21 @@ public static class Scenes
 	public const string FrontEnd = "Front_End";
 	public const string FirstLevel = "Zulag1_p1";
 
-	// Registers the boot scene and every scene the code loads on the way to the first level.
+	// Registers the boot scene and every scene the code loads: each level of the code's level list
+	// (and each return name that App.GetLevelString adds) is the first level with an entry point for
+	// every id.
 	public static void Register()
 	{
 		FrameLoop.RegisterScene(Boot, BuildBootScene);
 		FrameLoop.RegisterScene(Loading, () => { });
+		foreach (string level in Enum.GetNames(typeof(LevelList.ScriptedEventLevels)))
+		{
+			FrameLoop.RegisterScene(level, BuildLevel);
+		}
+		foreach (string level in new string[] { "Zulag1_p1_s1_Return", "Zulag1_p1_s2_Return", "Zulag1_p1_s3_Return", "Zulag1_p1_s4_Return", "Zulag1_p2_1_s_Return" })
+		{
+			FrameLoop.RegisterScene(level, BuildLevel);
+		}
 		FrameLoop.RegisterScene(FrontEnd, BuildFrontEnd);
 		FrameLoop.RegisterScene(FirstLevel, BuildFirstLevel);
 	}
@@ -214,6 +224,10 @@ public static class Scenes
 		cMovie.MovieSubtitle = subtitle.transform;
 
 		cApp.m_pauseMenuPrefab = BuildPauseMenu();
+
+		// The art the code loads by path, blank.
+		Resources.Register("Particles/Character/Abe/Fart", MakePrefab("Fart"));
+		Resources.Register("Material/ERROR", new Material(Shader.Find("Diffuse")));
 	}
 
 	// The pause menu that App's Paused state puts up at the main camera: its own panels (resume, quick
@@ -234,12 +248,13 @@ public static class Scenes
 		menu.m_subSettingsLable = Text(pause.transform, "SubSettingsLabel");
 		menu.m_cButtonLayout = Make("ButtonLayout", pause.transform).transform;
 		Transform panel = PanelObject(menu, "Main");
-		Button<MainMenuButton>(panel, "Resume", menu, "AnimateMenuBackToGame");
+		MainMenuButton resume = Button<MainMenuButton>(panel, "Resume", menu, "AnimateMenuBackToGame");
 		Button<MainMenuButton>(panel, "QuickSave", menu, "DoQuickSave");
 		Button<MainMenuButton>(panel, "Load", menu, "ActivateLoadGameMenu");
 		Button<MainMenuButton>(panel, "Settings", menu, "ActivateSettings");
 		Button<MainMenuButton>(panel, "Quit", menu, "QuitConfirmation");
 		menu.m_cMainPausePanel = AddPanel<MainMenuPanel>(panel, menu);
+		menu.m_cMainPausePanel.m_firstButton = resume;
 		panel = PanelObject(menu, "LoadGame");
 		menu.m_cLoadQuickSaveButton = Button<MainMenuButton>(panel, "QuickLoad", menu, "QuickLoadConfirmation");
 		Button<MainMenuButton>(panel, "RestartCheckpoint", menu, "RestartCheckpointConfirmation");
@@ -776,6 +791,8 @@ public static class Scenes
 		game.m_savableChantBirdPrefab.GetComponentInChildren<ChantBird>().gameObject.AddComponent<Savable>();
 		Transform rock = Item<Rock>("Rock");
 		rock.GetComponent<Rock>().m_dissolveEffect = MakePrefab("RockDissolve");
+		// A thrown rock breaks up after its flight.
+		rock.GetComponent<Rock>().m_breakUpDelay = 5f;
 		game.m_RockPrefab = rock;
 		game.m_CoinPrefab = Item<Coin>("Coin");
 		game.m_shrykullPulsePrefab = MakePrefab("ShrykullPulse").AddComponent<Pulse>().transform;
@@ -806,8 +823,11 @@ public static class Scenes
 		camera.AddComponent<CameraShake>();
 		camera.SetActive(true);
 		camera.transform.position = new Vector3(0f, 2f, -10f);
+		Make("ParticlePools").AddComponent<ParticlePools>();
 
+		// Saved references to the spline and to Abe (a character's spline, App's player) are by their ids.
 		GameObject spline = Make("Floor Spline");
+		spline.AddComponent<Savable>().ID = 2;
 		BezierSplineGO cSpline = spline.AddComponent<BezierSplineGO>();
 		cSpline.Type = BezierSplineGO.BezierSplineGOTypes.character;
 		BezierSplineGO.BezierCurveGO curve = new BezierSplineGO.BezierCurveGO();
@@ -841,6 +861,7 @@ public static class Scenes
 		abe.AddComponent<CharacterController>();
 		abe.AddComponent<SmartSplineController>();
 		Savable abeSavable = abe.AddComponent<Savable>();
+		abeSavable.ID = 1;
 		abe.AddComponent<LineRenderer>();
 		// A fall into a death plane ends in a respawn at the checkpoint.
 		abe.AddComponent<DeathPlaneEvent>().m_bResetGame = true;
@@ -861,6 +882,18 @@ public static class Scenes
 		cAbe.m_Chest = chest;
 		cAbe.m_LeftHand = Make("LeftHand", abe.transform).transform;
 		cAbe.m_RightHand = Make("RightHand", abe.transform).transform;
+		// A throw starts from hand height.
+		cAbe.m_LeftHand.localPosition = cAbe.m_RightHand.localPosition = new Vector3(0f, 1f, 0f);
+		// Throw speeds in m/s.
+		cAbe.m_stoodThrowPower = 10f;
+		cAbe.m_crouchThrowPower = 5f;
+		// A stick short of full tilt walks; run speed is 0.9 of the full blend.
+		cAbe.m_fRunThreshold = 0.9f;
+		// The code sets it for a death plane only.
+		cAbe.m_bDeactivateWhenOffScreen = false;
+		// The fart's particles come out of the pouch.
+		Make("Pouch", Make("abe_root", Make("ROOT_NODE", abe.transform).transform).transform).transform.localPosition = new Vector3(0f, 0.9f, 0f);
+		cAbe.m_cGunshotBlood = MakePrefab("GunshotBlood");
 		cAbe.m_cPossessionRange = range;
 		cAbe.m_cChantParticlePrefab = MakePrefab("ChantParticles");
 		// The possession's particles run once and the possession waits for them to die out.
@@ -881,5 +914,17 @@ public static class Scenes
 		cAbe.m_cRespawnAccumulatePrefab.AddComponent<ParticleSystem>();
 		cAbe.m_cRespawnGlowPrefab = MakePrefab("RespawnGlow");
 		ring.m_cCharacter = cAbe;
+	}
+
+	// Any other level: the first level's objects, and an entry point for each other id a level switch names.
+	static void BuildLevel()
+	{
+		BuildFirstLevel();
+		for (EntryPoint.IdName id = EntryPoint.IdName.B; id < EntryPoint.IdName.Invalid; id++)
+		{
+			GameObject entry = Make("EntryPoint " + id);
+			entry.AddComponent<EntryPoint>().Id = id;
+			entry.transform.rotation = Quaternion.LookRotation(Vector3.right);
+		}
 	}
 }
