@@ -22,7 +22,6 @@ namespace Sony.NP
 
 		public struct Friend
 		{
-			public string onlineId;
 		}
 
 		public static event Messages.EventHandler OnGotFriendsList;

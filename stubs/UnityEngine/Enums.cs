@@ -18,17 +18,14 @@ namespace UnityEngine
 	[Flags]
 	public enum HideFlags
 	{
-		None = 0,
 		DontSave = 4,
 		HideAndDontSave = 13
 	}
 
 	public enum ThreadPriority
 	{
-		Low = 0,
 		BelowNormal = 1,
 		Normal = 2,
-		High = 4
 	}
 
 	public enum RuntimePlatform

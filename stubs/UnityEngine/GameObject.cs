@@ -231,11 +231,6 @@ namespace UnityEngine
 			ScriptMessages.Send(this, methodName, value, options);
 		}
 
-		public void SendMessage(string methodName, SendMessageOptions options)
-		{
-			ScriptMessages.Send(this, methodName, null, options);
-		}
-
 		// By name, or by path ("A/B/C", a leading '/' means A is a root); active objects only.
 		public static GameObject Find(string name)
 		{

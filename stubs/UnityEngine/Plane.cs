@@ -13,7 +13,6 @@ namespace UnityEngine
 		}
 
 		public Vector3 normal { get { return m_vNormal; } set { m_vNormal = value; } }
-		public float distance { get { return m_fDistance; } set { m_fDistance = value; } }
 
 		public float GetDistanceToPoint(Vector3 inPt)
 		{

@@ -24,12 +24,10 @@ namespace UnityEngine
 
 	public enum NetworkDisconnection
 	{
-		Disconnected = 12,
 	}
 
 	public enum NetworkConnectionError
 	{
-		NoError = 0,
 	}
 
 	public struct NetworkPlayer

@@ -19,7 +19,6 @@ namespace UnityEngine
 
 	public enum FilterMode
 	{
-		Point = 0,
 		Bilinear = 1,
 	}
 
