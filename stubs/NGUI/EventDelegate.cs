@@ -1,12 +1,15 @@
-// Stand-in for NGUI's EventDelegate (Tasharen NGUI): a method of a MonoBehaviour, called by name.
+// Stand-in for NGUI's EventDelegate (Tasharen NGUI): a method of a MonoBehaviour, called by name; serialized, so an instantiated copy keeps its lists.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 
+[Serializable]
 public class EventDelegate
 {
+	[SerializeField]
 	MonoBehaviour m_cTarget;
+	[SerializeField]
 	string m_strMethodName;
 
 	public EventDelegate(MonoBehaviour target, string methodName)

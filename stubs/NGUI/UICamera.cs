@@ -1,4 +1,4 @@
-// Stand-in for NGUI's UICamera (Tasharen NGUI): holds the selection and turns keys and axes into OnKey/OnPress/OnClick messages to the selected object. No touch or mouse picking.
+// Stand-in for NGUI's UICamera (Tasharen NGUI): holds the selection, sends OnSelect late in the frame, and turns keys and axes into OnKey/OnPress/OnClick messages to the selected object. No touch or mouse picking.
 using UnityEngine;
 
 public class UICamera : MonoBehaviour
@@ -14,6 +14,8 @@ public class UICamera : MonoBehaviour
 
 	static UICamera s_cEventHandler;
 	static GameObject s_cSelectedObject;
+	// The object that was last sent OnSelect(true).
+	static GameObject s_cNotifiedObject;
 
 	public bool useMouse = true;
 	public bool useTouch = true;
@@ -53,8 +55,8 @@ public class UICamera : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Setting it sends OnSelect(false) to the object that loses the selection and OnSelect(true) to
-	/// the one that gets it.
+	/// Setting it changes the selection; OnSelect(false) to the object that lost it and OnSelect(true)
+	/// to the one that has it follow later in the frame, as NGUI sends them.
 	/// </summary>
 	public static GameObject selectedObject
 	{
@@ -64,20 +66,7 @@ public class UICamera : MonoBehaviour
 		}
 		set
 		{
-			GameObject cPrevious = selectedObject;
-			if (cPrevious == value)
-			{
-				return;
-			}
 			s_cSelectedObject = value;
-			if (cPrevious != null)
-			{
-				cPrevious.SendMessage("OnSelect", false, SendMessageOptions.DontRequireReceiver);
-			}
-			if (value != null && s_cSelectedObject == value)
-			{
-				value.SendMessage("OnSelect", true, SendMessageOptions.DontRequireReceiver);
-			}
 		}
 	}
 
@@ -150,6 +139,25 @@ public class UICamera : MonoBehaviour
 		}
 		m_fLastHorizontal = fHorizontal;
 		m_fLastVertical = fVertical;
+	}
+
+	void LateUpdate()
+	{
+		GameObject cPrevious = s_cNotifiedObject;
+		GameObject cSelected = selectedObject;
+		if (eventHandler != this || cPrevious == cSelected)
+		{
+			return;
+		}
+		s_cNotifiedObject = cSelected;
+		if (cPrevious != null)
+		{
+			cPrevious.SendMessage("OnSelect", false, SendMessageOptions.DontRequireReceiver);
+		}
+		if (cSelected != null && s_cSelectedObject == cSelected)
+		{
+			cSelected.SendMessage("OnSelect", true, SendMessageOptions.DontRequireReceiver);
+		}
 	}
 
 	static float ReadAxis(string strName)

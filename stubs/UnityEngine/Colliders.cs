@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Collider, BoxCollider, SphereCollider, Collision and ContactPoint (Unity 4): colliders as world-space boxes; no collisions are simulated, so Collision and ContactPoint stay empty.
+// Stand-in for UnityEngine.Collider, BoxCollider, SphereCollider, Collision and ContactPoint (Unity 4): colliders as world-space boxes; Collision and ContactPoint as Physics.StepBodies reports a body's contact.
 namespace UnityEngine
 {
 	public class Collider : Component
@@ -106,6 +106,13 @@ namespace UnityEngine
 		ContactPoint[] m_acContacts;
 		Vector3 m_vecRelativeVelocity;
 
+		internal Collision(Collider cCollider, Vector3 vecPoint, Vector3 vecRelativeVelocity)
+		{
+			m_cCollider = cCollider;
+			m_acContacts = new ContactPoint[] { new ContactPoint(vecPoint, cCollider) };
+			m_vecRelativeVelocity = vecRelativeVelocity;
+		}
+
 		public Collider collider { get { return m_cCollider; } }
 		public GameObject gameObject { get { return m_cCollider != null ? m_cCollider.gameObject : null; } }
 		public ContactPoint[] contacts { get { return m_acContacts; } }
@@ -116,6 +123,12 @@ namespace UnityEngine
 	{
 		Vector3 m_vecPoint;
 		Collider m_cOtherCollider;
+
+		internal ContactPoint(Vector3 vecPoint, Collider cOtherCollider)
+		{
+			m_vecPoint = vecPoint;
+			m_cOtherCollider = cOtherCollider;
+		}
 
 		public Vector3 point { get { return m_vecPoint; } }
 		public Collider otherCollider { get { return m_cOtherCollider; } }

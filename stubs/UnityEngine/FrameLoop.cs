@@ -67,7 +67,7 @@ namespace UnityEngine
 			return cPrefab;
 		}
 
-		// One frame: Start, FixedUpdate and triggers, Update, coroutines, animators and OnAnimatorMove, LateUpdate,
+		// One frame: Start, FixedUpdate, bodies and triggers, Update, coroutines, animators and OnAnimatorMove, LateUpdate,
 		// end-of-frame coroutines, destroys, level loads.
 		public static void Step()
 		{
@@ -85,6 +85,7 @@ namespace UnityEngine
 				Time.m_bInFixedUpdate = false;
 				try
 				{
+					Physics.StepBodies();
 					Physics.ProcessTriggers();
 				}
 				catch (Exception e)
@@ -141,7 +142,25 @@ namespace UnityEngine
 
 		static bool IsLive(MonoBehaviour cBehaviour)
 		{
-			return !cBehaviour.m_bDestroyed && cBehaviour.m_bEnabled && cBehaviour.m_gameObject.activeInHierarchy && !cBehaviour.m_gameObject.IsAsset;
+			return !cBehaviour.m_bDestroyed && cBehaviour.m_bEnabled && cBehaviour.m_gameObject.activeInHierarchy && !cBehaviour.m_gameObject.IsAsset
+				&& !IsBeingDestroyed(cBehaviour);
+		}
+
+		// Destroyed this frame (itself, its GameObject or a parent): it gets no more messages before it goes.
+		static bool IsBeingDestroyed(MonoBehaviour cBehaviour)
+		{
+			if (m_lstDestroyQueue.Contains(cBehaviour))
+			{
+				return true;
+			}
+			for (Transform cTransform = cBehaviour.m_gameObject.m_transform; (object)cTransform != null; cTransform = cTransform.m_parent)
+			{
+				if (m_lstDestroyQueue.Contains(cTransform.m_gameObject))
+				{
+					return true;
+				}
+			}
+			return false;
 		}
 
 		static void SendToAll(string strMessage)

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Physics, RaycastHit and LayerMask (Unity 4): casts against the colliders' world bounds, layer and pair ignores, trigger events.
+// Stand-in for UnityEngine.Physics, RaycastHit and LayerMask (Unity 4): casts against the colliders' world bounds, layer and pair ignores, falling bodies and their collisions, trigger events.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -6,11 +6,14 @@ namespace UnityEngine
 	public static class Physics
 	{
 		const int m_nDefaultRaycastLayers = ~(1 << 2);
+		// How near two bounds count as touching.
+		const float m_fSkin = 0.001f;
 
 		static Vector3 m_vecGravity = new Vector3(0f, -9.81f, 0f);
 		static int[] m_anIgnoredLayers = new int[32];
 		static List<Collider[]> m_lstIgnoredPairs = new List<Collider[]>();
 		static Dictionary<long, Collider[]> m_dicTriggerPairs = new Dictionary<long, Collider[]>();
+		static HashSet<long> m_setContacts = new HashSet<long>();
 
 		/// <summary>
 		/// For FrameLoop.Reset: gravity, layer and pair ignores and trigger pairs as at start.
@@ -21,6 +24,7 @@ namespace UnityEngine
 			m_anIgnoredLayers = new int[32];
 			m_lstIgnoredPairs.Clear();
 			m_dicTriggerPairs.Clear();
+			m_setContacts.Clear();
 		}
 
 		public static Vector3 gravity
@@ -243,6 +247,87 @@ namespace UnityEngine
 				Send(kvPair.Value, m_dicTriggerPairs.ContainsKey(kvPair.Key) ? "OnTriggerStay" : "OnTriggerEnter");
 			}
 			m_dicTriggerPairs = dicNow;
+		}
+
+		/// <summary>
+		/// Called each fixed step before the triggers: a non-kinematic body falls with gravity and moves by
+		/// its velocity, frozen axes kept. When its collider's bounds would meet a non-trigger collider on
+		/// the way, it stops against the nearest one; a pair that comes into contact sends OnCollisionEnter
+		/// to both sides. No bounce, friction or rotation.
+		/// </summary>
+		internal static void StepBodies()
+		{
+			List<Collider> lstColliders = LiveColliders();
+			HashSet<long> setNow = new HashSet<long>();
+			float fDeltaTime = Time.fixedDeltaTime;
+			foreach (Object cObject in Object.FindObjectsOfType(typeof(Rigidbody)))
+			{
+				Rigidbody cBody = (Rigidbody)cObject;
+				if (cBody.isKinematic || !cBody.gameObject.activeInHierarchy)
+				{
+					continue;
+				}
+				Vector3 vecVelocity = cBody.useGravity ? cBody.velocity + m_vecGravity * fDeltaTime : cBody.velocity;
+				if ((cBody.constraints & RigidbodyConstraints.FreezePositionX) != 0)
+				{
+					vecVelocity.x = 0f;
+				}
+				if ((cBody.constraints & RigidbodyConstraints.FreezePositionZ) != 0)
+				{
+					vecVelocity.z = 0f;
+				}
+				Collider cCollider = cBody.collider;
+				bool bCollides = cBody.detectCollisions && cCollider != null && cCollider.enabled && !cCollider.isTrigger;
+				Vector3 vecDir = vecVelocity.normalized;
+				float fDistance = vecVelocity.magnitude * fDeltaTime;
+				float fFree = fDistance;
+				if (bCollides)
+				{
+					Bounds cBounds = cCollider.bounds;
+					foreach (Collider cOther in lstColliders)
+					{
+						float fEnter;
+						Vector3 vecNormal;
+						if (Meets(cCollider, cOther) && RayBox(cBounds.center - vecDir * m_fSkin, vecDir, cOther.bounds.min - cBounds.extents, cOther.bounds.max + cBounds.extents, out fEnter, out vecNormal))
+						{
+							fFree = Mathf.Min(fFree, Mathf.Max(0f, fEnter - m_fSkin));
+						}
+					}
+				}
+				if (fFree > 0f)
+				{
+					cBody.position = cBody.position + vecDir * fFree;
+				}
+				cBody.velocity = fFree < fDistance ? Vector3.zero : vecVelocity;
+				if (!bCollides)
+				{
+					continue;
+				}
+				Bounds cTouch = cCollider.bounds;
+				cTouch.extents = cTouch.extents + Vector3.one * m_fSkin;
+				foreach (Collider cOther in lstColliders)
+				{
+					long nKey = PairKey(cCollider, cOther);
+					if (!Meets(cCollider, cOther) || !cTouch.Intersects(cOther.bounds) || !setNow.Add(nKey) || m_setContacts.Contains(nKey))
+					{
+						continue;
+					}
+					Vector3 vecPoint = Vector3.Max(cOther.bounds.min, Vector3.Min(cOther.bounds.max, cTouch.center));
+					Vector3 vecRelative = cOther.rigidbody != null ? vecVelocity - cOther.rigidbody.velocity : vecVelocity;
+					cCollider.SendMessage("OnCollisionEnter", new Collision(cOther, vecPoint, vecRelative), SendMessageOptions.DontRequireReceiver);
+					if (cCollider != null && cOther != null)
+					{
+						cOther.SendMessage("OnCollisionEnter", new Collision(cCollider, vecPoint, vecRelative), SendMessageOptions.DontRequireReceiver);
+					}
+				}
+			}
+			m_setContacts = setNow;
+		}
+
+		// A non-trigger collider of another GameObject that the collider does not ignore.
+		static bool Meets(Collider cCollider, Collider cOther)
+		{
+			return !cOther.isTrigger && cOther.gameObject != cCollider.gameObject && !Ignores(cCollider, cOther);
 		}
 
 		static long PairKey(Collider a, Collider b)

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Rigidbody, RigidbodyConstraints and ForceMode (Unity 4): keeps the body's values; forces change its velocity; nothing is simulated.
+// Stand-in for UnityEngine.Rigidbody, RigidbodyConstraints and ForceMode (Unity 4): keeps the body's values; forces change its velocity; each fixed step Physics.StepBodies moves a non-kinematic body (gravity, velocity, frozen axes) and stops it against the first collider it meets, with OnCollisionEnter to both; no bounce, friction or rotation.
 namespace UnityEngine
 {
 	public enum ForceMode
