@@ -761,6 +761,7 @@ public static class Scenes
 	static Transform Item<T>(string name) where T : PickUp
 	{
 		GameObject go = MakePrefab(name);
+		go.layer = PhysicsMasks.PickUpLayer;
 		go.AddComponent<Rigidbody>();
 		go.AddComponent<BoxCollider>().size = new Vector3(0.2f, 0.2f, 0.2f);
 		go.AddComponent<SphereCollider>().radius = 0.1f;
@@ -791,8 +792,9 @@ public static class Scenes
 		game.m_savableChantBirdPrefab.GetComponentInChildren<ChantBird>().gameObject.AddComponent<Savable>();
 		Transform rock = Item<Rock>("Rock");
 		rock.GetComponent<Rock>().m_dissolveEffect = MakePrefab("RockDissolve");
-		// A thrown rock breaks up after its flight.
+		// A thrown rock breaks up after its flight, or at its third hit.
 		rock.GetComponent<Rock>().m_breakUpDelay = 5f;
+		rock.GetComponent<Rock>().m_numBounces = 2;
 		game.m_RockPrefab = rock;
 		game.m_CoinPrefab = Item<Coin>("Coin");
 		game.m_shrykullPulsePrefab = MakePrefab("ShrykullPulse").AddComponent<Pulse>().transform;

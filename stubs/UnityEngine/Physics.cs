@@ -253,7 +253,7 @@ namespace UnityEngine
 		/// Called each fixed step before the triggers: a non-kinematic body falls with gravity and moves by
 		/// its velocity, frozen axes kept. When its collider's bounds would meet a non-trigger collider on
 		/// the way, it stops against the nearest one; a pair that comes into contact sends OnCollisionEnter
-		/// to both sides. No bounce, friction or rotation.
+		/// to both sides. A body that can't move at all sleeps. No bounce, friction or rotation.
 		/// </summary>
 		internal static void StepBodies()
 		{
@@ -263,7 +263,7 @@ namespace UnityEngine
 			foreach (Object cObject in Object.FindObjectsOfType(typeof(Rigidbody)))
 			{
 				Rigidbody cBody = (Rigidbody)cObject;
-				if (cBody.isKinematic || !cBody.gameObject.activeInHierarchy)
+				if (cBody.isKinematic || cBody.IsSleeping() || !cBody.gameObject.activeInHierarchy)
 				{
 					continue;
 				}
@@ -299,6 +299,10 @@ namespace UnityEngine
 					cBody.position = cBody.position + vecDir * fFree;
 				}
 				cBody.velocity = fFree < fDistance ? Vector3.zero : vecVelocity;
+				if (fFree <= 0f && fDistance > 0f)
+				{
+					cBody.Sleep();
+				}
 				if (!bCollides)
 				{
 					continue;

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Rigidbody, RigidbodyConstraints and ForceMode (Unity 4): keeps the body's values; forces change its velocity; each fixed step Physics.StepBodies moves a non-kinematic body (gravity, velocity, frozen axes) and stops it against the first collider it meets, with OnCollisionEnter to both; no bounce, friction or rotation.
+// Stand-in for UnityEngine.Rigidbody, RigidbodyConstraints and ForceMode (Unity 4): keeps the body's values; forces change its velocity; each fixed step Physics.StepBodies moves a non-kinematic body (gravity, velocity, frozen axes) and stops it against the first collider it meets, with OnCollisionEnter to both; a body that can't move sleeps until a velocity or force wakes it; no bounce, friction or rotation.
 namespace UnityEngine
 {
 	public enum ForceMode
@@ -38,7 +38,7 @@ namespace UnityEngine
 		float m_fSleepAngularVelocity = 0.14f;
 		int m_nSolverIterationCount = 6;
 
-		public Vector3 velocity { get { return m_vecVelocity; } set { m_vecVelocity = value; } }
+		public Vector3 velocity { get { return m_vecVelocity; } set { m_vecVelocity = value; m_bSleeping &= value == Vector3.zero; } }
 		public Vector3 angularVelocity { get { return m_vecAngularVelocity; } set { m_vecAngularVelocity = value; } }
 		public Vector3 centerOfMass { get { return m_vecCenterOfMass; } set { m_vecCenterOfMass = value; } }
 		public Vector3 inertiaTensor { get { return m_vecInertiaTensor; } set { m_vecInertiaTensor = value; } }
