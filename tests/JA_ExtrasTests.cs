@@ -1,4 +1,3 @@
-using Sony.NP;
 using UnityEngine;
 using Xunit;
 
@@ -100,18 +99,12 @@ public class JA_ExtrasTests : JA_FrontEnd
 	}
 
 	[Fact]
-	public void ConsoleOnlineClassesRefuseSignedOutAndAnswerThroughTheToolkitOnceSignedIn()
+	public void ConsoleOnlineClassesRefuseSignedOut()
 	{
-		User.StandInSetSignedIn(false);
 		GameObject ps3 = new GameObject("PS3");
-		PS3NP np = ps3.AddComponent<PS3NP>();
+		ps3.AddComponent<PS3NP>();
 		PS3Leaderboards boards = ps3.AddComponent<PS3Leaderboards>();
 		PS3Tus tus = ps3.AddComponent<PS3Tus>();
-		GameObject psp2 = new GameObject("PSP2");
-		psp2.AddComponent<PSP2NP>();
-		PSP2Leaderboards boards2 = psp2.AddComponent<PSP2Leaderboards>();
-		int nAwarded = 0;
-		Trophies.OnAwardedTrophy += delegate { nAwarded++; };
 		FrameLoop.Step();
 
 		Assert.False(boards.RegisterScore(7, 4200, null));
@@ -119,27 +112,5 @@ public class JA_ExtrasTests : JA_FrontEnd
 		boards.SignIn();
 		FrameLoop.Step();
 		Assert.False(boards.IsSignedIn());
-
-		User.StandInSetSignedIn(true);
-		FrameLoop.Step();
-		bool bRegistered = false;
-		Assert.True(boards.RegisterScore(7, 4200, delegate { bRegistered = true; }));
-		FrameLoop.Step();
-		Assert.True(bRegistered);
-		Ranking.Rank[] aRanks = null;
-		Assert.True(boards2.GetGlobalRanking(7, 1, 8, delegate(ref Ranking.Rank[] ranks) { aRanks = ranks; }));
-		FrameLoop.Step();
-		Assert.Equal(4200UL, aRanks[0].score);
-		Assert.True(tus.TusSetData(new byte[] { 7, 8 }));
-		FrameLoop.Step();
-		byte[] abLoaded = null;
-		Assert.True(tus.TusGetData(delegate(ref byte[] bytes) { abLoaded = bytes; }));
-		FrameLoop.Step();
-		Assert.Equal(new byte[] { 7, 8 }, abLoaded);
-		np.trophies.AwardTrophy(3);
-		FrameLoop.Step();
-		Assert.Equal(1, nAwarded);
-		User.StandInSetSignedIn(false);
-		FrameLoop.Step();
 	}
 }

@@ -151,6 +151,7 @@ public class JC_AbeTests
 		pad.LeftHoistTrigger = hoist.transform;
 		pad.LeftEdge = Child<Transform>(ledge, "LeftEdge");
 		pad.LeftHoistTarget = Child<Transform>(ledge, "LeftHoistTarget");
+		pad.RightEdge = Child<Transform>(ledge, "RightEdge");
 		pad.CanHangHoistRight = false;
 		pad.Width = 4;
 		ledge.SetActive(true);
@@ -169,6 +170,8 @@ public class JC_AbeTests
 		abe.transform.position = new Vector3(0f, fHeight, 0f);
 		Step(2);
 		Assert.Equal(SM.AbeFall, abe.m_eCurrentState);
+		// The landing finds the floor under the foot that the last FootDown animation event named.
+		abe.SendMessage("FootDown", "Left");
 		Assert.True(Until(() => abe.m_eCurrentState != SM.AbeFall));
 		Assert.Equal(eState, abe.m_eCurrentState);
 		Assert.Equal(-0.09f, abe.transform.position.y, 1);
@@ -216,6 +219,8 @@ public class JC_AbeTests
 		ChantSuppressor suppressor = go.AddComponent<ChantSuppressor>();
 		suppressor.m_cEffectRange = Child<OOBB>(go, "EffectRange");
 		suppressor.m_cEffectRange.transform.localScale = new Vector3(4f, 4f, 4f);
+		suppressor.m_cEyeRenderer = Child<MeshRenderer>(go, "Eye");
+		suppressor.m_cEyeRenderer.material = new Material((Shader)null);
 		go.SetActive(true);
 		Step(2);
 		Hold(KeyCode.Q, 3);

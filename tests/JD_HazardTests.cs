@@ -35,6 +35,7 @@ public class JD_HazardTests
 		GameObject vapor = JD_World.Kid("Vapor", room);
 		vapor.AddComponent<MeshRenderer>();
 		VaporVolume cVapor = vapor.AddComponent<VaporVolume>();
+		cVapor.density = 0f;
 		glukkon.SetActive(true);
 		room.SetActive(true);
 		JD_World.Step(2);

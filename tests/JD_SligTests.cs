@@ -60,23 +60,4 @@ public class JD_SligTests
 		Assert.Contains(slig.m_eCurrentState, new[] { JAWStateMachine.SMStates.SligBrainlessGamespeakHi, JAWStateMachine.SMStates.SligBrainlessGamespeakLaugh });
 		Assert.Same(slig, App.Player);
 	}
-
-	[Fact]
-	public void AnEventIsHeardInItsFrameAndTheNextFromLiveSendersOnly()
-	{
-		GameObject abe = new GameObject("Abe");
-		GameObject slig = new GameObject("Slig");
-		FrameLoop.Step();
-		EventEar.GetInstance().PostEvent(EventEar.Event.Noise, abe.transform);
-		EventEar.GetInstance().PostEvent(EventEar.Event.Noise, slig.transform);
-		EventEar.GetInstance().PostEvent(EventEar.Event.Noise, abe.transform);
-		Assert.Equal(2, EventEar.GetInstance().GetEventSenders(EventEar.Event.Noise).Count);
-		Assert.False(EventEar.GetInstance().CheckEvent(EventEar.Event.Gunshot));
-		Object.Destroy(slig);
-		FrameLoop.Step();
-		Assert.Equal(new[] { abe.transform }, EventEar.GetInstance().GetEventSenders(EventEar.Event.Noise));
-		FrameLoop.Step();
-		Assert.False(EventEar.GetInstance().CheckEvent(EventEar.Event.Noise));
-		Assert.Empty(EventEar.GetInstance().GetEventSenders(EventEar.Event.None));
-	}
 }

@@ -335,10 +335,17 @@ public class JE_WorldTests
 		Wire(lift, ScriptedEvent.ScriptedEventMethod.ElevatorEnterStation, ScriptedEvent.ScriptedEventMethod.StartEvent, pad);
 		Box(lift, new Vector3(2f, 2f, 2f));
 		lift.AddComponent<ElevatorTrigger>();
+		// Its deck, a step above the floor, carries whoever stands on it.
+		GameObject deck = Make("Deck", new Vector3(0.5f, -0.2f, 0f), lift.transform);
+		deck.tag = "Elevator";
+		deck.layer = PhysicsMasks.FloorLayer;
+		BoxCollider cDeck = deck.AddComponent<BoxCollider>();
+		cDeck.size = new Vector3(2f, 0.5f, 2f);
 		root.SetActive(true);
 		markers.InsertMarker(SplineMarkerSet.Name.LiftPositions, 0, 5f);
 		markers.InsertMarker(SplineMarkerSet.Name.LiftPositions, 0, 0f);
-		FrameLoop.Step();
+		App.abe.Teleport(new Vector3(0f, 0.1f, 0f), App.abe.transform.rotation);
+		Steps(2);
 		Press(KeyCode.E);
 		Assert.Equal("AbeToElectricElevatorRight", AbeState());
 		Assert.Equal(Character.States.Lift, App.abe.State);
@@ -352,6 +359,8 @@ public class JE_WorldTests
 		Assert.Equal(5f, lift.transform.position.y, 1);
 		FrameLoop.Step();
 		Assert.True(pad.GetBool("PadDown"));
+		// Abe rode up with it, standing on its deck.
+		Assert.Equal(cDeck.bounds.max.y, App.abe.collider.bounds.min.y, 2);
 	}
 
 	static ProximityMine MakeMine(string name, Vector3 position, GameObject explosion)
@@ -978,6 +987,7 @@ public class JE_WorldTests
 		pad.LeftHoistTrigger = Hoist("Left Hoist", new Vector3(0f, 2.5f, 0f), go.transform);
 		pad.RightHoistTrigger = Hoist("Right Hoist", new Vector3(3f, 2.5f, 0f), go.transform);
 		pad.LeftEdge = pad.RightEdge = go.transform;
+		pad.LeftHoistTarget = pad.RightHoistTarget = go.transform;
 		go.SetActive(true);
 		Assert.Equal(new Vector3(-1f, 2.5f, 0f), pad.m_vecLeftHoistTriggerDoubleEdge);
 		FrameLoop.Step();

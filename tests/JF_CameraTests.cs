@@ -24,10 +24,12 @@ public class JF_CameraTests
 		Assert.InRange(cam.position.x, abeX - 2.5f, abeX);
 
 		// Abe's chant possesses the Slig: it becomes the player and the camera goes to it.
-		Slig slig = JD_World.Slig(abeX + 10f, -90f, Slig.InitialStates.Patrol);
+		Slig slig = JD_World.Slig(abeX - 5f, -90f, Slig.InitialStates.Patrol);
 		slig.gameObject.SetActive(true);
 		JD_World.Step(5);
-		slig.Possessed(App.abe);
+		Input.SetKey(KeyCode.Q, true);
+		Assert.True(Scenes.RunUntil(() => App.Player == slig, 60));
+		Input.SetKey(KeyCode.Q, false);
 		JD_World.Step(90);
 		Assert.Same(slig, App.Player);
 		Assert.Same(slig.transform, App.camera.Target);

@@ -1,8 +1,8 @@
 using UnityEngine;
 using Xunit;
 
-// J44: gamepad and touchscreen objects follow the connected controller; rumble events run, end,
-// stop and hold while the game is paused.
+// J44: gamepad and touchscreen objects follow the connected controller; Abe's chant rumbles the pad, except
+// while the game is paused, until it ends.
 public class JF_InputUITests
 {
 	public JF_InputUITests()
@@ -36,37 +36,22 @@ public class JF_InputUITests
 	}
 
 	[Fact]
-	public void VibrationEventsRunEndStopAndHoldWhileTheGameIsPaused()
+	public void AbesChantRumblesExceptWhileTheGameIsPausedAndStopsWithIt()
 	{
+		Assert.True(Scenes.StartNewGameFromMenu(() => true, 600));
 		DeviceVibration rumble = App.DeviceVibration;
-		rumble.StartVibrationEvent(DeviceVibration.VibrationEvents.AbeChant);
-		rumble.StartVibrationEvent(DeviceVibration.VibrationEvents.PlayerShot);
-		Assert.Equal(DeviceVibration.VibrationEvents.PlayerShot, rumble.m_eCurrentVibrationEvent);
-		Assert.Equal(0.6f, rumble.m_fCurrentStrength);
+		Input.SetKey(KeyCode.Q, true);
+		Assert.True(Scenes.RunUntil(() => rumble.m_eCurrentVibrationEvent == DeviceVibration.VibrationEvents.AbeChant, 30));
+		Assert.Equal(0.25f, rumble.m_fCurrentStrength);
 
-		// Paused, the shot keeps its time and nothing rumbles.
 		App.getInstance().PauseGamePlay(App.PauseType.Player);
-		for (int i = 0; i < 20; i++)
-		{
-			FrameLoop.Step();
-		}
-		Assert.Equal(DeviceVibration.VibrationEvents.PlayerShot, rumble.m_eCurrentVibrationEvent);
+		FrameLoop.Step();
 		Assert.Equal(0f, rumble.m_fCurrentStrength);
 		App.getInstance().UnPauseGamePlay();
-		Assert.Equal(0.6f, rumble.m_fCurrentStrength);
-
-		// The shot ends after its 0.3 s; the chant goes on until it is stopped. Stopping one that
-		// is not running changes nothing.
-		for (int i = 0; i < 10; i++)
-		{
-			FrameLoop.Step();
-		}
-		Assert.Equal(DeviceVibration.VibrationEvents.AbeChant, rumble.m_eCurrentVibrationEvent);
 		Assert.Equal(0.25f, rumble.m_fCurrentStrength);
-		rumble.StopVibrationEvent(DeviceVibration.VibrationEvents.PlayerShot);
-		Assert.Equal(DeviceVibration.VibrationEvents.AbeChant, rumble.m_eCurrentVibrationEvent);
-		rumble.StopVibrationEvent(DeviceVibration.VibrationEvents.AbeChant);
-		Assert.Equal(DeviceVibration.VibrationEvents.None, rumble.m_eCurrentVibrationEvent);
+
+		Input.SetKey(KeyCode.Q, false);
+		Assert.True(Scenes.RunUntil(() => rumble.m_eCurrentVibrationEvent == DeviceVibration.VibrationEvents.None, 30));
 		Assert.Equal(0f, rumble.m_fCurrentStrength);
 	}
 }

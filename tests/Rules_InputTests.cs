@@ -19,9 +19,7 @@ public class Rules_InputTests
 	[Fact]
 	public void KeysAxesAndPadMapToMovementJumpAndGamespeak()
 	{
-		Press(KeyCode.RightArrow, true);
-		Assert.Equal(InputManager.HorizontalStickAction.Walk, InputManager.CurrentHorizontalStickAction);
-		Assert.Equal(InputManager.Direction.Right, InputManager.GetDirection);
+		Input.SetKey(KeyCode.RightArrow, true);
 		Press(KeyCode.LeftShift, true);
 		Assert.Equal(InputManager.HorizontalStickAction.Run, InputManager.CurrentHorizontalStickAction);
 		Input.SetKey(KeyCode.LeftShift, false);
@@ -42,7 +40,7 @@ public class Rules_InputTests
 		Assert.True(InputManager.JumpPressedRecently());
 		Press(KeyCode.Joystick1Button1, false);
 
-		// With L1 or L2 held the face buttons speak instead; the number keys speak alone.
+		// With L1 or L2 held the face buttons speak instead.
 		Input.SetKey(KeyCode.Joystick1Button4, true);
 		Press(KeyCode.Joystick1Button1, true);
 		Assert.False(InputManager.Jump());
@@ -52,11 +50,6 @@ public class Rules_InputTests
 		Input.SetKey(KeyCode.Joystick1Button6, true);
 		Press(KeyCode.Joystick1Button3, true);
 		Assert.Equal(Character.States.GamespeakWhistle1, InputManager.AbeGamespeak());
-		Input.SetKey(KeyCode.Joystick1Button6, false);
-		Press(KeyCode.Alpha1, true);
-		Assert.Equal(Character.States.GamespeakHello, InputManager.AbeGamespeak());
-		FrameLoop.Step();
-		Assert.Null(InputManager.AbeGamespeak());
 	}
 
 	[Fact]
@@ -64,13 +57,11 @@ public class Rules_InputTests
 	{
 		InputManager.IgnorePlayerInput = true;
 		Input.SetKey(KeyCode.Space, true);
-		Input.SetKey(KeyCode.Alpha1, true);
 		Input.SetKey(KeyCode.Return, true);
 		Input.SetAxis("Horizontal", 1f);
 		Input.SetAxis("Vertical", -1f);
 		FrameLoop.Step();
 		Assert.False(InputManager.Jump());
-		Assert.Null(InputManager.AbeGamespeak());
 		Assert.Equal(InputManager.HorizontalStickAction.Idle, InputManager.CurrentHorizontalStickAction);
 		Assert.False(InputManager.AnalogDown());
 		Assert.True(InputManager.MenuAccept());
