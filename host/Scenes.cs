@@ -832,6 +832,8 @@ public static class Scenes
 		spline.AddComponent<Savable>().ID = 2;
 		BezierSplineGO cSpline = spline.AddComponent<BezierSplineGO>();
 		cSpline.Type = BezierSplineGO.BezierSplineGOTypes.character;
+		// What stands within 3 m of the spline's depth finds it.
+		cSpline.SnapVector = new Vector3(0f, 0f, 3f);
 		BezierSplineGO.BezierCurveGO curve = new BezierSplineGO.BezierCurveGO();
 		for (int i = 0; i < 4; i++)
 		{
@@ -884,6 +886,8 @@ public static class Scenes
 		cAbe.m_Chest = chest;
 		cAbe.m_LeftHand = Make("LeftHand", abe.transform).transform;
 		cAbe.m_RightHand = Make("RightHand", abe.transform).transform;
+		cAbe.m_leftFoot = Make("LeftFoot", abe.transform).transform;
+		cAbe.m_rightFoot = Make("RightFoot", abe.transform).transform;
 		// A throw starts from hand height.
 		cAbe.m_LeftHand.localPosition = cAbe.m_RightHand.localPosition = new Vector3(0f, 1f, 0f);
 		// Throw speeds in m/s.

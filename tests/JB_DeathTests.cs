@@ -51,11 +51,20 @@ public class JB_DeathTests
 	{
 		Abe abe = JB_Level.StartNewGame(() =>
 		{
+			// A pit from x 1 to 2 in the floor, with the death plane below it.
+			BoxCollider floor = GameObject.Find("Floor").GetComponent<BoxCollider>();
+			floor.center = new Vector3(-14.5f, -0.5f, 0f);
+			floor.size = new Vector3(31f, 1f, 4f);
+			GameObject far = new GameObject("Far Floor");
+			far.layer = PhysicsMasks.FloorLayer;
+			BoxCollider farBox = far.AddComponent<BoxCollider>();
+			farBox.center = new Vector3(16f, -0.5f, 0f);
+			farBox.size = new Vector3(28f, 1f, 4f);
 			GameObject pit = new GameObject("Pit");
 			BoxCollider fall = pit.AddComponent<BoxCollider>();
 			fall.isTrigger = true;
 			fall.size = new Vector3(1f, 4f, 4f);
-			pit.transform.position = new Vector3(1.5f, 1f, 0f);
+			pit.transform.position = new Vector3(1.5f, -3f, 0f);
 			pit.AddComponent<DeathPlane>();
 			GameObject crusher = new GameObject("Crusher");
 			BoxCollider box = crusher.AddComponent<BoxCollider>();
@@ -70,7 +79,7 @@ public class JB_DeathTests
 				prop.transform.position = new Vector3(-5f, 2f, 3f);
 			}
 		});
-		Assert.True(JB_Level.PlaceAbeUntil(1.5f, () => abe.Dead, 30));
+		Assert.True(JB_Level.PlaceAbeUntil(1.5f, () => abe.Dead, 60));
 		Assert.True(abe.m_nHealth <= 0);
 
 		GameObject.Find("Crate").transform.position = new Vector3(-5f, 0.5f, 3f);

@@ -20,7 +20,7 @@ public class JF_DebugTests
 		app.StartNewGame();
 		Assert.True(Scenes.RunUntil(() => Scenes.AppState == App.eState.Playing, 600));
 		Abe abe = App.abe;
-		// F6 puts the level's Elum back behind Abe (placed from one camera-forward step ahead of him) and idle.
+		// F6 puts the level's Elum back behind Abe, on the spline, and idle.
 		Elum elum = JD_World.Creature<Elum>(4f, -90f, 1.6f);
 		GameObject go = elum.gameObject;
 		elum.m_cMountPoint = JD_World.Kid("MountPoint", go).AddComponent<BezierSplineGOController>().transform;
@@ -28,7 +28,7 @@ public class JF_DebugTests
 		Assert.True(Scenes.RunUntil(() => abe.m_cElum == elum, 30));
 		Scenes.Press(KeyCode.F6);
 		Assert.Equal(-1.5f, elum.transform.position.x, 2);
-		Assert.Equal(2f, elum.transform.position.z, 2);
+		Assert.Equal(0f, elum.transform.position.z, 2);
 		Assert.Equal(0f, abe.transform.position.x, 2);
 		Assert.Equal(JAWStateMachine.SMStates.ElumUnmountedFollowIdle, elum.m_eCurrentState);
 		go.SetActive(false);
