@@ -5,7 +5,6 @@ public class UICamera : MonoBehaviour
 {
 	public enum ControlScheme
 	{
-		Mouse,
 		Touch,
 		Controller,
 	}

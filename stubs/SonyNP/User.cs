@@ -1,4 +1,4 @@
-// Stand-in for the NP toolkit's Sony.NP.User (console maker's online toolkit): the player is signed out and sign-in fails, unless a test calls StandInSetSignedIn.
+// Stand-in for the NP toolkit's Sony.NP.User (console maker's online toolkit): the player is signed out and sign-in fails.
 namespace Sony.NP
 {
 	public static class User
@@ -15,26 +15,6 @@ namespace Sony.NP
 		public static bool IsSignedIn
 		{
 			get { return s_bSignedIn; }
-		}
-
-		/// <summary>
-		/// Stand-in only: signs the player in or out; OnSignedIn or OnSignedOut follows on the next Main.Update.
-		/// </summary>
-		public static void StandInSetSignedIn(bool bSignedIn)
-		{
-			if (s_bSignedIn == bSignedIn)
-			{
-				return;
-			}
-			s_bSignedIn = bSignedIn;
-			if (bSignedIn)
-			{
-				Main.Post(delegate { Main.Raise(OnSignedIn, "SignedIn"); });
-			}
-			else
-			{
-				Main.Post(delegate { Main.Raise(OnSignedOut, "SignedOut"); });
-			}
 		}
 
 		/// <summary>
