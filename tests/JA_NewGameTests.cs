@@ -72,10 +72,11 @@ public class JA_NewGameTests : JA_FrontEnd
 		ChapterSelectDebugButton[] levels = Menu.m_levelSelectDebug.GetComponentsInChildren<ChapterSelectDebugButton>();
 		MainMenuChapterSelectList list = App.getInstance().GetComponent<MainMenuChapterSelectList>();
 		Assert.Equal(list.m_chapterSelectList.Count, levels.Length);
-		ChapterSelectDebugButton zulag = System.Array.Find(levels, b => b.m_sceneData.m_scene == LevelList.ScriptedEventLevels.Zulag1_p1);
-		Assert.Equal("Zulag1_p1", zulag.GetComponentInChildren<UILabel>().text);
-		Click(zulag);
+		// A level of a later chapter plays.
+		ChapterSelectDebugButton stockyards = System.Array.Find(levels, b => b.m_sceneData.m_scene == LevelList.ScriptedEventLevels.Stockyards);
+		Assert.Equal("Stockyards", stockyards.GetComponentInChildren<UILabel>().text);
+		Click(stockyards);
 		Assert.True(Scenes.RunUntil(() => Scenes.AppState == App.eState.Playing, 600));
-		Assert.Equal(Scenes.FirstLevel, Application.loadedLevelName);
+		Assert.Equal("Stockyards", Application.loadedLevelName);
 	}
 }

@@ -2,8 +2,8 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// J11: the pause button stops play and opens the pause menu; its resume, quick save, restart checkpoint and
-// quit each do what they say.
+// J11: the pause button stops play and opens the pause menu; its resume, quick save, loads, restarts, settings
+// and quit, pressed through the selection as a player does, each do what they say.
 public class JB_PauseTests
 {
 	readonly string m_strPath;
@@ -14,21 +14,42 @@ public class JB_PauseTests
 		m_strPath = JB_Level.NewDataPath();
 	}
 
+	// Opens the pause menu; it takes input once it has animated in, with Resume selected.
 	static pauseMenuController Pause()
 	{
 		Scenes.Press(KeyCode.P);
 		Assert.Equal(App.eState.Paused, Scenes.AppState);
 		pauseMenuController menu = App.getInstance().m_pauseMenu.GetComponent<pauseMenuController>();
-		// It takes input once it has animated in.
 		Assert.True(Scenes.RunUntil(() => !menu.AreControlsDisabled(), 60));
+		Assert.Same(menu.m_cMainPausePanel.m_firstButton.gameObject, UICamera.selectedObject);
 		return menu;
 	}
 
-	// The confirmation's accept, once it has shown and takes input.
-	static void Accept(pauseMenuController menu)
+	// The stick moves the selection down the shown panel's buttons (or steps a slider), once per push.
+	static void Stick(string strAxis, float fValue, int nPushes)
 	{
-		Assert.True(Scenes.RunUntil(() => !menu.AreControlsDisabled(), 60));
-		menu.m_cConfimationPanel.RecieveConfimation();
+		for (int i = 0; i < nPushes; i++)
+		{
+			Input.SetAxis(strAxis, fValue);
+			FrameLoop.Step();
+			Input.SetAxis(strAxis, 0f);
+			FrameLoop.Step();
+		}
+	}
+
+	// The current panel has animated in and selected its first button.
+	static bool Shown(pauseMenuController menu)
+	{
+		return !menu.AreControlsDisabled() && UICamera.selectedObject != null
+			&& System.Array.IndexOf(menu.m_currentPanel.GetComponentsInChildren<Transform>(), UICamera.selectedObject.transform) >= 0;
+	}
+
+	// Once the panel is shown, the button that many below its first is pressed.
+	static void Choose(pauseMenuController menu, int nDown)
+	{
+		Assert.True(Scenes.RunUntil(() => Shown(menu), 120));
+		Stick("Vertical", -1f, nDown);
+		Scenes.Press(KeyCode.Return);
 	}
 
 	[Fact]
@@ -42,9 +63,9 @@ public class JB_PauseTests
 		Assert.Equal(0f, Time.timeScale);
 		Assert.False(abe.enabled);
 		Assert.Same(menu.m_cMainPausePanel, menu.m_currentPanel);
-		// Quick save from the menu, while paused.
+		// Quick save (below Resume), while paused.
 		Assert.False(App.SaveLoadSystem.CanLoadQuickSave());
-		menu.DoQuickSave();
+		Choose(menu, 1);
 		Assert.True(Scenes.RunUntil(() => App.SaveLoadSystem.CanLoadQuickSave(), 10));
 		Assert.Equal(App.eState.Paused, Scenes.AppState);
 		Assert.False(abe.enabled);
@@ -55,36 +76,52 @@ public class JB_PauseTests
 		Assert.True(abe.enabled);
 		Assert.Null(App.getInstance().m_pauseMenu);
 
-		// Quick load: the quick save comes back, Abe where he stood for it.
+		// Load, then quick load and its confirmation: the quick save comes back, Abe where he stood for it.
 		JB_Level.Find("Crate").GetComponent<ScriptedObject>().Active = false;
 		abe.Teleport(new Vector3(7f, 0f, 0f), abe.transform.rotation);
 		menu = Pause();
-		menu.QuickLoadConfirmation();
-		Accept(menu);
+		Choose(menu, 2);
+		Choose(menu, 0);
+		Choose(menu, 0);
 		Assert.True(Scenes.RunUntil(() => JB_Level.Find("Crate").activeSelf, 60));
 		Assert.Equal(0f, abe.transform.position.x, 1);
 
 		// Restart chapter: its first level loads again.
 		menu = Pause();
-		menu.RestartChapterConfirmation();
-		Accept(menu);
+		Choose(menu, 2);
+		Choose(menu, 2);
+		Choose(menu, 0);
 		Assert.True(Scenes.RunUntil(() => Scenes.AppState == App.eState.Close, 90));
 		Assert.True(JB_Level.PlayingIn(Scenes.FirstLevel, 600));
 
-		// Restart checkpoint (the level's entry took one): the objects come back as they were there.
+		// Restart checkpoint (the level's entry took one): the objects come back as they were there. The new
+		// chapter has no quick save, so Load's panel leaves its quick load out and selects Restart Checkpoint.
 		Assert.True(Scenes.RunUntil(() => App.SaveLoadSystem.CanLoadCheckpoint(), 60));
 		JB_Level.Find("Crate").GetComponent<ScriptedObject>().Active = false;
 		menu = Pause();
-		menu.RestartCheckpointConfirmation();
-		Accept(menu);
+		Choose(menu, 2);
+		Choose(menu, 0);
+		Choose(menu, 0);
 		Assert.True(Scenes.RunUntil(() => JB_Level.Find("Crate").activeSelf, 60));
 
-		// Quit: through its confirmation, back to the front end.
+		// Settings, Audio: down from the page's first element past the master, effects and music volumes, the
+		// stick turns the voice volume down a step from full.
 		menu = Pause();
-		menu.QuitConfirmation();
-		Accept(menu);
+		Choose(menu, 3);
+		Choose(menu, 2);
+		Assert.True(Scenes.RunUntil(() => Shown(menu), 120));
+		Stick("Vertical", -1f, 4);
+		Stick("Horizontal", -1f, 1);
+		Assert.Equal(0.9f, GlobalSettings.getSettingsData().m_fVoiceVolume, 3);
+
+		// Back twice to the main panel, which selects Settings again; Quit below it, through its confirmation,
+		// to the front end.
+		Scenes.Press(KeyCode.Escape);
+		Assert.True(Scenes.RunUntil(() => Shown(menu), 120));
+		Scenes.Press(KeyCode.Escape);
+		Choose(menu, 1);
+		Choose(menu, 0);
 		Assert.True(Scenes.RunUntil(() => Application.loadedLevelName == Scenes.FrontEnd && Scenes.AppState == App.eState.FrontEnd, 600));
 		Assert.Equal(1f, Time.timeScale);
 	}
 }
-

@@ -305,7 +305,24 @@ public class JC_AbeTests
 		Input.SetKey(KeyCode.R, false);
 		Assert.True(Until(() => abe.m_eCurrentState == SM.AbeIdle));
 
-		// Two rocks (as a checkpoint gives them back): one is aimed and thrown.
+		// A proximity mine on the floor about 4 m ahead, where a level throw at 10 m/s from hand height lands.
+		GameObject explosion = FrameLoop.NewPrefab("Explosion");
+		explosion.AddComponent<Explosion>();
+		GameObject go = new GameObject("Mine");
+		go.transform.position = new Vector3(4f, 0f, 0f);
+		go.SetActive(false);
+		go.AddComponent<Animator>();
+		go.AddComponent<SoundPlayer>();
+		BoxCollider trigger = go.AddComponent<BoxCollider>();
+		trigger.isTrigger = true;
+		trigger.size = new Vector3(1f, 0.2f, 1f);
+		ProximityMine mine = go.AddComponent<ProximityMine>();
+		mine.m_cBlastZone = Child<OOBB>(go, "Blast").transform;
+		mine.m_cKnockOverZone = Child<OOBB>(go, "KnockOver");
+		mine.m_cExplosionEffect = explosion;
+		go.SetActive(true);
+
+		// Two rocks (as a checkpoint gives them back): one is aimed level and thrown at the stood throw power.
 		abe.NumPickUps = 2;
 		Input.SetKey(KeyCode.R, true);
 		Step(2);
@@ -314,7 +331,12 @@ public class JC_AbeTests
 		Hold(KeyCode.F);
 		Assert.True(Until(() => held.transform.parent == null, 30));
 		Assert.Equal(1, abe.NumPickUps);
+		Assert.Equal(10f, held.rigidbody.velocity.x, 3);
+		Assert.Equal(0f, held.rigidbody.velocity.y, 3);
 		Input.SetKey(KeyCode.R, false);
+		// It lands on the mine, which goes off and takes the rock.
+		Assert.True(Until(() => !mine.Active, 60));
+		Assert.True(held == null);
 	}
 
 	// The dispenser's trigger tells Abe it is in reach; interact presses its button and starts it.

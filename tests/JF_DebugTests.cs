@@ -100,9 +100,10 @@ public class JF_DebugTests
 		SmokeTest smoke = App.getInstance().gameObject.AddComponent<SmokeTest>();
 		smoke.m_bOn = true;
 		smoke.m_fDelayTime = 2f;
-		Assert.True(Scenes.RunUntil(() => Application.loadedLevelName == "Zulag1_p1", 600));
+		// Each level plays before the next loads.
+		Assert.True(Scenes.RunUntil(() => Application.loadedLevelName == "Zulag1_p1" && Scenes.AppState == App.eState.Playing, 600));
 		Assert.True(InputManager.IgnorePlayerInput);
-		Assert.True(Scenes.RunUntil(() => Application.loadedLevelName == "Zulag1_p2_1", 600));
+		Assert.True(Scenes.RunUntil(() => Application.loadedLevelName == "Zulag1_p2_1" && Scenes.AppState == App.eState.Playing, 600));
 		InputManager.IgnorePlayerInput = false;
 	}
 }
