@@ -260,6 +260,7 @@ public static class Scenes
 		Button<MainMenuButton>(panel, "RestartCheckpoint", menu, "RestartCheckpointConfirmation");
 		Button<MainMenuButton>(panel, "RestartChapter", menu, "RestartChapterConfirmation");
 		menu.m_cLoadGamePanel = AddPanel<MainMenuPanel>(panel, menu);
+		menu.m_cLoadGamePanel.m_firstButton = menu.m_cLoadQuickSaveButton;
 		MenuPanels(menu);
 		return pause;
 	}
@@ -327,12 +328,7 @@ public static class Scenes
 			trigger.onClick.Add(new EventDelegate(target, method));
 		}
 		T button = go.AddComponent<T>();
-		UIButtonKeys above = panel.childCount > 1 ? panel.GetChild(panel.childCount - 2).GetComponentInChildren<UIButtonKeys>() : null;
-		if (above != null)
-		{
-			above.selectOnDown = keys;
-			keys.selectOnUp = above;
-		}
+		LinkBelow(panel, keys);
 		ScrollViewButton scroll = button as ScrollViewButton;
 		if (scroll != null)
 		{
@@ -357,12 +353,24 @@ public static class Scenes
 		}
 	}
 
-	// A slider whose thumb shows its value.
+	// A slider whose thumb shows its value, linked below the element above it.
 	static UISlider Slider(Transform parent, string name)
 	{
 		UISlider slider = Child<UISlider>(parent, name);
 		slider.thumb = Label(slider.transform, "Thumb").transform;
+		LinkBelow(parent, slider.gameObject.AddComponent<UIButtonKeys>());
 		return slider;
+	}
+
+	// The panel's element made before this one (its last child but one) is linked above it for UIButtonKeys.
+	static void LinkBelow(Transform panel, UIButtonKeys keys)
+	{
+		UIButtonKeys above = panel.childCount > 1 ? panel.GetChild(panel.childCount - 2).GetComponentInChildren<UIButtonKeys>() : null;
+		if (above != null)
+		{
+			above.selectOnDown = keys;
+			keys.selectOnUp = above;
+		}
 	}
 
 	static T SubMenu<T>(Transform parent, string name) where T : SubSettingMenu
@@ -630,6 +638,7 @@ public static class Scenes
 			Button<MainMenuButton>(panel, page, menu, page);
 		}
 		menu.m_cSettingsTopLevelPanel = AddPanel<MainMenuPanel>(panel, menu);
+		menu.m_cSettingsTopLevelPanel.m_firstButton = panel.GetComponentInChildren<MainMenuButton>();
 		panel = PanelObject(menu, "SubSettings");
 		Animator banner = Child<Animator>(panel, "Banner");
 		ControlsSubSettingMenu controls = SubMenu<ControlsSubSettingMenu>(panel, "Controls");
