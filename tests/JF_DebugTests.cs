@@ -20,7 +20,10 @@ public class JF_DebugTests
 		app.StartNewGame();
 		Assert.True(Scenes.RunUntil(() => Scenes.AppState == App.eState.Playing, 600));
 		Abe abe = App.abe;
-		// F6 puts the level's Elum back behind Abe, on the spline, and idle.
+		// F6 in a level with no Elum does nothing; with one, it puts him back behind Abe, on the spline, and idle.
+		Vector3 vecStood = abe.transform.position;
+		Scenes.Press(KeyCode.F6);
+		Assert.Equal(vecStood, abe.transform.position);
 		Elum elum = JD_World.Creature<Elum>(4f, -90f, 1.6f);
 		GameObject go = elum.gameObject;
 		elum.m_cMountPoint = JD_World.Kid("MountPoint", go).AddComponent<BezierSplineGOController>().transform;
