@@ -2,7 +2,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// J01: the start's boot, with no save file, plays the legal and logo movies and reaches the front end.
+// J01: the start's boot, with no save file, plays the legal and logo movies and reaches the front end; App stays one.
 public class BootTests
 {
 	[Fact]
@@ -20,5 +20,12 @@ public class BootTests
 		Assert.Same(menu.m_frontEnd, menu.m_currentPanel);
 		Assert.Equal("Begin", UICamera.selectedObject.name);
 		Assert.False(App.getInstance().IsMoviePlaying());
+
+		// A second App, as another scene would bring one, is destroyed in its Awake and gets no Start.
+		App app = App.getInstance();
+		Application.LoadLevelAdditive(Scenes.Boot);
+		Scenes.RunUntil(() => false, 3);
+		Assert.Single(Object.FindObjectsOfType<App>());
+		Assert.Same(app, App.getInstance());
 	}
 }
