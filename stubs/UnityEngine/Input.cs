@@ -9,9 +9,6 @@ namespace UnityEngine
 		static HashSet<KeyCode> m_setKeysHeld = new HashSet<KeyCode>();
 		static HashSet<KeyCode> m_setKeysThisFrame = new HashSet<KeyCode>();
 		static HashSet<KeyCode> m_setKeysLastFrame = new HashSet<KeyCode>();
-		static HashSet<string> m_setButtonsHeld = new HashSet<string>();
-		static HashSet<string> m_setButtonsThisFrame = new HashSet<string>();
-		static HashSet<string> m_setButtonsLastFrame = new HashSet<string>();
 		static Dictionary<string, float> m_dicAxes = new Dictionary<string, float>();
 		static string[] m_astrJoystickNames = new string[0];
 
@@ -68,9 +65,10 @@ namespace UnityEngine
 			return GetKeyDown(KeyFromName(name));
 		}
 
+		// No virtual button is ever held: nothing here sets one (the project's input settings name them).
 		public static bool GetButton(string buttonName)
 		{
-			return m_setButtonsThisFrame.Contains(buttonName);
+			return false;
 		}
 
 		public static float GetAxis(string axisName)
@@ -102,11 +100,6 @@ namespace UnityEngine
 			m_setKeysThisFrame = setKeys;
 			m_setKeysThisFrame.Clear();
 			m_setKeysThisFrame.UnionWith(m_setKeysHeld);
-			HashSet<string> setButtons = m_setButtonsLastFrame;
-			m_setButtonsLastFrame = m_setButtonsThisFrame;
-			m_setButtonsThisFrame = setButtons;
-			m_setButtonsThisFrame.Clear();
-			m_setButtonsThisFrame.UnionWith(m_setButtonsHeld);
 		}
 
 		internal static void Reset()
@@ -114,9 +107,6 @@ namespace UnityEngine
 			m_setKeysHeld.Clear();
 			m_setKeysThisFrame.Clear();
 			m_setKeysLastFrame.Clear();
-			m_setButtonsHeld.Clear();
-			m_setButtonsThisFrame.Clear();
-			m_setButtonsLastFrame.Clear();
 			m_dicAxes.Clear();
 			m_astrJoystickNames = new string[0];
 			mousePosition = Vector3.zero;
