@@ -800,10 +800,11 @@ public static class Scenes
 		game.m_savableChantBirdPrefab = ChantBirdPrefab("SavableChantBird");
 		game.m_savableChantBirdPrefab.GetComponentInChildren<ChantBird>().gameObject.AddComponent<Savable>();
 		Transform rock = Item<Rock>("Rock");
-		rock.GetComponent<Rock>().m_dissolveEffect = MakePrefab("RockDissolve");
+		Rock cRock = rock.GetComponent<Rock>();
+		cRock.m_dissolveEffect = MakePrefab("RockDissolve");
 		// A thrown rock breaks up after its flight, or at its third hit.
-		rock.GetComponent<Rock>().m_breakUpDelay = 5f;
-		rock.GetComponent<Rock>().m_numBounces = 2;
+		cRock.m_breakUpDelay = 5f;
+		cRock.m_numBounces = 2;
 		game.m_RockPrefab = rock;
 		game.m_CoinPrefab = Item<Coin>("Coin");
 		game.m_shrykullPulsePrefab = MakePrefab("ShrykullPulse").AddComponent<Pulse>().transform;
