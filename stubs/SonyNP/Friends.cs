@@ -1,4 +1,4 @@
-// Stand-in for the NP toolkit's Sony.NP.Friends (console maker's online toolkit): the signed-in stand-in player has no friends; signed out, the request fails.
+// Stand-in for the NP toolkit's Sony.NP.Friends (console maker's online toolkit): the player is signed out, so the friends list can't be requested.
 namespace Sony.NP
 {
 	public static class Friends
@@ -27,28 +27,14 @@ namespace Sony.NP
 		public static event Messages.EventHandler OnGotFriendsList;
 		public static event Messages.EventHandler OnFriendsListError;
 
-		static Friend[] s_acFriends = new Friend[0];
-
-		/// <summary>
-		/// OnGotFriendsList follows on the next Main.Update, or OnFriendsListError if the player signed
-		/// out in between.
-		/// </summary>
 		public static ErrorCode RequestFriendsList()
 		{
-			if (!User.IsSignedIn)
-			{
-				return ErrorCode.NP_ERR_NOT_SIGNED_IN;
-			}
-			Main.Post(delegate
-			{
-				Main.Raise(User.IsSignedIn ? OnGotFriendsList : OnFriendsListError, User.IsSignedIn ? "GotFriendsList" : "FriendsListError");
-			});
-			return ErrorCode.NP_OK;
+			return ErrorCode.NP_ERR_NOT_SIGNED_IN;
 		}
 
 		public static Friend[] GetCachedFriendsList()
 		{
-			return s_acFriends;
+			return new Friend[0];
 		}
 	}
 }

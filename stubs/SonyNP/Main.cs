@@ -41,21 +41,6 @@ namespace Sony.NP
 		}
 
 		/// <summary>
-		/// A player who signed out before the reply gets the service's error event instead, and the
-		/// error is kept for its GetLastError.
-		/// </summary>
-		internal static bool Answer(string strService, Messages.EventHandler cError, ref ResultCode cLastError)
-		{
-			if (User.IsSignedIn)
-			{
-				return true;
-			}
-			cLastError = new ResultCode(strService, ErrorCode.NP_ERR_NOT_SIGNED_IN);
-			Raise(cError, strService + "Error");
-			return false;
-		}
-
-		/// <summary>
 		/// With internal logging on, each event is also logged through OnLog.
 		/// </summary>
 		internal static void Raise(Messages.EventHandler cHandler, string strType)

@@ -1,6 +1,4 @@
-// Stand-in for the NP toolkit's Sony.NP.Trophies (console maker's online toolkit): trophies can be awarded only while the player is signed in; awarded ones show in the cached trophy lists.
-using System.Collections.Generic;
-
+// Stand-in for the NP toolkit's Sony.NP.Trophies (console maker's online toolkit): the player is signed out, so no trophy can be awarded and the cached trophy lists stay empty.
 namespace Sony.NP
 {
 	public static class Trophies
@@ -77,44 +75,14 @@ namespace Sony.NP
 		public static event Messages.EventHandler OnTrophyError;
 		public static event Messages.EventHandler OnUnlockedPlatinum;
 
-		static List<int> s_lstAwarded = new List<int>();
-		static List<global::System.DateTime> s_lstAwardedTimes = new List<global::System.DateTime>();
-
 		public static bool TrophiesAreAvailable
 		{
-			get { return User.IsSignedIn; }
+			get { return false; }
 		}
 
-		/// <summary>
-		/// OnAwardedTrophy follows, then OnGotTrophyInfo and OnGotProgress for the refreshed lists; a
-		/// trophy already held gives OnAlreadyAwardedTrophy; a player signed out gives OnAwardTrophyFailed.
-		/// </summary>
 		public static ErrorCode AwardTrophy(int nIndex)
 		{
-			if (!TrophiesAreAvailable)
-			{
-				return ErrorCode.NP_ERR_NOT_SIGNED_IN;
-			}
-			Main.Post(delegate
-			{
-				if (!TrophiesAreAvailable)
-				{
-					Main.Raise(OnAwardTrophyFailed, "AwardTrophyFailed");
-				}
-				else if (s_lstAwarded.Contains(nIndex))
-				{
-					Main.Raise(OnAlreadyAwardedTrophy, "AlreadyAwardedTrophy");
-				}
-				else
-				{
-					s_lstAwarded.Add(nIndex);
-					s_lstAwardedTimes.Add(global::System.DateTime.Now);
-					Main.Raise(OnAwardedTrophy, "AwardedTrophy");
-					Main.Raise(OnGotTrophyInfo, "GotTrophyInfo");
-					Main.Raise(OnGotProgress, "GotProgress");
-				}
-			});
-			return ErrorCode.NP_OK;
+			return ErrorCode.NP_ERR_NOT_SIGNED_IN;
 		}
 
 		/// <summary>
@@ -138,36 +106,19 @@ namespace Sony.NP
 			return new GroupData[0];
 		}
 
-		/// <summary>
-		/// One entry per awarded trophy, in award order, parallel to GetCachedTrophyData.
-		/// </summary>
 		public static TrophyDetails[] GetCachedTrophyDetails()
 		{
-			TrophyDetails[] acDetails = new TrophyDetails[s_lstAwarded.Count];
-			for (int i = 0; i < acDetails.Length; i++)
-			{
-				acDetails[i].trophyId = s_lstAwarded[i];
-				acDetails[i].name = string.Empty;
-			}
-			return acDetails;
+			return new TrophyDetails[0];
 		}
 
 		public static TrophyData[] GetCachedTrophyData()
 		{
-			TrophyData[] acData = new TrophyData[s_lstAwarded.Count];
-			for (int i = 0; i < acData.Length; i++)
-			{
-				acData[i].unlocked = true;
-				acData[i].timestamp = s_lstAwardedTimes[i];
-			}
-			return acData;
+			return new TrophyData[0];
 		}
 
 		public static TrophyProgress GetCachedTrophyProgress()
 		{
-			TrophyProgress cProgress = new TrophyProgress();
-			cProgress.unlockedTrophies = s_lstAwarded.Count;
-			return cProgress;
+			return new TrophyProgress();
 		}
 	}
 }

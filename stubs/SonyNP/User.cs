@@ -3,37 +3,27 @@ namespace Sony.NP
 {
 	public static class User
 	{
-		internal const string m_strOnlineId = "StandInPlayer";
-
 		public static event Messages.EventHandler OnSignedIn;
 		public static event Messages.EventHandler OnSignedOut;
 		public static event Messages.EventHandler OnSignInError;
 
-		static bool s_bSignedIn;
 		static ResultCode s_cLastSignInError;
 
 		public static bool IsSignedIn
 		{
-			get { return s_bSignedIn; }
+			get { return false; }
 		}
 
 		/// <summary>
-		/// The sign-in service can't be reached: OnSignInError follows, unless already signed in.
+		/// The sign-in service can't be reached: OnSignInError follows.
 		/// </summary>
 		public static ErrorCode SignIn()
 		{
-			if (s_bSignedIn)
+			Main.Post(delegate
 			{
-				Main.Post(delegate { Main.Raise(OnSignedIn, "SignedIn"); });
-			}
-			else
-			{
-				Main.Post(delegate
-				{
-					s_cLastSignInError = new ResultCode("User", ErrorCode.NP_ERR_NOT_SIGNED_IN);
-					Main.Raise(OnSignInError, "SignInError");
-				});
-			}
+				s_cLastSignInError = new ResultCode("User", ErrorCode.NP_ERR_NOT_SIGNED_IN);
+				Main.Raise(OnSignInError, "SignInError");
+			});
 			return ErrorCode.NP_OK;
 		}
 
