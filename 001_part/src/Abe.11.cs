@@ -240,10 +240,16 @@ public partial class Abe: ControllableCharacter, AIMessageDamage
 
 		// Casts straight down from mid-height of the controller, offset one radius back along the
 		// spline from where Abe faces, so the ray lands on the platform he is standing on rather
-		// than past its edge. The next lines read the hit collider as a BoxCollider, so a miss or
-		// a non-box floor fails here.
-		Physics.Raycast(origin, -Vector3.up, out raycastHit, m_cCharacterController.height, PhysicsMasks.FloorLayerMask);
-        BoxCollider collider = raycastHit.collider.GetComponent<BoxCollider>();
+		// than past its edge. The next lines read the hit collider as a BoxCollider; a miss or
+		// a non-box floor keeps the target at Abe's current position.
+		bool hitFloor = Physics.Raycast(origin, -Vector3.up, out raycastHit, m_cCharacterController.height, PhysicsMasks.FloorLayerMask);
+        BoxCollider collider = hitFloor ? raycastHit.collider.GetComponent<BoxCollider>() : null;
+		if (collider == null)
+		{
+			m_vecMatchTargetRootPosition = transform.position;
+			fSpeedAnimator = 0.0f;
+			return;
+		}
 
 		// Platform width in world units is local scale times box size; for a scale of 2 and a box
 		// size of 5 the platform spans 10, so each edge sits 5 from its centre along its right

@@ -1909,7 +1909,8 @@ public class AbeElum : ControllableCharacter, AIMessageDamage
 		origin.y = transform.position.y + m_cCharacterController.height * 0.5f;
 		// The ray begins half a body height above the feet, one controller radius behind, and
 		// looks down one body height for the floor under the ledge.
-		Physics.Raycast(origin, -Vector3.up, out hitInfo, m_cCharacterController.height, PhysicsMasks.FloorLayerMask);
+		if (!Physics.Raycast(origin, -Vector3.up, out hitInfo, m_cCharacterController.height, PhysicsMasks.FloorLayerMask))
+			return;
 
 		// The floor piece is treated as a box with its width on the local x scale; its left and
 		// right edges are half that width from the centre.
