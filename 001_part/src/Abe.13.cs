@@ -468,6 +468,7 @@ public partial class Abe : ControllableCharacter, AIMessageDamage
         public AbeObjectState(AbeObjectState state)
             : base(state)
         {
+            this.m_checkpointRestore = state.m_checkpointRestore;
             this.m_savedNumPickUps = state.m_savedNumPickUps;
             
             m_savedWillHang = state.m_savedWillHang;
