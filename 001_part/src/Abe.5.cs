@@ -495,11 +495,10 @@ public partial class Abe : ControllableCharacter, AIMessageDamage
 						cMaterials[j] = m_cScarMaterials.GetNoScarMat();
 					}
 					
-					// The luminance is written to the renderer's current material before the
-					// reassignment below. This happens before the new material from cMaterials is
-					// applied.
+					// The luminance is written to the new material in cMaterials before it is
+					// assigned back below.
 					if (bSetShadowLuminance)
-						cSkinnedMeshRenderer.materials[j].SetFloat("_fShadowLuminance", fShadowLuminance);
+						cMaterials[j].SetFloat("_fShadowLuminance", fShadowLuminance);
 				}
 			}
 			cSkinnedMeshRenderer.materials = cMaterials;
