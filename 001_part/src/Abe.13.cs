@@ -298,10 +298,11 @@ public partial class Abe : ControllableCharacter, AIMessageDamage
         // leaves the well as it is.
         if (m_fallenIntoWell)
         {
-            m_wellInteract.On = m_savedWellState;
+            (m_savedWell != null ? m_savedWell : m_wellInteract).On = m_savedWellState;
         }
 
         m_fallenIntoWell = false;
+        m_savedWell = null;
         AkSoundEngine.PostEvent("Play_wells_end_land", gameObject);
         AkSoundEngine.PostEvent("Stop_wells_wind_loop", gameObject);
 

@@ -892,9 +892,10 @@ public partial class Abe : ControllableCharacter, AIMessageDamage
         // UseOnPositionWhenFalling.
         if (m_fallenIntoWell == true)
         {
-            m_wellInteract.On = m_savedWellState;
+            (m_savedWell != null ? m_savedWell : m_wellInteract).On = m_savedWellState;
         }
         m_fallenIntoWell = false;
+        m_savedWell = null;
 
         m_bUsingTransport = false;
 
@@ -942,6 +943,7 @@ public partial class Abe : ControllableCharacter, AIMessageDamage
         // The well's state is saved here and put back in ExitWellExit. m_fallenIntoWell marks that
         // it needs restoring.
         m_savedWellState = m_wellInteract.On;
+        m_savedWell = m_wellInteract;
         m_wellInteract.On = m_wellInteract.UseOnPositionWhenFalling;
         m_fallenIntoWell = true;
 

@@ -662,6 +662,8 @@ public partial class Abe : ControllableCharacter, AIMessageDamage
 	private Quaternion m_startRotation;
 	private Vector3 m_startPosition;
 	private bool m_savedWellState;
+	// The well whose state was saved on a fall-in; after a restore it is unknown and the current well is used.
+	private Well m_savedWell;
 	private bool m_fallenIntoWell;
 	private float m_time;
 	private float m_length;
