@@ -35,6 +35,8 @@ public class JA_ExtrasTests : JA_FrontEnd
 		Press(KeyCode.Escape);
 		Assert.True(Scenes.RunUntil(() => Shows(Menu.m_cExtras), 300));
 		Click(Menu.m_cExtras.m_buttons[4]);
+		// The face climbs out before the credits: its clip, art that is not here, is played through.
+		Menu.m_abe.GetComponent<Animator>().CrossFade("Abe Face Climb Out", 0f, 0, 1f);
 		Assert.True(Scenes.RunUntil(() => Scenes.AppState == App.eState.Movie, 300));
 		Assert.True(Scenes.RunUntil(() => Shows(Menu.m_cExtras), 900));
 		Assert.Same(Menu.m_cExtras.m_buttons[4].gameObject, UICamera.selectedObject);

@@ -334,9 +334,11 @@ public class AbeFace : JAWStateDriven
 
 	void ClimbOutExecute()
 	{
-		// A normalizedTime above 1 means the current clip has played through once. The state
-		// change and the FinishClimbOut report wait for that.
-		if (m_cAnimator.GetCurrentAnimatorStateInfo ( 0 ).normalizedTime > 1f)
+		// A normalizedTime above 1 means the current clip has played through once. The looping
+		// idle state and any blend out of it are skipped, since idle already counts past 1. The
+		// state change and the FinishClimbOut report wait for that.
+		AnimatorStateInfo cInfo = m_cAnimator.GetCurrentAnimatorStateInfo ( 0 );
+		if (cInfo.nameHash != m_nIdleState && !m_cAnimator.IsInTransition(0) && cInfo.normalizedTime > 1f)
 			SetState(IdleOffScreenEnter, IdleOffScreenExecute, IdleOffScreenExit);
 	}
 
