@@ -15,4 +15,15 @@ public class AndroidControllerObject : MonoBehaviour {
 			gameObject.SetActive (false);
 		}
 	}
+
+	// Registered once, so App shows this object again when a gamepad connects.
+	public virtual void Start ()
+	{
+		App.getInstance().RegisterGamepadObject(gameObject);
+	}
+
+	public virtual void OnDestroy ()
+	{
+		App.getInstance().UnregisterGamepadObject(gameObject);
+	}
 }

@@ -6,12 +6,23 @@ public class AndroidObject : MonoBehaviour {
      */
 	public virtual void Update ()
 	{
-		// Follows the gamepad state. Once this hides its own object, Update stops running, so
-		// nothing here shows it again.
+		// Follows the gamepad state. Once this hides its own object, Update stops running, and
+		// App shows it again when a gamepad connects.
 		if (InputManager.IsGamepadConnected ()) {
 			gameObject.SetActive (true);
 		} else {
 			gameObject.SetActive (false);
 		}
+	}
+
+	// Registered once, so App shows this object again when a gamepad connects.
+	public virtual void Start ()
+	{
+		App.getInstance().RegisterGamepadObject(gameObject);
+	}
+
+	public virtual void OnDestroy ()
+	{
+		App.getInstance().UnregisterGamepadObject(gameObject);
 	}
 }
