@@ -107,9 +107,9 @@ public class Ballistic : MonoBehaviour
 			
 			// vertical start
 			float difference = finishPosition.y-startPosition.y;
-			// Unlike the horizontal-speed variant, this adds to the straight-line vertical speed
-			// already set above instead of replacing it.
-			m_startVelocity.y += (difference - m_gravity*0.5f*duration*duration)/duration;
+			// Like the horizontal-speed variant, this replaces the straight-line vertical speed
+			// already set above instead of adding to it.
+			m_startVelocity.y = (difference - m_gravity*0.5f*duration*duration)/duration;
 		}
 		else
 		{
@@ -132,7 +132,7 @@ public class Ballistic : MonoBehaviour
 			
 			// vertical start
 			float difference = finishPosition.y-startPosition.y;
-			m_startVelocity.y += (difference - m_gravity*0.5f*duration*duration)/duration;
+			m_startVelocity.y = (difference - m_gravity*0.5f*duration*duration)/duration;
 		}
 		else
 		{
