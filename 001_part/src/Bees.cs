@@ -571,7 +571,7 @@ public class Bees : JAWStateMachine, AIMessageAbe, AIMessageElum, AIMessageSlig
                 m_cBeeEffects.gameObject.SetActive(objectState.m_bSavedBeeEffectsActive);
             }
         }
-        else if(m_hive.Breakable)
+        else if(m_hive != null && m_hive.Breakable)
         {
             //If I was not in the hive, make me inactive
             if(objectState.m_savedState != State.InHive)
@@ -612,11 +612,11 @@ public class Bees : JAWStateMachine, AIMessageAbe, AIMessageElum, AIMessageSlig
 
         // get new target if character slower, or if the current target is not active.
         Character newCharacter = GetSlowestCharacterInRange();
-        // Reads m_attackCharacter.MotionSpeed without a null check, so Chase must only be entered
-        // with an attack character already set, as OutsideHiveExecute does through ChangeAttack.
+        // No switch is made without a current attack character; the null check below then ends
+        // the chase.
         // Switching only happens when the current target is moving faster than 0.1 or has dropped
         // out of gameplay.
-        if (newCharacter != null && newCharacter != m_attackCharacter &&
+        if (newCharacter != null && m_attackCharacter != null && newCharacter != m_attackCharacter &&
             ((newCharacter.MotionSpeed < m_attackCharacter.MotionSpeed && m_attackCharacter.MotionSpeed > 0.1f) || !m_attackCharacter.IsActiveInGameplay()))
         {
             Vector3 cliRayDirection = newCharacter.transform.position - m_attackCharacter.transform.position;
