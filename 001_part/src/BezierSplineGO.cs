@@ -280,9 +280,25 @@ public class BezierSplineGO : MonoBehaviour
 
     private static int frameNumber = 0;
 
+    private bool m_bStarted = false;
+
     void Start()
     {
+        m_bStarted = true;
         StartCoroutine(MyUpdate());
+    }
+
+    void OnEnable()
+    {
+        if (!m_lstBezierSplineGOs.Contains(this))
+        {
+            m_lstBezierSplineGOs.Add(this);
+        }
+        // On the first enable Start has not run yet and starts the loop itself.
+        if (m_bStarted)
+        {
+            StartCoroutine(MyUpdate());
+        }
     }
 
 
