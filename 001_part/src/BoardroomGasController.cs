@@ -161,8 +161,8 @@ public class BoardroomGasController : ScriptedObject
 
 	public void StopGasTimer()
 	{
-		// The trophy check reads the countdown timer before it is stopped.
-		App.getInstance().CheckValveTimeTrophy(m_cGasCountdownTimer.CountdownDuration);
+		// The trophy check reads the remaining countdown seconds before the timer is stopped.
+		App.getInstance().CheckValveTimeTrophy(m_countdownTime);
 		m_cGasCountdownTimer.Stop();
 		// Stopping the countdown starts the blinking display on its current value.
 		m_cPulseTimer.Start(m_pulseTime);
