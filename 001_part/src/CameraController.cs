@@ -368,8 +368,8 @@ public class CameraController : BezierSplineGOController
 
 				// Spline values overwrite these fields every frame while on a spline, which
 				// replaces anything set through the properties. These writes go straight to the
-				// fields and skip the ElasticStrength clamp.
-				m_elasticStrength = elasticStrength;
+				// fields, with strength clamped as in ElasticStrength.
+				m_elasticStrength = Mathf.Clamp01(elasticStrength);
 				m_elasticAcceleration = elasticAcceleration;
 				m_elasticMaxSplineSpeed = elasticSplineSpeed;
 
@@ -781,7 +781,7 @@ public class CameraController : BezierSplineGOController
 		m_shakeFrequency = frequency;
 		// Durations of zero or below are raised to the smallest positive float.
 		m_shakeDuration = Mathf.Max(float.Epsilon, duration);
-		m_shakeInverseDuration = 1.0f / m_shakeDuration;
+		m_shakeInverseDuration = Mathf.Min(float.MaxValue, 1.0f / m_shakeDuration);
 		m_shakeTime = 0.0f;
 		m_shaking = true;
 	}
