@@ -15,7 +15,7 @@ public class CameraShake : MonoBehaviour
         m_shakeMagnitude = magnitude;
         m_shakeFrequency = frequency;
         m_shakeDuration = Mathf.Max(float.Epsilon, duration);
-        m_shakeInverseDuration = 1.0f / m_shakeDuration;
+        m_shakeInverseDuration = Mathf.Min(float.MaxValue, 1.0f / m_shakeDuration);
         m_shakeTime = 0.0f;
         m_shaking = true;
     }

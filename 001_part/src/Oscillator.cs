@@ -23,7 +23,7 @@ public class Oscillator : MonoBehaviour
 	/// Turning decay on restarts the clock so the envelope starts from full amplitude.
 	/// </summary>
 	public bool decay			{ get { return m_decay; } set { if (!m_decay && value) m_time = 0.0f; m_decay = value; } }
-	public float decayDuration	{ get { return m_decayDuration; } set { m_decayDuration = Mathf.Max(float.Epsilon, value); m_inverseDuration = 1.0f / m_decayDuration; } }
+	public float decayDuration	{ get { return m_decayDuration; } set { m_decayDuration = Mathf.Max(float.Epsilon, value); m_inverseDuration = Mathf.Min(float.MaxValue, 1.0f / m_decayDuration); } }
 
 	// Misc variables...
 	[SerializeField]
