@@ -543,9 +543,6 @@ public class ChantBird : JAWStateDriven
 		Abe abe = App.getInstance().m_Abe;
 		Camera cCamera = App.getInstance().m_AbeCam.cCamera;
 		Vector3 position = cCamera.WorldToViewportPoint(abe.transform.position);
-		// Reseeds from the current millisecond, so birds respawned on the same frame can share a
-		// sequence.
-		UnityEngine.Random.seed = DateTime.Now.Millisecond;
 		int num = UnityEngine.Random.Range(0, 3);
 		// Picks the top, left or right edge just off-screen (1.1 or -0.1), with the other axis in
 		// 0.1 to 1. Depth is jittered by up to 1.

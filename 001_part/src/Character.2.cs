@@ -313,9 +313,6 @@ public partial class Character : JAWStateDriven
 	
 	protected void CrossfadeToState2RandomTime(int m_nStateHash)
 	{
-		// Reseeds Unity's global random generator from the current millisecond. This affects every
-		// later UnityEngine.Random call, not just this crossfade.
-		UnityEngine.Random.seed = DateTime.Now.Millisecond;
 		// Crossfades over 0.1 on layer 0, starting the target state at a random normalised time in
 		// 0..1. This desynchronises characters that play the same animation.
 		Animator.CrossFade ( m_nStateHash, 0.1f, 0, UnityEngine.Random.Range(0f, 1f) );

@@ -22,9 +22,6 @@ public class RandomLightAndParticleTiming : MonoBehaviour
 
 	void Start ()
     {
-        // Reseeding from whole seconds of game time gives instances started in the same second the
-        // same random sequence.
-        Random.seed = (int)Time.time;
         m_particleSystem = GetComponent<ParticleSystem>();
         m_light = GetComponent<Light>();
         // The light stays dark until the first play, matching the particle system, which is not

@@ -16,8 +16,6 @@ public class RandomSpawner : MonoBehaviour
     private void Start()
     {
         m_spawner = GetComponentInChildren<Spawner>();
-        // Shares the whole-seconds seeding of the global Random used by the kennel.
-        Random.seed = (int)Time.time;
 
         m_timer = TimerManager.GetTimer();
         m_timer.Start(Random.Range(m_minSpawnTime, m_maxSpawnTime));

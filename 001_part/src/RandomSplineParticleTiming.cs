@@ -23,7 +23,6 @@ public class RandomSplineParticleTiming : MonoBehaviour
 	// Use this for initialization
 	void Start ()
     {
-        Random.seed = (int)Time.time;
         m_particleSystem = GetComponent<ParticleSystem>();
         m_repeatControl = GetComponent<RepeatController>();
         m_timer = TimerManager.GetTimer(false);

@@ -225,9 +225,6 @@ public partial class Slig : ControllableCharacter, AIMessageDamage
 		}
 		else if(m_bDoBeatOutcome)
 		{
-			// Reseeding from the millisecond clock resets the global Unity random state for every
-			// other caller of UnityEngine.Random as well.
-			UnityEngine.Random.seed = System.DateTime.Now.Millisecond;
 			// The range is 0 to 100 inclusive because the upper bound is exclusive for ints. A
 			// beat chance of 100 therefore always beats, and a chance of 0 still beats about once
 			// in 101 tries.

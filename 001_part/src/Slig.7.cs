@@ -592,8 +592,6 @@ public partial class Slig : ControllableCharacter, AIMessageDamage
             InitVisorScanner();
         }
 
-        UnityEngine.Random.seed = DateTime.Now.Millisecond;
-
         if (App.getInstance().GetCurrentLevelName().Contains("Boardroom"))
         {
             // In the boardroom the roll is 0 to 200, which halves the chance of the freeze line

@@ -349,10 +349,6 @@ public partial class Slig : ControllableCharacter, AIMessageDamage
 		m_eBrain	= SligBrain.Sleep;
 		m_eState	= States.Disturbed;
 		
-		// Reseeding from the current millisecond changes Unity's global random state for every
-		// other caller as well.
-		UnityEngine.Random.seed = System.DateTime.Now.Millisecond;
-		
 		// The upper bound of Range(int, int) is exclusive, so only 0, 1 and 2 are produced, which
 		// matches the three cases below.
 		int nRandom = UnityEngine.Random.Range(0, 3);

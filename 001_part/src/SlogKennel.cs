@@ -82,10 +82,6 @@ public partial class SlogKennel : JAWStateDriven
     /// </summary>
     void    Start()
     {
-        // Seeds the shared Random from whole seconds of level time, so kennels started in the same
-        // second share a seed.
-        Random.seed = (int)Time.time;
-
         m_numSlogs      = m_cNumSlogsToSpawn.GetDifficultyValue();
         m_minTimeToSpawn = m_cSpawnTimeMin.GetDifficultyValue();
         m_maxTimeToSpawn = m_cSpawnTimeMax.GetDifficultyValue();
