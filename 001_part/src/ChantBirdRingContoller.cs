@@ -75,7 +75,7 @@ public class ChantBirdRingContoller : MonoBehaviour
 			}
 
 			m_spinAngle += m_speed * Time.deltaTime;
-			// Wrap at 4π, which matches the 4π span used for spacing the birds.
+			// Wrap at 4π, which is a whole number of turns.
 			if(m_spinAngle > Mathf.PI * 4)
 			{
 				m_spinAngle -= Mathf.PI * 4;
@@ -84,9 +84,9 @@ public class ChantBirdRingContoller : MonoBehaviour
 			for(int i = 0; i < m_birds.Count; i++)
 			{
 				//offset angle by the amount of birds to get even spacing
-				float angle = m_spinAngle + Mathf.PI / m_numBirdsAngle * i;
-				// Spacing is 4π / m_numBirds per bird. For 3 birds the angles are 0, 4π/3 and 8π/3
-				// (which is 2π/3), so the birds end up evenly spaced.
+				float angle = m_spinAngle + Mathf.PI / (m_numBirdsAngle * 2.0f) * i;
+				// Spacing is 2π / m_numBirds per bird. For 3 birds the angles are 0, 2π/3 and 4π/3,
+				// so the birds end up evenly spaced.
 				m_birds[i].transform.localPosition = new Vector3(m_radius * Mathf.Sin(angle), 0.0f, m_radius * Mathf.Cos(angle));
 
 			}
