@@ -207,8 +207,10 @@ public class JC_AbeTests
 		Assert.Equal(SM.SligDeathBees, slig.m_eCurrentState);
 	}
 
-	[Fact]
-	public void J21_AChantSuppressorInRangeTurnsOnTheChantingAbe()
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)] // no eye renderer: the light transition must not throw and stall the state machine
+	public void J21_AChantSuppressorInRangeTurnsOnTheChantingAbe(bool withEye)
 	{
 		Abe abe = Playing();
 		GameObject go = new GameObject("ChantSuppressor");
@@ -219,8 +221,11 @@ public class JC_AbeTests
 		ChantSuppressor suppressor = go.AddComponent<ChantSuppressor>();
 		suppressor.m_cEffectRange = Child<OOBB>(go, "EffectRange");
 		suppressor.m_cEffectRange.transform.localScale = new Vector3(4f, 4f, 4f);
-		suppressor.m_cEyeRenderer = Child<MeshRenderer>(go, "Eye");
-		suppressor.m_cEyeRenderer.material = new Material((Shader)null);
+		if (withEye)
+		{
+			suppressor.m_cEyeRenderer = Child<MeshRenderer>(go, "Eye");
+			suppressor.m_cEyeRenderer.material = new Material((Shader)null);
+		}
 		go.SetActive(true);
 		Step(2);
 		Hold(KeyCode.Q, 3);

@@ -190,14 +190,14 @@ public class ChantSuppressor : Explosive, AIMessageDamage
             x = 1;
         }
         // if light is on, then it turns off (transitioning variable determines whether the Light is being checked/updated)
-        if (m_bLightIsOnChantSuppressor)
+        if (m_cEyeRenderer != null && m_bLightIsOnChantSuppressor)
         {
             m_cEyeRenderer.material.SetFloat("_Emissive_Intensity1", Mathf.Lerp(m_fEmissive1Active, m_fEmissive1Inactive, x));
             m_cEyeRenderer.material.SetFloat("_Emissive_Intensity2", Mathf.Lerp(m_fEmissive2Active, m_fEmissive2Inactive, x));
             m_cEyeRenderer.material.SetColor("_TintColor1", Color.Lerp(m_cEmissiveColorTint1Active, m_cEmissiveColorTint1Inactive, x));
             m_cEyeRenderer.material.SetColor("_TintColor2", Color.Lerp(m_cEmissiveColorTint2Active, m_cEmissiveColorTint2Inactive, x));            
         }
-        else
+        else if (m_cEyeRenderer != null)
         {
             m_cEyeRenderer.material.SetFloat("_Emissive_Intensity1", Mathf.Lerp(m_fEmissive1Inactive, m_fEmissive1Active, x));
             m_cEyeRenderer.material.SetFloat("_Emissive_Intensity2", Mathf.Lerp(m_fEmissive2Inactive, m_fEmissive2Active, x));
