@@ -175,7 +175,7 @@ public partial class Character : JAWStateDriven
 			m_bLeavingScreenFlag = (vBottomZ.x < 0.15f) && (!FacingRight) || (vTopZ.x > 0.85f) && (FacingRight) || (vTopZ.y > 1f) || (vBottomZ.y < 0f);
 			
 			// wider viewport margins ..
-			m_bTimeSliceEffectsFarOffScreenFlag = (vBottomZ.x < 3.5f) && (vTopZ.x > -2.5f) && (vTopZ.y < -5f) && (vBottomZ.y < 6f);
+			m_bTimeSliceEffectsFarOffScreenFlag = (vBottomZ.x < 3.5f) && (vTopZ.x > -2.5f) && (vTopZ.y > -5f) && (vBottomZ.y < 6f);
 			// Same overlap test widened by one screen in every direction (-1..2). This flag drives
 			// the time-slice window below, so it switches on before the character becomes visible.
 			m_bCloseToOnScreenFlag = (vBottomZ.x < 2f) && (vTopZ.x > -1f) && (vTopZ.y > -1f) && (vBottomZ.y < 2f);
@@ -869,6 +869,8 @@ public partial class Character : JAWStateDriven
 		private void InitSmartSplineControllerAABB()
 		{
 			// - this wraps all of the calls to abstract initialisation of SmartSplineController's axis-aligned-bounding-box from instantiation and forced re-initialisation ..		
+			if ( m_cSmartSplineController == null ) // convo2 curtain does not need this ..
+				return;
 			m_cSmartSplineController.InitAABB();
 			
 			// - force an initial update ..
