@@ -89,8 +89,8 @@ public class CharacterStateRandomiser : MonoBehaviour
             AnimatorStateInfo sCurrentStateInfo = m_cAnimator.GetCurrentAnimatorStateInfo(0);
 
             // A non-looping animation counts as finished once the Animator is on a different state
-            // and not blending. Because the timer is stopped while that animation plays, this
-            // check is only true after it has been restarted elsewhere.
+            // and not blending. The timer is stopped while that animation plays, and Running is
+            // the stopped state, so this check runs only while it is stopped.
             if (!m_cAnimator.IsInTransition(0) && m_cRandomisationTimer.State == Timer.TimerState.Running && !m_sCurrentRandomisedStateInfo.m_bIsLooping && sCurrentStateInfo.nameHash != m_sCurrentRandomisedStateInfo.m_nStateHash)
             {
                 // If the current animation was not looping and the current animation has finished, restart the timer for the next randomised animation.
@@ -150,8 +150,14 @@ public class CharacterStateRandomiser : MonoBehaviour
                     }
                 }
 
-                // If every option was filtered out, Count is 0, Range returns 0, and the indexer
-                // throws.
+                // If every option was filtered out, the timer is restarted and no new pick is
+                // made.
+                if (lstRandomisedStateInfo.Count == 0)
+                {
+                    RestartRandomisationTimer();
+                    return;
+                }
+
                 int nChosenIndex = UnityEngine.Random.Range(0, lstRandomisedStateInfo.Count);
 
                 m_sCurrentRandomisedStateInfo = lstRandomisedStateInfo[nChosenIndex];
