@@ -12,7 +12,7 @@ public class DirectoryRenderTextureManger : MonoBehaviour
     {
         // Collected once at Start, including inactive children, so displays switched off later are
         // still reached; children added afterwards are never managed.
-        m_acTextPrints = GetComponentsInChildren<TextPrint>();
+        m_acTextPrints = GetComponentsInChildren<TextPrint>(true);
         DisableAllRenderTextures();
     }
 

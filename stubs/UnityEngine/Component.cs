@@ -49,9 +49,9 @@ namespace UnityEngine
 			return m_gameObject.GetComponentInChildren<T>();
 		}
 
-		public T[] GetComponentsInChildren<T>()
+		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
 		{
-			return m_gameObject.GetComponentsInChildren<T>();
+			return m_gameObject.GetComponentsInChildren<T>(includeInactive);
 		}
 
 		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)

@@ -214,10 +214,10 @@ namespace UnityEngine
 			return lstFound.ToArray();
 		}
 
-		public T[] GetComponentsInChildren<T>()
+		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
 		{
 			List<Component> lstFound = new List<Component>();
-			CollectComponents(typeof(T), true, false, lstFound);
+			CollectComponents(typeof(T), true, includeInactive, lstFound);
 			T[] atFound = new T[lstFound.Count];
 			for (int i = 0; i < atFound.Length; i++)
 			{
