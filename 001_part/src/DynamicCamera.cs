@@ -1012,9 +1012,10 @@ public class DynamicCamera : ScriptedObject
 		// Default direction if no branch below overrides it. It is the current boom direction,
 		// pointing from the camera toward the target.
 		TargetBoom = -curBoom.normalized;
-		// BoomScale is forced to 1 each frame before Tick. Only modes that set it inside Tick,
-		// such as DoorZoom and Zoom, keep a scaled boom for this frame.
-		BoomScale = 1f;
+		// BoomScale is forced to 1 each frame before Tick, except in DoorZoom, which eases it over
+		// many frames. Zoom sets it inside Tick and keeps a scaled boom for this frame.
+		if (m_mode != eMode.DoorZoom)
+			BoomScale = 1f;
 
 		float dir = 0f;
 
@@ -1046,7 +1047,7 @@ public class DynamicCamera : ScriptedObject
 			transform.LookAt(targetPos, Vector3.up);
 			// The velocity is derived from the spline motion so that IsAtTarget and the follow-up
 			// smoothing continue from it after the shot ends.
-			curVelocity = (transform.position - curPosition + curBoom) / deltaTime;
+			curVelocity = (transform.position - (curPosition + curBoom)) / deltaTime;
 			// curPosition is kept as the focus point, camera minus boom, so returning to Abe mode
 			// eases from where the spline left the camera.
 			curPosition = transform.position - curBoom;
