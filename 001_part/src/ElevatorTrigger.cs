@@ -42,10 +42,10 @@ public class ElevatorTrigger : MonoBehaviour
                     {
                         if (character is Abe || character is Slig)// slog and handler will never evac on 8 lift levels though give they might be immune to damage - they just won't be on a lift
                         {
-                            // An Abe or Slig riding the lift keeps its link; this also returns
-                            // from Update, so later characters are not checked this frame.
+                            // An Abe or Slig riding the lift keeps its link; the remaining
+                            // characters are still checked this frame.
                             if (character.State == Character.States.Lift)
-                                return;
+                                continue;
                         }
                         character.ElevatorOutRange();
                     }
