@@ -430,6 +430,23 @@ public class JC_AbeTests
 		Assert.True(Until(() => elum.m_eCurrentState == SM.ElumUnmountedHoneyWalk, 10));
 	}
 
+	[Fact]
+	public void J24_ElumKilledAfterAbeDiesGoesToTheAbeDeadState()
+	{
+		Abe abe = Playing();
+		Elum elum = Elum(0.8f);
+		Assert.True(Until(() => elum.m_eCurrentState == SM.ElumUnmountedFollowIdle));
+		Messenger.SendMessage(new TakeDamageMessage(TakeDamageMessage.Types.Grinder, 100, 0f, App.getInstance().transform), abe.transform);
+		Assert.True(abe.Dead);
+		Step(1);
+		Assert.Equal(SM.ElumBrainlessHowlLoop, elum.m_eCurrentState);
+
+		// Lethal damage after Abe's death plays the sad speak, then the queued AbeDead state.
+		elum.TakeDamageInterface(new TakeDamageMessage(TakeDamageMessage.Types.Shot, 100, 0f, abe.transform));
+		Assert.Equal(SM.ElumBrainlessSpeak, elum.m_eCurrentState);
+		Assert.True(Until(() => elum.m_eCurrentState == SM.ElumUnmountedAbeDead, 30));
+	}
+
 	// Elum walking into a manual bell rings it; the level's scripted event answers by striking the Elum bell.
 	[Fact]
 	public void J24_ElumRingsAManualBellThatStrikesTheElumBell()

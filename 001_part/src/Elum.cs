@@ -283,6 +283,7 @@ public class Elum : Character, AIMessageDamage
 		states[JAWStateMachine.SMStates.ElumMounted]					= new JAWState(MountedEnter, 				MountedExecute,					MountedExit				);
 		states[JAWStateMachine.SMStates.ElumUnmount]					= new JAWState(UnmountEnter, 				UnmountExecute,					UnmountExit				);
 		states[JAWStateMachine.SMStates.ElumEmpty]						= new JAWState(EmptyEnter, 					EmptyExecute,					EmptyExit				);
+		states[JAWStateMachine.SMStates.ElumUnmountedAbeDead]			= new JAWState(AbeDeadEnter, 				AbeDeadExecute,					AbeDeadExit				);
 
 		if (!IsActiveInGameplay())
 		{
