@@ -357,6 +357,7 @@ public class GroupOptimizationItem
             parentName = itemObject.transform.parent.name;
         }
         Init (GroupOptimizationType.ChantFlies, itemObject, chantFlies.GetDeactivateRadius(), parentName);
+        m_cChantFlies = chantFlies;
         return true;
     }
     public GroupOptimizationItem Create(GroupOptimizationType itemType, GameObject itemObject, float radius, String parentName = "")
