@@ -139,6 +139,21 @@ public class JD_HazardTests
 	}
 
 	[Fact]
+	public void AThrownRockBreaksABreakableHiveWithNoHoneyDrip()
+	{
+		JD_World.Level();
+		Bees sealedIn = Hive(-3f, true);
+		Hive hive = sealedIn.transform.parent.GetComponent<Hive>();
+		// The honey drip is optional (the hive's restore checks for it); breaking must not need it.
+		hive.m_cHoneyDrip = null;
+		JD_World.Step(2);
+		Thrown<Rock>(sealedIn.transform.position);
+		JD_World.Step(2);
+		Assert.True(hive.Broken);
+		Assert.NotEqual(Bees.State.InHive, sealedIn.state);
+	}
+
+	[Fact]
 	public void ChantFliesFormWordsWhileAbeChantsNearThem()
 	{
 		Abe abe = JD_World.Level();

@@ -93,7 +93,10 @@ public class Hive : ScriptedObject
             AkSoundEngine.PostEvent("Play_hive_throw_impact", this.gameObject);
 
             m_bHoneyDripsEnabled = false;
-            m_cHoneyDrip.gameObject.SetActive(false);
+            if (m_cHoneyDrip != null)
+            {
+                m_cHoneyDrip.gameObject.SetActive(false);
+            }
 
             if (m_cHoney != null && m_cHoney.m_bEnabled)
             {
