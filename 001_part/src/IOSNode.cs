@@ -3,7 +3,9 @@ using UnityEngine;
 public class IOSNode : MonoBehaviour {
 	// Use this for initialization
 	void Awake () {
-		// Always hides this node as soon as it wakes, whatever the platform.
+		// Hides this node as soon as it wakes on every platform except iOS.
+#if !UNITY_IPHONE
 		gameObject.SetActive(false);
+#endif
 	}
 }
