@@ -239,8 +239,12 @@ public static class IOStream
 			char[] aChars = new char[nLength];
 			for( int i = 0; i < nLength; ++i )
 			{
-				// The characters are decoded straight from the buffer without the endian swap that
+				// The characters are decoded from the buffer with the same endian swap that
 				// IO(ref char) applies.
+				if( m_bSwapEndian == true )
+				{
+					Array.Reverse( aBytes, i*2, 2 );
+				}
 				aChars[i] = (char) BitConverter.ToChar(aBytes, (i*2));
 			}
 
