@@ -841,11 +841,10 @@ public class JAWStateMachine : ScriptedObject
   /// </summary>
   public void Init( Action cEnter, Action cExecute, Action cExit )
   {
-    // The current and next states are two separate objects that both wrap the same delegates.
-    // Because they are not the same reference, the first CheckStateChange calls Exit and then
-    // Enter on the new object, so cEnter runs twice in total.
+    // The current and next states share one object, so the first CheckStateChange finds no
+    // transition and cEnter runs only once.
     m_cCurrentState = new JAWState( cEnter, cExecute, cExit );
-    m_cNextState = new JAWState( cEnter, cExecute, cExit );
+    m_cNextState = m_cCurrentState;
     m_cCurrentState.m_cEnter( );
   }
 
