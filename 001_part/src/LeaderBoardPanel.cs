@@ -284,7 +284,12 @@ public class LeaderBoardPanel : MainMenuPanel
 	
 	private void ChangePage(int nIncrement)
 	{
-        StartGetLeaderboardData();
+		m_currentDisplayRank += nIncrement * aDataLines.Length;
+		if (m_currentDisplayRank <= 0)
+		{
+			m_currentDisplayRank = 1;
+		}
+        StartGetLeaderboardData(false);
 	}
 	
 	public void StartGetLeaderboardData(bool resetStartRank = true)
