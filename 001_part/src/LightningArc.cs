@@ -441,7 +441,7 @@ public class LightningArc : MonoBehaviour
 			if (expansionVelocity != Vector3.zero)
 			{
 				// Apply directional expansion...
-				var normalisedDirection = (targetPosition - transform.position).normalized * expansionVelocity.magnitude;
+				var normalisedDirection = targetPosition.normalized * expansionVelocity.magnitude;
 				for (var n = 0; n < m_vertices.Length; ++n)
 				{
 					// Apply directional expansion filtered by normalise segment position in the vertex w...
@@ -563,6 +563,8 @@ public class LightningArc : MonoBehaviour
 	public void Reset()
 	{
 		// Rebuild arc and restart strokes...
+		if (cMesh == null)
+			return;
 		GenerateMesh();
 		InitArc();
 		rendering = true;
