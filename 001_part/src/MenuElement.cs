@@ -103,7 +103,14 @@ public class MenuElement : MonoBehaviour {
         m_buttonKeys.selectOnRight = m_cInitialRightButtonKey;
         m_buttonKeys.selectOnUp = m_cInitialUpButtonKey;
         m_buttonKeys.selectOnDown = m_cInitialDownButtonKey;
-
-
+        // Neighbours that skip over this element are pointed back at it.
+        if (m_buttonKeys.selectOnLeft != null && m_buttonKeys.selectOnLeft.selectOnRight == m_buttonKeys.selectOnRight)
+            m_buttonKeys.selectOnLeft.selectOnRight = m_buttonKeys;
+        if (m_buttonKeys.selectOnRight != null && m_buttonKeys.selectOnRight.selectOnLeft == m_buttonKeys.selectOnLeft)
+            m_buttonKeys.selectOnRight.selectOnLeft = m_buttonKeys;
+        if (m_buttonKeys.selectOnUp != null && m_buttonKeys.selectOnUp.selectOnDown == m_buttonKeys.selectOnDown)
+            m_buttonKeys.selectOnUp.selectOnDown = m_buttonKeys;
+        if (m_buttonKeys.selectOnDown != null && m_buttonKeys.selectOnDown.selectOnUp == m_buttonKeys.selectOnUp)
+            m_buttonKeys.selectOnDown.selectOnUp = m_buttonKeys;
     }
 }
