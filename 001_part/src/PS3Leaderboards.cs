@@ -246,14 +246,16 @@ public class PS3Leaderboards : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Invokes the registration callback but leaves it set, unlike OnRegisteredNewBestScore, so a
-	/// later error or event can invoke it again.
+	/// Invokes the registration callback once and then clears it, like OnRegisteredNewBestScore.
 	/// </summary>
 	void OnSomeEvent(Sony.NP.Messages.PluginMessage msg)
 	{
 		PS3LeaderboardsLog("PS3Leaderboards Event: " + msg.type);
 		if (m_registeredCallback != null)
+		{
 			m_registeredCallback();
+			m_registeredCallback = null;
+		}
 	}
 
 
@@ -379,6 +381,7 @@ public class PS3Leaderboards : MonoBehaviour
 		{
 			// ignore failed score registration
 			m_registeredCallback();
+			m_registeredCallback = null;
 		}
 		
 		// for own rank requests use the call back with a single rank value of 1
