@@ -55,9 +55,6 @@ public class PS3Tus : MonoBehaviour
 			if ( data.Length > m_maxDataSize )
 			{
 				TusLog( "PS3Tus TusSetData ERROR Data size too large" );
-				// The callback is cleared on every rejected request so a later completion event
-				// cannot fire a stale one.
-				m_savedCallback = null;
 				return false;
 			}
 
@@ -66,7 +63,6 @@ public class PS3Tus : MonoBehaviour
 			if ( m_bLoading || m_bSaving )
 			{
 				TusLog( "PS3Tus TusSetData ERROR already loading or saving" );
-				m_savedCallback = null;
 				return false;
 			}
 
@@ -93,7 +89,6 @@ public class PS3Tus : MonoBehaviour
 		else
 		{
 			TusLog( "PS3Tus TusSetData ERROR can't set data" );
-			m_savedCallback = null;
 			return false;
 		}
 	}
@@ -130,7 +125,6 @@ public class PS3Tus : MonoBehaviour
 		else
 		{
 			TusLog( "PS3Tus TusGetData ERROR can't get data" );
-			m_loadedCallback = null;
 			return false;
 		}
 	}
@@ -149,16 +143,21 @@ public class PS3Tus : MonoBehaviour
 		m_bLoading = false;
 		TusError = true;
 
-		if ( m_loadedCallback != null )
+		OnLoadedDelegate loadedCallback = m_loadedCallback;
+		OnSavedDelegate savedCallback = m_savedCallback;
+		m_loadedCallback = null;
+		m_savedCallback = null;
+
+		if ( loadedCallback != null )
 		{
 			byte[] emptyData = new byte[0];
-			m_loadedCallback(ref emptyData);
+			loadedCallback(ref emptyData);
 		}
 
-		if ( m_savedCallback != null )
+		if ( savedCallback != null )
 		{
 			TusLog( "PS3Tus Saved Callback" );
-			m_savedCallback();
+			savedCallback();
 		}
 	}
 
@@ -169,10 +168,13 @@ public class PS3Tus : MonoBehaviour
 		// The flag is cleared before the callback runs, so the callback can start a new transfer.
 		m_bSaving = false;
 
-		if ( m_savedCallback != null )
+		OnSavedDelegate savedCallback = m_savedCallback;
+		m_savedCallback = null;
+
+		if ( savedCallback != null )
 		{
 			TusLog( "PS3Tus Saved Callback" );
-			m_savedCallback();
+			savedCallback();
 		}
 	}
 
@@ -187,9 +189,12 @@ public class PS3Tus : MonoBehaviour
 		// Cleared before the callback runs, so the callback may start a new load or save at once.
 		m_bLoading = false;
 
-		if ( m_loadedCallback != null )
+		OnLoadedDelegate loadedCallback = m_loadedCallback;
+		m_loadedCallback = null;
+
+		if ( loadedCallback != null )
 		{
-            m_loadedCallback( ref bytes );
+            loadedCallback( ref bytes );
 		}
 	}
 }
