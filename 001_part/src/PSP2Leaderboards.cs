@@ -149,6 +149,7 @@ public class PSP2Leaderboards : MonoBehaviour
 		{
 			m_nBoardID = boardID;
 			m_cCallback = callback;
+			m_downloadedCallback = callback;
 			m_eBoard = eBoard;
             if (Sony.NP.Ranking.RefreshFriendRank(boardID) != Sony.NP.ErrorCode.SCE_OK)
 			{
@@ -186,8 +187,8 @@ public class PSP2Leaderboards : MonoBehaviour
 		}
 	
     /// <summary>
-    /// Shared by the cache-registered and not-best-score events. It calls the register callback but
-    /// leaves it set.
+    /// Shared by the cache-registered and not-best-score events. It calls the register callback and
+    /// then clears it.
     /// </summary>
     private void OnSomeEvent(Sony.NP.Messages.PluginMessage msg)
     {
@@ -195,6 +196,7 @@ public class PSP2Leaderboards : MonoBehaviour
         if (m_registeredCallback != null)
         {
             m_registeredCallback();
+            m_registeredCallback = null;
         }
     }
 	
@@ -287,7 +289,7 @@ public class PSP2Leaderboards : MonoBehaviour
 
     /// <summary>
     /// An error completes every pending callback: an empty array for lists, a plain call for
-    /// register, and a rank with rank = 1 for own rank. None of them is cleared here.
+    /// register, and a rank with rank = 1 for own rank. Only the register callback is cleared here.
     /// </summary>
     private void OnRankingError(Sony.NP.Messages.PluginMessage msg)
     {
@@ -317,6 +319,7 @@ public class PSP2Leaderboards : MonoBehaviour
         if (m_registeredCallback != null)
         {
             m_registeredCallback();
+            m_registeredCallback = null;
         }
 		if (m_downloadedOwnCallback != null)
 		{
