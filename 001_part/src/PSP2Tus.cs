@@ -58,13 +58,11 @@ public class PSP2Tus : MonoBehaviour
             if (data.Length > m_maxDataSize)
             {
                 TusLog( "PSP2Tus TusSetData ERROR Data size too large");
-                m_savedCallback = null;
                 return (false);
             }
             if (m_bLoading == true || m_bSaving == true)
             {
                 TusLog( "PSP2Tus TusSetData ERROR already loading or saving");
-                m_savedCallback = null;
                 return (false);
             }
             else
@@ -90,7 +88,6 @@ public class PSP2Tus : MonoBehaviour
             }
         }
         TusLog("PSP2Tus TusSetData ERROR can't set data");
-        m_savedCallback = null;
         return (false);
     }
 
@@ -125,7 +122,6 @@ public class PSP2Tus : MonoBehaviour
             }
         }
         TusLog("PSP2Tus TusGetData ERROR can't get data");
-        m_loadedCallback = null;
         return (false);
     }
 
@@ -143,15 +139,19 @@ public class PSP2Tus : MonoBehaviour
         m_bSaving = false;
         m_bLoading = false;
         TusError = true;
-        if(m_loadedCallback != null)
+        OnLoadedDelegate loaded = m_loadedCallback;
+        OnSavedDelegate saved = m_savedCallback;
+        m_loadedCallback = null;
+        m_savedCallback = null;
+        if(loaded != null)
         {
             byte[] bytes = new byte[0];
-            m_loadedCallback(ref bytes);
+            loaded(ref bytes);
         }
-        if(m_savedCallback != null)
+        if(saved != null)
         {
             TusLog("PSP2Tus Saved Callback");
-            m_savedCallback();
+            saved();
         }
     }
 
@@ -162,10 +162,12 @@ public class PSP2Tus : MonoBehaviour
     {
         TusLog("PSP2Tus OnTusDataSet Event: " + msg.type);
         m_bSaving = false;
-        if (m_savedCallback != null)
+        OnSavedDelegate saved = m_savedCallback;
+        m_savedCallback = null;
+        if (saved != null)
         {
             TusLog("PSP2Tus Saved Callback");
-            m_savedCallback();
+            saved();
         }
     }
 
@@ -175,10 +177,12 @@ public class PSP2Tus : MonoBehaviour
         byte[] bytes = Sony.NP.TusTss.GetTusData();
         TusLog(" Data size: " + bytes.Length);
         m_bLoading = false;
-        if(m_loadedCallback != null)
+        OnLoadedDelegate loaded = m_loadedCallback;
+        m_loadedCallback = null;
+        if(loaded != null)
         {
             // The array goes by ref, so the callback may replace it.
-            m_loadedCallback(ref bytes);
+            loaded(ref bytes);
         }
     }
 
