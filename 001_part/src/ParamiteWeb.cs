@@ -25,7 +25,10 @@ public class ParamiteWeb : MonoBehaviour
 		cRenderer = GetComponent<Renderer>();
 		
 		if(m_cWebMaterial == null)
+		{
+			cRenderer.enabled = false;
 			return;
+		}
 		
 		cRenderer.material = m_cWebMaterial;
 		
@@ -145,6 +148,9 @@ public class ParamiteWeb : MonoBehaviour
 	
 	public void EnableWeb()
 	{
+		if(m_cWebMaterial == null)
+			return;
+		
 		renderer.enabled = true;
 		
 		// The top point is fixed where the anchor is at enable time, so the strand starts at zero
