@@ -141,7 +141,11 @@ public class ParticlePools : MonoBehaviour {
                 {
                     var gameObject = pool.mUsedList[j];
 
-                    if (gameObject == null) break;
+                    if (gameObject == null)
+                    {
+                        pool.mUsedList.RemoveAt(j);
+                        continue;
+                    }
 
                     // is there a particle system in this object?
                     var partsys = gameObject.GetComponent<ParticleSystem>();
