@@ -155,6 +155,7 @@ public class PickUp : JAWStateMachine
         m_cRigidBody.detectCollisions = true;
         m_cRigidBody.isKinematic = false;
         m_cRigidBody.velocity = velocity;
+        m_vecPreviousPosition = m_cRigidBody.position;
 
         UpdateSmartSplineControllerAABB();
 
@@ -168,11 +169,11 @@ public class PickUp : JAWStateMachine
 
             // Motion is locked to the plane of the spline only when the tangent lies exactly along
             // world X or Z. Any other direction leaves the constraints as they were.
-            if (Mathf.Approximately(Vector3.Dot(vCurveNormal, Vector3.right), 1.0f))
+            if (Mathf.Approximately(Mathf.Abs(Vector3.Dot(vCurveNormal, Vector3.right)), 1.0f))
             {
                 m_cRigidBody.constraints = RigidbodyConstraints.FreezePositionZ;
             }
-            else if (Mathf.Approximately(Vector3.Dot(vCurveNormal, Vector3.forward), 1.0f))
+            else if (Mathf.Approximately(Mathf.Abs(Vector3.Dot(vCurveNormal, Vector3.forward)), 1.0f))
             {
                 m_cRigidBody.constraints = RigidbodyConstraints.FreezePositionX;
             }
@@ -312,6 +313,8 @@ public class PickUp : JAWStateMachine
                 {
                     // Reflects the velocity off the creature at half speed.
                     m_cRigidBody.velocity = Vector3.Reflect(m_cRigidBody.velocity, cCharacterHit.normal) * 0.5f;
+                    m_bFirstImpact = false;
+                    m_vecPreviousPosition = m_cRigidBody.position;
                     Slog slog = cCharacterHit.transform.gameObject.GetComponent<Slog>();
                     if (slog)
                     {
@@ -320,8 +323,8 @@ public class PickUp : JAWStateMachine
                             slog.m_bWakeImmediate = true;
                         }
                         slog.HitByPickUp();
-                        // This return skips updating m_vecPreviousPosition and clearing
-                        // m_bFirstImpact, so the next step sweeps again from the older position.
+                        // m_vecPreviousPosition and m_bFirstImpact are already updated above, so
+                        // this return does not make the next step sweep again.
                         return;
                     }
                     Scrab scrab = cCharacterHit.transform.gameObject.GetComponent<Scrab>();
