@@ -31,8 +31,6 @@ public class PortalBird : MonoBehaviour
 	
 	private void	Start()
 	{
-		Random.seed = System.DateTime.Now.Millisecond;
-		
 		// A random start point in the Fly clip keeps the birds from flapping in step.
 		GetComponent<Animator>().CrossFade(Animator.StringToHash("Base Layer.Fly"), 0.0f, 0, Random.Range(0.0f, 1.0f));
 	}
