@@ -127,10 +127,11 @@ public class RepeatController : BezierSplineGOController  {
 			}
 
 			m_iterationDuration = m_splineDuration;
-			if( Mode == RepeatMode.Loop || Mode == RepeatMode.LoopTriggered )
+			if( Mode != RepeatMode.PingPong )
 			{
-				// Only looping modes wait Delay at the end before restarting; in Clamp and
-				// PingPong the delay is ignored.
+				// Looping modes wait Delay at the end before restarting; in Clamp a Delay above zero
+				// lets the time pass the spline end, which hands the object to physics. PingPong
+				// ignores it.
 				m_iterationDuration += m_delay;
 			}
 		}
