@@ -84,7 +84,7 @@ public class RockBag : ScriptedObject
 			else
 				m_cAnimator.CrossFade(m_nSwingLeftState, 0f);
 				
-            StartCoroutine(Spawn());
+            StartCoroutine("Spawn");
 			bSpawn = true;
 
 			// The impact sound is picked from the spawner's prefab name; names holding neither
@@ -140,6 +140,9 @@ public class RockBag : ScriptedObject
 		
 		Spawned = Savable.GetTransform( objectState.m_savedSpawnedReference );
 		bSpawn = objectState.m_savedSpawn;
+		StopCoroutine( "Spawn" );
+		if( bSpawn )
+			StartCoroutine( "Spawn" );
 	}
 
 	public override bool UpdateState () { return StoreState(); }
