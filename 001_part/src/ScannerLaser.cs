@@ -448,8 +448,8 @@ public class ScannerLaser : ScriptedObject
 	void OnTriggerEnter( Collider collider )
 	{
 		PickUp cPickUp = collider.transform.GetComponent<PickUp>();
-		// The same filter is used on exit, so a pickup that enters awake but leaves asleep never
-		// clears m_player or stops the contact sound.
+		// Exit skips the sleeping test, so a pickup that enters awake but leaves asleep still
+		// clears m_player and stops the contact sound.
 		if ((collider.transform.GetComponent< Abe >() != null) || ((cPickUp != null && !(cPickUp is Coin) && !cPickUp.rigidbody.IsSleeping())))
 		{
 			m_player = collider.transform;
@@ -464,7 +464,7 @@ public class ScannerLaser : ScriptedObject
 	void OnTriggerExit( Collider collider )
 	{
 		PickUp cPickUp = collider.transform.GetComponent<PickUp>();
-		if ( (collider.transform.GetComponent< Abe >() != null) || ((cPickUp != null && !(cPickUp is Coin) && !cPickUp.rigidbody.IsSleeping())))
+		if ( (collider.transform.GetComponent< Abe >() != null) || ((cPickUp != null && !(cPickUp is Coin))))
 		{
 			m_player = null;
 			AkSoundEngine.PostEvent("Stop_security_laser_contact", this.gameObject);
