@@ -355,6 +355,7 @@ public class Scrab : Character, AIMessageDamage
     {
         // The hearing bounds are resized every frame unless time slicing is on and its flag says
         // this frame is skipped, off screen or on screen without movement.
+        bool bHearingResized = true;
         if (!m_bTimeSliceResizeHearingBoundsOffScreenEnable && !m_bTimeSliceResizeHearingBoundsOnScreenEnable)
         {
             ResizeHearingBounds(ref m_cHearingRange, m_vecInitialHearingExtents);
@@ -367,10 +368,17 @@ public class Scrab : Character, AIMessageDamage
         {
             ResizeHearingBounds(ref m_cHearingRange, m_vecInitialHearingExtents);
         }
+        else
+        {
+            bHearingResized = false;
+        }
 
         // The offset is added after the resize, so the bounds sit at position plus offset and not
         // at the bare position.
-        m_cHearingRange.center += m_vecHearingRangeOffset; // radius from centre of character
+        if (bHearingResized)
+        {
+            m_cHearingRange.center += m_vecHearingRangeOffset; // radius from centre of character
+        }
 
         // Abe's last spline position is only recorded while he is the target.
         // AttackRunToLastAbePosition runs toward this stored point after he is lost.
@@ -1724,7 +1732,7 @@ public class Scrab : Character, AIMessageDamage
             }
             else
             {
-                if (m_sAbePositionInfo.sPosition.DistanceFromStart <= SmartSplineController.m_position.DistanceFromStart - m_fChaseEdgeRange)
+                if (m_sAbePositionInfo.sPosition.DistanceFromStart >= SmartSplineController.m_position.DistanceFromStart - m_fChaseEdgeRange)
                 {
                     LostAbe();
                     return;
