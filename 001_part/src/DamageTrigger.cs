@@ -38,8 +38,8 @@ public class DamageTrigger : TriggerBase
     {
         m_cTakeDamageMessage = new TakeDamageMessage(m_eDamageType, m_nDamageAmount, 0.0f, transform);
 
-        // The largest half extent is used as a cheap sphere radius before the exact box test.
-        m_fRadius = Mathf.Max(Mathf.Max(collider.bounds.extents.x, collider.bounds.extents.y), collider.bounds.extents.z);
+        // The half-diagonal is used as a cheap sphere radius before the exact box test.
+        m_fRadius = collider.bounds.extents.magnitude;
     }
 
     void Update()

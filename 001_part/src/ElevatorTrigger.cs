@@ -9,10 +9,10 @@ public class ElevatorTrigger : MonoBehaviour
 
     void Start()
     {
-        // Radius is the largest half-extent, used for a cheap proximity test before the exact
+        // Radius is the half-diagonal, used for a cheap proximity test before the exact
         // bounds intersection.
         m_bounds = collider.bounds;
-        m_fRadius = Mathf.Max(m_bounds.extents.x, Mathf.Max(m_bounds.extents.y, m_bounds.extents.z));
+        m_fRadius = m_bounds.extents.magnitude;
     }
 
     /// <summary>

@@ -38,9 +38,9 @@ public class ShadowZone : MonoBehaviour
             BezierSplineGO.BezierSplineGOTypes.character
         } );
         m_bounds = collider.bounds;
-        // Largest half-extent gives a cheap sphere test that rules characters out before the exact
+        // Half-diagonal gives a cheap sphere test that rules characters out before the exact
         // bounds check.
-        m_fRadius = Mathf.Max( m_bounds.extents.x, Mathf.Max( m_bounds.extents.y, m_bounds.extents.z ) );
+        m_fRadius = m_bounds.extents.magnitude;
         StartCoroutine( UpdateZones() );
     }
 
