@@ -20,11 +20,11 @@ public class Shake : MonoBehaviour
 	bool				m_shaking;
 	public float magnitude { get { return m_magnitude; } set { m_magnitude = Mathf.Max(float.Epsilon, value); } }
 	public float frequency { get { return m_frequency; } set { m_frequency = Mathf.Max(float.Epsilon, value); } }
-	public float duration { get { return m_duration; } set { m_duration = Mathf.Max(float.Epsilon, value); m_inverseDuration = 1.0f / m_duration; } }
+	public float duration { get { return m_duration; } set { m_duration = Mathf.Max(float.Epsilon, value); m_inverseDuration = Mathf.Min(float.MaxValue, 1.0f / m_duration); } }
 	public bool lockAxisX { get { return m_lockAxisX; } set { m_lockAxisX = value; } }
 	public bool lockAxisY { get { return m_lockAxisY; } set { m_lockAxisY = value; } }
 	public bool lockAxisZ { get { return m_lockAxisZ; } set { m_lockAxisZ = value; } }
-	public bool shaking { get { return m_shaking; } set { if (!m_shaking && value) { m_rotationAngles = Vector3.zero; m_time = 0.0f; } m_shaking = value; } }
+	public bool shaking { get { return m_shaking; } set { if (m_shaking && !value) { transform.Rotate(-m_rotationAngles); m_rotationAngles = Vector3.zero; } if (!m_shaking && value) { m_rotationAngles = Vector3.zero; m_time = 0.0f; } m_shaking = value; } }
 
 	// Misc variables...
 	float				m_inverseDuration;
@@ -35,6 +35,7 @@ public class Shake : MonoBehaviour
 	{
 		// Initialise defaults...
 		m_rotationAngles = Vector3.zero;
+		duration = m_duration;
 		if (m_shaking)
 			m_time = 0.0f;
 	}
