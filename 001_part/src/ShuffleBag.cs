@@ -36,14 +36,16 @@ public class ShuffleBag : MonoBehaviour
         if (!m_bShaken)
         {
             this.Shake(10);
+            m_bShaken = true;
         }
 
-        // When one or no items are left, a new round begins; index 0 is never drawn within a
-        // round, since Random.Next is exclusive of its upper bound.
+        // When one or no items are left, the item at index 0 is handed out and a new round begins;
+        // index 0 is only reached here, since Random.Next is exclusive of its upper bound.
         if (m_nCurrentPosition < 1)
         {
             m_nCurrentPosition = m_lstData.Count - 1;
             m_nCurrentItem = m_lstData[0];
+            return m_nCurrentItem;
         }
 
         int item = m_cRandom.Next(m_nCurrentPosition);
