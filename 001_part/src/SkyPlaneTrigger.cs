@@ -32,7 +32,7 @@ public class SkyPlaneTrigger : MonoBehaviour
 	/// </summary>
 	private bool m_bSetExitValues;
 	
-	private SkyPlaneSettings m_cSkyPlaneSettingsCurrent = new SkyPlaneSettings();
+	private SkyPlaneSettings m_cSkyPlaneSettingsCurrent;
 	
 	
 	// -------------------------------------------------------------------
@@ -42,6 +42,7 @@ public class SkyPlaneTrigger : MonoBehaviour
 	public void Awake()
 	{
 		m_cSkyPlaneTriggerVolume = GetComponent<BoxCollider>();
+		m_cSkyPlaneSettingsCurrent = gameObject.AddComponent<SkyPlaneSettings>();
 		// The zone is polled each frame in Update rather than through trigger callbacks, so this
 		// flag only keeps the collider from blocking the player.
 		m_cSkyPlaneTriggerVolume.isTrigger = true;
