@@ -706,7 +706,7 @@ public partial class Slig : ControllableCharacter, AIMessageDamage
 				{
 					if(m_nBulletCounterBackground > m_cForcedBackgroundShotMissCount.GetDifficultyValue() && GunshotHit(m_cShootZAccuracyMin.GetDifficultyValue()))
 					{
-						m_cGunshotDamage.DamageAmount = Mathf.CeilToInt(m_cShootZAccuracyMin.GetDifficultyValue());
+						m_cGunshotDamage.DamageAmount = Mathf.CeilToInt(m_cShootZDamageMin.GetDifficultyValue());
 						Messenger.SendMessage(m_cGunshotDamage, m_sDisturbedEvent.cTarget);
 					}
 					else { BackgroundSquib(); }
