@@ -471,7 +471,12 @@ public partial class Slig : ControllableCharacter, AIMessageDamage
 		
 		for(int i=0;i<arrHits.Length;i++)
 		{
-			sortedHitObjects.Add(Vector3.Distance(arrHits[i].transform.position, transform.position), arrHits[i].transform);
+			float fHitDistance = Vector3.Distance(arrHits[i].transform.position, transform.position);
+			while(sortedHitObjects.ContainsKey(fHitDistance))
+			{
+				fHitDistance += 0.00001f;
+			}
+			sortedHitObjects.Add(fHitDistance, arrHits[i].transform);
 		}
 		
 		foreach(var hitObj in sortedHitObjects)
@@ -691,6 +696,10 @@ public partial class Slig : ControllableCharacter, AIMessageDamage
 					else if(m_cSoftHearingRange.Contains(sender.position))
 					{
 						sData.eEventHeardRange = EventHeardRange.Soft;
+					}
+					else
+					{
+						continue;
 					}
 					
 					sData.cTarget = sender.transform;

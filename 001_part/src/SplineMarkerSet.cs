@@ -285,11 +285,15 @@ public class SplineMarkerSet : MonoBehaviour {
 
 				for (int i = 0; i < marker_list.Markers.Count; i++)
 				{
-					float distance = marker_list.Markers[i].DistanceFromStart - fDistanceFromStart;
+					float distance = Mathf.Abs( marker_list.Markers[i].DistanceFromStart - fDistanceFromStart );
 					
-					// Two markers at the same absolute distance make Add throw on the duplicate
-					// key.
-					nearestList.Add( Mathf.Abs( distance ), i);
+					// Two markers at the same absolute distance are kept apart by nudging the later
+					// key up until it is free, as Add throws on a duplicate key.
+					while( nearestList.ContainsKey( distance ) )
+					{
+						distance += 0.00001f;
+					}
+					nearestList.Add( distance, i);
 				}
 
 				// SortedList keeps keys ascending, so the first two values are the closest and
