@@ -381,11 +381,11 @@ public enum States
 		/// <summary>
 		/// Compares the replies so far against the same-length start of the sequence; for example
 		/// sequence "121" with replies "12" is still in progress, "11" restarts. Replies longer
-		/// than the sequence would make Substring throw.
+		/// than the sequence also restart.
 		/// </summary>
 		private void CheckSequence()
 		{
-			string checkTheseResponses = m_sequence.Substring(0, m_playerResponses.Length);
+			string checkTheseResponses = m_playerResponses.Length <= m_sequence.Length ? m_sequence.Substring(0, m_playerResponses.Length) : null;
 			if(checkTheseResponses != m_playerResponses)
 			{
 				EnqueueState(JAWStateMachine.SMStates.SligLockRestart);
