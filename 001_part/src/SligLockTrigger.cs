@@ -26,11 +26,14 @@ public class SligLockTrigger : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Any collider leaving switches the lock off, not only the slig that woke it.
+	/// Only the slig that woke the lock switches it off when it leaves.
 	/// </summary>
 	private void OnTriggerExit(Collider cCollider)
 	{
+		Slig cSlig = cCollider.GetComponent<Slig>();
 		SligLock sligLock = transform.parent.GetComponentInChildren<SligLock>();
+		if(cSlig == null || sligLock.m_interactionTarget != cSlig)
+			return;
 		sligLock.SligLockDeActivate();
 	}
 }
