@@ -199,7 +199,7 @@ public class SmartSplineController : BezierSplineGOController
         for (int i = 0; i < potentialControllers.Count; i++)
         {
             if (potentialControllers[i].m_position.DistanceFromStart - m_fPlayerWidth <= m_position.DistanceFromStart + fRange + m_fPlayerWidth && potentialControllers[i].m_position.DistanceFromStart - m_fPlayerWidth >= m_position.DistanceFromStart + fRange - m_fPlayerWidth ||
-                m_position.DistanceFromStart + fRange + m_fPlayerWidth <= potentialControllers[i].m_position.DistanceFromStart - m_fPlayerWidth && m_position.DistanceFromStart + fRange + m_fPlayerWidth >= potentialControllers[i].m_position.DistanceFromStart + m_fPlayerWidth)
+                m_position.DistanceFromStart + fRange - m_fPlayerWidth >= potentialControllers[i].m_position.DistanceFromStart - m_fPlayerWidth && m_position.DistanceFromStart + fRange - m_fPlayerWidth <= potentialControllers[i].m_position.DistanceFromStart + m_fPlayerWidth)
             {
                 return true;
             }
