@@ -8,30 +8,35 @@ public class SoundPlayer : MonoBehaviour
 {
     public string m_soundEventStart;
     public string m_soundEventDestroy;
+    private bool m_startPosted;
     
     // Use this for initialization
     void Start()
     {
-        // Start runs after OnEnable on first activation, so the start event is posted twice on
-        // spawn.
-        AkSoundEngine.PostEvent(m_soundEventStart, gameObject);
+        // Start runs after OnEnable on first activation, so the start event is only posted here
+        // if OnEnable has not already posted it.
+        if (!m_startPosted)
+            AkSoundEngine.PostEvent(m_soundEventStart, gameObject);
     }
     
     // Called on destoy.
     void OnDestroy()
     {
-        AkSoundEngine.PostEvent(m_soundEventDestroy, gameObject);
+        if (m_startPosted)
+            AkSoundEngine.PostEvent(m_soundEventDestroy, gameObject);
     }
     
     // Called on enable.
     void OnEnable()
     {
         AkSoundEngine.PostEvent(m_soundEventStart, gameObject);
+        m_startPosted = true;
     }
     
     // Called on disable.
     void OnDisable()
     {
         AkSoundEngine.PostEvent(m_soundEventDestroy, gameObject);
+        m_startPosted = false;
     }
 }
