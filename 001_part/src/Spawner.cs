@@ -31,6 +31,13 @@ public class Spawner : ScriptedObject
 
     private int     m_nPulseTimeIndex;
 
+    // Deactivating the object ends the pulse coroutine; a pause only disables this component.
+    private void OnDisable()
+    {
+        if (!gameObject.activeInHierarchy)
+            m_bPulsing = false;
+    }
+
     public Type SpawnerType
     {
         get { return m_eType; }
