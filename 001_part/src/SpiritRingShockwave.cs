@@ -89,11 +89,13 @@ public class SpiritRingShockwave : MonoBehaviour
             for (int i = 0; i < this.m_lstExplosivesInRange.Count; i++)
             {
                 float lMagnitude = (this.transform.position - this.m_lstExplosivesInRange[i].transform.position).magnitude;
-				// The message is resent every frame once the ring passes an explosive, so
-				// receivers get repeat hits until the ring is destroyed.
+				// The message is sent once when the ring passes an explosive, which then
+				// leaves the list.
 				if (this.m_bubble.radius >= lMagnitude)
 				{
 					Messenger.SendMessage(this.damageMessage, this.m_lstExplosivesInRange[i].transform);
+					this.m_lstExplosivesInRange.RemoveAt(i);
+					i--;
 				}
             }
 
