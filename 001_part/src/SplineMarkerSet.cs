@@ -160,9 +160,9 @@ public class SplineMarkerSet : MonoBehaviour {
 		}
 		else
 		{
-			// An index past the end inserts before the last marker rather than appending.
+			// An index past the end appends the marker.
 			if (index >= MarkerLists[name].Markers.Count)
-				index = MarkerLists[name].Markers.Count - 1;
+				index = MarkerLists[name].Markers.Count;
 
 			MarkerLists[name].Markers.Insert(index, CreateMarker(distanceFromStart));
 		}
