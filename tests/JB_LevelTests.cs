@@ -86,6 +86,42 @@ public class JB_LevelTests
 	}
 
 	[Fact]
+	public void StreamManagerDropsTwoLightmappedSubScenesInTheOrderTheyWereLoaded()
+	{
+		LightmapSettings.lightmaps = new LightmapData[0];
+		foreach (string strName in new string[] { "JB_StreamA", "JB_StreamB" })
+		{
+			FrameLoop.RegisterScene(strName, () =>
+			{
+				new GameObject(strName).AddComponent<MeshRenderer>().lightmapIndex = LightmapSettings.lightmaps.Length;
+				LightmapSettings.lightmaps = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Concat(LightmapSettings.lightmaps, new LightmapData[] { new LightmapData(), new LightmapData() }));
+			});
+		}
+		JB_Level.StartNewGame(() =>
+		{
+			new GameObject("Streaming").AddComponent<StreamManager>().m_sceneNames = new System.Collections.Generic.List<string> { "JB_StreamA", "JB_StreamB" };
+			for (int i = 0; i < 3; i++)
+			{
+				StreamVolume volume = new GameObject("Volume" + i).AddComponent<StreamVolume>();
+				volume.m_sceneIndices = i < 2 ? new System.Collections.Generic.List<int> { i } : new System.Collections.Generic.List<int>();
+				volume.transform.position = new Vector3(i == 2 ? 3f : i, 1f, 0f);
+				volume.transform.localScale = new Vector3(2f, 4f, 4f);
+			}
+		});
+		Assert.True(Scenes.RunUntil(() => GameObject.Find("JB_StreamA") != null, 30));
+		Assert.True(JB_Level.PlaceAbeUntil(0.5f, () => GameObject.Find("JB_StreamB") != null, 30));
+		Assert.Equal(4, LightmapSettings.lightmaps.Length);
+		// Leaving A's volume drops A's two lightmaps; B's shift down to 0 and 1.
+		Assert.True(JB_Level.PlaceAbeUntil(1.5f, () => GameObject.Find("JB_StreamA") == null, 30));
+		Assert.Equal(2, LightmapSettings.lightmaps.Length);
+		Assert.Equal(0, GameObject.Find("JB_StreamB").GetComponent<MeshRenderer>().lightmapIndex);
+		// Leaving B's volume then drops B's own lightmaps, not past the end of the array.
+		Assert.True(JB_Level.PlaceAbeUntil(2.5f, () => GameObject.Find("JB_StreamB") == null, 30));
+		FrameLoop.Step();
+		Assert.Empty(LightmapSettings.lightmaps);
+	}
+
+	[Fact]
 	public void SubLevelManagerLoadsTheSectionsOfTheEntryPoint()
 	{
 		JB_Level.StartNewGame();

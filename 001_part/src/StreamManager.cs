@@ -60,6 +60,8 @@ public class StreamManager : MonoBehaviour {
 						m_scenes[i].m_renderers[r].lightmapIndex -= diff;
 					}
 				}	
+				m_scenes[i].m_startidx -= diff;
+				m_scenes[i].m_endidx -= diff;
 			}
 		}
 			
