@@ -288,8 +288,9 @@ public class Swarm : MonoBehaviour {
                     m_drones[i].m_driftVelocity = Vector3.zero;
                     m_particles[i].position = m_drones[i].m_landPosition;
                 }
-                // Landed drones keep a small forward spin at a fifth of the speed, but they do not
-                // drift.
+                // Landing drones keep a small forward spin at a fifth of the speed and drift toward
+                // their landing point until the travel time runs out.
+                offset1 += m_drones[i].m_driftVelocity;
                 offset1 += m_drones[i].m_forward * droneSpeed * 0.2f;
             }
             else {
