@@ -114,10 +114,12 @@ public class Text2Texture : MonoBehaviour
         cGUIText.pixelOffset = offset + new Vector2(0, texture.height);
         cCamera.targetTexture = texture;
         cCamera.backgroundColor = backgroundColor;
+        CameraClearFlags ePrevClearFlags = cCamera.clearFlags;
         cCamera.clearFlags = clrbkd ? CameraClearFlags.SolidColor : CameraClearFlags.Nothing;
 
         cCamera.Render();
         cCamera.targetTexture = null;
+        cCamera.clearFlags = ePrevClearFlags;
         cGUIText.enabled = false;
     }
 
