@@ -19,7 +19,7 @@ public static class Utilities
 				string[] strPair = line.Split('=');
 				if (strPair[0] == sKey)
 				{
-					if (strPair[1] != string.Empty)
+					if (strPair.Length > 1 && strPair[1] != string.Empty)
 					{
 						return strPair[1];
 					}
