@@ -575,11 +575,31 @@ public class VaporVolume : MonoBehaviour
 		bool enabled = (density >= 0.1f);
 		cMeshRenderer.enabled = enabled;
 
+		UpdateParticleMaterial();
 		UpdateVaporMaterial();
 	}
 
 	void OnDestroy()
 	{
+		if (m_vaporCamera != null)
+			Destroy(m_vaporCamera.gameObject);
+		if (m_vaporVolumeCamera != null)
+			Destroy(m_vaporVolumeCamera);
+		if (m_particleDensityTexture != null)
+			Destroy(m_particleDensityTexture);
+		if (m_particleGradientTexture != null)
+			Destroy(m_particleGradientTexture);
+		if (m_particleMaterial != null)
+			Destroy(m_particleMaterial);
+		if (m_particlesMaterial != null)
+			Destroy(m_particlesMaterial);
+		if (m_vaporMaterial != null)
+			Destroy(m_vaporMaterial);
+		if (m_particlesMeshFilter != null && m_particlesMeshFilter.sharedMesh != null)
+			Destroy(m_particlesMeshFilter.sharedMesh);
+		if (m_vaporMeshFilter != null && m_vaporMeshFilter.sharedMesh != null)
+			Destroy(m_vaporMeshFilter.sharedMesh);
+
 		if (m_litParticleTexture != null)
 		{
 			m_litParticleTexture.Release();
