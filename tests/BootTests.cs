@@ -2,7 +2,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// J01: the start's boot, with no save file, plays the legal and logo movies and reaches the front end; App stays one.
+// The start's boot, with no save file, plays the legal and logo movies and reaches the front end; App stays one.
 public class BootTests
 {
 	[Fact]

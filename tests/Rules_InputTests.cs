@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// B6: what InputManager makes of the engine's keys, buttons and axes for Abe and the menus.
+// What InputManager makes of the engine's keys, buttons and axes for Abe and the menus.
 public class Rules_InputTests
 {
 	public Rules_InputTests()

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// B5/B6/B7 in the first level, reached as a player does from the front end.
+// Timers, entry points, words and checkpoints in the first level, reached as a player does from the front end.
 public class Rules_LevelTests
 {
 	public Rules_LevelTests()

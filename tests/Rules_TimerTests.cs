@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// B5: a game object's timer in the front end that the boot reaches, paused the way the game pauses.
+// A game object's timer in the front end that the boot reaches, paused the way the game pauses.
 public class Rules_TimerTests
 {
 	public Rules_TimerTests()

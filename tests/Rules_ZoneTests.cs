@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// B5: the blast zones an explosion asks ScriptedObject for: a turned, scaled box (OOBB) and a Sphere.
+// The blast zones an explosion asks ScriptedObject for: a turned, scaled box (OOBB) and a Sphere.
 public class Rules_ZoneTests
 {
 	public Rules_ZoneTests()

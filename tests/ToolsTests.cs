@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// J45: the fly camera and keyboardInput, run by the frame loop.
+// The fly camera and keyboardInput, run by the frame loop.
 public class ToolsTests
 {
 	public ToolsTests()

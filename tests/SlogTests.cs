@@ -1,17 +1,17 @@
 using UnityEngine;
 using Xunit;
 
-// J26: a chained Slog and a Slog kennel beside Abe in the first level, run by the frame loop.
-public class JD_SlogTests
+// A chained Slog and a Slog kennel beside Abe in the first level, run by the frame loop.
+public class SlogTests
 {
-	public JD_SlogTests()
+	public SlogTests()
 	{
 		FrameLoop.Reset();
 	}
 
 	static Transform Light(SlogKennel kennel, string name, Material off)
 	{
-		GameObject light = JD_World.Kid(name, kennel.gameObject);
+		GameObject light = CreatureLevel.Kid(name, kennel.gameObject);
 		light.AddComponent<MeshRenderer>().materials = new Material[] { off, off };
 		return light.transform;
 	}
@@ -23,10 +23,10 @@ public class JD_SlogTests
 		go.AddComponent<Animator>();
 		go.AddComponent<Savable>();
 		SlogKennel kennel = go.AddComponent<SlogKennel>();
-		kennel.m_cSlogKennelGeo = JD_World.Kid("Geo", go).transform;
+		kennel.m_cSlogKennelGeo = CreatureLevel.Kid("Geo", go).transform;
 		kennel.m_cSlogKennelGeo.gameObject.AddComponent<Animator>();
-		JD_World.Kid("Light", go).AddComponent<Light>();
-		kennel.m_cSplineMarker = JD_World.Kid("SplineMarker", go).AddComponent<BezierSplineGOController>();
+		CreatureLevel.Kid("Light", go).AddComponent<Light>();
+		kennel.m_cSplineMarker = CreatureLevel.Kid("SplineMarker", go).AddComponent<BezierSplineGOController>();
 		kennel.m_matOffMaterial = new Material((Shader)null) { name = "Off" };
 		kennel.m_matAmberMaterial = new Material((Shader)null) { name = "Amber" };
 		kennel.m_matRedMaterial = new Material((Shader)null) { name = "Red" };
@@ -35,7 +35,7 @@ public class JD_SlogTests
 		kennel.m_cWarningLightRight = Light(kennel, "WarningRight", kennel.m_matOffMaterial);
 		kennel.m_cOpenLightLeft = Light(kennel, "OpenLeft", kennel.m_matOffMaterial);
 		kennel.m_cOpenLightRight = Light(kennel, "OpenRight", kennel.m_matOffMaterial);
-		kennel.m_cNumSlogsToSpawn = JD_World.Int(nSlogs);
+		kennel.m_cNumSlogsToSpawn = CreatureLevel.Int(nSlogs);
 		go.SetActive(true);
 		return kennel;
 	}
@@ -43,18 +43,18 @@ public class JD_SlogTests
 	[Fact]
 	public void ChainedSlogAngersAtAbeAndAKennelWarnsThenOpens()
 	{
-		JD_World.Level();
-		Slog slog = JD_World.Creature<Slog>(4f, -90f, 1f);
-		slog.m_sleepZs = JD_World.SleepZs(slog.gameObject);
+		CreatureLevel.Level();
+		Slog slog = CreatureLevel.Creature<Slog>(4f, -90f, 1f);
+		slog.m_sleepZs = CreatureLevel.SleepZs(slog.gameObject);
 		slog.m_nWakeThreshold = 1;
 		slog.m_nBarkThreshold = 2;
 		slog.m_nAttackThreshold = 3;
-		slog.m_cProximityAnger = JD_World.Int(1);
+		slog.m_cProximityAnger = CreatureLevel.Int(1);
 		slog.m_fProximityRange = 6f;
 		slog.gameObject.SetActive(true);
 		SlogKennel kennel = Kennel(1);
 		SlogKennel empty = Kennel(0);
-		JD_World.Step(1);
+		CreatureLevel.Step(1);
 		Assert.Equal(JAWStateMachine.SMStates.SlogChainedIdle, slog.m_eCurrentState);
 		// Abe standing near makes it angrier each tenth of a second: it barks, then goes for him.
 		Assert.True(Scenes.RunUntil(() => slog.m_eCurrentState == JAWStateMachine.SMStates.SlogChainedAngry, 30));
@@ -63,7 +63,7 @@ public class JD_SlogTests
 		// The level's ScriptedEvent output: the kennel lights its warnings one by one, then opens.
 		kennel.SendMessage("SlogKennelActivate");
 		empty.SendMessage("SlogKennelActivate");
-		JD_World.Step(2);
+		CreatureLevel.Step(2);
 		Assert.Equal(JAWStateMachine.SMStates.SlogKennelWarning, kennel.m_eCurrentState);
 		Assert.StartsWith("Amber", kennel.m_cClosedLight.renderer.materials[1].name);
 		// A kennel with no Slogs left to release stays shut.

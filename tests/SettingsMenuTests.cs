@@ -2,8 +2,8 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// J06 and J07: the settings pages and the touch button layout.
-public class JA_SettingsTests : JA_FrontEnd
+// The settings pages and the touch button layout.
+public class SettingsMenuTests : FrontEndTestBase
 {
 	static float TouchLayoutScale
 	{

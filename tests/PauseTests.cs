@@ -2,16 +2,16 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// J11: the pause button stops play and opens the pause menu; its resume, quick save, loads, restarts, settings
+// The pause button stops play and opens the pause menu; its resume, quick save, loads, restarts, settings
 // and quit, pressed through the selection as a player does, each do what they say.
-public class JB_PauseTests
+public class PauseTests
 {
 	readonly string m_strPath;
 
-	public JB_PauseTests()
+	public PauseTests()
 	{
 		FrameLoop.Reset();
-		m_strPath = JB_Level.NewDataPath();
+		m_strPath = TestLevel.NewDataPath();
 	}
 
 	// Opens the pause menu; it takes input once it has animated in, with Resume selected.
@@ -55,7 +55,7 @@ public class JB_PauseTests
 	[Fact]
 	public void PauseStopsPlayAndTheMenuResumesSavesRestartsAndQuits()
 	{
-		Abe abe = JB_Level.StartNewGame(() => JB_Level.Prop("Crate", 50, 4f));
+		Abe abe = TestLevel.StartNewGame(() => TestLevel.Prop("Crate", 50, 4f));
 		App.getInstance().CheckPoint();
 		Assert.True(Scenes.RunUntil(() => App.SaveLoadSystem.CanLoadCheckpoint(), 60));
 
@@ -77,13 +77,13 @@ public class JB_PauseTests
 		Assert.Null(App.getInstance().m_pauseMenu);
 
 		// Load, then quick load and its confirmation: the quick save comes back, Abe where he stood for it.
-		JB_Level.Find("Crate").GetComponent<ScriptedObject>().Active = false;
+		TestLevel.Find("Crate").GetComponent<ScriptedObject>().Active = false;
 		abe.Teleport(new Vector3(7f, 0f, 0f), abe.transform.rotation);
 		menu = Pause();
 		Choose(menu, 2);
 		Choose(menu, 0);
 		Choose(menu, 0);
-		Assert.True(Scenes.RunUntil(() => JB_Level.Find("Crate").activeSelf, 60));
+		Assert.True(Scenes.RunUntil(() => TestLevel.Find("Crate").activeSelf, 60));
 		Assert.Equal(0f, abe.transform.position.x, 1);
 
 		// Restart chapter: its first level loads again.
@@ -92,17 +92,17 @@ public class JB_PauseTests
 		Choose(menu, 2);
 		Choose(menu, 0);
 		Assert.True(Scenes.RunUntil(() => Scenes.AppState == App.eState.Close, 90));
-		Assert.True(JB_Level.PlayingIn(Scenes.FirstLevel, 600));
+		Assert.True(TestLevel.PlayingIn(Scenes.FirstLevel, 600));
 
 		// Restart checkpoint (the level's entry took one): the objects come back as they were there. The new
 		// chapter has no quick save, so Load's panel leaves its quick load out and selects Restart Checkpoint.
 		Assert.True(Scenes.RunUntil(() => App.SaveLoadSystem.CanLoadCheckpoint(), 60));
-		JB_Level.Find("Crate").GetComponent<ScriptedObject>().Active = false;
+		TestLevel.Find("Crate").GetComponent<ScriptedObject>().Active = false;
 		menu = Pause();
 		Choose(menu, 2);
 		Choose(menu, 0);
 		Choose(menu, 0);
-		Assert.True(Scenes.RunUntil(() => JB_Level.Find("Crate").activeSelf, 60));
+		Assert.True(Scenes.RunUntil(() => TestLevel.Find("Crate").activeSelf, 60));
 
 		// Settings, Audio: down from the page's first element past the master, effects and music volumes, the
 		// stick turns the voice volume down a step from full.

@@ -2,14 +2,14 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// J41: in the first level the music system follows the level's scripted music events, creatures
+// In the first level the music system follows the level's scripted music events, creatures
 // near Abe and the nest chase; sound triggers and volume modifiers reach the sound engine.
-public class JF_AudioTests
+public class AudioTests
 {
-	public JF_AudioTests()
+	public AudioTests()
 	{
 		AkSoundEngine.StandInPostedEvents.Clear();
-		JD_World.Level();
+		CreatureLevel.Level();
 	}
 
 	static List<string> Posted(GameObject on)
@@ -61,10 +61,10 @@ public class JF_AudioTests
 		input.ScriptedOutputs.Clear();
 		input.ScriptedOutputs.Add(Output(ScriptedEvent.ScriptedEventMethod.ChangeLevelMusic, music.transform, "Set_state_calm", "Set_state_tense", "Set_state_action"));
 		input.ScriptedOutputs.Add(Output(ScriptedEvent.ScriptedEventMethod.TriggerSoundEventOneShot, music.transform, "Play_alarm"));
-		JD_World.Step(3);
+		CreatureLevel.Step(3);
 		Assert.Equal(new string[] { null, "Play_music_zulag1", "Set_state_calm", "Play_alarm" }, Posted(on));
 		scripted.Input(ScriptedEvent.ScriptedEventMethod.TriggerEnter, (ScriptedEvent.ScriptedEventMask)int.MaxValue);
-		JD_World.Step(1);
+		CreatureLevel.Step(1);
 		Assert.DoesNotContain("Play_alarm", Posted(on));
 
 		// A Slig patrolling beyond its distance is not heard; one near Abe takes over the music,
@@ -76,7 +76,7 @@ public class JF_AudioTests
 		slig.position = App.abe.transform.position + new Vector3(8f, 0f, 0f);
 		music.PostMusicEvent(MusicSystem.eMusicEvent.SligPatrol, slig);
 		Assert.Equal(new string[] { "Set_state_slig" }, Posted(on));
-		JD_World.Step((int)(music.mMinimumEventTime / FrameLoop.DeltaTime) + 2);
+		CreatureLevel.Step((int)(music.mMinimumEventTime / FrameLoop.DeltaTime) + 2);
 		Assert.Equal(new string[] { "Set_state_action" }, Posted(on));
 	}
 
@@ -93,7 +93,7 @@ public class JF_AudioTests
 		SetEvent(music, MusicSystem.eMusicEvent.CreatureAttack, "Set_state_attack", 20f, 60f);
 		Posted(on);
 		// The gameplay levels neither run down with time nor rise when asked; a Slig near Abe is not heard.
-		JD_World.Step(5);
+		CreatureLevel.Step(5);
 		music.GamePlayLevelUp();
 		Transform creature = new GameObject("Paramite").transform;
 		creature.position = App.abe.transform.position + new Vector3(3f, 0f, 0f);
@@ -118,16 +118,16 @@ public class JF_AudioTests
 		trigger.rightSoundEvent = "Play_wind_right";
 		go.AddComponent<SoundVolumeModifier>().m_fVolumeModifer = 0.5f;
 		go.SetActive(true);
-		JD_World.Step(2);
+		CreatureLevel.Step(2);
 		Assert.Equal(0.5f, AkSoundEngine.StandInAttenuationScalingFactors[go]);
 
 		// Abe leaves it facing right, comes back and leaves again: the right sound plays once.
 		for (int i = 0; i < 2; i++)
 		{
 			App.abe.Teleport(abe.position + new Vector3(5f, 0f, 0f), abe.rotation);
-			JD_World.Step(2);
+			CreatureLevel.Step(2);
 			App.abe.Teleport(go.transform.position, abe.rotation);
-			JD_World.Step(2);
+			CreatureLevel.Step(2);
 		}
 		Assert.Equal(new string[] { "Play_wind_right" }, Posted(go));
 	}

@@ -1,11 +1,11 @@
 using UnityEngine;
 using Xunit;
 
-// J45: the smoke test's level run, App's debug keys, the screenshot key and the front end's
+// The smoke test's level run, App's debug keys, the screenshot key and the front end's
 // level-select cheat and debug level list. (Fly and keyboardInput: ToolsTests.)
-public class JF_DebugTests
+public class DebugTests
 {
-	public JF_DebugTests()
+	public DebugTests()
 	{
 		FrameLoop.Reset();
 		Application.persistentDataPath = System.IO.Directory.CreateTempSubdirectory("jf").FullName;
@@ -24,9 +24,9 @@ public class JF_DebugTests
 		Vector3 vecStood = abe.transform.position;
 		Scenes.Press(KeyCode.F6);
 		Assert.Equal(vecStood, abe.transform.position);
-		Elum elum = JD_World.Creature<Elum>(4f, -90f, 1.6f);
+		Elum elum = CreatureLevel.Creature<Elum>(4f, -90f, 1.6f);
 		GameObject go = elum.gameObject;
-		elum.m_cMountPoint = JD_World.Kid("MountPoint", go).AddComponent<BezierSplineGOController>().transform;
+		elum.m_cMountPoint = CreatureLevel.Kid("MountPoint", go).AddComponent<BezierSplineGOController>().transform;
 		go.SetActive(true);
 		Assert.True(Scenes.RunUntil(() => abe.m_cElum == elum, 30));
 		Scenes.Press(KeyCode.F6);
@@ -38,10 +38,10 @@ public class JF_DebugTests
 
 		// F4 drops a checkpoint not yet committed and respawns Abe at the committed one.
 		app.CheckPoint();
-		JD_World.Step((int)(app.m_fComittCheckpointTime / FrameLoop.DeltaTime) + 5);
+		CreatureLevel.Step((int)(app.m_fComittCheckpointTime / FrameLoop.DeltaTime) + 5);
 		abe.Teleport(new Vector3(3f, 0f, 0f), abe.transform.rotation);
 		app.CheckPoint();
-		JD_World.Step(3);
+		CreatureLevel.Step(3);
 		abe.Teleport(new Vector3(5f, 0f, 0f), abe.transform.rotation);
 		AkSoundEngine.StandInPostedEvents.Clear();
 		Scenes.Press(KeyCode.F4);

@@ -1,11 +1,11 @@
 using UnityEngine;
 using Xunit;
 
-// J42: the language picked from the system language at boot, and the labels, subtitles and
+// The language picked from the system language at boot, and the labels, subtitles and
 // Text2Texture that show its text.
-public class JF_TextTests
+public class TextTests
 {
-	public JF_TextTests()
+	public TextTests()
 	{
 		FrameLoop.Reset();
 		Application.persistentDataPath = System.IO.Directory.CreateTempSubdirectory("jf").FullName;

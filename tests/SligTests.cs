@@ -1,10 +1,10 @@
 using UnityEngine;
 using Xunit;
 
-// J25: Sligs beside Abe in the first level, run by the frame loop.
-public class JD_SligTests
+// Sligs beside Abe in the first level, run by the frame loop.
+public class SligTests
 {
-	public JD_SligTests()
+	public SligTests()
 	{
 		FrameLoop.Reset();
 	}
@@ -12,14 +12,14 @@ public class JD_SligTests
 	[Fact]
 	public void SligsSeeAbeAndWakeAtHisHelloWhenInHearing()
 	{
-		JD_World.Level();
-		Slig guard = JD_World.Slig(5f, -90f, Slig.InitialStates.Patrol);
-		Slig near = JD_World.Slig(-3f, 90f, Slig.InitialStates.Sleep);
-		Slig far = JD_World.Slig(-20f, 90f, Slig.InitialStates.Sleep);
+		CreatureLevel.Level();
+		Slig guard = CreatureLevel.Slig(5f, -90f, Slig.InitialStates.Patrol);
+		Slig near = CreatureLevel.Slig(-3f, 90f, Slig.InitialStates.Sleep);
+		Slig far = CreatureLevel.Slig(-20f, 90f, Slig.InitialStates.Sleep);
 		guard.gameObject.SetActive(true);
 		near.gameObject.SetActive(true);
 		far.gameObject.SetActive(true);
-		JD_World.Step(5);
+		CreatureLevel.Step(5);
 		// The guard sees Abe and takes aim; the sleepers sleep.
 		Assert.Equal(JAWStateMachine.SMStates.SligShootAim, guard.m_eCurrentState);
 		Assert.True(guard.Animator.GetBool("tAim"));
@@ -27,14 +27,14 @@ public class JD_SligTests
 
 		// While input is ignored Abe says nothing and nobody wakes.
 		InputManager.IgnorePlayerInput = true;
-		JD_World.Press(KeyCode.Alpha1);
-		JD_World.Step(3);
+		CreatureLevel.Press(KeyCode.Alpha1);
+		CreatureLevel.Step(3);
 		InputManager.IgnorePlayerInput = false;
 		Assert.Equal(JAWStateMachine.SMStates.SligSleepIdle, near.m_eCurrentState);
 
 		// Hello (gamespeak slot 1): the Slig within hearing wakes; the far one sleeps on.
-		JD_World.Press(KeyCode.Alpha1);
-		JD_World.Step(3);
+		CreatureLevel.Press(KeyCode.Alpha1);
+		CreatureLevel.Step(3);
 		Assert.Equal(JAWStateMachine.SMStates.SligBrainlessWakeUp, near.m_eCurrentState);
 		Assert.Equal(JAWStateMachine.SMStates.SligSleepIdle, far.m_eCurrentState);
 	}
@@ -42,10 +42,10 @@ public class JD_SligTests
 	[Fact]
 	public void ChantingPossessesASligThatBecomesThePlayer()
 	{
-		Abe abe = JD_World.Level();
-		Slig slig = JD_World.Slig(-5f, -90f, Slig.InitialStates.Patrol);
+		Abe abe = CreatureLevel.Level();
+		Slig slig = CreatureLevel.Slig(-5f, -90f, Slig.InitialStates.Patrol);
 		slig.gameObject.SetActive(true);
-		JD_World.Step(5);
+		CreatureLevel.Step(5);
 
 		Input.SetKey(KeyCode.Q, true);
 		Assert.True(Scenes.RunUntil(() => slig.m_eCurrentState == JAWStateMachine.SMStates.SligPlayerPossessed, 60));

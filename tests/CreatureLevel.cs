@@ -2,15 +2,15 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// Jobs J25-J32: the start's first level with Abe, and the creatures built beside him as a scene holds them (plain
+// The start's first level with Abe, and the creatures built beside him as a scene holds them (plain
 // objects with the components and inspector fields their code reads).
-public static class JD_World
+public static class CreatureLevel
 {
 	// A new game played into the first level, as from the front end.
 	public static Abe Level()
 	{
 		FrameLoop.Reset();
-		Application.persistentDataPath = Directory.CreateTempSubdirectory("jd").FullName;
+		Application.persistentDataPath = Directory.CreateTempSubdirectory("creatures").FullName;
 		Scenes.BuildBoot();
 		Assert.True(Scenes.RunUntil(Scenes.FrontEndShows, 600));
 		App.getInstance().StartNewGame();

@@ -3,12 +3,12 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// J16: the settings written when the player leaves the settings menu are read back at the next start.
-public class JB_SettingsTests
+// The settings written when the player leaves the settings menu are read back at the next start.
+public class SettingsFileTests
 {
-	readonly string m_strPath = Path.Combine(Path.GetTempPath(), "jb-settings-" + Guid.NewGuid().ToString("N"));
+	readonly string m_strPath = Path.Combine(Path.GetTempPath(), "settings-" + Guid.NewGuid().ToString("N"));
 
-	public JB_SettingsTests()
+	public SettingsFileTests()
 	{
 		FrameLoop.Reset();
 		Application.persistentDataPath = m_strPath;

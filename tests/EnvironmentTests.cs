@@ -1,11 +1,11 @@
 using UnityEngine;
 using Xunit;
 
-// J43: fog, render-settings and light triggers change their values as the player walks through
-// them and blend back on the way out; the B2 examples LightFlicker and setupFoliageShader.
-public class JF_EnvironmentTests
+// Fog, render-settings and light triggers change their values as the player walks through
+// them and blend back on the way out; the second part's LightFlicker and setupFoliageShader.
+public class EnvironmentTests
 {
-	public JF_EnvironmentTests()
+	public EnvironmentTests()
 	{
 		FrameLoop.Reset();
 	}

@@ -1,18 +1,18 @@
 using UnityEngine;
 using Xunit;
 
-// J27, J28: Scrabs and Paramites beside Abe in the first level, run by the frame loop.
-public class JD_ScrabParamiteTests
+// Scrabs and Paramites beside Abe in the first level, run by the frame loop.
+public class ScrabParamiteTests
 {
-	public JD_ScrabParamiteTests()
+	public ScrabParamiteTests()
 	{
 		FrameLoop.Reset();
 	}
 
 	static Scrab Scrab(float x, float yaw, Scrab.InitialState eInitial)
 	{
-		Scrab scrab = JD_World.Creature<Scrab>(x, yaw, 1.5f);
-		scrab.m_cFightParticleSystem = JD_World.Kid("FightTrail", scrab.gameObject).transform;
+		Scrab scrab = CreatureLevel.Creature<Scrab>(x, yaw, 1.5f);
+		scrab.m_cFightParticleSystem = CreatureLevel.Kid("FightTrail", scrab.gameObject).transform;
 		scrab.m_eInitialState = eInitial;
 		scrab.gameObject.SetActive(true);
 		return scrab;
@@ -21,12 +21,12 @@ public class JD_ScrabParamiteTests
 	[Fact]
 	public void AScrabChargesAbeTwoScrabsFightAndASentryGivesChaseWhenTold()
 	{
-		JD_World.Level();
+		CreatureLevel.Level();
 		Scrab charger = Scrab(4f, -90f, global::Scrab.InitialState.Patrol);
 		Scrab left = Scrab(-9f, 90f, global::Scrab.InitialState.Patrol);
 		Scrab right = Scrab(-6f, -90f, global::Scrab.InitialState.Patrol);
 		Scrab sentry = Scrab(-15f, 90f, global::Scrab.InitialState.Sentry);
-		JD_World.Step(2);
+		CreatureLevel.Step(2);
 		Assert.Equal(JAWStateMachine.SMStates.ScrabSentryIdle, sentry.m_eCurrentState);
 		// Two Scrabs within fighting range of each other square up, then roar at each other (the roar, then the
 		// charge, wait for their animations: art, not here); the lone one that sees Abe pauses, then charges.
@@ -37,20 +37,20 @@ public class JD_ScrabParamiteTests
 
 		// The level's ScriptedEvent output sets the sentry on Abe, with or without a roar first.
 		sentry.SendMessage("ScrabSentryGiveChase");
-		JD_World.Step(1);
+		CreatureLevel.Step(1);
 		Assert.NotEqual(JAWStateMachine.SMStates.ScrabSentryIdle, sentry.m_eCurrentState);
 	}
 
 	static Paramite Paramite(float x, float yaw)
 	{
-		Paramite paramite = JD_World.Creature<Paramite>(x, yaw, 1f);
+		Paramite paramite = CreatureLevel.Creature<Paramite>(x, yaw, 1f);
 		return paramite;
 	}
 
 	[Fact]
 	public void ParamitesFollowAbeWaitForHimAndDropFromWebs()
 	{
-		JD_World.Level();
+		CreatureLevel.Level();
 		Paramite near = Paramite(4f, 90f);
 		Paramite far = Paramite(-18f, 90f);
 		Paramite dropper = Paramite(8f, -90f);
@@ -60,11 +60,11 @@ public class JD_ScrabParamiteTests
 		web.AddComponent<MeshRenderer>();
 		web.AddComponent<ParamiteWeb>().m_cWebMaterial = new Material((Shader)null);
 		dropper.m_cWebPrefab = web;
-		dropper.m_cWebAnchor = JD_World.Kid("WebAnchor", dropper.gameObject).transform;
+		dropper.m_cWebAnchor = CreatureLevel.Kid("WebAnchor", dropper.gameObject).transform;
 		near.gameObject.SetActive(true);
 		far.gameObject.SetActive(true);
 		dropper.gameObject.SetActive(true);
-		JD_World.Step(3);
+		CreatureLevel.Step(3);
 		// Within its start range the Paramite follows Abe, keeping its distance; out of range it waits for him.
 		Assert.Equal(JAWStateMachine.SMStates.ParamiteFollowFlee, near.m_eCurrentState);
 		Assert.Equal(JAWStateMachine.SMStates.ParamiteFollowWaitForAbe, far.m_eCurrentState);

@@ -2,16 +2,16 @@ using UnityEngine;
 using Xunit;
 using SM = JAWStateMachine.SMStates;
 
-// Jobs J20-J24: Abe in Zulag1_p1 as the start builds him, driven by keys through InputManager. The
+// Abe in Zulag1_p1 as the start builds him, driven by keys through InputManager. The
 // stand-in Animator moves only where the code cross-fades (Abe starts in "Base Layer.Idle"); triggers
 // move nothing, so each job goes as far as the code gets without the art's state graph. Extra
 // objects are built here the way a scene holds them: inspector fields set before Awake.
-public class JC_AbeTests
+public class AbeTests
 {
-	public JC_AbeTests()
+	public AbeTests()
 	{
 		FrameLoop.Reset();
-		Application.persistentDataPath = System.IO.Directory.CreateTempSubdirectory("jc").FullName;
+		Application.persistentDataPath = System.IO.Directory.CreateTempSubdirectory("abe").FullName;
 	}
 
 	static Abe Playing()
@@ -96,7 +96,7 @@ public class JC_AbeTests
 	}
 
 	[Fact]
-	public void J20_KeysMoveAbeIntoTheStatesHisCodeNames()
+	public void KeysMoveAbeIntoTheStatesHisCodeNames()
 	{
 		Abe abe = Playing();
 		Assert.Equal(SM.AbeIdle, abe.m_eCurrentState);
@@ -126,7 +126,7 @@ public class JC_AbeTests
 	[InlineData(KeyCode.RightArrow, SM.AbeMovement)]
 	[InlineData(KeyCode.UpArrow, SM.AbeJump)]
 	[InlineData(KeyCode.Space, SM.AbeHop)]
-	public void J20_MovesThatWaitForTheirClipHoldTheirState(KeyCode key, SM eState)
+	public void MovesThatWaitForTheirClipHoldTheirState(KeyCode key, SM eState)
 	{
 		Abe abe = Playing();
 		Hold(key, 30);
@@ -135,7 +135,7 @@ public class JC_AbeTests
 	}
 
 	[Fact]
-	public void J20_JumpUnderALedgeHangsFromIt()
+	public void JumpUnderALedgeHangsFromIt()
 	{
 		Abe abe = Playing();
 		GameObject ledge = new GameObject("Ledge");
@@ -164,7 +164,7 @@ public class JC_AbeTests
 	[Theory]
 	[InlineData(1.5f, SM.AbeLandStart)]
 	[InlineData(10f, SM.AbeDeathFallFloor)]
-	public void J20_AFallLandsOrKillsByItsHeight(float fHeight, SM eState)
+	public void AFallLandsOrKillsByItsHeight(float fHeight, SM eState)
 	{
 		Abe abe = Playing();
 		abe.transform.position = new Vector3(0f, fHeight, 0f);
@@ -178,7 +178,7 @@ public class JC_AbeTests
 	}
 
 	[Fact]
-	public void J21_ChantPossessesASligAndItsDeathHandsBackToAbe()
+	public void ChantPossessesASligAndItsDeathHandsBackToAbe()
 	{
 		Abe abe = Playing();
 		Slig slig = SleepingSlig(3f);
@@ -210,7 +210,7 @@ public class JC_AbeTests
 	[Theory]
 	[InlineData(true)]
 	[InlineData(false)] // no eye renderer: the light transition must not throw and stall the state machine
-	public void J21_AChantSuppressorInRangeTurnsOnTheChantingAbe(bool withEye)
+	public void AChantSuppressorInRangeTurnsOnTheChantingAbe(bool withEye)
 	{
 		Abe abe = Playing();
 		GameObject go = new GameObject("ChantSuppressor");
@@ -238,7 +238,7 @@ public class JC_AbeTests
 	}
 
 	[Fact]
-	public void J21_TheShrykullIsGainedUsedAndSpent()
+	public void TheShrykullIsGainedUsedAndSpent()
 	{
 		Abe abe = Playing();
 
@@ -259,7 +259,7 @@ public class JC_AbeTests
 	}
 
 	[Fact]
-	public void J22_AbesWordsAreHeardAndElumAnswers()
+	public void AbesWordsAreHeardAndElumAnswers()
 	{
 		Abe abe = Playing();
 		Elum elum = Elum(0.8f);
@@ -287,7 +287,7 @@ public class JC_AbeTests
 	}
 
 	[Fact]
-	public void J23_AbeAimsAndThrowsWhatHeHolds()
+	public void AbeAimsAndThrowsWhatHeHolds()
 	{
 		Abe abe = Playing();
 		Assert.Equal(ePickUpType.Rock, LevelSettings.getInstance().PickUpType);
@@ -346,7 +346,7 @@ public class JC_AbeTests
 
 	// The dispenser's trigger tells Abe it is in reach; interact presses its button and starts it.
 	[Fact]
-	public void J23_InteractAtADispenserPressesItsButton()
+	public void InteractAtADispenserPressesItsButton()
 	{
 		Abe abe = Playing();
 		GameObject go = new GameObject("GrenadeDispenser");
@@ -373,7 +373,7 @@ public class JC_AbeTests
 	}
 
 	[Fact]
-	public void J23_InteractNearARockCrouchesToPickItUp()
+	public void InteractNearARockCrouchesToPickItUp()
 	{
 		Abe abe = Playing();
 		Transform rock = (Transform)Object.Instantiate(GameSettings.rockPrefab, new Vector3(0.5f, 0.1f, 0f), Quaternion.identity);
@@ -384,7 +384,7 @@ public class JC_AbeTests
 	}
 
 	[Fact]
-	public void J24_AbeMountsElumAndRidesAsAbeElum()
+	public void AbeMountsElumAndRidesAsAbeElum()
 	{
 		Abe abe = Playing();
 		Elum elum = Elum(0.8f);
@@ -410,7 +410,7 @@ public class JC_AbeTests
 	}
 
 	[Fact]
-	public void J24_HoneyOnElumsSplineDrawsHimAway()
+	public void HoneyOnElumsSplineDrawsHimAway()
 	{
 		Playing();
 		Elum elum = Elum(0.8f);
@@ -431,7 +431,7 @@ public class JC_AbeTests
 	}
 
 	[Fact]
-	public void J24_ElumKilledAfterAbeDiesGoesToTheAbeDeadState()
+	public void ElumKilledAfterAbeDiesGoesToTheAbeDeadState()
 	{
 		Abe abe = Playing();
 		Elum elum = Elum(0.8f);
@@ -449,7 +449,7 @@ public class JC_AbeTests
 
 	// Elum walking into a manual bell rings it; the level's scripted event answers by striking the Elum bell.
 	[Fact]
-	public void J24_ElumRingsAManualBellThatStrikesTheElumBell()
+	public void ElumRingsAManualBellThatStrikesTheElumBell()
 	{
 		Playing();
 		GameObject bellGO = new GameObject("ElumBell");

@@ -2,46 +2,46 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// J15: a checkpoint writes the save slot's file and restarting from it puts the objects back as they were;
+// A checkpoint writes the save slot's file and restarting from it puts the objects back as they were;
 // quick save and quick load do the same with the quick save; a damaged file fails its check.
-public class JB_SaveTests
+public class SaveTests
 {
 	readonly string m_strPath;
 
-	public JB_SaveTests()
+	public SaveTests()
 	{
 		FrameLoop.Reset();
-		m_strPath = JB_Level.NewDataPath();
+		m_strPath = TestLevel.NewDataPath();
 	}
 
 	[Fact]
 	public void CheckpointAndQuickSaveBringTheLevelBack()
 	{
-		Abe abe = JB_Level.StartNewGame(() =>
+		Abe abe = TestLevel.StartNewGame(() =>
 		{
-			JB_Level.Prop("Crate", 50, 4f);
-			JB_Level.Output(JB_Level.Volume("Checkpoint", 2f, ScriptedEvent.ScriptedEventMask.Abe), ScriptedEvent.ScriptedEventMethod.CheckPoint);
+			TestLevel.Prop("Crate", 50, 4f);
+			TestLevel.Output(TestLevel.Volume("Checkpoint", 2f, ScriptedEvent.ScriptedEventMask.Abe), ScriptedEvent.ScriptedEventMethod.CheckPoint);
 		});
 		string strSlot = Path.Combine(m_strPath, "SaveSlot1.NnT");
 		Assert.False(File.Exists(strSlot));
-		Assert.True(JB_Level.PlaceAbeUntil(2f, () => File.Exists(strSlot), 60));
-		ScriptedObject crate = JB_Level.Find("Crate").GetComponent<ScriptedObject>();
+		Assert.True(TestLevel.PlaceAbeUntil(2f, () => File.Exists(strSlot), 60));
+		ScriptedObject crate = TestLevel.Find("Crate").GetComponent<ScriptedObject>();
 
 		// F5 saves the quick save (and its file); F9 brings it back after changes.
-		JB_Level.PlaceAbeUntil(-3f, () => true, 1);
+		TestLevel.PlaceAbeUntil(-3f, () => true, 1);
 		long nCheckpointOnly = new FileInfo(strSlot).Length;
 		Scenes.Press(KeyCode.F5);
 		Assert.True(Scenes.RunUntil(() => App.SaveLoadSystem.CanLoadQuickSave(), 10));
 		Assert.True(new FileInfo(strSlot).Length > nCheckpointOnly);
 		crate.Active = false;
-		JB_Level.PlaceAbeUntil(5f, () => true, 1);
+		TestLevel.PlaceAbeUntil(5f, () => true, 1);
 		Scenes.Press(KeyCode.F9);
 		Assert.True(crate.gameObject.activeSelf);
 		Assert.Equal(-3f, abe.transform.position.x, 1);
 
 		// After changes, restarting the checkpoint (as the pause menu and a death do) puts them back.
 		crate.Active = false;
-		JB_Level.PlaceAbeUntil(6f, () => true, 1);
+		TestLevel.PlaceAbeUntil(6f, () => true, 1);
 		App.getInstance().LoadCheckpoint();
 		FrameLoop.Step();
 		Assert.True(crate.gameObject.activeSelf);
@@ -51,7 +51,7 @@ public class JB_SaveTests
 	[Fact]
 	public void ASlotFileThatFailsItsCheckIsErased()
 	{
-		JB_Level.StartNewGame();
+		TestLevel.StartNewGame();
 		App.getInstance().CheckPoint();
 		string strSlot = Path.Combine(m_strPath, "SaveSlot1.NnT");
 		Assert.True(Scenes.RunUntil(() => File.Exists(strSlot), 60));

@@ -2,17 +2,17 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// J33-J39: world objects beside Abe in the first level, worked through Abe's input, triggers and ScriptedEvents.
+// World objects beside Abe in the first level, worked through Abe's input, triggers and ScriptedEvents.
 // The clips are art and not here: where Abe's code waits for a clip's state (a door, a button, a well), the test
 // moves his animator there once, standing in for that clip, and a clip's animation event is sent as the engine
 // sends it: as a message to the animated object.
-public class JE_WorldTests
+public class WorldTests
 {
-	public JE_WorldTests()
+	public WorldTests()
 	{
 		FrameLoop.Reset();
 		AkSoundEngine.StandInPostedEvents.Clear();
-		Application.persistentDataPath = System.IO.Directory.CreateTempSubdirectory("JE_").FullName;
+		Application.persistentDataPath = System.IO.Directory.CreateTempSubdirectory("world-").FullName;
 		Scenes.BuildBoot();
 		Assert.True(Scenes.StartNewGameFromMenu(() => true, 600));
 	}

@@ -1,13 +1,13 @@
 using UnityEngine;
 using Xunit;
 
-// J40: in the first level the dynamic camera follows Abe, then the Slig he possesses; camera
+// In the first level the dynamic camera follows Abe, then the Slig he possesses; camera
 // volumes and hot spots reframe it; a scripted shake shakes it and settles.
-public class JF_CameraTests
+public class CameraTests
 {
-	public JF_CameraTests()
+	public CameraTests()
 	{
-		JD_World.Level();
+		CreatureLevel.Level();
 	}
 
 	[Fact]
@@ -20,17 +20,17 @@ public class JF_CameraTests
 		FrameLoop.Step();
 		float abeX = App.abe.transform.position.x;
 		Assert.True(cam.position.x < abeX - 1f, "camera at " + cam.position.x);
-		JD_World.Step(60);
+		CreatureLevel.Step(60);
 		Assert.InRange(cam.position.x, abeX - 2.5f, abeX);
 
 		// Abe's chant possesses the Slig: it becomes the player and the camera goes to it.
-		Slig slig = JD_World.Slig(abeX - 5f, -90f, Slig.InitialStates.Patrol);
+		Slig slig = CreatureLevel.Slig(abeX - 5f, -90f, Slig.InitialStates.Patrol);
 		slig.gameObject.SetActive(true);
-		JD_World.Step(5);
+		CreatureLevel.Step(5);
 		Input.SetKey(KeyCode.Q, true);
 		Assert.True(Scenes.RunUntil(() => App.Player == slig, 60));
 		Input.SetKey(KeyCode.Q, false);
-		JD_World.Step(90);
+		CreatureLevel.Step(90);
 		Assert.Same(slig, App.Player);
 		Assert.Same(slig.transform, App.camera.Target);
 		Assert.InRange(cam.position.x, slig.transform.position.x - 2f, slig.transform.position.x + 2f);
@@ -40,7 +40,7 @@ public class JF_CameraTests
 	public void ShakesSettleAndVolumesAndHotSpotsReframeTheCamera()
 	{
 		Transform cam = App.camera.transform;
-		JD_World.Step(30);
+		CreatureLevel.Step(30);
 		Quaternion still = cam.rotation;
 
 		// Abe stands in a scripted trigger that shakes the camera (magnitude 2, 4 Hz, 1 s).
@@ -60,7 +60,7 @@ public class JF_CameraTests
 			most = Mathf.Max(most, Quaternion.Angle(still, cam.rotation));
 		}
 		Assert.True(most > 0.5f, "shook " + most);
-		JD_World.Step(30);
+		CreatureLevel.Step(30);
 		Assert.True(Quaternion.Angle(still, cam.rotation) < 0.01f);
 
 		// A volume around Abe: 6 units away, pitched down 20 degrees.
@@ -70,7 +70,7 @@ public class JF_CameraTests
 		CameraVolume cVolume = volume.AddComponent<CameraVolume>();
 		cVolume.cameraDistance = 6f;
 		cVolume.cameraPitch = 20f;
-		JD_World.Step(200);
+		CreatureLevel.Step(200);
 		Assert.Equal(20f, cam.eulerAngles.x, 0);
 		Assert.Equal(-6f * Mathf.Cos(20f * Mathf.Deg2Rad), cam.position.z, 1);
 
@@ -82,7 +82,7 @@ public class JF_CameraTests
 		CameraHotSpot hotSpot = spot.AddComponent<CameraHotSpot>();
 		hotSpot.InnerRadius = 5f;
 		hotSpot.heat = 1f;
-		JD_World.Step(200);
+		CreatureLevel.Step(200);
 		Assert.InRange(cam.position.y - y, 1.5f, 2.5f);
 	}
 }

@@ -1,8 +1,8 @@
 using UnityEngine;
 using Xunit;
 
-// J08 and J09: the extras: movie player, credits, leaderboards and the console's online services.
-public class JA_ExtrasTests : JA_FrontEnd
+// The extras: movie player, credits, leaderboards and the console's online services.
+public class ExtrasTests : FrontEndTestBase
 {
 	static bool Shows(MainMenuPanel panel)
 	{

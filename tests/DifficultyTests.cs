@@ -3,14 +3,14 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// J19: objects made for another difficulty or game mode remove themselves when their scene loads, and
+// Objects made for another difficulty or game mode remove themselves when their scene loads, and
 // DifficultyValues give the value of the chosen difficulty.
-public class JB_DifficultyTests
+public class DifficultyTests
 {
-	public JB_DifficultyTests()
+	public DifficultyTests()
 	{
 		FrameLoop.Reset();
-		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "jb-difficulty-" + Guid.NewGuid().ToString("N"));
+		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "difficulty-" + Guid.NewGuid().ToString("N"));
 	}
 
 	static GameObject Variant(string name, bool bEasy, bool bNormal, bool bHard)
@@ -31,7 +31,7 @@ public class JB_DifficultyTests
 	[Fact]
 	public void ObjectsOfOtherDifficultiesAndModesRemoveThemselvesOnLoad()
 	{
-		FrameLoop.RegisterScene("JB_Variants", () =>
+		FrameLoop.RegisterScene("Variants", () =>
 		{
 			Variant("EasyOnly", true, false, false);
 			Variant("NormalHard", false, true, true);
@@ -41,7 +41,7 @@ public class JB_DifficultyTests
 		Scenes.BuildBoot();
 		Assert.True(Scenes.RunUntil(Scenes.FrontEndShows, 600));
 		App.getInstance().m_eDifficultyLevel = App.DifficultyLevel.Hard;
-		Application.LoadLevel("JB_Variants");
+		Application.LoadLevel("Variants");
 		FrameLoop.Step();
 		FrameLoop.Step();
 		Assert.Null(GameObject.Find("EasyOnly"));
@@ -51,7 +51,7 @@ public class JB_DifficultyTests
 		Assert.Null(GameObject.Find("NnT"));
 
 		App.getInstance().m_eDifficultyLevel = App.DifficultyLevel.Easy;
-		Application.LoadLevel("JB_Variants");
+		Application.LoadLevel("Variants");
 		FrameLoop.Step();
 		FrameLoop.Step();
 		Assert.NotNull(GameObject.Find("EasyOnly"));

@@ -2,14 +2,14 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// J18: rescues and kills update the Mudokon tally and the status boards, completing a chapter records its
+// Rescues and kills update the Mudokon tally and the status boards, completing a chapter records its
 // time and flags, and trophies go to the achievement service.
-public class JB_ProgressTests : System.IDisposable
+public class ProgressTests : System.IDisposable
 {
-	public JB_ProgressTests()
+	public ProgressTests()
 	{
 		FrameLoop.Reset();
-		JB_Level.NewDataPath();
+		TestLevel.NewDataPath();
 		JBESocial.StandInSetSignedIn(true);
 		JBESocial.StandInUnlockedAchievements.Clear();
 	}
@@ -28,7 +28,7 @@ public class JB_ProgressTests : System.IDisposable
 	[Fact]
 	public void TallyBoardsChapterAndTrophiesFollowThePlay()
 	{
-		JB_Level.StartNewGame(() =>
+		TestLevel.StartNewGame(() =>
 		{
 			GameObject board = new GameObject("StatusBoard");
 			board.transform.position = new Vector3(0f, 2f, 2f);
@@ -43,9 +43,9 @@ public class JB_ProgressTests : System.IDisposable
 			ad.transform.parent = board.transform;
 			StatusBoard cBoard = board.AddComponent<StatusBoard>();
 			cBoard.m_ads = new Texture2D[] { new Texture2D(1, 1) };
-			ScriptedEvent exit = JB_Level.Volume("Exit", 3f, ScriptedEvent.ScriptedEventMask.Abe);
-			JB_Level.Output(exit, ScriptedEvent.ScriptedEventMethod.KillRemainingRFMuds);
-			JB_Level.Output(exit, ScriptedEvent.ScriptedEventMethod.CompletedChapter);
+			ScriptedEvent exit = TestLevel.Volume("Exit", 3f, ScriptedEvent.ScriptedEventMask.Abe);
+			TestLevel.Output(exit, ScriptedEvent.ScriptedEventMethod.KillRemainingRFMuds);
+			TestLevel.Output(exit, ScriptedEvent.ScriptedEventMethod.CompletedChapter);
 		});
 		App app = App.getInstance();
 		Assert.True(app.GetChapterStarted(LevelList.Chapters.RuptureFarms));
@@ -63,7 +63,7 @@ public class JB_ProgressTests : System.IDisposable
 		Assert.Same(cRescued, Line(6));
 
 		Texture cKilled = Line(5);
-		Assert.True(JB_Level.PlaceAbeUntil(3f, () => app.GetChapterCompleted(LevelList.Chapters.RuptureFarms), 30));
+		Assert.True(TestLevel.PlaceAbeUntil(3f, () => app.GetChapterCompleted(LevelList.Chapters.RuptureFarms), 30));
 		// Every Mudokon of the chapter still there is killed; the rescued one stays rescued.
 		Assert.Equal(lstMuds.Count - 1, app.MudokonsKilled);
 		Assert.Equal(1, app.MudokonsRescued);

@@ -1,16 +1,16 @@
 using UnityEngine;
 using Xunit;
 
-// J14: a movie started by a ScriptedEvent plays, shows its subtitles, can be skipped, sends MovieFinished to the level's events
+// A movie started by a ScriptedEvent plays, shows its subtitles, can be skipped, sends MovieFinished to the level's events
 // and is marked watched.
-public class JB_MovieTests : System.IDisposable
+public class MovieTests : System.IDisposable
 {
 	readonly float m_fClipLength = MediaPlayerCtrl.StandInClipLength;
 
-	public JB_MovieTests()
+	public MovieTests()
 	{
 		FrameLoop.Reset();
-		JB_Level.NewDataPath();
+		TestLevel.NewDataPath();
 		GlobalSettings.setSettingsData(new GlobalSettings.Data());
 		GlobalSettings.getSettingsData().m_bSubtitles = true;
 	}
@@ -23,18 +23,18 @@ public class JB_MovieTests : System.IDisposable
 	[Fact]
 	public void AMovieFromAVolumePlaysIsSkippedAndTellsTheLevel()
 	{
-		JB_Level.StartNewGame(() =>
+		TestLevel.StartNewGame(() =>
 		{
-			ScriptedEvent cinema = JB_Level.Volume("Cinema", 2f, ScriptedEvent.ScriptedEventMask.Abe);
-			JB_Level.Output(cinema, ScriptedEvent.ScriptedEventMethod.PlayMovie, null, (byte)Movie.eMovies.ScrabScare);
-			ScriptedObject sign = JB_Level.Prop("Sign", 60, 6f);
-			ScriptedEvent after = JB_Level.Volume("AfterMovie", 8f, ScriptedEvent.ScriptedEventMask.Abe);
+			ScriptedEvent cinema = TestLevel.Volume("Cinema", 2f, ScriptedEvent.ScriptedEventMask.Abe);
+			TestLevel.Output(cinema, ScriptedEvent.ScriptedEventMethod.PlayMovie, null, (byte)Movie.eMovies.ScrabScare);
+			ScriptedObject sign = TestLevel.Prop("Sign", 60, 6f);
+			ScriptedEvent after = TestLevel.Volume("AfterMovie", 8f, ScriptedEvent.ScriptedEventMask.Abe);
 			after.ScriptedInputs[0].InputEvent = ScriptedEvent.ScriptedEventMethod.MovieFinished;
-			JB_Level.Output(after, ScriptedEvent.ScriptedEventMethod.Deactivate, sign);
+			TestLevel.Output(after, ScriptedEvent.ScriptedEventMethod.Deactivate, sign);
 		});
 		App app = App.getInstance();
 		MediaPlayerCtrl.StandInClipLength = 10f;
-		Assert.True(JB_Level.PlaceAbeUntil(2f, () => app.IsMoviePlaying(), 30));
+		Assert.True(TestLevel.PlaceAbeUntil(2f, () => app.IsMoviePlaying(), 30));
 		Assert.Equal(App.eState.Movie, Scenes.AppState);
 		Assert.False(App.abe.enabled);
 		// Its first second's subtitle line is rendered through Text2Texture.
@@ -48,13 +48,13 @@ public class JB_MovieTests : System.IDisposable
 		Scenes.Press(KeyCode.Escape);
 		Assert.False(app.IsMoviePlaying());
 		Assert.True(Scenes.RunUntil(() => Scenes.AppState == App.eState.Playing, 30));
-		Assert.False(JB_Level.Find("Sign").activeSelf);
+		Assert.False(TestLevel.Find("Sign").activeSelf);
 		Assert.True(app.GetMovieWatched(Movie.eMovies.ScrabScare));
 		Assert.True(App.abe.enabled);
 
 		// The same movie is not played twice in one game.
-		JB_Level.PlaceAbeUntil(-2f, () => true, 2);
-		JB_Level.PlaceAbeUntil(2f, () => false, 10);
+		TestLevel.PlaceAbeUntil(-2f, () => true, 2);
+		TestLevel.PlaceAbeUntil(2f, () => false, 10);
 		Assert.Equal(App.eState.Playing, Scenes.AppState);
 	}
 }

@@ -2,8 +2,8 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// J03: the save slot picker: continue, new game on an empty slot, erase, and a damaged save.
-public class JA_SaveSlotTests : JA_FrontEnd
+// The save slot picker: continue, new game on an empty slot, erase, and a damaged save.
+public class SaveSlotTests : FrontEndTestBase
 {
 	static string SlotFile
 	{

@@ -1,14 +1,14 @@
 using UnityEngine;
 using Xunit;
 
-// J17: damage messages lower Abe's health and kill him at zero by the death of their type; App goes through
+// Damage messages lower Abe's health and kill him at zero by the death of their type; App goes through
 // Dead and puts him back at the last checkpoint; a death plane and a kill trigger kill what enters them.
-public class JB_DeathTests
+public class DeathTests
 {
-	public JB_DeathTests()
+	public DeathTests()
 	{
 		FrameLoop.Reset();
-		JB_Level.NewDataPath();
+		TestLevel.NewDataPath();
 	}
 
 	static void Hit(Abe abe, TakeDamageMessage.Types eType, int nDamage)
@@ -19,11 +19,11 @@ public class JB_DeathTests
 	[Fact]
 	public void DamageKillsAtZeroAndAbeRespawnsAtTheCheckpoint()
 	{
-		Abe abe = JB_Level.StartNewGame();
+		Abe abe = TestLevel.StartNewGame();
 		App.getInstance().CheckPoint();
 		Assert.True(Scenes.RunUntil(() => App.SaveLoadSystem.CanLoadCheckpoint(), 60));
 		Vector3 vecCheckpoint = abe.transform.position;
-		Assert.True(JB_Level.PlaceAbeUntil(vecCheckpoint.x + 3f, () => true, 5));
+		Assert.True(TestLevel.PlaceAbeUntil(vecCheckpoint.x + 3f, () => true, 5));
 
 		// A hit that deals nothing only plays its reaction.
 		Hit(abe, TakeDamageMessage.Types.Fall, 0);
@@ -49,7 +49,7 @@ public class JB_DeathTests
 	[Fact]
 	public void ADeathPlaneKillsAbeAndAKillTriggerTakesOutWhatEntersIt()
 	{
-		Abe abe = JB_Level.StartNewGame(() =>
+		Abe abe = TestLevel.StartNewGame(() =>
 		{
 			// A pit from x 1 to 2 in the floor, with the death plane below it.
 			BoxCollider floor = GameObject.Find("Floor").GetComponent<BoxCollider>();
@@ -79,7 +79,7 @@ public class JB_DeathTests
 				prop.transform.position = new Vector3(-5f, 2f, 3f);
 			}
 		});
-		Assert.True(JB_Level.PlaceAbeUntil(1.5f, () => abe.Dead, 60));
+		Assert.True(TestLevel.PlaceAbeUntil(1.5f, () => abe.Dead, 60));
 		Assert.True(abe.m_nHealth <= 0);
 
 		GameObject.Find("Crate").transform.position = new Vector3(-5f, 0.5f, 3f);

@@ -1,17 +1,17 @@
 using UnityEngine;
 using Xunit;
 
-// J30, J31: Mudokon slaves and natives beside Abe in the first level, and a native map, run by the frame loop.
-public class JD_MudokonTests
+// Mudokon slaves and natives beside Abe in the first level, and a native map, run by the frame loop.
+public class MudokonTests
 {
-	public JD_MudokonTests()
+	public MudokonTests()
 	{
 		FrameLoop.Reset();
 	}
 
 	static MudokonSlave Slave(float x, float yaw, int nID)
 	{
-		MudokonSlave slave = JD_World.Creature<MudokonSlave>(x, yaw);
+		MudokonSlave slave = CreatureLevel.Creature<MudokonSlave>(x, yaw);
 		slave.ID = nID;
 		slave.gameObject.SetActive(true);
 		return slave;
@@ -20,26 +20,26 @@ public class JD_MudokonTests
 	[Fact]
 	public void WorkingSlavesAnswerAbesHelloAndAKilledOneIsCounted()
 	{
-		JD_World.Level();
+		CreatureLevel.Level();
 		MudokonSlave worker = Slave(4f, -90f, 1);
 		MudokonSlave victim = Slave(-4f, 90f, 2);
-		Slig slig = JD_World.Slig(-12f, 90f, Slig.InitialStates.Sleep);
+		Slig slig = CreatureLevel.Slig(-12f, 90f, Slig.InitialStates.Sleep);
 		slig.gameObject.SetActive(true);
-		JD_World.Step(3);
+		CreatureLevel.Step(3);
 		Assert.Equal(JAWStateMachine.SMStates.MudokonSlaveCleanFloor, worker.m_eCurrentState);
 
 		// Hello (gamespeak slot 1): the workers stop scrubbing and stand to answer and follow; standing up is their
 		// animation (art, not here), after which the answer and the following come.
-		JD_World.Press(KeyCode.Alpha1);
-		JD_World.Step(3);
+		CreatureLevel.Press(KeyCode.Alpha1);
+		CreatureLevel.Step(3);
 		Assert.Equal(JAWStateMachine.SMStates.MudokonSlaveBrainlessUncrouch, worker.m_eCurrentState);
 
 		// A Slig's shot kills the other; the level's tally counts it once, however often the body is hit.
 		int nKilled = App.getInstance().MudokonsKilled;
 		Messenger.SendMessage(new TakeDamageMessage(TakeDamageMessage.Types.Shot, 100, 0f, slig.transform), victim.transform);
-		JD_World.Step(1);
+		CreatureLevel.Step(1);
 		Messenger.SendMessage(new TakeDamageMessage(TakeDamageMessage.Types.Shot, 100, 0f, slig.transform), victim.transform);
-		JD_World.Step(1);
+		CreatureLevel.Step(1);
 		Assert.True(victim.Dead);
 		Assert.Equal(App.MudokonState.Killed, App.getInstance().GetMudokonState(2));
 		Assert.Equal(nKilled + 1, App.getInstance().MudokonsKilled);
@@ -50,12 +50,12 @@ public class JD_MudokonTests
 	{
 		GameObject group = new GameObject("Natives");
 		group.SetActive(false);
-		MudokonNative native = JD_World.Creature<MudokonNative>(x, -90f);
+		MudokonNative native = CreatureLevel.Creature<MudokonNative>(x, -90f);
 		native.transform.parent = group.transform;
-		native.m_cSlingShot = JD_World.Kid("SlingShot", native.gameObject).transform;
+		native.m_cSlingShot = CreatureLevel.Kid("SlingShot", native.gameObject).transform;
 		native.trigger = MudokonNative.TriggerType.SimonSays;
 		native.gameObject.SetActive(true);
-		GameObject area = JD_World.Kid("InteractionTrigger", group);
+		GameObject area = CreatureLevel.Kid("InteractionTrigger", group);
 		area.transform.position = new Vector3(x, 1f, 0f);
 		area.layer = PhysicsMasks.TriggerLayer;
 		BoxCollider box = area.AddComponent<BoxCollider>();
@@ -69,10 +69,10 @@ public class JD_MudokonTests
 	[Fact]
 	public void ANativeGreetsAbeWhenHeComesNear()
 	{
-		JD_World.Level();
+		CreatureLevel.Level();
 		MudokonNative near = Native(3f, 8f);
 		MudokonNative away = Native(12f, 2f);
-		JD_World.Step(5);
+		CreatureLevel.Step(5);
 		// Abe stands inside the first native's area: it greets him and waits, through its greeting animation (art,
 		// not here), for his answer; the other, with Abe outside its area, stays idle.
 		Assert.True(near.m_abeNearby);
@@ -83,14 +83,14 @@ public class JD_MudokonTests
 
 	static NativeMapMarble Marble(NativeMapController map, int nTrial)
 	{
-		GameObject go = JD_World.Kid("Marble" + nTrial, map.gameObject);
+		GameObject go = CreatureLevel.Kid("Marble" + nTrial, map.gameObject);
 		go.transform.position = new Vector3(nTrial * 2f, 0f, 20f);
 		NativeMapMarble marble = go.AddComponent<NativeMapMarble>();
 		marble.m_cNativeMapController = map;
 		marble.m_iTrialNumber = nTrial;
-		marble.m_cMarble = JD_World.Kid("Marble", go).transform;
-		marble.m_cSelector = JD_World.Kid("Selector", go).transform;
-		marble.m_cLookAtTransform = JD_World.Kid("LookAt", go).transform;
+		marble.m_cMarble = CreatureLevel.Kid("Marble", go).transform;
+		marble.m_cSelector = CreatureLevel.Kid("Selector", go).transform;
+		marble.m_cLookAtTransform = CreatureLevel.Kid("LookAt", go).transform;
 		marble.m_cLookAtTransform.localPosition = new Vector3(0f, 5f, 0f);
 		marble.m_cMapSectionAnimator = go.AddComponent<Animator>();
 		App.getInstance().m_lstParaHubTrials[nTrial - 1] = true;
@@ -100,15 +100,15 @@ public class JD_MudokonTests
 	[Fact]
 	public void TheNativeMapMovesBetweenMarblesAndOpensTheChosenTrial()
 	{
-		JD_World.Level();
+		CreatureLevel.Level();
 		Input.SetJoystickNames(new string[] { "Gamepad" });
 		GameObject go = new GameObject("NativeMap");
 		go.SetActive(false);
 		NativeMapController map = go.AddComponent<NativeMapController>();
 		map.m_eLocation = NativeMapController.location.Paramonia;
-		map.m_cCamera = JD_World.Kid("MapCamera", go).AddComponent<Camera>();
+		map.m_cCamera = CreatureLevel.Kid("MapCamera", go).AddComponent<Camera>();
 		map.m_cAnimator = go.AddComponent<Animator>();
-		map.m_cLookAtTransformHub = JD_World.Kid("HubLookAt", go).transform;
+		map.m_cLookAtTransformHub = CreatureLevel.Kid("HubLookAt", go).transform;
 		map.m_cLookAtTransformHub.position = new Vector3(4f, 8f, 20f);
 		NativeMapMarble first = Marble(map, 1);
 		NativeMapMarble second = Marble(map, 2);
@@ -116,7 +116,7 @@ public class JD_MudokonTests
 		second.m_cLeftInputMarble = first;
 		map.m_cStartSelected = first;
 		go.SetActive(true);
-		JD_World.Step(1);
+		CreatureLevel.Step(1);
 
 		// The level's ScriptedEvent output opens the map; input is taken once the entry animation has played.
 		go.SendMessage("EnterMapScreen");
@@ -124,22 +124,22 @@ public class JD_MudokonTests
 		Assert.True(first.m_cSelector.gameObject.activeSelf);
 		// Up leads nowhere from the first marble; right moves the selection to the second.
 		Input.SetKey(KeyCode.UpArrow, true);
-		JD_World.Step(1);
+		CreatureLevel.Step(1);
 		Input.SetKey(KeyCode.UpArrow, false);
 		Assert.True(first.m_cSelector.gameObject.activeSelf);
 		Input.SetKey(KeyCode.RightArrow, true);
-		JD_World.Step(1);
+		CreatureLevel.Step(1);
 		Input.SetKey(KeyCode.RightArrow, false);
 		Assert.False(first.m_cSelector.gameObject.activeSelf);
 		Assert.True(second.m_cSelector.gameObject.activeSelf);
 
 		// Accept flies the camera to that marble's trial, back returns to the hub.
-		JD_World.Press(KeyCode.Return);
+		CreatureLevel.Press(KeyCode.Return);
 		Assert.Equal(Animator.StringToHash("ParaTemple Forward.TM_PT_Trial2"), map.m_cAnimator.GetCurrentAnimatorStateInfo(0).nameHash);
 		Assert.Equal(Animator.StringToHash("Base Layer.Native_Map_Moving_Up"), second.m_cMapSectionAnimator.GetCurrentAnimatorStateInfo(0).nameHash);
 		Assert.False(map.CanLeaveMap());
 		Assert.True(Scenes.RunUntil(() => !map.m_cAnimator.enabled, 60));
-		JD_World.Press(KeyCode.Escape);
+		CreatureLevel.Press(KeyCode.Escape);
 		Assert.Equal(Animator.StringToHash("ParaTemple Backward.TM_PT_Trial2Back"), map.m_cAnimator.GetCurrentAnimatorStateInfo(0).nameHash);
 		Assert.True(Scenes.RunUntil(() => map.CanLeaveMap(), 60));
 	}

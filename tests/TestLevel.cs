@@ -4,14 +4,14 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// For the JB tests: a new game into Zulag1_p1 as from the front end, the level built by the host with the
+// For the level tests: a new game into Zulag1_p1 as from the front end, the level built by the host with the
 // extra level objects a job needs, and those objects as a scene holds them (trigger volumes with their
 // ScriptedEvent inputs and outputs, savable objects).
-static class JB_Level
+static class TestLevel
 {
 	public static string NewDataPath()
 	{
-		string strPath = Path.Combine(Path.GetTempPath(), "jb-" + Guid.NewGuid().ToString("N"));
+		string strPath = Path.Combine(Path.GetTempPath(), "level-" + Guid.NewGuid().ToString("N"));
 		Application.persistentDataPath = strPath;
 		return strPath;
 	}

@@ -2,12 +2,12 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// The JA_ tests start the game from the host's scenes, each in a new save folder of its own (other
+// The front-end tests start the game from the host's scenes, each in a new save folder of its own (other
 // runs of the suite may work at the same time), and work the front end with keys and NGUI clicks
 // as a player does.
-public abstract class JA_FrontEnd
+public abstract class FrontEndTestBase
 {
-	protected JA_FrontEnd()
+	protected FrontEndTestBase()
 	{
 		FrameLoop.Reset();
 		InputManager.isChantingInFE = false;
@@ -17,7 +17,7 @@ public abstract class JA_FrontEnd
 		InputManager.SetDefaultTouchLayout();
 		Input.SetJoystickNames(new string[0]);
 		MELNOVELSocial.StandInSetSignedIn(false);
-		Application.persistentDataPath = Directory.CreateTempSubdirectory("JA_").FullName;
+		Application.persistentDataPath = Directory.CreateTempSubdirectory("frontend-").FullName;
 	}
 
 	protected static MainMenuController Menu
@@ -108,8 +108,8 @@ public abstract class JA_FrontEnd
 	}
 }
 
-// J02 and J10: the front-end hub, talking Abe and the confirmation dialog.
-public class JA_FrontEndTests : JA_FrontEnd
+// The front-end hub, talking Abe and the confirmation dialog.
+public class FrontEndTests : FrontEndTestBase
 {
 	[Fact]
 	public void PanelsFollowTheButtonsAndBackAndAbeAnswersGamespeakOnlyInItsPanel()

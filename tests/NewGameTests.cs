@@ -1,8 +1,8 @@
 using UnityEngine;
 using Xunit;
 
-// J04 and J05: a new game by difficulty, chapter select and the debug level list.
-public class JA_NewGameTests : JA_FrontEnd
+// A new game by difficulty, chapter select and the debug level list.
+public class NewGameTests : FrontEndTestBase
 {
 	[Fact]
 	public void DifficultiesAreChosenAndBackedOutOfThenHardStartsZulag1()

@@ -1,10 +1,10 @@
 using UnityEngine;
 using Xunit;
 
-// J29, J32: the boardroom's Glukkons and gas, and bee hives, beside Abe in the first level, run by the frame loop.
-public class JD_HazardTests
+// The boardroom's Glukkons and gas, and bee hives, beside Abe in the first level, run by the frame loop.
+public class HazardTests
 {
-	public JD_HazardTests()
+	public HazardTests()
 	{
 		FrameLoop.Reset();
 	}
@@ -12,7 +12,7 @@ public class JD_HazardTests
 	[Fact]
 	public void AShrykullZappedGlukkonGibsAndTheGasCountdownKillsAbe()
 	{
-		Abe abe = JD_World.Level();
+		Abe abe = CreatureLevel.Level();
 		GameObject glukkon = new GameObject("Glukkon");
 		glukkon.SetActive(false);
 		glukkon.AddComponent<Animator>();
@@ -23,29 +23,29 @@ public class JD_HazardTests
 		GameObject room = new GameObject("BoardroomGas");
 		room.SetActive(false);
 		BoardroomGasController gas = room.AddComponent<BoardroomGasController>();
-		gas.m_cGasCountdownDuration = JD_World.Int(3);
+		gas.m_cGasCountdownDuration = CreatureLevel.Int(3);
 		gas.m_pulseTime = 0.5f;
 		gas.m_gasDelay = 0.5f;
 		gas.m_abeDeathTime = 1f;
 		gas.m_maxGasDensity = 1f;
-		GameObject timer = JD_World.Kid("GasTimer", room);
+		GameObject timer = CreatureLevel.Kid("GasTimer", room);
 		timer.AddComponent<BoardroomGas>();
-		JD_World.Kid("Gas_Timer_Screen", timer).AddComponent<MeshRenderer>().material = new Material((Shader)null);
-		JD_World.Kid("GasParticles", timer).AddComponent<ParticleSystem>();
-		GameObject vapor = JD_World.Kid("Vapor", room);
+		CreatureLevel.Kid("Gas_Timer_Screen", timer).AddComponent<MeshRenderer>().material = new Material((Shader)null);
+		CreatureLevel.Kid("GasParticles", timer).AddComponent<ParticleSystem>();
+		GameObject vapor = CreatureLevel.Kid("Vapor", room);
 		vapor.AddComponent<MeshRenderer>();
 		VaporVolume cVapor = vapor.AddComponent<VaporVolume>();
 		cVapor.density = 0f;
 		glukkon.SetActive(true);
 		room.SetActive(true);
-		JD_World.Step(2);
+		CreatureLevel.Step(2);
 
 		// A shot means nothing to a Glukkon; the Shrykull's zap kills it, and it bursts into gibs.
 		glukkon.SendMessage("TakeDamageInterface", new TakeDamageMessage(TakeDamageMessage.Types.Shot, 100, 0f, abe.transform));
-		JD_World.Step(1);
+		CreatureLevel.Step(1);
 		Assert.Equal(JAWStateMachine.SMStates.GlukkonIdle, cGlukkon.m_eCurrentState);
 		glukkon.SendMessage("TakeDamageInterface", new TakeDamageMessage(TakeDamageMessage.Types.Shrykull, 100, 0f, abe.transform));
-		JD_World.Step(1);
+		CreatureLevel.Step(1);
 		Assert.Equal(JAWStateMachine.SMStates.GlukkonDeathZap, cGlukkon.m_eCurrentState);
 		Assert.True(glukkon.GetComponent<Zappable>().m_cHasBeenZapped);
 		Assert.True(Scenes.RunUntil(() => !glukkon.activeSelf, 60));
@@ -53,7 +53,7 @@ public class JD_HazardTests
 
 		// The level's ScriptedEvent output starts the 3 second countdown; then the gas comes in and kills Abe.
 		room.SendMessage("startGasTimer");
-		JD_World.Step(90);
+		CreatureLevel.Step(90);
 		Assert.False(abe.Dead);
 		Assert.True(Scenes.RunUntil(() => cVapor.density > 0f, 30));
 		Assert.True(Scenes.RunUntil(() => abe.Dead, 60));
@@ -68,17 +68,17 @@ public class JD_HazardTests
 		hive.AddComponent<SphereCollider>().isTrigger = true;
 		Hive cHive = hive.AddComponent<Hive>();
 		cHive.Breakable = breakable;
-		cHive.m_cHoneyDrip = JD_World.Kid("HoneyDrip", hive).transform;
+		cHive.m_cHoneyDrip = CreatureLevel.Kid("HoneyDrip", hive).transform;
 		GameObject drone = FrameLoop.NewPrefab("Bee");
 		drone.AddComponent<ParticleSystem>();
-		GameObject bees = JD_World.Kid("Bees", hive);
+		GameObject bees = CreatureLevel.Kid("Bees", hive);
 		Swarm swarm = bees.AddComponent<Swarm>();
 		swarm.dronePrefab = drone.transform;
 		swarm.droneCount = 10;
 		Bees cBees = bees.AddComponent<Bees>();
 		cBees.AttackCharacters = Character.Types.Abe;
-		cBees.m_cDamageRateMudokon = JD_World.Int(50);
-		cBees.m_cTimeBetweenStings = JD_World.Float(0.5f);
+		cBees.m_cDamageRateMudokon = CreatureLevel.Int(50);
+		cBees.m_cTimeBetweenStings = CreatureLevel.Float(0.5f);
 		cBees.m_swarmLifetime = 20f;
 		cBees.m_dropoffTime = 20f;
 		hive.SetActive(true);
@@ -97,9 +97,9 @@ public class JD_HazardTests
 		go.AddComponent<SmartSplineController>();
 		go.AddComponent<TrailRenderer>();
 		T pickUp = go.AddComponent<T>();
-		pickUp.m_cPickupRange = JD_World.Kid("PickupRange", go).AddComponent<Sphere>();
-		pickUp.m_cThrowParticle = JD_World.Kid("ThrowFx", go).AddComponent<ParticleSystem>();
-		pickUp.m_cSparkleParticle = JD_World.Kid("SparkleFx", go).AddComponent<ParticleSystem>();
+		pickUp.m_cPickupRange = CreatureLevel.Kid("PickupRange", go).AddComponent<Sphere>();
+		pickUp.m_cThrowParticle = CreatureLevel.Kid("ThrowFx", go).AddComponent<ParticleSystem>();
+		pickUp.m_cSparkleParticle = CreatureLevel.Kid("SparkleFx", go).AddComponent<ParticleSystem>();
 		Coin coin = pickUp as Coin;
 		if (coin != null)
 		{
@@ -113,20 +113,20 @@ public class JD_HazardTests
 	[Fact]
 	public void BeesOfAHiveChaseAndStingAbeAndAThrownRockBreaksABreakableHive()
 	{
-		Abe abe = JD_World.Level();
+		Abe abe = CreatureLevel.Level();
 		Bees bees = Hive(3f, false);
 		Bees sealedIn = Hive(-3f, true);
-		JD_World.Step(2);
+		CreatureLevel.Step(2);
 		// Abe is within range of both: the open hive's bees come out, the breakable hive's stay in.
 		Assert.Equal(Bees.State.OutsideHive, bees.state);
 		Assert.Equal(Bees.State.InHive, sealedIn.state);
 
 		// A coin thrown into the breakable hive does nothing; a rock breaks it and lets its bees out.
 		Thrown<Coin>(sealedIn.transform.position);
-		JD_World.Step(2);
+		CreatureLevel.Step(2);
 		Assert.False(sealedIn.transform.parent.GetComponent<Hive>().Broken);
 		Thrown<Rock>(sealedIn.transform.position);
-		JD_World.Step(2);
+		CreatureLevel.Step(2);
 		Assert.True(sealedIn.transform.parent.GetComponent<Hive>().Broken);
 		Assert.NotEqual(Bees.State.InHive, sealedIn.state);
 
@@ -134,21 +134,21 @@ public class JD_HazardTests
 		Assert.True(Scenes.RunUntil(() => bees.state == Bees.State.Chase, 30));
 		Assert.True(Scenes.RunUntil(() => abe.Dead, 90));
 		Assert.Equal(JAWStateMachine.SMStates.AbeDeathBees, abe.m_eCurrentState);
-		JD_World.Step(1);
+		CreatureLevel.Step(1);
 		Assert.Equal(Bees.State.Exit, bees.state);
 	}
 
 	[Fact]
 	public void AThrownRockBreaksABreakableHiveWithNoHoneyDrip()
 	{
-		JD_World.Level();
+		CreatureLevel.Level();
 		Bees sealedIn = Hive(-3f, true);
 		Hive hive = sealedIn.transform.parent.GetComponent<Hive>();
 		// The honey drip is optional (the hive's restore checks for it); breaking must not need it.
 		hive.m_cHoneyDrip = null;
-		JD_World.Step(2);
+		CreatureLevel.Step(2);
 		Thrown<Rock>(sealedIn.transform.position);
-		JD_World.Step(2);
+		CreatureLevel.Step(2);
 		Assert.True(hive.Broken);
 		Assert.NotEqual(Bees.State.InHive, sealedIn.state);
 	}
@@ -156,7 +156,7 @@ public class JD_HazardTests
 	[Fact]
 	public void ChantFliesFormWordsWhileAbeChantsNearThem()
 	{
-		Abe abe = JD_World.Level();
+		Abe abe = CreatureLevel.Level();
 		Texture2D font = new Texture2D(256, 256);
 		for (int x = 0; x < 256; x++)
 		{
@@ -176,7 +176,7 @@ public class JD_HazardTests
 		ChantFlies flies = go.AddComponent<ChantFlies>();
 		flies.m_fontTexture = font;
 		go.SetActive(true);
-		JD_World.Step(3);
+		CreatureLevel.Step(3);
 		Assert.True(flies.IsOkayToTemporarilyDeactivate());
 
 		// Abe chants with the flies inside his range: they leave their swarm to spell out the words.
@@ -188,7 +188,7 @@ public class JD_HazardTests
 
 	static Bat Bat(GameObject bats, float x, bool bStartActive)
 	{
-		GameObject go = JD_World.Kid("Bat", bats);
+		GameObject go = CreatureLevel.Kid("Bat", bats);
 		go.transform.position = new Vector3(x, 1f, 0f);
 		go.AddComponent<Savable>();
 		go.AddComponent<Animator>();
@@ -197,8 +197,8 @@ public class JD_HazardTests
 		sphere.radius = 0.3f;
 		go.AddComponent<RepeatController>().BezierSplineGO = (BezierSplineGO)Object.FindObjectOfType(typeof(BezierSplineGO));
 		Bat bat = go.AddComponent<Bat>();
-		bat.m_cSpeed = JD_World.Float(5f);
-		bat.m_cDamage = JD_World.Int(100);
+		bat.m_cSpeed = CreatureLevel.Float(5f);
+		bat.m_cDamage = CreatureLevel.Int(100);
 		bat.m_startActive = bStartActive;
 		bat.m_cBatGib = FrameLoop.NewPrefab("BatGib");
 		return bat;
@@ -207,19 +207,19 @@ public class JD_HazardTests
 	[Fact]
 	public void ABatFliesAlongItsSplineIntoAbeAndAThrownRockBlowsAnotherUp()
 	{
-		Abe abe = JD_World.Level();
+		Abe abe = CreatureLevel.Level();
 		GameObject bats = new GameObject("Bats");
 		bats.SetActive(false);
 		bats.AddComponent<Bats>();
 		Bat flyer = Bat(bats, -10f, true);
 		Bat sleeper = Bat(bats, 8f, false);
 		bats.SetActive(true);
-		JD_World.Step(2);
+		CreatureLevel.Step(2);
 		Assert.Equal(JAWStateMachine.SMStates.BoombatFly, flyer.m_eCurrentState);
 		Assert.Equal(JAWStateMachine.SMStates.BoombatIdle, sleeper.m_eCurrentState);
 
 		Thrown<Rock>(sleeper.transform.position);
-		JD_World.Step(2);
+		CreatureLevel.Step(2);
 		Assert.True(sleeper.Dead);
 		Assert.NotNull(GameObject.Find("BatGib(Clone)"));
 

@@ -1,11 +1,11 @@
 using UnityEngine;
 using Xunit;
 
-// J44: gamepad and touchscreen objects follow the connected controller; Abe's chant rumbles the pad, except
+// Gamepad and touchscreen objects follow the connected controller; Abe's chant rumbles the pad, except
 // while the game is paused, until it ends.
-public class JF_InputUITests
+public class InputUITests
 {
-	public JF_InputUITests()
+	public InputUITests()
 	{
 		FrameLoop.Reset();
 		Application.persistentDataPath = System.IO.Directory.CreateTempSubdirectory("jf").FullName;
