@@ -208,8 +208,8 @@ public class StatusBoard : ScriptedObject
 
         if (m_adTransition)
         {
-            // CountdownDuration is read from the change timer, which has already expired at this
-            // point. The step is eased from 1 to 0 by SmoothStep. For example, with t = 0.5 the
+            // CountdownDuration is read from the change timer, which Reset() left counting up from
+            // 0 when the transition began. The step is eased from 1 to 0 by SmoothStep. For example, with t = 0.5 the
             // step is 0.5.
             float t = Mathf.Clamp01(m_adChange.CountdownDuration / m_adTransitionTime);
             m_adTransitionStep = Mathf.SmoothStep(1.0f, 0.0f, t);
