@@ -40,51 +40,51 @@ public class ChantBird : JAWStateDriven
 	/// </summary>
 	private Character GetPlayer()
 	{
-		Character character = App.Player;
-		if (!(character is Abe) && !(character is AbeElum))
+		Character player = App.Player;
+		if (!(player is Abe) && !(player is AbeElum))
 		{
 			if (App.abe.m_cAbeElum != null && App.abe.m_cAbeElum.IsActiveInGameplay())
 			{
-				character = App.abe.m_cAbeElum;
+				player = App.abe.m_cAbeElum;
 			}
 			else
 			{
-				character = App.abe;
+				player = App.abe;
 			}
 		}
-		return character;
+		return player;
 	}
 
 	private void FlyToPlayer()
 	{
 		Character player = this.GetPlayer();
-		Vector3 vector = player.transform.position;
+		Vector3 vecTarget = player.transform.position;
 		// Aims at half the controller height so the bird heads for the body, not the feet.
-		vector.y += player.CharacterController.height * 0.5f;
-		Vector3 v = vector - base.transform.position;
+		vecTarget.y += player.CharacterController.height * 0.5f;
+		Vector3 vecToTarget = vecTarget - base.transform.position;
 		// Speed grows linearly with time in flight. For example, acceleration 4 after 0.5 s gives
 		// 2 units per second. Speed restarts from zero whenever an Enter method resets
 		// m_fFlightTime.
-		float d = this.m_fAccelerationTowardsPlayer * this.m_fFlightTime;
-		Vector3 b = v.normalized * d * Time.deltaTime;
-		base.transform.position += b;
+		float fSpeed = this.m_fAccelerationTowardsPlayer * this.m_fFlightTime;
+		Vector3 vecStep = vecToTarget.normalized * fSpeed * Time.deltaTime;
+		base.transform.position += vecStep;
 	}
 
 	private void FlyAway()
 	{
-		float d = this.m_fAccelerationFlyAway * this.m_fFlightTime;
-		Vector3 b = this.m_vecRandomDirection.normalized * d * Time.deltaTime;
-		base.transform.position += b;
+		float fSpeed = this.m_fAccelerationFlyAway * this.m_fFlightTime;
+		Vector3 vecStep = this.m_vecRandomDirection.normalized * fSpeed * Time.deltaTime;
+		base.transform.position += vecStep;
 	}
 
 	private void FlyBack()
 	{
-		float d = this.m_fAccelerationFlyBack * this.m_fFlightTime;
+		float fSpeed = this.m_fAccelerationFlyBack * this.m_fFlightTime;
 		// Only the direction is used. Arrival is detected by the return trigger, not by distance,
 		// so without it the bird would overshoot and oscillate around the start point.
-		Vector3 v = this.m_vecInitialPosition - base.transform.position;
-		Vector3 b = v.normalized * d * Time.deltaTime;
-		base.transform.position += b;
+		Vector3 vecToStart = this.m_vecInitialPosition - base.transform.position;
+		Vector3 vecStep = vecToStart.normalized * fSpeed * Time.deltaTime;
+		base.transform.position += vecStep;
 	}
 
 	/// <summary>
@@ -109,15 +109,15 @@ public class ChantBird : JAWStateDriven
 
 	public override void Awake()
 	{
-		int num = 0;
+		int nFlagIndex = 0;
 		// Collects every AnimatorFlag name except None and NumItems. m_astrAnimatorFlags is sized
 		// 2, so adding an enum member without growing the array overflows it here.
-		foreach (string text in Enum.GetNames(typeof(ChantBird.AnimatorFlag)))
+		foreach (string strFlagName in Enum.GetNames(typeof(ChantBird.AnimatorFlag)))
 		{
-			if (text != ChantBird.AnimatorFlag.None.ToString() && text != ChantBird.AnimatorFlag.NumItems.ToString())
+			if (strFlagName != ChantBird.AnimatorFlag.None.ToString() && strFlagName != ChantBird.AnimatorFlag.NumItems.ToString())
 			{
-				this.m_astrAnimatorFlags[num] = text;
-				num++;
+				this.m_astrAnimatorFlags[nFlagIndex] = strFlagName;
+				nFlagIndex++;
 			}
 		}
 		// The base Awake runs after the flag names are filled in. State setup below needs the
@@ -128,20 +128,20 @@ public class ChantBird : JAWStateDriven
 		this.m_cSphereCollider.enabled = false;
 		this.m_cLandingCollider.enabled = false;
 		this.m_cAnimator = base.GetComponent<Animator>();
-		Dictionary<JAWStateMachine.SMStates, JAWState> dictionary = new Dictionary<JAWStateMachine.SMStates, JAWState>();
-		dictionary.Add(JAWStateMachine.SMStates.ChantBirdIdle, new JAWState(new Action(this.IdleEnter), new Action(this.IdleExecute), new Action(this.IdleExit)));
-		dictionary.Add(JAWStateMachine.SMStates.ChantBirdFly, new JAWState(new Action(this.FlyEnter), new Action(this.FlyExecute), new Action(this.FlyExit)));
-		dictionary.Add(JAWStateMachine.SMStates.ChantBirdPause, new JAWState(new Action(this.PauseEnter), new Action(this.PauseExecute), new Action(this.PauseExit)));
-		dictionary.Add(JAWStateMachine.SMStates.ChantBirdHitAbe, new JAWState(new Action(this.HitAbeEnter), new Action(this.HitAbeExecute), new Action(this.HitAbeExit)));
-		dictionary.Add(JAWStateMachine.SMStates.ChantBirdFlyAway, new JAWState(new Action(this.FlyAwayEnter), new Action(this.FlyAwayExecute), new Action(this.FlyAwayExit)));
-		dictionary.Add(JAWStateMachine.SMStates.ChantBirdFlyBack, new JAWState(new Action(this.FlyBackEnter), new Action(this.FlyBackExecute), new Action(this.FlyBackExit)));
-		dictionary.Add(JAWStateMachine.SMStates.ChantBirdFlyAwayWait, new JAWState(new Action(this.FlyAwayWaitEnter), new Action(this.FlyAwayWaitExecute), new Action(this.FlyAwayWaitExit)));
-		dictionary.Add(JAWStateMachine.SMStates.ChantBirdLand, new JAWState(new Action(this.LandEnter), new Action(this.LandExecute), new Action(this.LandExit)));
-		dictionary.Add(JAWStateMachine.SMStates.ChantBirdFlyAwayNoReturn, new JAWState(new Action(this.FlyAwayNoReturnEnter), new Action(this.FlyAwayNoReturnExecute), new Action(this.FlyAwayNoReturnExit)));
-		dictionary.Add(JAWStateMachine.SMStates.ChantBirdCircling, new JAWState(new Action(this.CirclingEnter), new Action(this.CirclingExecute), new Action(this.CirclingExit)));
-		dictionary.Add(JAWStateMachine.SMStates.ChantBirdFlyBackRespawn, new JAWState(new Action(this.FlyBackRespawnEnter), new Action(this.FlyBackRespawnExecute), new Action(this.FlyBackRespawnExit)));
-		dictionary.Add(JAWStateMachine.SMStates.ChantBirdFlyBackRespawnWait, new JAWState(new Action(this.FlyBackRespawnWaitEnter), new Action(this.FlyBackRespawnWaitExecute), new Action(this.FlyBackRespawnWaitExit)));
-		Dictionary<JAWStateMachine.SMStates, JAWState> states = dictionary;
+		Dictionary<JAWStateMachine.SMStates, JAWState> dictStates = new Dictionary<JAWStateMachine.SMStates, JAWState>();
+		dictStates.Add(JAWStateMachine.SMStates.ChantBirdIdle, new JAWState(new Action(this.IdleEnter), new Action(this.IdleExecute), new Action(this.IdleExit)));
+		dictStates.Add(JAWStateMachine.SMStates.ChantBirdFly, new JAWState(new Action(this.FlyEnter), new Action(this.FlyExecute), new Action(this.FlyExit)));
+		dictStates.Add(JAWStateMachine.SMStates.ChantBirdPause, new JAWState(new Action(this.PauseEnter), new Action(this.PauseExecute), new Action(this.PauseExit)));
+		dictStates.Add(JAWStateMachine.SMStates.ChantBirdHitAbe, new JAWState(new Action(this.HitAbeEnter), new Action(this.HitAbeExecute), new Action(this.HitAbeExit)));
+		dictStates.Add(JAWStateMachine.SMStates.ChantBirdFlyAway, new JAWState(new Action(this.FlyAwayEnter), new Action(this.FlyAwayExecute), new Action(this.FlyAwayExit)));
+		dictStates.Add(JAWStateMachine.SMStates.ChantBirdFlyBack, new JAWState(new Action(this.FlyBackEnter), new Action(this.FlyBackExecute), new Action(this.FlyBackExit)));
+		dictStates.Add(JAWStateMachine.SMStates.ChantBirdFlyAwayWait, new JAWState(new Action(this.FlyAwayWaitEnter), new Action(this.FlyAwayWaitExecute), new Action(this.FlyAwayWaitExit)));
+		dictStates.Add(JAWStateMachine.SMStates.ChantBirdLand, new JAWState(new Action(this.LandEnter), new Action(this.LandExecute), new Action(this.LandExit)));
+		dictStates.Add(JAWStateMachine.SMStates.ChantBirdFlyAwayNoReturn, new JAWState(new Action(this.FlyAwayNoReturnEnter), new Action(this.FlyAwayNoReturnExecute), new Action(this.FlyAwayNoReturnExit)));
+		dictStates.Add(JAWStateMachine.SMStates.ChantBirdCircling, new JAWState(new Action(this.CirclingEnter), new Action(this.CirclingExecute), new Action(this.CirclingExit)));
+		dictStates.Add(JAWStateMachine.SMStates.ChantBirdFlyBackRespawn, new JAWState(new Action(this.FlyBackRespawnEnter), new Action(this.FlyBackRespawnExecute), new Action(this.FlyBackRespawnExit)));
+		dictStates.Add(JAWStateMachine.SMStates.ChantBirdFlyBackRespawnWait, new JAWState(new Action(this.FlyBackRespawnWaitEnter), new Action(this.FlyBackRespawnWaitExecute), new Action(this.FlyBackRespawnWaitExit)));
+		Dictionary<JAWStateMachine.SMStates, JAWState> states = dictStates;
 		base.Init(states, JAWStateMachine.SMStates.ChantBirdIdle);
 		// A random start time desynchronises birds that share the same idle clip.
 		this.m_cAnimator.CrossFade(this.RandomiseIdleAnimation(), 0f, 0, UnityEngine.Random.Range(0f, 1f));
@@ -224,8 +224,8 @@ public class ChantBird : JAWStateDriven
 	{
 		// The integer Range excludes its maximum, so results are 0 to 2. The default branch is
 		// never reached.
-		int num = UnityEngine.Random.Range(0, 3);
-		switch (num)
+		int nIdleIndex = UnityEngine.Random.Range(0, 3);
+		switch (nIdleIndex)
 		{
 		case 0:
 			return ChantBird.m_nIdleState;
@@ -243,8 +243,8 @@ public class ChantBird : JAWStateDriven
 		Character player = this.GetPlayer();
 		if (player != null)
 		{
-			Transform transform = player.transform;
-			if (this.m_cProximityRange.Contains(transform.position))
+			Transform cPlayerTransform = player.transform;
+			if (this.m_cProximityRange.Contains(cPlayerTransform.position))
 			{
 				return true;
 			}
@@ -261,12 +261,12 @@ public class ChantBird : JAWStateDriven
 
 	public override void OnTriggerEnter(Collider cCollider)
 	{
-		Character component = cCollider.GetComponent<Character>();
+		Character cCharacter = cCollider.GetComponent<Character>();
 		switch (this.m_eState)
 		{
 		case ChantBird.State.Flying:
 			// Only contact with the current player heals, and only while in the Flying state.
-			if (component != null && component == this.GetPlayer())
+			if (cCharacter != null && cCharacter == this.GetPlayer())
 			{
 				base.SetState(JAWStateMachine.SMStates.ChantBirdHitAbe, false, false);
 			}
@@ -276,13 +276,13 @@ public class ChantBird : JAWStateDriven
 			// touching any Character.
 			if (!this.m_bRespawnBird)
 			{
-				ChantBirdReturnTrigger component2 = cCollider.GetComponent<ChantBirdReturnTrigger>();
-				if (component2 != null)
+				ChantBirdReturnTrigger cReturnTrigger = cCollider.GetComponent<ChantBirdReturnTrigger>();
+				if (cReturnTrigger != null)
 				{
 					base.SetState(JAWStateMachine.SMStates.ChantBirdLand, false, false);
 				}
 			}
-			else if (component != null)
+			else if (cCharacter != null)
 			{
 				this.m_bAtAbe = true;
 				base.ReInitStateMachine(JAWStateMachine.SMStates.ChantBirdFlyBackRespawnWait);
@@ -356,8 +356,8 @@ public class ChantBird : JAWStateDriven
 			// state is applied.
 			if (this.m_cHealParticleSystem == null)
 			{
-				GameObject gameObject = UnityEngine.Object.Instantiate(this.m_cHealParticle) as GameObject;
-				this.m_cHealParticleSystem = gameObject.GetComponent<ParticleSystem>();
+				GameObject cHealParticleObject = UnityEngine.Object.Instantiate(this.m_cHealParticle) as GameObject;
+				this.m_cHealParticleSystem = cHealParticleObject.GetComponent<ParticleSystem>();
 			}
 			Savable.RestoreParticleSystemState(chantBirdObjectState.m_savedHealParticle, ref this.m_cHealParticleSystem);
 		}
@@ -417,11 +417,11 @@ public class ChantBird : JAWStateDriven
 		this.SetAnimatorFlag(ChantBird.AnimatorFlag.tFly);
 		this.m_bFlying = true;
 		this.m_fFlightTime = 0f;
-		Vector3 from = base.transform.position - this.GetPlayer().transform.position;
-		Transform transform = App.getInstance().m_AbeCam.transform;
+		Vector3 vecAwayFromPlayer = base.transform.position - this.GetPlayer().transform.position;
+		Transform cCameraTransform = App.getInstance().m_AbeCam.transform;
 		// Projects the away-from-player direction onto the camera's horizontal right axis, so the
 		// bird leaves sideways across the screen. A random upward part in [0,1] is then added.
-		this.m_vecRandomDirection = Vector3.Project(from.normalized, Vector3.Cross(transform.forward, Vector3.up).normalized);
+		this.m_vecRandomDirection = Vector3.Project(vecAwayFromPlayer.normalized, Vector3.Cross(cCameraTransform.forward, Vector3.up).normalized);
 		this.m_vecRandomDirection.y = UnityEngine.Random.Range(0f, 1f);
 		this.AlertOtherChantBirds();
 	}
@@ -542,27 +542,27 @@ public class ChantBird : JAWStateDriven
 		this.m_bRespawnBird = true;
 		Abe abe = App.getInstance().m_Abe;
 		Camera cCamera = App.getInstance().m_AbeCam.cCamera;
-		Vector3 position = cCamera.WorldToViewportPoint(abe.transform.position);
-		int num = UnityEngine.Random.Range(0, 3);
+		Vector3 vecViewportPoint = cCamera.WorldToViewportPoint(abe.transform.position);
+		int nEdge = UnityEngine.Random.Range(0, 3);
 		// Picks the top, left or right edge just off-screen (1.1 or -0.1), with the other axis in
 		// 0.1 to 1. Depth is jittered by up to 1.
-		if (num == 0)
+		if (nEdge == 0)
 		{
-			position.y = 1.1f;
-			position.x = UnityEngine.Random.Range(0.1f, 1f);
+			vecViewportPoint.y = 1.1f;
+			vecViewportPoint.x = UnityEngine.Random.Range(0.1f, 1f);
 		}
-		else if (num == 1)
+		else if (nEdge == 1)
 		{
-			position.x = -0.1f;
-			position.y = UnityEngine.Random.Range(0.1f, 1f);
+			vecViewportPoint.x = -0.1f;
+			vecViewportPoint.y = UnityEngine.Random.Range(0.1f, 1f);
 		}
 		else
 		{
-			position.x = 1.1f;
-			position.y = UnityEngine.Random.Range(0.1f, 1f);
+			vecViewportPoint.x = 1.1f;
+			vecViewportPoint.y = UnityEngine.Random.Range(0.1f, 1f);
 		}
-		position.z += UnityEngine.Random.Range(-1f, 1f);
-		base.transform.position = cCamera.ViewportToWorldPoint(position);
+		vecViewportPoint.z += UnityEngine.Random.Range(-1f, 1f);
+		base.transform.position = cCamera.ViewportToWorldPoint(vecViewportPoint);
 		// Per-bird speed in 3 to 5 staggers arrival at the hero.
 		this.m_fAccelerationTowardsPlayer = UnityEngine.Random.Range(3f, 5f);
 		AkSoundEngine.PostEvent("Play_abe_death_respawn_birds", base.gameObject);
@@ -582,7 +582,7 @@ public class ChantBird : JAWStateDriven
 	{
 		this.m_eState = ChantBird.State.FlyingBack;
 		base.transform.position = App.getInstance().m_Abe.transform.position;
-		GameObject gameObject = UnityEngine.Object.Instantiate(this.m_cRespawnHitParticle, base.transform.position, Quaternion.identity) as GameObject;
+		GameObject cHitParticleObject = UnityEngine.Object.Instantiate(this.m_cRespawnHitParticle, base.transform.position, Quaternion.identity) as GameObject;
 		// A respawn bird deactivates on arrival and keeps no further behaviour.
 		this.Active = false;
 	}
@@ -604,12 +604,12 @@ public class ChantBird : JAWStateDriven
 		{
 			App.abe.Heal(this.m_cHealAmount.GetDifficultyValue());
 		}
-		Quaternion q = Quaternion.LookRotation(App.getInstance().m_AbeCam.transform.position - player.transform.position, Vector3.up);
-		GameObject gameObject = UnityEngine.Object.Instantiate(this.m_cHealParticle, player.CentrePoint, q) as GameObject;
-		this.m_cHealParticleSystem = gameObject.GetComponent<ParticleSystem>();
-		ControllableCharacter component = player.GetComponent<ControllableCharacter>();
-		component.RemoveChantBirdFromList(this);
-		component.StartChantBirdHoldChantTimer();
+		Quaternion quatHealRotation = Quaternion.LookRotation(App.getInstance().m_AbeCam.transform.position - player.transform.position, Vector3.up);
+		GameObject cHealParticleObject = UnityEngine.Object.Instantiate(this.m_cHealParticle, player.CentrePoint, quatHealRotation) as GameObject;
+		this.m_cHealParticleSystem = cHealParticleObject.GetComponent<ParticleSystem>();
+		ControllableCharacter cControllableCharacter = player.GetComponent<ControllableCharacter>();
+		cControllableCharacter.RemoveChantBirdFromList(this);
+		cControllableCharacter.StartChantBirdHoldChantTimer();
 		this.DoAbeReceiveHealthBirdVibration();
 		this.Active = false;
 	}
@@ -826,8 +826,8 @@ public class ChantBird : JAWStateDriven
 		{
 			// A leading zero is kept as a format slot. The read and write order must match
 			// exactly, and the base data comes last.
-			int num = 0;
-			IOStream.IO(ref num);
+			int nVersionTemp = 0;
+			IOStream.IO(ref nVersionTemp);
 			IOStream.IOEnum<ChantBird.State>(ref this.m_savedState);
 			App.SaveLoadSystem.IOTimerState(ref this.m_savedPauseTimerState);
 			IOStream.IO(ref this.m_savedFlightTime);

@@ -154,10 +154,10 @@ public class ChantFlies : ScriptedObject
 	private void Awake()
 	{
 		this.m_swarm = base.GetComponent<Swarm>();
-		string text = LanguageManager.GetText(this.messageId);
-		if (text != null)
+		string strMessage = LanguageManager.GetText(this.messageId);
+		if (strMessage != null)
 		{
-			this.m_words = text.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			this.m_words = strMessage.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 		}
 		// The dictionary must be built before CountWord is called, and each m_unicode in the table
 		// must be unique, because Dictionary.Add throws on a duplicate key.
@@ -168,10 +168,10 @@ public class ChantFlies : ScriptedObject
 		{
 			// The largest lit-pixel count over all words becomes the drone count, so every word
 			// has a drone for each pixel and shorter words leave spare drones.
-			int num2 = this.CountWord(this.m_words[i]);
-			if (num2 > this.m_maxWordSize)
+			int nWordSize = this.CountWord(this.m_words[i]);
+			if (nWordSize > this.m_maxWordSize)
 			{
-				this.m_maxWordSize = num2;
+				this.m_maxWordSize = nWordSize;
 			}
 		}
 		if (this.m_swarm)
@@ -184,88 +184,88 @@ public class ChantFlies : ScriptedObject
 	private void FormWord(string word)
 	{
 		AkSoundEngine.PostEvent("Play_chantflies_word_form", base.gameObject);
-		int num = 0;
+		int nDroneIndex = 0;
 		if (App.camera != null)
 		{
 			this.m_camera = App.camera.camera;
 		}
-		// Without a camera or font texture no drone is placed on a letter (num stays 0), so the
+		// Without a camera or font texture no drone is placed on a letter (nDroneIndex stays 0), so the
 		// loop below sends every drone to its idle landing spot.
 		if ((this.m_camera != null) && (this.m_fontTexture != null))
 		{
-			Vector3 vector = this.m_camera.transform.right * this.gapSize;
-			Vector3 vector2 = -this.m_camera.transform.up * this.gapSize;
-			int num2 = 0;
+			Vector3 vecRightStep = this.m_camera.transform.right * this.gapSize;
+			Vector3 vecDownStep = -this.m_camera.transform.up * this.gapSize;
+			int nWordWidth = 0;
 			for (int i = 0; i < word.Length; i++)
 			{
 				if (i > 0)
 				{
-					num2++;
+					nWordWidth++;
 				}
-				int key = word[i];
-				if (this.m_dictFontDesc.ContainsKey(key))
+				int nCharCode = word[i];
+				if (this.m_dictFontDesc.ContainsKey(nCharCode))
 				{
-					fontDesc desc = this.m_dictFontDesc[key];
-					num2 += desc.m_width;
+					fontDesc desc = this.m_dictFontDesc[nCharCode];
+					nWordWidth += desc.m_width;
 				}
 			}
-			Vector3 vector3;
+			Vector3 vecPenPosition;
 			if (Swarm.UseOldSwarm)
 			{
 				// Old-swarm mode places the word in world space, centred on this object; the other
 				// branch yields an offset relative to the swarm. Centring subtracts half of
 				// (width-1) steps right and half of (fontHeight-1) steps down, e.g. width 13 and
 				// gapSize 0.1 shifts the start 0.6 units left.
-				vector3 = base.transform.position - ((vector * ((float) (num2 - 1))) * 0.5f) - ((vector2 * ((float) (this.fontHeight - 1))) * 0.5f);
+				vecPenPosition = base.transform.position - ((vecRightStep * ((float) (nWordWidth - 1))) * 0.5f) - ((vecDownStep * ((float) (this.fontHeight - 1))) * 0.5f);
 			}
 			else
 			{
-				vector3 = ((-vector * ((float) (num2 - 1))) * 0.5f) - ((vector2 * ((float) (this.fontHeight - 1))) * 0.5f);
+				vecPenPosition = ((-vecRightStep * ((float) (nWordWidth - 1))) * 0.5f) - ((vecDownStep * ((float) (this.fontHeight - 1))) * 0.5f);
 			}
 			for (int j = 0; j < word.Length; j++)
 			{
-				int num5 = word[j];
-				if (this.m_dictFontDesc.ContainsKey(num5))
+				int nCharCode = word[j];
+				if (this.m_dictFontDesc.ContainsKey(nCharCode))
 				{
-					fontDesc desc2 = this.m_dictFontDesc[num5];
-					int num6 = desc2.m_x;
-					int num7 = desc2.m_y;
+					fontDesc desc = this.m_dictFontDesc[nCharCode];
+					int nGlyphX = desc.m_x;
+					int nGlyphY = desc.m_y;
 					// The loops run to width+1 and height+1, so one extra column and row of texels
 					// beyond the glyph size is sampled; CountWord uses the same bounds, so both
 					// counts stay equal.
-					for (int k = 0; k < (desc2.m_height + 1); k++)
+					for (int k = 0; k < (desc.m_height + 1); k++)
 					{
-						for (int m = 0; m < (desc2.m_width + 1); m++)
+						for (int m = 0; m < (desc.m_width + 1); m++)
 						{
-							int num11 = num6 + m;
+							int nTexelX = nGlyphX + m;
 							// The texture is sampled with its row index flipped, because the
 							// table's y values count down from the top while Texture2D.GetPixel
 							// counts rows up from the bottom.
-							int num12 = this.m_fontTexture.height - (num7 + k);
-							Color pixel = this.m_fontTexture.GetPixel(num11, num12);
+							int nTexelY = this.m_fontTexture.height - (nGlyphY + k);
+							Color pixel = this.m_fontTexture.GetPixel(nTexelX, nTexelY);
 							// Any texel with a red channel above zero takes one drone; FormWord
 							// and CountWord must keep this test identical or drone indices run
 							// past droneCount.
 							if (pixel.r > 0f)
 							{
-								this.m_swarm.LandDrone(num, vector3 + (vector * ((float) m)) + (vector2 * ((float) k)), 1f);
-								num++;
+								this.m_swarm.LandDrone(nDroneIndex, vecPenPosition + (vecRightStep * ((float) m)) + (vecDownStep * ((float) k)), 1f);
+								nDroneIndex++;
 							}
 						}
 					}
 					// Each glyph advances the pen by width+1 steps, which matches the sampled
 					// column count, so neighbouring glyphs touch without overlapping.
-					vector3 += vector * ((float) (desc2.m_width + 1));
+					vecPenPosition += vecRightStep * ((float) (desc.m_width + 1));
 					continue;
 				}
 			}
 		}
 		// Drones not used by the word go back to swarm landing positions at weight 0.5 instead of
 		// 1, so the whole swarm lands and none is left over from the previous word.
-		for (int n = 0, count = this.m_swarm.droneCount - num; n < count; n++)
+		for (int n = 0, count = this.m_swarm.droneCount - nDroneIndex; n < count; n++)
 		{
 			Vector3 landingPosition = this.m_swarm.GetLandingPosition(n % this.m_swarm.droneCount);
-			this.m_swarm.LandDrone(num + n, landingPosition, 0.5f);
+			this.m_swarm.LandDrone(nDroneIndex + n, landingPosition, 0.5f);
 		}
 	}
 
@@ -275,32 +275,32 @@ public class ChantFlies : ScriptedObject
 	/// </summary>
 	private int CountWord(string word)
 	{
-		int num = 0;
+		int nPixelCount = 0;
 		for (int i = 0; i < word.Length; i++)
 		{
-			int key = word[i];
-			if (this.m_dictFontDesc.ContainsKey(key))
+			int nCharCode = word[i];
+			if (this.m_dictFontDesc.ContainsKey(nCharCode))
 			{
-				fontDesc desc = this.m_dictFontDesc[key];
-				int num4 = desc.m_x;
-				int num5 = desc.m_y;
+				fontDesc desc = this.m_dictFontDesc[nCharCode];
+				int nGlyphX = desc.m_x;
+				int nGlyphY = desc.m_y;
 				for (int j = 0; j < (desc.m_height + 1); j++)
 				{
 					for (int k = 0; k < (desc.m_width + 1); k++)
 					{
-						int num9 = num4 + k;
-						int num10 = this.m_fontTexture.height - (num5 + j);
-						Color pixel = this.m_fontTexture.GetPixel(num9, num10);
+						int nTexelX = nGlyphX + k;
+						int nTexelY = this.m_fontTexture.height - (nGlyphY + j);
+						Color pixel = this.m_fontTexture.GetPixel(nTexelX, nTexelY);
 						if (pixel.r > 0f)
 						{
-							num++;
+							nPixelCount++;
 						}
 					}
 				}
 				continue;
 			}
 		}
-		return num;
+		return nPixelCount;
 	}
 
 	private void Start()
@@ -414,14 +414,14 @@ public class ChantFlies : ScriptedObject
 
 	public bool IsOkayToTemporarilyDeactivate()
 	{
-		bool flag = true;
+		bool bOkay = true;
 		// Deactivation is refused while a message is being spelled, so the sequence is not cut off
 		// midway.
 		if (this.m_formingWords)
 		{
-			flag = false;
+			bOkay = false;
 		}
-		return flag;
+		return bOkay;
 	}
 
 	public float GetDeactivateRadius()
