@@ -95,10 +95,10 @@ public partial class App : ScriptedObject
 		if (!isInFrontEnd())
 		{
 			// Every scene camera is turned off so that only Abe's camera renders.
-			Camera[] array = UnityEngine.Object.FindObjectsOfType(typeof(Camera)) as Camera[];
-			foreach (Camera obj in array)
+			Camera[] cCameras = UnityEngine.Object.FindObjectsOfType(typeof(Camera)) as Camera[];
+			foreach (Camera cCamera in cCameras)
 			{
-				obj.enabled = false;
+				cCamera.enabled = false;
 			}
 			m_AbeCam.cCamera.enabled = true;
 			// Uses curLevel and newLevel, not eLevel; these must already hold the old and new
@@ -122,13 +122,13 @@ public partial class App : ScriptedObject
 			EntryPoint entryPoint = null;
 			if (entryPointId != EntryPoint.IdName.Invalid)
 			{
-				EntryPoint[] array2 = UnityEngine.Object.FindObjectsOfType(typeof(EntryPoint)) as EntryPoint[];
+				EntryPoint[] cEntryPoints = UnityEngine.Object.FindObjectsOfType(typeof(EntryPoint)) as EntryPoint[];
 				// No break: if several entry points share the id, the last one found is used.
-				for (int j = 0; j < array2.Length; j++)
+				for (int j = 0; j < cEntryPoints.Length; j++)
 				{
-					if (array2[j].Id == entryPointId)
+					if (cEntryPoints[j].Id == entryPointId)
 					{
-						entryPoint = array2[j];
+						entryPoint = cEntryPoints[j];
 					}
 				}
 			}
@@ -156,34 +156,34 @@ public partial class App : ScriptedObject
 			if (entryPoint != null)
 			{
 				entryPoint.EntryPointEnter();
-				Door component = entryPoint.gameObject.GetComponent<Door>();
-				if (component != null)
+				Door cDoor = entryPoint.gameObject.GetComponent<Door>();
+				if (cDoor != null)
 				{
-					m_Abe.FromDoorSetState(component, true, true);
+					m_Abe.FromDoorSetState(cDoor, true, true);
 				}
 				else
 				{
-					SidewaysDoor component2 = entryPoint.gameObject.GetComponent<SidewaysDoor>();
-					if (component2 != null)
+					SidewaysDoor cSidewaysDoor = entryPoint.gameObject.GetComponent<SidewaysDoor>();
+					if (cSidewaysDoor != null)
 					{
-						m_Abe.FromSidewaysDoorSetState(component2, entryPointId, immediate: false);
+						m_Abe.FromSidewaysDoorSetState(cSidewaysDoor, entryPointId, immediate: false);
 					}
 					else
 					{
-						Portal component3 = entryPoint.gameObject.GetComponent<Portal>();
-						if (component3 != null)
+						Portal cPortal = entryPoint.gameObject.GetComponent<Portal>();
+						if (cPortal != null)
 						{
 							m_Abe.portalEnterPosition = Vector3.zero;
 							m_Abe.hidden = true;
 							m_Abe.PauseAnimator = true;
-							component3.ExitPortal();
+							cPortal.ExitPortal();
 						}
 						else
 						{
-							CargoElevator component4 = entryPoint.gameObject.GetComponent<CargoElevator>();
-							if (component4 != null)
+							CargoElevator cCargoElevator = entryPoint.gameObject.GetComponent<CargoElevator>();
+							if (cCargoElevator != null)
 							{
-								component4.StartMoveIn();
+								cCargoElevator.StartMoveIn();
 							}
 							else
 							{
@@ -210,10 +210,10 @@ public partial class App : ScriptedObject
 			}
 			RestoreAbeHealthAndPickups();
 			m_AbeCam.Reset(m_Abe.transform.position);
-			ScriptedEvent[] array3 = UnityEngine.Object.FindObjectsOfType<ScriptedEvent>();
-			foreach (ScriptedEvent obj2 in array3)
+			ScriptedEvent[] cScriptedEvents = UnityEngine.Object.FindObjectsOfType<ScriptedEvent>();
+			foreach (ScriptedEvent cScriptedEvent in cScriptedEvents)
 			{
-				obj2.Input(ScriptedEvent.ScriptedEventMethod.LevelLoaded, (ScriptedEvent.ScriptedEventMask)0);
+				cScriptedEvent.Input(ScriptedEvent.ScriptedEventMethod.LevelLoaded, (ScriptedEvent.ScriptedEventMask)0);
 			}
 			m_saveload.ClearCheckpoint();
 			if (Application.loadedLevelName.Contains("Hub"))
@@ -443,8 +443,8 @@ public partial class App : ScriptedObject
 			}
 		}
 		m_lstBezierSplineGOControllersToRestore = new List<BezierSplineGOController>();
-		BezierSplineGOController[] array = UnityEngine.Object.FindObjectsOfType<BezierSplineGOController>();
-		foreach (BezierSplineGOController bezierSplineGOController in array)
+		BezierSplineGOController[] cBezierSplineGOControllers = UnityEngine.Object.FindObjectsOfType<BezierSplineGOController>();
+		foreach (BezierSplineGOController bezierSplineGOController in cBezierSplineGOControllers)
 		{
 			if ((bool)bezierSplineGOController && bezierSplineGOController.enabled)
 			{
@@ -522,41 +522,41 @@ public partial class App : ScriptedObject
 		}
 		if (m_saveActiveNotificationTexture != null && m_saveActiveNotificationTime > Time.realtimeSinceStartup)
 		{
-			Color color = GUI.color;
-			Color color2 = color;
+			Color cFadeColor = GUI.color;
+			Color cPrevColor = cFadeColor;
 			// Alpha fades from 1 to 0 over the timeout, e.g. timeout 2 with 0.5 s left gives 0.25.
-			color.a = (m_saveActiveNotificationTime - Time.realtimeSinceStartup) / m_saveActiveNotificationTimeout;
-			GUI.color = color;
+			cFadeColor.a = (m_saveActiveNotificationTime - Time.realtimeSinceStartup) / m_saveActiveNotificationTimeout;
+			GUI.color = cFadeColor;
 			GUI.DrawTexture(new Rect((float)InputManager.mScreenResolution.x - (GetNotificationWidth() + 20f), (float)InputManager.mScreenResolution.y - (GetNotificationHeight() + 20f), GetNotificationWidth(), GetNotificationHeight()), m_saveActiveNotificationTexture, ScaleMode.ScaleToFit, alphaBlend: true);
-			GUI.color = color2;
+			GUI.color = cPrevColor;
 		}
 		if (m_actionBlockedNotificationTexture != null && m_actionBlockedNotificationTime > Time.realtimeSinceStartup)
 		{
-			Color color3 = GUI.color;
-			Color color4 = color3;
-			color3.a = (m_actionBlockedNotificationTime - Time.realtimeSinceStartup) / m_actionBlockedNotificationTimeout;
-			GUI.color = color3;
+			Color cFadeColor = GUI.color;
+			Color cPrevColor = cFadeColor;
+			cFadeColor.a = (m_actionBlockedNotificationTime - Time.realtimeSinceStartup) / m_actionBlockedNotificationTimeout;
+			GUI.color = cFadeColor;
 			GUI.DrawTexture(new Rect((float)InputManager.mScreenResolution.x - (GetNotificationWidth() + 20f), (float)InputManager.mScreenResolution.y - (GetNotificationHeight() + 20f), GetNotificationWidth(), GetNotificationHeight()), m_actionBlockedNotificationTexture, ScaleMode.ScaleToFit, alphaBlend: true);
-			GUI.color = color4;
+			GUI.color = cPrevColor;
 		}
 		// The letterbox bars only cover screens wider than 16:9, e.g. 1920x800 shows 1422 px of
 		// picture with 249 px bars on each side.
 		if ((isInFrontEnd() && !cMovie.isPlaying()) || mState.mState == eState.Paused || (mState.mState == eState.Close && LevelTransition == eLevelTransition.Fade) || mState.mState == eState.LoadingFadeOut)
 		{
-			float num = 16f / 9f;
-			float num2 = Screen.width;
-			float num3 = num2 / (float)Screen.height;
-			if (num3 > num)
+			float fTargetAspect = 16f / 9f;
+			float fScreenWidth = Screen.width;
+			float fScreenAspect = fScreenWidth / Screen.height;
+			if (fScreenAspect > fTargetAspect)
 			{
-				float num4 = (float)Screen.height * num;
-				float num5 = (num2 - num4) * 0.5f;
-				Rect screenRect = new Rect(0f, 0f, num5, Screen.height);
-				Rect screenRect2 = new Rect((float)Screen.width - num5, 0f, num5, Screen.height);
-				Color color5 = GUI.color;
+				float fPictureWidth = Screen.height * fTargetAspect;
+				float fBarWidth = (fScreenWidth - fPictureWidth) * 0.5f;
+				Rect leftBarRect = new Rect(0f, 0f, fBarWidth, Screen.height);
+				Rect rightBarRect = new Rect(Screen.width - fBarWidth, 0f, fBarWidth, Screen.height);
+				Color cPrevColor = GUI.color;
 				GUI.color = Color.black;
-				GUI.DrawTexture(screenRect, m_letterboxRectTexture, ScaleMode.StretchToFill, alphaBlend: false);
-				GUI.DrawTexture(screenRect2, m_letterboxRectTexture, ScaleMode.StretchToFill, alphaBlend: false);
-				GUI.color = color5;
+				GUI.DrawTexture(leftBarRect, m_letterboxRectTexture, ScaleMode.StretchToFill, alphaBlend: false);
+				GUI.DrawTexture(rightBarRect, m_letterboxRectTexture, ScaleMode.StretchToFill, alphaBlend: false);
+				GUI.color = cPrevColor;
 			}
 		}
 	}
@@ -565,20 +565,20 @@ public partial class App : ScriptedObject
 	{
 		if (!(m_loadingNotificationTexture == null) && m_loadingNotificationEnabled && !m_bLoadFrontEndAtLeaderBoard)
 		{
-			Color color = GUI.color;
-			Color color2 = color;
+			Color cPulseColor = GUI.color;
+			Color cPrevColor = cPulseColor;
 			// Phase wraps each period and becomes a triangle wave, so alpha pulses between 0.25
 			// and 1: 0.25 at mid-period and full at each end.
-			float num = (Time.realtimeSinceStartup - m_loadingNotificationAnimStart) / m_loadingNotificationAnimTime;
-			if (num > 1f)
+			float fPhase = (Time.realtimeSinceStartup - m_loadingNotificationAnimStart) / m_loadingNotificationAnimTime;
+			if (fPhase > 1f)
 			{
-				num -= Mathf.Floor(num);
+				fPhase -= Mathf.Floor(fPhase);
 			}
-			num = Mathf.Abs(num * 2f - 1f);
-			color.a = 0.25f + 0.75f * num;
-			GUI.color = color;
+			fPhase = Mathf.Abs(fPhase * 2f - 1f);
+			cPulseColor.a = 0.25f + 0.75f * fPhase;
+			GUI.color = cPulseColor;
 			GUI.DrawTexture(new Rect((float)InputManager.mScreenResolution.x - (GetNotificationWidth() + (float)m_loadingNotificationOffsetX), (float)InputManager.mScreenResolution.y - (GetNotificationHeight() + (float)m_loadingNotificationOffsetY), GetNotificationWidth(), GetNotificationHeight()), m_loadingNotificationTexture, ScaleMode.ScaleToFit, alphaBlend: true);
-			GUI.color = color2;
+			GUI.color = cPrevColor;
 		}
 	}
 

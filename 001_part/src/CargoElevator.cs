@@ -98,8 +98,8 @@ public class CargoElevator : JAWStateDriven
         {
             // Reads and writes the version number before the fields, keeping the stream position
             // aligned for the fields that follow.
-            int num = 0;
-            IOStream.IO(ref num);
+            int nSerializedVersion = 0;
+            IOStream.IO(ref nSerializedVersion);
             IOStream.IO(ref this.m_savedTravelTimer);
             IOStream.IOEnum<CargoElevator.States>(ref this.m_eSavedState);
             // Base fields go last. Moving this call shifts every saved offset.
@@ -149,18 +149,19 @@ public class CargoElevator : JAWStateDriven
         {
             this.m_travelTimer += Time.fixedDeltaTime;
             // The fraction is clamped to 0..1, so the lift stops exactly at the end point even
-            // though the timer keeps growing. For example, with travelTime 2 and timer 2.5, d is
-            // 1. A travelTime of 0 gives d equal to 1 once the timer is positive.
-            float d = Mathf.Clamp01(this.m_travelTimer / this.m_travelTime);
+            // though the timer keeps growing. For example, with travelTime 2 and timer 2.5,
+            // fTravelFraction is 1. A travelTime of 0 gives fTravelFraction equal to 1 once the
+            // timer is positive.
+            float fTravelFraction = Mathf.Clamp01(this.m_travelTimer / this.m_travelTime);
             // MoveIn runs from the target location back to the initial position, the reverse of
             // MoveOut.
-            this.cRigidBody.MovePosition(Vector3.Lerp(this.m_travelPosition, this.m_initialPosition, d));
+            this.cRigidBody.MovePosition(Vector3.Lerp(this.m_travelPosition, this.m_initialPosition, fTravelFraction));
         }
         else if (this.m_eState == CargoElevator.States.MoveOut)
         {
             this.m_travelTimer += Time.fixedDeltaTime;
-            float d2 = Mathf.Clamp01(this.m_travelTimer / this.m_travelTime);
-            this.cRigidBody.MovePosition(Vector3.Lerp(this.m_initialPosition, this.m_travelPosition, d2));
+            float fTravelFraction = Mathf.Clamp01(this.m_travelTimer / this.m_travelTime);
+            this.cRigidBody.MovePosition(Vector3.Lerp(this.m_initialPosition, this.m_travelPosition, fTravelFraction));
         }
     }
     public InitialStates InitialState
@@ -253,33 +254,33 @@ public class CargoElevator : JAWStateDriven
 
     private void OpenDoors()
     {
-        foreach (Trapdoor current in this.m_doors)
+        foreach (Trapdoor cDoor in this.m_doors)
         {
-            current.TrapdoorOpen();
+            cDoor.TrapdoorOpen();
         }
     }
 
     private void CloseDoors()
     {
-        foreach (Trapdoor current in this.m_doors)
+        foreach (Trapdoor cDoor in this.m_doors)
         {
-            current.TrapdoorClose();
+            cDoor.TrapdoorClose();
         }
     }
 
     private void ResetDoorsOpen()
     {
-        foreach (Trapdoor current in this.m_doors)
+        foreach (Trapdoor cDoor in this.m_doors)
         {
-            current.ResetOpen();
+            cDoor.ResetOpen();
         }
     }
 
     private void ResetDoorsClosed()
     {
-        foreach (Trapdoor current in this.m_doors)
+        foreach (Trapdoor cDoor in this.m_doors)
         {
-            current.ResetClosed();
+            cDoor.ResetClosed();
         }
     }
 
@@ -290,9 +291,9 @@ public class CargoElevator : JAWStateDriven
     public bool AreDoorsOpen()
     {
         bool result = true;
-        foreach (Trapdoor current in this.m_doors)
+        foreach (Trapdoor cDoor in this.m_doors)
         {
-            if (current.m_eState != Trapdoor.States.Open)
+            if (cDoor.m_eState != Trapdoor.States.Open)
             {
                 result = false;
             }
@@ -307,9 +308,9 @@ public class CargoElevator : JAWStateDriven
     public bool AreDoorsClosed()
     {
         bool result = true;
-        foreach (Trapdoor current in this.m_doors)
+        foreach (Trapdoor cDoor in this.m_doors)
         {
-            if (current.m_eState != Trapdoor.States.Closed)
+            if (cDoor.m_eState != Trapdoor.States.Closed)
             {
                 result = false;
             }
@@ -323,16 +324,15 @@ public class CargoElevator : JAWStateDriven
     /// </summary>
     private void Awake()
     {
-        int num = 0;
-        string[] names = Enum.GetNames(typeof(AnimatorFlag));
-        string[] array = names;
-        for (int i = 0; i < array.Length; i++)
+        int nFlagIndex = 0;
+        string[] astrEnumNames = Enum.GetNames(typeof(AnimatorFlag));
+        for (int i = 0; i < astrEnumNames.Length; i++)
         {
-            string text = array[i];
-            if (text != CargoElevator.AnimatorFlag.None.ToString() && text != CargoElevator.AnimatorFlag.NumItems.ToString())
+            string strFlagName = astrEnumNames[i];
+            if (strFlagName != CargoElevator.AnimatorFlag.None.ToString() && strFlagName != CargoElevator.AnimatorFlag.NumItems.ToString())
             {
-                this.m_astrAnimatorFlags[num] = text;
-                num++;
+                this.m_astrAnimatorFlags[nFlagIndex] = strFlagName;
+                nFlagIndex++;
             }
         }
         this.cRigidBody = base.GetComponent<Rigidbody>();
@@ -445,19 +445,19 @@ public class CargoElevator : JAWStateDriven
     /// </summary>
     private void ClearSlavesExecute()
     {
-        bool flag = false;
-        foreach (MudokonSlave current in MudokonSlave.m_lstMudokonSlaves)
+        bool bSlaveInside = false;
+        foreach (MudokonSlave cSlave in MudokonSlave.m_lstMudokonSlaves)
         {
-            if (this.m_slaveCheck.Contains(current.transform.position))
+            if (this.m_slaveCheck.Contains(cSlave.transform.position))
             {
-                flag = true;
-                if (current.State != Character.States.ElevatorEvacuate)
+                bSlaveInside = true;
+                if (cSlave.State != Character.States.ElevatorEvacuate)
                 {
-                    current.EvacuateElevator(this);
+                    cSlave.EvacuateElevator(this);
                 }
             }
         }
-        if (!flag)
+        if (!bSlaveInside)
         {
             this.SetState(JAWStateMachine.SMStates.CargoElevatorLiftFlaps, false, false);
         }
@@ -548,20 +548,20 @@ public class CargoElevator : JAWStateDriven
         this.m_travelTimer = 0f;
         base.transform.position = this.m_travelPosition;
         AkSoundEngine.PostEvent("Play_RF_cargo_elevator_loop_enter", base.gameObject);
-        ScriptedEvent component = base.GetComponent<ScriptedEvent>();
-        component.Input(ScriptedEvent.ScriptedEventMethod.CargoElevatorStartMovingIn, ScriptedEvent.ScriptedEventMask.Abe);
+        ScriptedEvent cScriptedEvent = base.GetComponent<ScriptedEvent>();
+        cScriptedEvent.Input(ScriptedEvent.ScriptedEventMethod.CargoElevatorStartMovingIn, ScriptedEvent.ScriptedEventMask.Abe);
         this.ResetDoorsClosed();
         this.StartCargoLiftInMotionVibration();
     }
 
     private void MoveInExecute()
     {
-        // Strictly greater, so the last FixedUpdate has already placed the lift at d equal to 1
-        // before the doors open.
+        // Strictly greater, so the last FixedUpdate has already placed the lift at fTravelFraction
+        // equal to 1 before the doors open.
         if (this.m_travelTimer > this.m_travelTime)
         {
-            ScriptedEvent component = base.GetComponent<ScriptedEvent>();
-            component.Input(ScriptedEvent.ScriptedEventMethod.CargoElevatorReachedInitialPosition, ScriptedEvent.ScriptedEventMask.Abe);
+            ScriptedEvent cScriptedEvent = base.GetComponent<ScriptedEvent>();
+            cScriptedEvent.Input(ScriptedEvent.ScriptedEventMethod.CargoElevatorReachedInitialPosition, ScriptedEvent.ScriptedEventMask.Abe);
             base.transform.position = this.m_initialPosition;
             this.SetState(JAWStateMachine.SMStates.CargoElevatorOpenDoors, false, false);
         }
@@ -589,8 +589,8 @@ public class CargoElevator : JAWStateDriven
             AkSoundEngine.PostEvent("Play_camera_rf_cargolift_down_z1_p2", base.gameObject);
         }
         AkSoundEngine.PostEvent("Play_RF_cargo_elevator_loop", base.gameObject);
-        ScriptedEvent component = base.GetComponent<ScriptedEvent>();
-        component.Input(ScriptedEvent.ScriptedEventMethod.CargoElevatorStartMovingOut, ScriptedEvent.ScriptedEventMask.Abe);
+        ScriptedEvent cScriptedEvent = base.GetComponent<ScriptedEvent>();
+        cScriptedEvent.Input(ScriptedEvent.ScriptedEventMethod.CargoElevatorStartMovingOut, ScriptedEvent.ScriptedEventMask.Abe);
         this.StartCargoLiftInMotionVibration();
     }
 
@@ -600,8 +600,8 @@ public class CargoElevator : JAWStateDriven
         // on every poll. Leaving this state is left to whatever handles that event.
         if (this.m_travelTimer > this.m_travelTime)
         {
-            ScriptedEvent component = base.GetComponent<ScriptedEvent>();
-            component.Input(ScriptedEvent.ScriptedEventMethod.CargoElevatorReachedTarget, ScriptedEvent.ScriptedEventMask.Abe);
+            ScriptedEvent cScriptedEvent = base.GetComponent<ScriptedEvent>();
+            cScriptedEvent.Input(ScriptedEvent.ScriptedEventMethod.CargoElevatorReachedTarget, ScriptedEvent.ScriptedEventMask.Abe);
         }
     }
 

@@ -108,18 +108,18 @@ public partial class Explosive : JAWStateDriven, AIMessageDamage
 		// Nothing explodes without a blast zone or once the game has ended.
 		if (m_cBlastZone != null && !App.getInstance().IsEndOfGame())
 		{
-			OOBB component = m_cBlastZone.GetComponent<OOBB>();
-			Sphere component2 = m_cBlastZone.GetComponent<Sphere>();
-			GameObject gameObject = UnityEngine.Object.Instantiate(m_cExplosionEffect, m_cBlastZone.position, Quaternion.identity) as GameObject;
+			OOBB cBoxZone = m_cBlastZone.GetComponent<OOBB>();
+			Sphere cSphereZone = m_cBlastZone.GetComponent<Sphere>();
+			GameObject cExplosionObject = UnityEngine.Object.Instantiate(m_cExplosionEffect, m_cBlastZone.position, Quaternion.identity) as GameObject;
 			// A box blast zone takes priority over a sphere; with neither, the effect spawns
 			// without being initialised.
-			if (component != null)
+			if (cBoxZone != null)
 			{
-				gameObject.GetComponent<Explosion>().Init(bChainExplosion, component, damage, cTriggeredBy, eExplosionSource);
+				cExplosionObject.GetComponent<Explosion>().Init(bChainExplosion, cBoxZone, damage, cTriggeredBy, eExplosionSource);
 			}
-			else if (component2 != null)
+			else if (cSphereZone != null)
 			{
-				gameObject.GetComponent<Explosion>().Init(bChainExplosion, component2, damage, cTriggeredBy, eExplosionSource);
+				cExplosionObject.GetComponent<Explosion>().Init(bChainExplosion, cSphereZone, damage, cTriggeredBy, eExplosionSource);
 			}
 			// The explosive is deactivated before the knock-over check and before the shockwave.
 			Active = false;
@@ -128,10 +128,10 @@ public partial class Explosive : JAWStateDriven, AIMessageDamage
 			{
 				App.abe.ExplosionFallOver(base.transform.position);
 			}
-			Shockwave component3 = GetComponent<Shockwave>();
-			if (component3 != null)
+			Shockwave cShockwave = GetComponent<Shockwave>();
+			if (cShockwave != null)
 			{
-				component3.CreateShockwave();
+				cShockwave.CreateShockwave();
 			}
 			DoExplosionOnScreenVibration();
 		}
@@ -156,10 +156,10 @@ public partial class Explosive : JAWStateDriven, AIMessageDamage
 			Explode(true, m_damage, Explosion.ExplosionSource.Shrykull);
 			return;
 		}
-		Explosion component = cTakeDamageMessage.Sender.GetComponent<Explosion>();
-		if (component != null)
+		Explosion cExplosion = cTakeDamageMessage.Sender.GetComponent<Explosion>();
+		if (cExplosion != null)
 		{
-			StartChainExplosion(component.m_eExplosionSource);
+			StartChainExplosion(cExplosion.m_eExplosionSource);
 		}
 		else
 		{
