@@ -208,8 +208,8 @@ public class Paramite : Character, AIMessageDamage
 		{
 			// Version slot. It is read or written but never checked, so its value is not used
 			// after loading.
-			int num = 0;
-			IOStream.IO(ref num);
+			int nVersionTemp = 0;
+			IOStream.IO(ref nVersionTemp);
 			IOStream.IOEnum<Paramite.ParamiteBrain>(ref this.m_savedBrain);
 			IOStream.IOEnum<Paramite.ExitState>(ref this.m_savedExitState);
 			IOStream.IO(ref this.m_savedBeesAttackingParamite);
@@ -505,17 +505,17 @@ public class Paramite : Character, AIMessageDamage
 	public override void Awake()
 	{
 		Paramite.m_lstParamites.Add(this);
-		int num = 0;
+		int nFlagIndex = 0;
 		string[] names = Enum.GetNames(typeof(Paramite.AnimatorFlag));
 		for (int i = 0; i < names.Length; i++)
 		{
-			string text = names[i];
+			string strFlagName = names[i];
 			// None is not an animator parameter and NumItems is only a count, so both are left out
 			// of the bools that ClearAnimatorFlags resets.
-			if (text != Paramite.AnimatorFlag.None.ToString() && text != Paramite.AnimatorFlag.NumItems.ToString())
+			if (strFlagName != Paramite.AnimatorFlag.None.ToString() && strFlagName != Paramite.AnimatorFlag.NumItems.ToString())
 			{
-				this.m_astrAnimatorFlags[num] = text;
-				num++;
+				this.m_astrAnimatorFlags[nFlagIndex] = strFlagName;
+				nFlagIndex++;
 			}
 		}
 		base.Awake();
@@ -691,8 +691,8 @@ public class Paramite : Character, AIMessageDamage
 		{
 			// The web is a separate object anchored to m_cWebAnchor. DropDownExecute detaches it
 			// on landing.
-			GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(this.m_cWebPrefab, base.transform.position, Quaternion.identity);
-			this.m_cWeb = gameObject.GetComponent<ParamiteWeb>();
+			GameObject cWebObject = (GameObject)UnityEngine.Object.Instantiate(this.m_cWebPrefab, base.transform.position, Quaternion.identity);
+			this.m_cWeb = cWebObject.GetComponent<ParamiteWeb>();
 			this.m_cWeb.m_cAnchor = this.m_cWebAnchor;
 			base.Init(pdictJAWStates, JAWStateMachine.SMStates.ParamiteDropDown, Character.Types.Paramite, 0.05f, false);
 		}
@@ -848,13 +848,13 @@ public class Paramite : Character, AIMessageDamage
 	/// </summary>
 	private void BlendToWalk()
 	{
-		float num = this.fSpeedAnimator;
-		num -= this.m_fMovementBlend * Time.deltaTime;
-		if (num < 0f)
+		float fSpeed = this.fSpeedAnimator;
+		fSpeed -= this.m_fMovementBlend * Time.deltaTime;
+		if (fSpeed < 0f)
 		{
-			num = 0f;
+			fSpeed = 0f;
 		}
-		this.fSpeedAnimator = num;
+		this.fSpeedAnimator = fSpeed;
 	}
 
 	private void SetMovementSpeedPreset(Paramite.MovementSpeedPreset eMovementSpeedPreset)
@@ -904,11 +904,11 @@ public class Paramite : Character, AIMessageDamage
 	/// </summary>
 	private bool WillMakeJump()
 	{
-		Vector3 jumpPosition = this.GetJumpPosition(this.m_fDesiredJumpDisplacement, 0f);
-		if (!Physics.Raycast(jumpPosition, -Vector3.up, this.m_cCharacterController.height, PhysicsMasks.FloorLayerMask))
+		Vector3 vecJumpPosition = this.GetJumpPosition(this.m_fDesiredJumpDisplacement, 0f);
+		if (!Physics.Raycast(vecJumpPosition, -Vector3.up, this.m_cCharacterController.height, PhysicsMasks.FloorLayerMask))
 		{
-			Vector3 jumpPosition2 = this.GetJumpPosition(this.m_fDesiredJumpDisplacement, this.m_cCharacterController.radius);
-			if (!Physics.Raycast(jumpPosition2, -Vector3.up, this.m_cCharacterController.height, PhysicsMasks.FloorLayerMask))
+			Vector3 vecJumpPositionPlusRadius = this.GetJumpPosition(this.m_fDesiredJumpDisplacement, this.m_cCharacterController.radius);
+			if (!Physics.Raycast(vecJumpPositionPlusRadius, -Vector3.up, this.m_cCharacterController.height, PhysicsMasks.FloorLayerMask))
 			{
 				this.m_fActualJumpDisplacement = this.m_fDesiredJumpDisplacement;
 				return false;
@@ -930,17 +930,17 @@ public class Paramite : Character, AIMessageDamage
 	private bool WithinRange(Paramite.FollowRange eFollowRange, bool Quick = true)
 	{
 		Abe abe = App.getInstance().m_Abe;
-		float num = (Quick && this.AbeMovingQuickly() && App.abe.IsFacing(base.transform)) ? 1.25f : 1f;
+		float fRangeScale = (Quick && this.AbeMovingQuickly() && App.abe.IsFacing(base.transform)) ? 1.25f : 1f;
 		switch (eFollowRange)
 		{
 		case Paramite.FollowRange.FollowFlee:
-			return this.WithinRangeOnSpline(abe.SmartSplineController, 0f, this.m_fFollowFleeRange * num);
+			return this.WithinRangeOnSpline(abe.SmartSplineController, 0f, this.m_fFollowFleeRange * fRangeScale);
 		case Paramite.FollowRange.FollowFleeOut:
-			return this.WithinRangeOnSpline(abe.SmartSplineController, 0f, (this.m_fFollowFleeRange + this.m_fFollowIdleRange) * 0.5f * num);
+			return this.WithinRangeOnSpline(abe.SmartSplineController, 0f, (this.m_fFollowFleeRange + this.m_fFollowIdleRange) * 0.5f * fRangeScale);
 		case Paramite.FollowRange.FollowIdle:
-			return this.WithinRangeOnSpline(abe.SmartSplineController, 0f, this.m_fFollowIdleRange * num);
+			return this.WithinRangeOnSpline(abe.SmartSplineController, 0f, this.m_fFollowIdleRange * fRangeScale);
 		case Paramite.FollowRange.FollowBetweenFleeIdle:
-			return this.WithinRangeOnSpline(abe.SmartSplineController, this.m_fFollowFleeRange * num, this.m_fFollowIdleRange * num);
+			return this.WithinRangeOnSpline(abe.SmartSplineController, this.m_fFollowFleeRange * fRangeScale, this.m_fFollowIdleRange * fRangeScale);
 		}
 		return false;
 	}
@@ -954,11 +954,11 @@ public class Paramite : Character, AIMessageDamage
 	private void ResizeFollowRanges(Paramite.ResizeType eResizeType)
 	{
 		Abe abe = App.getInstance().m_Abe;
-		float num = Mathf.Abs(this.SmartSplineController.m_position.DistanceFromStart - abe.SmartSplineController.m_position.DistanceFromStart);
+		float fDistanceToAbe = Mathf.Abs(this.SmartSplineController.m_position.DistanceFromStart - abe.SmartSplineController.m_position.DistanceFromStart);
 		switch (eResizeType)
 		{
 		case Paramite.ResizeType.Idle:
-			this.m_fFollowIdleRange = num + this.m_fInitialIdleZoneSize * 0.5f;
+			this.m_fFollowIdleRange = fDistanceToAbe + this.m_fInitialIdleZoneSize * 0.5f;
 			if (this.m_fFollowIdleRange > this.m_fInitialFollowIdleRange + 2f)
 			{
 				this.m_fFollowIdleRange = this.m_fInitialFollowIdleRange + 2f;
@@ -966,7 +966,7 @@ public class Paramite : Character, AIMessageDamage
 			this.m_fFollowFleeRange = this.m_fInitialFollowFleeRange;
 			break;
 		case Paramite.ResizeType.Flee:
-			this.m_fFollowFleeRange = num - this.m_fInitialIdleZoneSize * 0.5f;
+			this.m_fFollowFleeRange = fDistanceToAbe - this.m_fInitialIdleZoneSize * 0.5f;
 			this.m_fFollowIdleRange = this.m_fInitialFollowIdleRange;
 			break;
 		}
@@ -1017,13 +1017,13 @@ public class Paramite : Character, AIMessageDamage
 	/// </summary>
 	private void BlendFromFastRunToRun()
 	{
-		float num = this.fSpeedAnimator;
-		num -= this.m_fMovementBlend * Time.deltaTime;
-		if (num < 1f)
+		float fSpeed = this.fSpeedAnimator;
+		fSpeed -= this.m_fMovementBlend * Time.deltaTime;
+		if (fSpeed < 1f)
 		{
-			num = 1f;
+			fSpeed = 1f;
 		}
-		this.fSpeedAnimator = num;
+		this.fSpeedAnimator = fSpeed;
 	}
 
 	/// <summary>
@@ -1124,18 +1124,18 @@ public class Paramite : Character, AIMessageDamage
 				this.m_bCurrentlyFollowingAbe = false;
 				// Probes 4 units ahead. An edge there means turning and walking back until clear.
 				// An edge behind means walking forward until clear.
-				float num;
-				float num2 = 4f;
+				float fEdgeDistance;
+				float fProbeDisplacement = 4f;
 				if (!this.FacingRight)
 				{
-					num2 *= -1f;
+					fProbeDisplacement *= -1f;
 				}
-				if (this.CheckForEdgeBetweenPlayerControllerAndDisplacement(num2, 0.5f, out num))
+				if (this.CheckForEdgeBetweenPlayerControllerAndDisplacement(fProbeDisplacement, 0.5f, out fEdgeDistance))
 				{
 					this.SetState(JAWStateMachine.SMStates.ParamiteBrainlessTurn, true, false);
 					this.EnqueueState(JAWStateMachine.SMStates.ParamiteFollowLostTargetClearEdge);
 				}
-				else if (this.CheckForEdgeBetweenPlayerControllerAndDisplacement(-num2, 0.5f, out num))
+				else if (this.CheckForEdgeBetweenPlayerControllerAndDisplacement(-fProbeDisplacement, 0.5f, out fEdgeDistance))
 				{
 					this.SetState(JAWStateMachine.SMStates.ParamiteFollowLostTargetClearEdge, false, false);
 				}
@@ -1306,15 +1306,15 @@ public class Paramite : Character, AIMessageDamage
 		}
 		else
 		{
-			int num = 0;
+			int nChasingParamites = 0;
 			for (int i = 0; i < this.m_lstParamitesInMyGroup.Count; i++)
 			{
 				if (this.m_lstParamitesInMyGroup[i].GetComponent<Paramite>().m_eBrain == Paramite.ParamiteBrain.Chase)
 				{
-					num++;
+					nChasingParamites++;
 				}
 			}
-			App.getInstance().CheckSpeedOfTheMudomoTrophy(num);
+			App.getInstance().CheckSpeedOfTheMudomoTrophy(nChasingParamites);
 			this.GoToSearch();
 		}
 	}
@@ -1401,23 +1401,23 @@ public class Paramite : Character, AIMessageDamage
 	/// </summary>
 	private void GoToHive()
 	{
-		float num;
-		bool flag = this.CheckForWall(1f, 1f, false);
-		float num2 = 1f;
+		float fEdgeDistance;
+		bool bWallAhead = this.CheckForWall(1f, 1f, false);
+		float fProbeDisplacement = 1f;
 		if (!this.FacingRight)
 		{
-			num2 *= -1f;
+			fProbeDisplacement *= -1f;
 		}
-		bool flag2 = this.CheckForEdgeBetweenPlayerControllerAndDisplacement(num2, 0.5f, out num);
+		bool bEdgeAhead = this.CheckForEdgeBetweenPlayerControllerAndDisplacement(fProbeDisplacement, 0.5f, out fEdgeDistance);
 		// m_bHiveHasTurned forces one more pass after a turn, so that the walk resumes facing away
 		// from the obstacle.
-		if (Mathf.Abs(this.SmartSplineController.m_position.DistanceFromStart - this.m_cParamiteHiveMarker.m_cBezierSplineGOController.m_position.DistanceFromStart) >= this.m_fCurrentHiveWalkRange || flag || flag2 || this.m_bReachedHivePosition || this.m_bHiveHasTurned)
+		if (Mathf.Abs(this.SmartSplineController.m_position.DistanceFromStart - this.m_cParamiteHiveMarker.m_cBezierSplineGOController.m_position.DistanceFromStart) >= this.m_fCurrentHiveWalkRange || bWallAhead || bEdgeAhead || this.m_bReachedHivePosition || this.m_bHiveHasTurned)
 		{
 			if (this.m_bReachedHivePosition)
 			{
 				this.m_bReachedHivePosition = false;
 			}
-			if (this.FacingHivePosition() && !flag && !flag2)
+			if (this.FacingHivePosition() && !bWallAhead && !bEdgeAhead)
 			{
 				this.SetState(JAWStateMachine.SMStates.ParamiteHiveWalk, false, false);
 				this.m_bHiveHasTurned = false;
@@ -1470,10 +1470,10 @@ public class Paramite : Character, AIMessageDamage
 	private void SearchStarted()
 	{
 		this.m_bSearchStarted = true;
-		float num = UnityEngine.Random.Range(this.m_fSearchTimeoutMin, this.m_fSearchTimeoutMax);
-		this.m_cSearchTimeoutTimer.Start(num);
-		float num2 = UnityEngine.Random.Range(0.25f, 0.75f);
-		this.m_cSearchSpeedReductionTimer.Start(num * num2);
+		float fSearchTimeout = UnityEngine.Random.Range(this.m_fSearchTimeoutMin, this.m_fSearchTimeoutMax);
+		this.m_cSearchTimeoutTimer.Start(fSearchTimeout);
+		float fSpeedReductionFraction = UnityEngine.Random.Range(0.25f, 0.75f);
+		this.m_cSearchSpeedReductionTimer.Start(fSearchTimeout * fSpeedReductionFraction);
 	}
 
 	private void SetDisturbedEventToAbe()
@@ -1487,19 +1487,19 @@ public class Paramite : Character, AIMessageDamage
 	/// </summary>
 	private bool DisturbedByParamite()
 	{
-		List<Transform> list = ScriptedObject.FindScriptedObjectsOfType(typeof(Paramite));
-		for (int i = 0; i < list.Count; i++)
+		List<Transform> lstParamiteTransforms = ScriptedObject.FindScriptedObjectsOfType(typeof(Paramite));
+		for (int i = 0; i < lstParamiteTransforms.Count; i++)
 		{
-			Transform transform = list[i];
-			if (transform != base.transform)
+			Transform cParamiteTransform = lstParamiteTransforms[i];
+			if (cParamiteTransform != base.transform)
 			{
-				Paramite component = transform.GetComponent<Paramite>();
-				if (component != null && !component.Dead && component.m_bCurrentlyFollowingAbe && !component.m_bIsEating && component.m_eBrain != Paramite.ParamiteBrain.Drop && component.SmartSplineController.BezierSplineGO == this.SmartSplineController.BezierSplineGO && !this.CheckForWall(transform, 1f))
+				Paramite cParamite = cParamiteTransform.GetComponent<Paramite>();
+				if (cParamite != null && !cParamite.Dead && cParamite.m_bCurrentlyFollowingAbe && !cParamite.m_bIsEating && cParamite.m_eBrain != Paramite.ParamiteBrain.Drop && cParamite.SmartSplineController.BezierSplineGO == this.SmartSplineController.BezierSplineGO && !this.CheckForWall(cParamiteTransform, 1f))
 				{
 					this.m_bDisturbedByParamite = true;
 					this.m_sDisturbedEventData.cTarget = App.abe.transform;
-					component.m_bDisturbedByParamite = true;
-					component.m_sDisturbedEventData.cTarget = App.abe.transform;
+					cParamite.m_bDisturbedByParamite = true;
+					cParamite.m_sDisturbedEventData.cTarget = App.abe.transform;
 					return true;
 				}
 			}
@@ -1535,12 +1535,12 @@ public class Paramite : Character, AIMessageDamage
 	{
 		if (this.m_sDisturbedEventData.cTarget != null && this.OnSameLayer(this.m_sDisturbedEventData.cTarget) && this.OnSameFloor(this.m_sDisturbedEventData.cTarget))
 		{
-			SmartSplineController component = this.m_sDisturbedEventData.cTarget.GetComponent<SmartSplineController>();
-			if (component.BezierSplineGO == this.SmartSplineController.BezierSplineGO)
+			SmartSplineController cTargetSplineController = this.m_sDisturbedEventData.cTarget.GetComponent<SmartSplineController>();
+			if (cTargetSplineController.BezierSplineGO == this.SmartSplineController.BezierSplineGO)
 			{
 				if (base.IsFacing(this.m_sDisturbedEventData.cTarget))
 				{
-					if (this.WithinRangeOnSpline(component, 0f, this.m_fEatRange) && base.SafeToStopMoving(0f))
+					if (this.WithinRangeOnSpline(cTargetSplineController, 0f, this.m_fEatRange) && base.SafeToStopMoving(0f))
 					{
 						this.SetState(JAWStateMachine.SMStates.ParamiteBrainlessEat, false, false);
 					}
@@ -1655,8 +1655,8 @@ public class Paramite : Character, AIMessageDamage
 				}
 				else
 				{
-					TakeDamageMessage.Types type = cTakeDamageMessage.Type;
-					if (type == TakeDamageMessage.Types.Bees && this.m_eBrain != Paramite.ParamiteBrain.Stung)
+					TakeDamageMessage.Types eDamageType = cTakeDamageMessage.Type;
+					if (eDamageType == TakeDamageMessage.Types.Bees && this.m_eBrain != Paramite.ParamiteBrain.Stung)
 					{
 						this.m_cBeesAttacking = cTakeDamageMessage.Sender.GetComponent<Bees>();
 						this.SetState(JAWStateMachine.SMStates.ParamiteStungScratch, false, false);
@@ -1801,25 +1801,25 @@ public class Paramite : Character, AIMessageDamage
 	{
 		lstCharacters.Add(this);
 		this.m_bInGroup = true;
-		float distanceFromStart = this.SmartSplineController.m_position.DistanceFromStart;
-		float num = distanceFromStart;
-		float num2 = distanceFromStart;
+		float fMyPosition = this.SmartSplineController.m_position.DistanceFromStart;
+		float fSpanMax = fMyPosition;
+		float fSpanMin = fMyPosition;
 		BezierSplineGO bezierSplineGO = this.SmartSplineController.BezierSplineGO;
 		for (int i = 0; i < Paramite.m_lstParamites.Count; i++)
 		{
 			Paramite paramite = Paramite.m_lstParamites[i];
 			if (!paramite.m_bInGroup && paramite != this && paramite.IsActiveInGameplay() && !paramite.Dead && paramite.SmartSplineController != null && paramite.SmartSplineController.BezierSplineGO == bezierSplineGO)
 			{
-				float distanceFromStart2 = paramite.SmartSplineController.m_position.DistanceFromStart;
-				if (distanceFromStart2 > num2 - this.m_fGroupRadius && distanceFromStart2 < num + this.m_fGroupRadius)
+				float fOtherPosition = paramite.SmartSplineController.m_position.DistanceFromStart;
+				if (fOtherPosition > fSpanMin - this.m_fGroupRadius && fOtherPosition < fSpanMax + this.m_fGroupRadius)
 				{
-					if (distanceFromStart2 > num)
+					if (fOtherPosition > fSpanMax)
 					{
-						num = distanceFromStart2;
+						fSpanMax = fOtherPosition;
 					}
-					if (distanceFromStart2 < num2)
+					if (fOtherPosition < fSpanMin)
 					{
-						num2 = distanceFromStart2;
+						fSpanMin = fOtherPosition;
 					}
 					lstCharacters.Add(paramite);
 					paramite.m_bInGroup = true;
@@ -1996,19 +1996,19 @@ public class Paramite : Character, AIMessageDamage
 		}
 		this.m_fDistancePounceStarted = this.SmartSplineController.m_position.DistanceFromStart;
 		this.CanKill = true;
-		float num = 0f;
-		float num2 = 5.218f;
+		float fEdgeDistance = 0f;
+		float fPounceDisplacement = 5.218f;
 		if (!this.FacingRight)
 		{
-			num2 = -num2;
+			fPounceDisplacement = -fPounceDisplacement;
 		}
 		// If an edge lies within the pounce distance, the pounce is shortened to stop 0.5 before
 		// it. For example, an edge at 3.5 gives (3.5 - 0.5) / 5.218 ≈ 0.575 scale.
-		if (this.CheckForEdgeBetweenPlayerControllerAndDisplacement(num2, 0.75f, out num))
+		if (this.CheckForEdgeBetweenPlayerControllerAndDisplacement(fPounceDisplacement, 0.75f, out fEdgeDistance))
 		{
-			num -= 0.5f;
+			fEdgeDistance -= 0.5f;
 			this.m_bJAWTMActive = true;
-			this.m_fJAWTMScale = num / 5.218f;
+			this.m_fJAWTMScale = fEdgeDistance / 5.218f;
 		}
 	}
 
@@ -2335,9 +2335,9 @@ public class Paramite : Character, AIMessageDamage
 		// Wait before hissing shrinks as the player nears. t is 0 at the flee range and 1 at the
 		// attack range, and Mathf.Lerp clamps it. With flee 7, attack 3 and a gap of 5: t = 2 / 4
 		// = 0.5, giving a range of about 0.126 to 0.38 s.
-		float num = this.m_fFollowFleeRange - this.m_fCorneredAttackRange;
-		float num2 = this.m_fFollowFleeRange - Mathf.Abs(this.SmartSplineController.m_position.DistanceFromStart - App.abe.SmartSplineController.m_position.DistanceFromStart);
-		float t = num2 / num;
+		float fRangeSpan = this.m_fFollowFleeRange - this.m_fCorneredAttackRange;
+		float fDistanceInsideFlee = this.m_fFollowFleeRange - Mathf.Abs(this.SmartSplineController.m_position.DistanceFromStart - App.abe.SmartSplineController.m_position.DistanceFromStart);
+		float t = fDistanceInsideFlee / fRangeSpan;
 		float min = Mathf.Lerp(this.m_fCorneredHissWaitMin, this.m_fCorneredHissWaitAbeCloseMin, t);
 		float max = Mathf.Lerp(this.m_fCorneredHissWaitMax, this.m_fCorneredHissWaitAbeCloseMax, t);
 		this.m_cCorneredHissTimer.Start(UnityEngine.Random.Range(min, max));
@@ -2556,21 +2556,21 @@ public class Paramite : Character, AIMessageDamage
 	{
 		if (this.m_sDisturbedEventData.cTarget != null)
 		{
-			Transform transform = this.m_sDisturbedEventData.cTarget;
+			Transform cTargetTransform = this.m_sDisturbedEventData.cTarget;
 			Character character = null;
 			character = this.m_sDisturbedEventData.cTarget.GetComponent<Character>();
 			if (character != null)
 			{
-				transform = character.GetTransform();
+				cTargetTransform = character.GetTransform();
 			}
-			if (this.OnSameLayer(transform) && this.OnSameFloor(transform))
+			if (this.OnSameLayer(cTargetTransform) && this.OnSameFloor(cTargetTransform))
 			{
-				SmartSplineController component = transform.GetComponent<SmartSplineController>();
-				if (component.BezierSplineGO == this.SmartSplineController.BezierSplineGO)
+				SmartSplineController cTargetSplineController = cTargetTransform.GetComponent<SmartSplineController>();
+				if (cTargetSplineController.BezierSplineGO == this.SmartSplineController.BezierSplineGO)
 				{
-					if (base.IsFacing(transform) || this.m_bHasReachedEatTarget)
+					if (base.IsFacing(cTargetTransform) || this.m_bHasReachedEatTarget)
 					{
-						if (this.WithinRangeOnSpline(component, 0f, this.m_fEatRange) || this.m_bHasReachedEatTarget)
+						if (this.WithinRangeOnSpline(cTargetSplineController, 0f, this.m_fEatRange) || this.m_bHasReachedEatTarget)
 						{
 							this.m_bHasReachedEatTarget = true;
 							if (base.SafeToStopMoving(0f))
@@ -2814,13 +2814,13 @@ public class Paramite : Character, AIMessageDamage
 	/// </summary>
 	private void FollowLostTargetClearEdgeExecute()
 	{
-		float num;
-		float num2 = 4f;
+		float fEdgeDistance;
+		float fProbeDisplacement = 4f;
 		if (this.FacingRight)
 		{
-			num2 *= -1f;
+			fProbeDisplacement *= -1f;
 		}
-		if (!this.CheckForEdgeBetweenPlayerControllerAndDisplacement(num2, 0.5f, out num))
+		if (!this.CheckForEdgeBetweenPlayerControllerAndDisplacement(fProbeDisplacement, 0.5f, out fEdgeDistance))
 		{
 			this.SetState(JAWStateMachine.SMStates.ParamiteFollowLostTarget, false, false);
 		}
@@ -2982,13 +2982,12 @@ public class Paramite : Character, AIMessageDamage
 				this.GoToHive();
 				// Random.Range(0, 2) yields 0 or 1, so each frame it either slows toward walk or
 				// speeds toward run.
-				int num = UnityEngine.Random.Range(0, 2);
-				int num2 = num;
-				if (num2 == 0)
+				int nBlendChoice = UnityEngine.Random.Range(0, 2);
+				if (nBlendChoice == 0)
 				{
 					this.BlendFromRun(0f, true);
 				}
-				else if (num2 == 1)
+				else if (nBlendChoice == 1)
 				{
 					this.BlendToRun(1f, true);
 				}
