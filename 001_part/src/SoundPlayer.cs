@@ -8,35 +8,18 @@ public class SoundPlayer : MonoBehaviour
 {
     public string m_soundEventStart;
     public string m_soundEventDestroy;
-    private bool m_startPosted;
     
-    // Use this for initialization
-    void Start()
-    {
-        // Start runs after OnEnable on first activation, so the start event is only posted here
-        // if OnEnable has not already posted it.
-        if (!m_startPosted)
-            AkSoundEngine.PostEvent(m_soundEventStart, gameObject);
-    }
-    
-    // Called on destoy.
-    void OnDestroy()
-    {
-        if (m_startPosted)
-            AkSoundEngine.PostEvent(m_soundEventDestroy, gameObject);
-    }
-    
+    // OnEnable also runs when the object is spawned, before Start, and OnDisable runs before
+    // OnDestroy, so these two post each event once.
     // Called on enable.
     void OnEnable()
     {
         AkSoundEngine.PostEvent(m_soundEventStart, gameObject);
-        m_startPosted = true;
     }
     
     // Called on disable.
     void OnDisable()
     {
         AkSoundEngine.PostEvent(m_soundEventDestroy, gameObject);
-        m_startPosted = false;
     }
 }
