@@ -191,7 +191,7 @@ public partial class Abe : ControllableCharacter, AIMessageDamage						// <<< Sc
 		// passed so enum keys are compared through it rather than the default equality comparer,
 		// which can box enum keys on older Mono runtimes. A duplicated state in this initializer
 		// throws ArgumentException from Add.
-		var sm = new Dictionary<JAWStateMachine.SMStates, JAWState>((IEqualityComparer<JAWStateMachine.SMStates>) MyStateMachineComparer.Instance)
+		var sm = new Dictionary<JAWStateMachine.SMStates, JAWState>(MyStateMachineComparer.Instance)
         {
         	{ JAWStateMachine.SMStates.AbeIdle,              new JAWState(IdleEnter, IdleExecute, IdleExit) },
         	{ JAWStateMachine.SMStates.AbeTeeter,            new JAWState(TeeterEnter, TeeterExecute, TeeterExit) },

@@ -44,7 +44,7 @@ public class Bats : MonoBehaviour
 		// their starting centre.
 		m_vAveragePosition = new Vector3( 0.0f, 0.0f, 0.0f );
 
-		for(int i = 0; i < ((int)m_bats.Length); i++)
+		for(int i = 0; i < m_bats.Length; i++)
 		{
 			m_vAveragePosition.x += m_bats[i].transform.position.x;
 			m_vAveragePosition.y += m_bats[i].transform.position.y;
@@ -53,11 +53,11 @@ public class Bats : MonoBehaviour
 		
 		// Guards the divide when there are no Bat children; the centre then stays at the world
 		// origin.
-		if((int)m_bats.Length > 0)
+		if(m_bats.Length > 0)
 		{
-			m_vAveragePosition.x /= ((int)m_bats.Length);
-			m_vAveragePosition.y /= ((int)m_bats.Length);
-			m_vAveragePosition.z /= ((int)m_bats.Length);
+			m_vAveragePosition.x /= m_bats.Length;
+			m_vAveragePosition.y /= m_bats.Length;
+			m_vAveragePosition.z /= m_bats.Length;
 		}
 	
 		// Added for debug purposes

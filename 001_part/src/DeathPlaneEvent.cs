@@ -95,7 +95,7 @@ public class DeathPlaneEvent : MonoBehaviour
 				{
 					if(m_bWillSpawnParticles)
 					{
-						if(m_bParticlesSpawned && (bool)m_bParticlesSpawned)
+						if(m_bParticlesSpawned)
 						{
 							m_cCharacter.Active = false;
 						}

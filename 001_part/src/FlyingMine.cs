@@ -258,14 +258,14 @@ public class FlyingMine : Explosive {
 
     public override void OnTriggerEnter(Collider cCollider)
     {
-        PickUp cPickup = (PickUp)cCollider.GetComponent<PickUp>();
-        RagdollJoint cRagdollJoint = (RagdollJoint)cCollider.GetComponent<RagdollJoint>();
-        Character cCharacter = (Character)cCollider.GetComponent<Character>();
+        PickUp cPickup = cCollider.GetComponent<PickUp>();
+        RagdollJoint cRagdollJoint = cCollider.GetComponent<RagdollJoint>();
+        Character cCharacter = cCollider.GetComponent<Character>();
 
         // A respawning player does not set the mine off.
         if (cCharacter is Abe)
         {
-            Abe cAbe = (Abe)cCharacter.GetComponent<Abe>();
+            Abe cAbe = cCharacter.GetComponent<Abe>();
 
             if (cAbe.m_bRespawning == true)
             {

@@ -245,7 +245,7 @@ public static class IOStream
 				{
 					Array.Reverse( aBytes, i*2, 2 );
 				}
-				aChars[i] = (char) BitConverter.ToChar(aBytes, (i*2));
+				aChars[i] = BitConverter.ToChar(aBytes, (i*2));
 			}
 
 			str = new string(aChars);

@@ -11,7 +11,7 @@ public class LayoutZoomButton : MonoBehaviour
 
 	// Use this for initialization
 	void Awake () {
-		mTex = GetComponentInChildren<UITexture> () as UITexture;
+		mTex = GetComponentInChildren<UITexture> ();
 	}
 	void OnEnable()
 	{

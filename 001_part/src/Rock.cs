@@ -115,7 +115,7 @@ public class Rock : PickUp
 		public float m_savedBreakUpTimer;
 	
 		public RockObjectState() : base() { }
-		public RockObjectState( RockObjectState state ) : base( (PickUpObjectState)state)
+		public RockObjectState( RockObjectState state ) : base( state )
 		{
 			m_savedBounces      		= state.m_savedBounces;
 			m_savedBreakUpTimer   		= state.m_savedBreakUpTimer;

@@ -102,7 +102,7 @@ public class RockBag : ScriptedObject
 		public bool m_savedSpawn;
 
 		public RockBagObjectState() : base() { }
-		RockBagObjectState( RockBagObjectState state ) : base( (ScriptedObjectState)state)
+		RockBagObjectState( RockBagObjectState state ) : base( state )
 		{
 			m_savedSpawnedReference = state.m_savedSpawnedReference;
 			m_savedSpawn = state.m_savedSpawn;

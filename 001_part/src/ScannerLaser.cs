@@ -489,7 +489,7 @@ public class ScannerLaser : ScriptedObject
 		public int m_nSavedPlayerReference;
 		public bool m_bSavedPlayingContactAudio;
         public ScannerLaserObjectState() : base() { }
-        private ScannerLaserObjectState( ScannerLaserObjectState state ) : base( (ScriptedObjectState)state)
+        private ScannerLaserObjectState( ScannerLaserObjectState state ) : base( state )
 		{
 			m_bSavedTrippedByExplosion = state.m_bSavedTrippedByExplosion;
 			m_fSavedTotalSweepDuration = state.m_fSavedTotalSweepDuration;

@@ -22,7 +22,7 @@ public partial class Slig
 	/// </summary>
 	private void PlayerPulleyElevatorExecute()
 	{
-		Elevator cElevator = m_cElevator.GetComponentInChildren<Elevator>() as Elevator;
+		Elevator cElevator = m_cElevator.GetComponentInChildren<Elevator>();
 		
 		if (InputManager.AnalogUp())
 		{
@@ -107,7 +107,7 @@ public partial class Slig
 	{
 		if (this.Dead)
 		{
-			Elevator cElevator = m_cElevator.GetComponentInChildren<Elevator>() as Elevator;
+			Elevator cElevator = m_cElevator.GetComponentInChildren<Elevator>();
 			
 			cElevator.Stop(true);
 			PulleyStop();

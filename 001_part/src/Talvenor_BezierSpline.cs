@@ -64,7 +64,7 @@ public class BezierSplineGOController : MonoBehaviour
         // with extra type bits still qualifies.
         for (int i = 0; i < BezierSplineGO.BezierSplineGOs.Count; i++)
         {
-            BezierSplineGO cPotentialBezierSplineGO = (BezierSplineGO)BezierSplineGO.BezierSplineGOs[i];
+            BezierSplineGO cPotentialBezierSplineGO = BezierSplineGO.BezierSplineGOs[i];
 
             // Only this no-exclusion branch checks activeInHierarchy, so passing any exclude type
             // also lets inactive splines through.
@@ -208,7 +208,7 @@ public class BezierSplineGOController : MonoBehaviour
 
         for (int i = 0; i < BezierSplineGO.BezierSplineGOs.Count; i++)
         {
-            BezierSplineGO cPotentialBezierSplineGO = (BezierSplineGO)BezierSplineGO.BezierSplineGOs[i];
+            BezierSplineGO cPotentialBezierSplineGO = BezierSplineGO.BezierSplineGOs[i];
 
             if ((cPotentialBezierSplineGO.Type & m_eType) == m_eType)
             {
@@ -329,7 +329,7 @@ public class BezierSplineGOController : MonoBehaviour
 
         for (int i = 0; i < BezierSplineGO.BezierSplineGOs.Count; i++)
         {
-            BezierSplineGO cPotentialBezierSplineGO = (BezierSplineGO)BezierSplineGO.BezierSplineGOs[i];
+            BezierSplineGO cPotentialBezierSplineGO = BezierSplineGO.BezierSplineGOs[i];
 
             // This overload has no activeInHierarchy check in either branch.
             if (aeExcludeTypes.Length == 0)
@@ -452,7 +452,7 @@ public class BezierSplineGOController : MonoBehaviour
 
         for (int i = 0; i < BezierSplineGO.BezierSplineGOs.Count; i++)
         {
-            BezierSplineGO cPotentialBezierSplineGO = (BezierSplineGO)BezierSplineGO.BezierSplineGOs[i];
+            BezierSplineGO cPotentialBezierSplineGO = BezierSplineGO.BezierSplineGOs[i];
 
             if ((cPotentialBezierSplineGO.Type & m_eType) == m_eType)
             {
