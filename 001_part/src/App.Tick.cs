@@ -86,7 +86,7 @@ public partial class App : ScriptedObject {
 					// Counts down once per frame in FinaliseLoading; must be at least one
 					// frame-fade long so the fade has finished before the next state is picked.
 					// With 5, the state holds for 6 frames (5 down to -1).
-					m_finialiseLoadingCounter = 5; // this value should be the same or bigger as one frame fade duration
+					m_finialiseLoadingCounter = finialiseLoadingCount; // this value should be the same or bigger as one frame fade duration
 					m_nFinialiseLoadPhase = 0;
 					if (!isInFrontEnd())
 					{
@@ -429,7 +429,7 @@ public partial class App : ScriptedObject {
 				
 				if(m_finialiseLoadingCounter < 0)
 				{
-					m_finialiseLoadingCounter = 5; // this value should be the same or bigger as one frame fade duration
+					m_finialiseLoadingCounter = finialiseLoadingCount; // this value should be the same or bigger as one frame fade duration
 							
 					// If a level load is still running, the counter is reset and the check is
 					// repeated after another 6 frames.

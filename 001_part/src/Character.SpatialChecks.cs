@@ -175,7 +175,7 @@ public partial class Character : JAWStateDriven
 			m_bLeavingScreenFlag = (vBottomZ.x < 0.15f) && (!FacingRight) || (vTopZ.x > 0.85f) && (FacingRight) || (vTopZ.y > 1f) || (vBottomZ.y < 0f);
 			
 			// wider viewport margins ..
-			m_bTimeSliceEffectsFarOffScreenFlag = (vBottomZ.x < 3.5f) && (vTopZ.x > -2.5f) && (vTopZ.y > -5f) && (vBottomZ.y < 6f);
+			m_bTimeSliceEffectsFarOffScreenFlag = (vBottomZ.x < 1f + TIME_SLICE_EFFECTS_FAR_OFF_SCREEN_OFFSETX) && (vTopZ.x > -TIME_SLICE_EFFECTS_FAR_OFF_SCREEN_OFFSETX) && (vTopZ.y > -TIME_SLICE_EFFECTS_FAR_OFF_SCREEN_OFFSETY) && (vBottomZ.y < 1f + TIME_SLICE_EFFECTS_FAR_OFF_SCREEN_OFFSETY);
 			// Same overlap test widened by one screen in every direction (-1..2). This flag drives
 			// the time-slice window below, so it switches on before the character becomes visible.
 			m_bCloseToOnScreenFlag = (vBottomZ.x < 2f) && (vTopZ.x > -1f) && (vTopZ.y > -1f) && (vBottomZ.y < 2f);
@@ -207,7 +207,7 @@ public partial class Character : JAWStateDriven
 					// Distance is bucketed in steps of 8 units. For example, a distance of 30
 					// gives n = 3, a start of -0.3 and a window of 1.1 s. Distances under 16 give
 					// n <= 1, a start of 0 and a window of 0.8 s.
-					int n = (int)(fSkipUpdateTime / 8f);
+					int n = (int)(fSkipUpdateTime / TIME_SLICE_ONSCREEN_UPDATE_RANGE_INCREMENT_DIVISOR);
 					if ( n > 8 ) 
 					{
 						// From a distance of 72 units up, the start is capped at -0.4, which gives
@@ -230,7 +230,7 @@ public partial class Character : JAWStateDriven
 			// can-get-on-screen and far-off-screen freeze flags keep their previous values until
 			// the window closes.
 			m_bTimeSliceOnscreenUpdateTime += Time.deltaTime;
-			if ( m_bTimeSliceOnscreenUpdateTime > 0.8f )
+			if ( m_bTimeSliceOnscreenUpdateTime > TIME_SLICE_ONSCREEN_UPDATE_FAR_DELAY )
 			{
 				m_bTimeSliceOnscreenUpdateFlag = false;
 			}
@@ -264,7 +264,7 @@ public partial class Character : JAWStateDriven
 				bool bLastTimeSliceFarOffScreenFreezeFlag = m_bTimeSliceFarOffScreenFreezeFlag;
 				// "Far off screen" means at least two screen widths or heights beyond an edge (d >
 				// 3 or u < -2).
-				m_bTimeSliceFarOffScreenFreezeFlag = (d.x > 3f) || (u.x < -2f) || (u.y < -2f) || (d.y > 3f);
+				m_bTimeSliceFarOffScreenFreezeFlag = (d.x > 1f + TIME_SLICE_FAR_FREE_SCREEN_OFFSET) || (u.x < -TIME_SLICE_FAR_FREE_SCREEN_OFFSET) || (u.y < -TIME_SLICE_FAR_FREE_SCREEN_OFFSET) || (d.y > 1f + TIME_SLICE_FAR_FREE_SCREEN_OFFSET);
 				
 				if ( m_bTimeSliceFarOffScreenFreezeFlag )
 				{

@@ -1255,7 +1255,7 @@ public class MudokonSlave : Character, AIMessageDamage
         // can execute portal
         if ( IsFacing( m_cTargetPortal.transform ) )
         {
-          if ( Mathf.Abs( SmartSplineController.m_position.DistanceFromStart - m_cTargetPortal.m_cBezierSplineGOController.m_position.DistanceFromStart ) <= 3.0f )
+          if ( Mathf.Abs( SmartSplineController.m_position.DistanceFromStart - m_cTargetPortal.m_cBezierSplineGOController.m_position.DistanceFromStart ) <= m_fPortalLeapDistance )
           {
             AkSoundEngine.PostEvent( "Play_vox_mudslave_escape", this.gameObject );
             SetState( JAWStateMachine.SMStates.MudokonSlaveBrainlessLeap, false );
@@ -3492,7 +3492,7 @@ public class MudokonSlave : Character, AIMessageDamage
     {
       // Near the portal GoToPortal switches to the leap. The run blend is still applied in the
       // same frame.
-      if ( Mathf.Abs( SmartSplineController.m_position.DistanceFromStart - m_cTargetPortal.m_cBezierSplineGOController.m_position.DistanceFromStart ) <= 3.0f )
+      if ( Mathf.Abs( SmartSplineController.m_position.DistanceFromStart - m_cTargetPortal.m_cBezierSplineGOController.m_position.DistanceFromStart ) <= m_fPortalLeapDistance )
       {
         GoToPortal();
       }

@@ -1997,7 +1997,7 @@ public class Paramite : Character, AIMessageDamage
 		this.m_fDistancePounceStarted = this.SmartSplineController.m_position.DistanceFromStart;
 		this.CanKill = true;
 		float fEdgeDistance = 0f;
-		float fPounceDisplacement = 5.218f;
+		float fPounceDisplacement = m_fPounceDisplacement;
 		if (!this.FacingRight)
 		{
 			fPounceDisplacement = -fPounceDisplacement;
@@ -2008,7 +2008,7 @@ public class Paramite : Character, AIMessageDamage
 		{
 			fEdgeDistance -= 0.5f;
 			this.m_bJAWTMActive = true;
-			this.m_fJAWTMScale = fEdgeDistance / 5.218f;
+			this.m_fJAWTMScale = fEdgeDistance / m_fPounceDisplacement;
 		}
 	}
 
@@ -2272,7 +2272,7 @@ public class Paramite : Character, AIMessageDamage
 				}
 				this.GoToSearch();
 			}
-			if (this.WithinRangeOnSpline(abe.SmartSplineController, 0f, this.m_fCorneredAttackRange) && !this.CheckForWallOrEdge(5.218f, false))
+			if (this.WithinRangeOnSpline(abe.SmartSplineController, 0f, this.m_fCorneredAttackRange) && !this.CheckForWallOrEdge(m_fPounceDisplacement, false))
 			{
 				this.GoToChase();
 			}

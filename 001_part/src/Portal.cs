@@ -150,7 +150,7 @@ public class Portal : JAWStateDriven
     /// </summary>
     private float GetStagePosition(int stage, float position)
     {
-        return Mathf.Clamp01(position * 3.0f - stage);
+        return Mathf.Clamp01(position * m_stageCount - stage);
     }
 
     /// <summary>
@@ -159,7 +159,7 @@ public class Portal : JAWStateDriven
     /// </summary>
     private int GetStage()
     {
-        return Mathf.Min((int)(m_position * 3.0f), 2);
+        return Mathf.Min((int)(m_position * m_stageCount), m_stageCount - 1);
     }
 
     /// <summary>
