@@ -211,17 +211,17 @@ public class MagicDoor : ScriptedObject
 	public override bool StoreState()
 	{
 		ObjectState = new MagicDoorObjectState();
-		MagicDoorObjectState MagicDoorObjectState_ = ObjectState as MagicDoorObjectState;
+		MagicDoorObjectState objectState = ObjectState as MagicDoorObjectState;
 
-		MagicDoorObjectState_.m_cSavedAnimatorState = Savable.SaveAnimatorState(anim);
+		objectState.m_cSavedAnimatorState = Savable.SaveAnimatorState(anim);
 		
-		MagicDoorObjectState_.m_nSavedCurState = curState;
-		MagicDoorObjectState_.m_nSavedPrevState = prevState;
+		objectState.m_nSavedCurState = curState;
+		objectState.m_nSavedPrevState = prevState;
 		
-		MagicDoorObjectState_.m_fSavedLowerLockTime = lowerLockTime;
-		MagicDoorObjectState_.m_fSavedUpperLockTime = upperLockTime;
-		MagicDoorObjectState_.m_fSavedCylinderTime = cylinderTime;
-		MagicDoorObjectState_.m_fSavedImpactTime = impactTime;
+		objectState.m_fSavedLowerLockTime = lowerLockTime;
+		objectState.m_fSavedUpperLockTime = upperLockTime;
+		objectState.m_fSavedCylinderTime = cylinderTime;
+		objectState.m_fSavedImpactTime = impactTime;
 
 		base.StoreState();
 		return true;
@@ -229,7 +229,7 @@ public class MagicDoor : ScriptedObject
 
 	public override void RestoreState(bool bForceRestore = false)
 	{
-		MagicDoorObjectState MagicDoorObjectState_ = ObjectState as MagicDoorObjectState;
+		MagicDoorObjectState objectState = ObjectState as MagicDoorObjectState;
 		
 		// Unless forced, objects that reset on level load keep their reset state.
 		if (!bForceRestore && WillResetOnLevelLoad())
@@ -241,18 +241,18 @@ public class MagicDoor : ScriptedObject
 		// Forced because the reset check above has already been decided.
 		base.RestoreState(true);
 
-		Savable.RestoreAnimatorState(MagicDoorObjectState_.m_cSavedAnimatorState, ref anim);
+		Savable.RestoreAnimatorState(objectState.m_cSavedAnimatorState, ref anim);
 		
-		curState 			= MagicDoorObjectState_.m_nSavedCurState;
+		curState 			= objectState.m_nSavedCurState;
 		// Restoring prevState too keeps the next Update from seeing a false transition and
 		// re-posting a glow event or restarting the timers.
-		prevState 			= MagicDoorObjectState_.m_nSavedPrevState;
+		prevState 			= objectState.m_nSavedPrevState;
 		
 		// Pending cues resume from their saved remaining time.
-		lowerLockTime 	= MagicDoorObjectState_.m_fSavedLowerLockTime;
-		upperLockTime 	= MagicDoorObjectState_.m_fSavedUpperLockTime;
-		cylinderTime 	= MagicDoorObjectState_.m_fSavedCylinderTime;
-		impactTime 		= MagicDoorObjectState_.m_fSavedImpactTime;
+		lowerLockTime 	= objectState.m_fSavedLowerLockTime;
+		upperLockTime 	= objectState.m_fSavedUpperLockTime;
+		cylinderTime 	= objectState.m_fSavedCylinderTime;
+		impactTime 		= objectState.m_fSavedImpactTime;
 	}
 
 	public override bool UpdateState()

@@ -8,21 +8,21 @@ public class UICamera4x3AspectRatio : MonoBehaviour
     {
         // Converts vertical FOV to the 16:9 horizontal angle, then to vertical at 4:3; 60 becomes
         // about 75.2.
-        float VOV = 57.29578f * (2f * Mathf.Atan(Mathf.Tan(0.017453292f * (BaseFOV / 2f)) * (1.7777778f)));
-        float HOV = 57.29578f * (2f * Mathf.Atan(Mathf.Tan(0.017453292f * VOV / 2f) * (0.75f)));
+        float VOV = Mathf.Rad2Deg * (2f * Mathf.Atan(Mathf.Tan(Mathf.Deg2Rad * (BaseFOV / 2f)) * (1.7777778f)));
+        float HOV = Mathf.Rad2Deg * (2f * Mathf.Atan(Mathf.Tan(Mathf.Deg2Rad * VOV / 2f) * (0.75f)));
         return HOV;
     }
 
     public virtual void Awake()
     {
-        Camera CameraNode_ = (Camera)CameraNode.GetComponent(typeof(Camera));
-        if ((bool)CameraNode_)
+        Camera nodeCamera = (Camera)CameraNode.GetComponent(typeof(Camera));
+        if (nodeCamera)
         {
             float AspectRatio = (float)Screen.width / (float)Screen.height;
             // Only ratios within 0.1 of 4:3 (1.333) are widened.
             if (AspectRatio > 1.2333333f && AspectRatio < 1.4333334f)
             {
-                CameraNode_.fieldOfView = CalculateFOV(CameraNode_.fieldOfView);
+                nodeCamera.fieldOfView = CalculateFOV(nodeCamera.fieldOfView);
             }
         }
     }
