@@ -365,7 +365,7 @@ public partial class App : ScriptedObject
 			m_bClearCameraState = true;
 			// An open pause menu is torn down and time restored before leaving, or the front end
 			// would start at the paused time scale.
-			if ((bool)m_pauseMenu)
+			if (m_pauseMenu)
 			{
 				Time.timeScale = 1f;
 				m_pauseMenuManager = null;
@@ -436,7 +436,7 @@ public partial class App : ScriptedObject
 			}
 			// Only enabled, live objects are paused and recorded, so unpausing never re-enables
 			// something that was already off.
-			if ((bool)ScriptedObject.ScriptedObjects[i] && ScriptedObject.ScriptedObjects[i].enabled)
+			if (ScriptedObject.ScriptedObjects[i] && ScriptedObject.ScriptedObjects[i].enabled)
 			{
 				ScriptedObject.ScriptedObjects[i].PauseObject();
 				m_lstPausedSciptedObjectsToRestore.Add(ScriptedObject.ScriptedObjects[i]);
@@ -446,7 +446,7 @@ public partial class App : ScriptedObject
 		BezierSplineGOController[] cBezierSplineGOControllers = UnityEngine.Object.FindObjectsOfType<BezierSplineGOController>();
 		foreach (BezierSplineGOController bezierSplineGOController in cBezierSplineGOControllers)
 		{
-			if ((bool)bezierSplineGOController && bezierSplineGOController.enabled)
+			if (bezierSplineGOController && bezierSplineGOController.enabled)
 			{
 				bezierSplineGOController.enabled = false;
 				m_lstBezierSplineGOControllersToRestore.Add(bezierSplineGOController);

@@ -109,7 +109,7 @@ public partial class Chantelle : ChantSuppressor
 			{
 				m_colour = Color.Lerp(m_alertColour, m_idleColour, t);
 			}
-			if ((bool)m_material)
+			if (m_material)
 			{
 				m_material.SetColor("_Emissive_Colour", m_colour);
 			}
@@ -221,12 +221,12 @@ public partial class Chantelle : ChantSuppressor
 			// stored.
 			if (m_bLightIsOn)
 			{
-				if ((bool)m_material)
+				if (m_material)
 				{
 					m_material.SetColor("_Emissive_Colour", m_alertColour);
 				}
 			}
-			else if ((bool)m_material)
+			else if (m_material)
 			{
 				m_material.SetColor("_Emissive_Colour", m_idleColour);
 			}

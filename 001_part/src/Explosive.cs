@@ -141,12 +141,12 @@ public partial class Explosive : JAWStateDriven, AIMessageDamage
 	{
 		// Spirit ring and Shrykull hits explode at once; any other damage goes through the delayed
 		// chain.
-		if ((bool)cTakeDamageMessage.Sender.GetComponent<SpiritRingShockwave>())
+		if (cTakeDamageMessage.Sender.GetComponent<SpiritRingShockwave>())
 		{
 			Explode(true, m_damage, Explosion.ExplosionSource.SpiritRing);
 			return;
 		}
-		if ((bool)cTakeDamageMessage.Sender.GetComponent<Shrykull>())
+		if (cTakeDamageMessage.Sender.GetComponent<Shrykull>())
 		{
 			if (m_cZappable != null)
 			{
@@ -201,7 +201,7 @@ public partial class Explosive : JAWStateDriven, AIMessageDamage
 			MeshRenderer[] acMeshRenderers = m_acMeshRenderers;
 			foreach (MeshRenderer meshRenderer in acMeshRenderers)
 			{
-				if ((bool)meshRenderer)
+				if (meshRenderer)
 				{
 					m_cAABB.Encapsulate(meshRenderer.bounds);
 				}

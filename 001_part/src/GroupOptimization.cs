@@ -103,7 +103,7 @@ public class GroupOptimization : MonoBehaviour
                 bool bChantFliesReady = item.m_bCanGetOnScreenFlag;
                 if ((item.m_oGameObject.activeSelf == true) && (item.m_eType == GroupOptimizationType.ChantFlies))
                 {
-                    if ((bool)item.m_cChantFlies)
+                    if (item.m_cChantFlies)
                     {
                         // Flies that refuse to be switched off are treated as on screen, so they
                         // stay active for this frame.

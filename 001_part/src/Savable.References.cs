@@ -65,7 +65,7 @@ public class Savable : MonoBehaviour
  /// </summary>
  void Awake()
  {
-  if ((bool)m_objectToSave)
+  if (m_objectToSave)
   {
    Savables.Add(this);
   }
@@ -84,7 +84,7 @@ public class Savable : MonoBehaviour
  /// </summary>
  void OnDestroy()
  {
-  if ((bool)m_objectToSave)
+  if (m_objectToSave)
   {
    Savables.Remove(this);
   }
