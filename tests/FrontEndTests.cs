@@ -180,5 +180,10 @@ public class FrontEndTests : FrontEndTestBase
 		Assert.True(Scenes.RunUntil(() => !Menu.AreControlsDisabled(), 200));
 		Click(confirm.m_cContinueButton);
 		Assert.True(Application.StandInQuitRequested);
+
+		// A save-data bind error has its own message row, and it can only be acknowledged.
+		confirm.SetConfirmation(ConfirmationPanel.ConfirmationType.PSP2BindError);
+		Assert.Equal("jalvino_save_corrupt", confirm.m_cPromptLabel.m_strLocalisationKey);
+		Assert.False(confirm.m_cCancelButton.transform.parent.gameObject.activeSelf);
 	}
 }

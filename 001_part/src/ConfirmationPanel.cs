@@ -15,8 +15,7 @@ public class ConfirmationPanel : MainMenuPanel
 	private GameObject m_cSavedSelectedObject = null;
 	
 	/// <summary>
-	/// Order must match m_acMessegeData, which is indexed by this value; PSP2BindError and Invalid
-	/// have no entry there.
+	/// Order must match m_acMessegeData, which is indexed by this value; Invalid has no entry there.
 	/// </summary>
 	public enum ConfirmationType
 	{
@@ -63,6 +62,7 @@ public class ConfirmationPanel : MainMenuPanel
 		new ConfirmMessageData("jalvino_misc_lboards", "jalvino_misc_update", "jalvino_nav_cont", "jalvino_nav_cancel"),		//Update Available
 		new ConfirmMessageData("region_name_preorder_caps", "dlc_alfunlocked", "jalvino_nav_cont", "jalvino_nav_cancel"),		//ALF DLC available
 		new ConfirmMessageData("region_name_preorder_caps", "Misc_alf_revoke", "jalvino_nav_cont", "jalvino_nav_cancel"),		//ALF DLC revoked
+		new ConfirmMessageData("jalvino_save_damagedgameL", "jalvino_save_corrupt", "jalvino_nav_cont", "jalvino_nav_cancel"),		//PSP2 save data bind error
 	};
 	
 	
@@ -124,7 +124,7 @@ public class ConfirmationPanel : MainMenuPanel
 		//set the message data localised text
 		m_eCurrentConfimationType = eType;
 		
-		// Throws for PSP2BindError or Invalid, which have no row in the table.
+		// Throws for Invalid, which has no row in the table.
 		m_cActionLabel.SetKey(m_acMessegeData[(int)m_eCurrentConfimationType].m_strActionKey);
 		m_cPromptLabel.SetKey(m_acMessegeData[(int)m_eCurrentConfimationType].m_strPromptKey);
 		m_cConfirmLabel.SetKey(m_acMessegeData[(int)m_eCurrentConfimationType].m_strConfirmKey);
