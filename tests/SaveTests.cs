@@ -3,7 +3,8 @@ using UnityEngine;
 using Xunit;
 
 // A checkpoint writes the save slot's file and restarting from it puts the objects back as they were;
-// quick save and quick load do the same with the quick save; a damaged file fails its check.
+// quick save and quick load do the same with the quick save; a damaged file fails its check;
+// a fog plane read from a stream older than version 1 keeps its return values.
 public class SaveTests
 {
 	readonly string m_strPath;
@@ -46,6 +47,28 @@ public class SaveTests
 		FrameLoop.Step();
 		Assert.True(crate.gameObject.activeSelf);
 		Assert.Equal(2f, abe.transform.position.x, 1);
+	}
+
+	[Fact]
+	public void AFogPlaneLoadedFromAStreamBeforeVersion1KeepsItsReturnValues()
+	{
+		TestLevel.StartNewGame();
+		FogPlane fog = new GameObject("fog").AddComponent<FogPlane>();
+		fog.StoreState();
+		IOStream.Open(IOStream.IOMethod.Write, 1024);
+		IOStream.IOFileHeader(1, 0);
+		fog.ObjectState.IO();
+		byte[] abData = IOStream.GetIOStreamBuffer();
+		IOStream.Close();
+		fog.ObjectState = new FogPlane.FogPlaneObjectState();
+		IOStream.Open(IOStream.IOMethod.Read, 0, abData);
+		IOStream.IOFileHeader(1, 0);
+		fog.ObjectState.IO();
+		IOStream.Close();
+
+		fog.m_fogDensityReturn = 3f;
+		fog.RestoreState(true);
+		Assert.Equal(3f, fog.m_fogDensityReturn);
 	}
 
 	[Fact]

@@ -504,8 +504,8 @@ public class FogPlane : ScriptedObject
                 IOStream.IO(ref m_fSavedHeightFadeOffReturn);
                 m_bRestoreSaveVersion1Values = true;
             }
-            else if (IOStream.m_eIOMethod == IOStream.IOMethod.Write)
-            {//we need to make sure we skip trying to read these values as they will generate an io error
+            else if (IOStream.m_eIOMethod == IOStream.IOMethod.Read)
+            {//an older stream has no Return values, so RestoreState must not set them from this state
                 m_bRestoreSaveVersion1Values = false;
             }
 			
