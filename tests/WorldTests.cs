@@ -361,6 +361,16 @@ public class WorldTests
 		Assert.True(pad.GetBool("PadDown"));
 		// Abe rode up with it, standing on its deck.
 		Assert.Equal(cDeck.bounds.max.y, App.abe.collider.bounds.min.y, 2);
+		// Held down for a while and let go, it stops where it is, between the stations.
+		for (int i = 0; i < 40; i++)
+		{
+			elevator.GoDown();
+			FrameLoop.Step();
+		}
+		elevator.Stop(false);
+		FrameLoop.Step();
+		Assert.False(elevator.IsMoving());
+		Assert.False(elevator.IsInStation());
 	}
 
 	static ProximityMine MakeMine(string name, Vector3 position, GameObject explosion)

@@ -186,12 +186,12 @@ public class LiftController : BezierSplineGOController
 	
 	void StartMoving()
 	{
-		// Recorded every call, even while already moving, so Stop measures the minimum step from
-		// the latest start.
-		m_fStartMovingDistance = m_position.DistanceFromStart;
-
 		if (!Moving)
 		{
+			// Recorded only when the car sets off, so Stop measures the minimum step from there
+			// and not from the last frame a button was held.
+			m_fStartMovingDistance = m_position.DistanceFromStart;
+
 			// Exit events and jump pads only fire when leaving a station, not when restarting
 			// between stations.
 			if(Level != BetweenLevels)
