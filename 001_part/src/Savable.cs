@@ -420,6 +420,9 @@ public class TimerState
 	public TimerState (Timer timer)
 	{
 		m_savedEnabled = timer.m_bEnabled;
+		m_savedCountingDown = timer.CountingDown;
+		m_savedCountDownExpired = timer.CountdownExpired;
+		m_bSavedTimeScaleIndependent = timer.m_bTimeScaleIndependent;
 		m_savedCountDownDuration = timer.m_fCountdownDuration;
 		m_savedState = timer.m_eTimerState;
 		m_eSavedPrePausedTimerState = timer.m_ePrePausedTimerState;

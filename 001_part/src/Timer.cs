@@ -37,7 +37,7 @@ public class Timer
 	public TimerState m_eTimerState = TimerState.Off;
 	public TimerState m_ePrePausedTimerState = TimerState.CountingDown;
 
-	private bool m_bTimeScaleIndependent = false;
+	public bool m_bTimeScaleIndependent = false;
 	private float m_fCounter = 0.0f;
 	private float m_fLastClock = 0.0f;
 
