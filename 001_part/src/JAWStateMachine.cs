@@ -919,9 +919,12 @@ public class JAWStateMachine : ScriptedObject
       if( m_queueStates.Count > 0 && !bIgnoreQueue )
       {
         m_cNextState = m_queueStates.Dequeue();
-		    // This dequeues the enum queue in step with the object queue. If the queues are out of
-		    // step, this throws InvalidOperationException when the enum queue is empty.
-		    m_eNextState= m_queueSMStates.Dequeue();
+		    // This dequeues the enum queue in step with the object queue. A state queued by the
+		    // Action overloads has no enum entry, so an empty enum queue is left as it is.
+		    if (m_queueSMStates.Count > 0)
+		    {
+		      m_eNextState= m_queueSMStates.Dequeue();
+		    }
 
         m_queueStates.Enqueue( m_dictStates[eState] );
 		    m_queueSMStates.Enqueue(eState);
@@ -946,12 +949,16 @@ public class JAWStateMachine : ScriptedObject
   {
     m_bStateTransition = false;
 
-    // This uses the same queue rule as the enum overload, but it touches only m_queueStates, so
-    // m_eNextState is not updated.
+    // This uses the same queue rule as the enum overload. The new state goes into m_queueStates
+    // alone; as in NextState, the enum queue is dequeued on its own when it holds an entry.
     if( m_queueStates.Count > 0 )
     {
       m_cNextState = m_queueStates.Dequeue();
       m_queueStates.Enqueue(new JAWState( cEnter, cExecute, cExit ));
+      if (m_queueSMStates.Count > 0)
+      {
+        m_eNextState = m_queueSMStates.Dequeue();
+      }
     }
     else
     {
