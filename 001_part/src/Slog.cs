@@ -950,8 +950,9 @@ public class Slog : Character
 	}
 
 	/// <summary>
-	/// Picks, among slogs the slig is facing (including this one), the one nearest the slig. Equal
-	/// distances make SortedList.Add throw. If the slig faces no slog at all, Values[0] throws.
+	/// Picks, among slogs the slig is facing (including this one), the one nearest the slig. Of two
+	/// at an equal distance, the first in the list counts as nearer. If the slig faces no slog at
+	/// all, Values[0] throws.
 	/// </summary>
 	private bool ClosestToBeatingSlig(Slig cSlig)
 	{
@@ -966,7 +967,13 @@ public class Slog : Character
 		SortedList<float, Slog> lstOrdered = new SortedList<float, Slog>();
 		for (int i = 0; i < lstThrobbableSlogs.Count; i++)
 		{
-			lstOrdered.Add(Vector3.Distance(lstThrobbableSlogs[i].transform.position, cSlig.transform.position), lstThrobbableSlogs[i]);
+			float fDistance = Vector3.Distance(lstThrobbableSlogs[i].transform.position, cSlig.transform.position);
+			// SortedList.Add throws on a duplicate key, so an equal distance is nudged up until it is free.
+			while (lstOrdered.ContainsKey(fDistance))
+			{
+				fDistance += 0.00001f;
+			}
+			lstOrdered.Add(fDistance, lstThrobbableSlogs[i]);
 		}
 		if (lstOrdered.Values[0] == this)
 		{
@@ -1270,7 +1277,7 @@ public class Slog : Character
 
 	/// <summary>
 	/// Sligs on screen come first, in the order returned, skipping the slog's own slig. After that,
-	/// mudokons are tried nearest first. Mudokons at equal distance make SortedList.Add throw. When
+	/// mudokons are tried nearest first; of two at an equal distance, the first found goes first. When
 	/// a slig is chosen, this slog is removed from its ignore-damage list so that the bite can hurt
 	/// it.
 	/// </summary>
@@ -1290,7 +1297,13 @@ public class Slog : Character
 		SortedList<float, Transform> lstOrdered = new SortedList<float, Transform>();
 		for (int i = 0; i < listForMudokons.Count; i++)
 		{
-			lstOrdered.Add(Vector3.Distance(listForMudokons[i].position, transform.position), listForMudokons[i]);
+			float fDistance = Vector3.Distance(listForMudokons[i].position, transform.position);
+			// SortedList.Add throws on a duplicate key, so an equal distance is nudged up until it is free.
+			while (lstOrdered.ContainsKey(fDistance))
+			{
+				fDistance += 0.00001f;
+			}
+			lstOrdered.Add(fDistance, listForMudokons[i]);
 		}
 		foreach (KeyValuePair<float, Transform> sKeyValuePair in lstOrdered)
 		{

@@ -207,8 +207,9 @@ public static class TransformUtilities
     }
 	
 	/// <summary>
-	/// Keys are squared distances, so two targets at the same distance make Add throw
-	/// ArgumentException. An empty input gives an empty list.
+	/// Keys are squared distances. Two targets at the same distance are kept apart by nudging the
+	/// later key up until it is free, as Add throws on a duplicate key; the step grows with the key
+	/// so that it always changes it. An empty input gives an empty list.
 	/// </summary>
 	public static SortedList<float, Transform> SortBySqrMagnitude(Transform cOrigin, List<Transform> lstTargets)
 	{
@@ -216,6 +217,9 @@ public static class TransformUtilities
 		
 		foreach ( var cTarget in lstTargets ) {
 			var fMag = Vector3.SqrMagnitude( cTarget.position - cOrigin.position );
+			while ( lstResult.ContainsKey(fMag) ) {
+				fMag += 0.00001f + fMag * 0.000001f;
+			}
 			lstResult.Add(fMag, cTarget);
 		}
 		
@@ -228,6 +232,9 @@ public static class TransformUtilities
 		
 		foreach ( var cTarget in lstTargets ) {
 			var fMag = Vector3.SqrMagnitude( cTarget.position - vecOrigin );
+			while ( lstResult.ContainsKey(fMag) ) {
+				fMag += 0.00001f + fMag * 0.000001f;
+			}
 			lstResult.Add(fMag, cTarget);
 		}
 		
