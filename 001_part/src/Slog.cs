@@ -1294,17 +1294,8 @@ public class Slog : Character
 			}
 		}
 		List<Transform> listForMudokons = TransformUtilities.TransformsOfTypeOnScreen(typeof(MudokonSlave), App.getInstance().m_AbeCam.cCamera);
-		SortedList<float, Transform> lstOrdered = new SortedList<float, Transform>();
-		for (int i = 0; i < listForMudokons.Count; i++)
-		{
-			float fDistance = Vector3.Distance(listForMudokons[i].position, transform.position);
-			// SortedList.Add throws on a duplicate key, so an equal distance is nudged up until it is free.
-			while (lstOrdered.ContainsKey(fDistance))
-			{
-				fDistance += 0.00001f;
-			}
-			lstOrdered.Add(fDistance, listForMudokons[i]);
-		}
+		// Ordered by squared distance, which keeps the nearest-first order of the distance itself.
+		SortedList<float, Transform> lstOrdered = TransformUtilities.SortBySqrMagnitude(transform, listForMudokons);
 		foreach (KeyValuePair<float, Transform> sKeyValuePair in lstOrdered)
 		{
 			if (TargetIsSuitable(sKeyValuePair.Value))
